@@ -1,0 +1,80 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Input;
+using Newtonsoft.Json;
+using SixLabors.ImageSharp.Memory;
+using System.Collections.ObjectModel;
+using System.Net.Http;
+using System.Windows.Input;
+using Windows.ApplicationModel.DataTransfer;
+using WinUIEx;
+
+namespace WhisperUI;
+
+public sealed partial class ChatPage : Page
+{
+    #region Declarations
+
+    string myVar;
+    public ICommand SendCommand { get; set; }
+    public ICommand ResetCommand { get; set; }
+    public string InputMessage
+    {
+        get { return myVar; }
+        set
+        {
+            if (value.EndsWith('\r') || value.EndsWith("\r\n") || value.EndsWith(Environment.NewLine))
+            {
+                DispatcherQueue.TryEnqueue(() =>
+                {
+                    SendCommand?.Execute(null);
+                });
+            }
+            else
+            {
+                myVar = value;
+            }
+        }
+    }
+    private ObservableCollection<MessageItem> Messages = [];
+    #endregion Declarations
+
+    #region Constructor
+
+    public ChatPage()
+    {
+        var resetCommand = new XamlUICommand();
+        resetCommand.ExecuteRequested += async (a, b) =>
+        {
+            ClearMessageInput();
+            Messages.Clear();
+        };
+        ResetCommand = resetCommand;
+        var sendCommand = new XamlUICommand();
+        sendCommand.ExecuteRequested += async (a, b) =>
+        {
+            if (!string.IsNullOrEmpty(InputMessage))
+            {
+                var message = InputMessage;
+                ClearMessageInput();
+                Messages.Add(new MessageItem() { Message = message });
+
+                string url = "https://chat-service.example/api/chatgpt/asks";
+                var httpClient = new HttpClient();
+                var response = await httpClient.PostAsync(url, new StringContent(JsonConvert.SerializeObject(Messages.ToArray())));
+                var r = await response.Content.ReadAsStringAsync();
+                Messages.Add(new MessageItem() { Message = r, IsSystemMessage = true });
+            }
+        };
+        SendCommand = sendCommand;
+        this.InitializeComponent();
+    }
+
+    private void ClearMessageInput()
+    {
+        InputMessage = string.Empty;
+        inpuinputBox.Text = string.Empty;
+    }
+    #endregion Constructor
+
+}

@@ -1,0 +1,27 @@
+using CommunityToolkit.WinUI.Helpers;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using System;
+using WhisperUI.Apps.WhisperUI;
+using WhisperUI.ViewModels;
+using static WhisperUI.Helpers.WhisperGlobals;
+
+namespace WhisperUI;
+
+public sealed partial class GPTModelsPage : Page
+{
+    public WhisperUI.Apps.WhisperUI.GPTModelsPageViewModel VM = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.GPTModelsPageViewModel>();
+
+    public GPTModelsPage()
+    {
+        this.InitializeComponent();
+
+        this.Loaded += DictationPage_Loaded;
+        VM.GetXamlRootCallback = () => { return this.XamlRoot; };
+    }
+
+    private async void DictationPage_Loaded(object sender, RoutedEventArgs e)
+    {
+        await VM.LoadModelsAsync();
+    }
+}

@@ -1,0 +1,25 @@
+using Microsoft.UI.Windowing;
+using Microsoft.UI.Xaml;
+using dalnefen.Toolkit10;
+using WhisperUI.Apps.WhisperUI;
+
+namespace WhisperUI
+{
+    public sealed partial class NssmControl : Microsoft.UI.Xaml.Controls.UserControl
+    {
+        public NssmControl()
+        {
+            this.InitializeComponent();
+            this.Loaded += this.BuyProControl_Loaded;
+
+            VM.GetXamlRootCallback = () => this.XamlRoot;
+        }
+ 
+        public NssmControlViewModel VM = IOC.Container.GetInstance<NssmControlViewModel>();
+ 
+        private async void BuyProControl_Loaded(object sender, RoutedEventArgs e)
+        {
+
+        }
+    }
+}

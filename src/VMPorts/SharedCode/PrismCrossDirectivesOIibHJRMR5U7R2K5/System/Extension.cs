@@ -1,0 +1,32 @@
+using System.Linq;
+using System.Text.Json;
+using Microsoft.UI.Xaml.Media;
+using Windows.UI;
+
+namespace System
+{
+    public static class systemextension
+    {
+        public static T FromJSONObjectEX<T>(this string jsonStr)
+        {
+            var jsonPropertyOptions = new JsonSerializerOptions { PropertyNameCaseInsensitive = false };
+            var result = JsonSerializer.Deserialize<T>(jsonStr, jsonPropertyOptions);
+            return result;
+        }
+
+        public static string ToJSONStringEX<T>(this T obj)
+        {
+            var result = JsonSerializer.Serialize(obj);
+            return result;
+        }
+
+        public static Brush ToBrush(this string p)
+        {
+            string text = p.Trim('#');
+            byte a = byte.Parse(new string(text.Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
+            byte b = byte.Parse(new string(text.Skip(2).Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
+            byte c = byte.Parse(new string(text.Skip(4).Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
+            return new SolidColorBrush(new global::Windows.UI.Color() { R = a, B = c, G = b, A = 200 });
+        }
+    }
+}

@@ -1,0 +1,80 @@
+using H.Pickers;
+
+using HtmlAgilityPack;
+
+using Microsoft.UI.Windowing;
+using Microsoft.UI.Xaml.Input;
+using Microsoft.UI.Xaml.Media.Animation;
+
+using System.Runtime.InteropServices.Marshalling;
+
+using Windows.Media.Protection.PlayReady;
+using Windows.Security.Authentication.Web.Core;
+using Windows.Storage;
+
+using static WhisperUI.ChatLLMPage;
+namespace WhisperUI;
+
+public sealed partial class FasterSpeakerPage : Page
+{
+    private bool _macOS => Debugger.IsAttached || AppGlobalSettings.IsSkiaMacOSApp;
+
+    public FasterSpeakerPageViewModel VM = IOC.Container.GetInstance<FasterSpeakerPageViewModel>();
+    public FasterSpeakerPage()
+    {
+        InitializeComponent();
+        Loaded += ChatLLMPage_Loaded;
+        VM.GetXamlRootCallback = () => this.XamlRoot;
+        VM.SelectedItemChangedCallback = () =>
+        {
+            if (VM.SelectedItem is not null)
+            {
+                gv.SelectedItem = VM.SelectedItem;
+            }
+        };
+
+        if (_macOS)
+        {
+            gv.Visibility = Microsoft.UI.Xaml.Visibility.Collapsed;
+            gv2.Visibility = Microsoft.UI.Xaml.Visibility.Visible;
+        }
+    }
+
+    public static SpeakerWAV OneOffPayload { get; set; }
+
+    protected override void OnNavigatedTo(NavigationEventArgs e)
+    {
+        base.OnNavigatedTo(e);
+        if (e.Parameter is SpeakerWAV speakerWAV)
+        {
+            VM.ParentFastTTSItem = speakerWAV;
+        }
+    }
+
+    protected override void OnNavigatingFrom(NavigatingCancelEventArgs e)
+    {
+        base.OnNavigatingFrom(e);
+        VM.MediaPlayerInstance.Stop();
+        VM.MediaPlayerInstance.Pause();
+    }
+
+    private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    {
+    }
+
+    private void gv_ItemClick(object sender, ItemClickEventArgs e)
+    {
+        if (e.ClickedItem is TTSVoiceCloneViewModel clickedItem)
+        {
+            VM.SelectedItem = clickedItem;
+            if (clickedItem?.SpeakerWAV?.RuntimeObj is FastTTSItem { num_speakers: > 1 } && VM.ParentFastTTSItem is null)
+            {
+                if (AppGlobalSettings.IsSkiaMacOSApp)
+                {
+                    OneOffPayload = clickedItem?.SpeakerWAV;
+                }
+                VM.Navigation.Navigate(typeof(FasterSpeakerPage), clickedItem?.SpeakerWAV);
+            }
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System.ComponentModel;
+
+using CommunityToolkit.WinUI.UI;
+
+using Microsoft.Win32;
+using Microsoft.Web.WebView2.Core;
+using Microsoft.UI.Xaml.Media.Imaging;
+using Microsoft.UI.Input;
+using System.CodeDom.Compiler;
+using Windows.Graphics.Printing;
+using System.Diagnostics.CodeAnalysis;
+using ScorpioPlayer.Core.Controls;
+
+using Kapsules;
+using System.Web;
+using headbangerslockedinside;
+
+using Ij14;
+using Reusaless;
+using Microsoft.UI.Xaml.Documents;
+using Microsoft.UI.Text;
+
+
+
+using Windows.Storage;
+using Windows.Storage.Pickers;
+using isLogic.Toolkit17;
+using dalnefen.Toolkit14;
+
+namespace WhisperUI;
+using System;
+using dalnefen.ScorpioPlayer.Core;
+using DortaRel.Toolkit.Std;
+using Microsoft.UI;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Media;
+
+[WinRT.WinRTRuntimeClassName("Microsoft.UI.Xaml.IUIElementOverrides")]
+public sealed partial class PlaybackButtonControl : UserControl
+{
+    private global::WhisperUI.PlaybackButtonControlViewModel VM2 = IOC.Container.GetInstance<PlaybackButtonControlViewModel>();
+    public PlaybackButtonControl(dalnefen.Toolkit14.TheFile item)
+    {
+        InitializeComponent();
+
+        this.VM2.Item = item;
+        this.copyText.Text = "Copy".Translate();
+        this.downloadText.Text = "TT_Download".Translate();
+        this.Loaded += this.PlaybackButtonControl_Loaded;
+        
+    }
+    public bool IsCasting =>  this.VM2.GoogleTV.IsCasting || (AppGlobalSettings.CastToDevice && AppGlobalSettings.CurrentDevice.IsNotEmptyItems());
+    
+    private void ChangeCastToDevice()
+    {
+        
+        if (this.IsCasting)
+        {
+            this.playIcon.Glyph = "E957".TryUniCode(); 
+            return;
+        }
+        this.playIcon.Glyph = "E768".TryUniCode();
+
+    }
+    private void CastManager_IsCastingChanged(object? sender, EventArgs e)
+    {
+        IOC.RunAtUI(()=>
+        { 
+            this.ChangeCastToDevice();
+        });
+    }
+    private async void PlaybackButtonControl_Loaded(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
+    {
+
+
+        if (this.VM2.CastManager != null)
+        {
+            this.ChangeCastToDevice();
+            this.VM2.CastManager.IsCastingChanged += CastManager_IsCastingChanged;
+        }
+        this.VM2.PropertyChanged += delegate (object? a, PropertyChangedEventArgs b)
+        {
+            if (b.PropertyName == "Copied")
+            {
+                if (this.VM2.Copied)
+                {
+
+                    this.copyText.Text = "Copied".Translate();
+                    this.copyButton.Background = new SolidColorBrush(Microsoft.UI.Colors.Green);
+                    this.copyButton.Foreground = new SolidColorBrush(Microsoft.UI.Colors.White);
+                }
+            }
+        };
+        await this.VM2.LoadAsync();
+    }
+}

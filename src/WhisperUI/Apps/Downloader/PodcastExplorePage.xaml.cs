@@ -1,0 +1,41 @@
+using System.ComponentModel;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Media;
+
+namespace TPlayer.Views;
+
+/// <summary>
+/// The podcast explore page
+/// </summary>
+public sealed partial class PodcastExplorePage : Page, System.INotifyPropertyChangedSystem, INotifyPropertyChanged
+{
+    public WhisperUI.Apps.Downloader.PodcastExplorePageViewModel VM
+        = WhisperUI.IOC.Container.GetInstance<WhisperUI.Apps.Downloader.PodcastExplorePageViewModel>();
+
+    public PodcastExplorePage()
+    {
+        InitializeComponent();
+
+
+        if (WhisperUI.AppGlobalSettings.IsYtDlpMusicApp)
+        {
+            this.downloadNowBtn.Background = Resources["Brush3"] as Brush;
+        }
+
+        if (WhisperUI.AppGlobalSettings.IsYtDlpApp)
+        {
+            this.downloadNowBtn.Background = Resources["Brush6"] as Brush;
+        }
+
+		if (WhisperUI.AppGlobalSettings.IsPodcastDLApp)
+		{
+			this.downloadNowBtn.Background = Resources["Brush7"] as Brush;
+		}
+
+
+        this.VM.GetXamlRootCallback = () => this.XamlRoot;
+    }
+
+    public event PropertyChangedEventHandler PropertyChanged;
+}

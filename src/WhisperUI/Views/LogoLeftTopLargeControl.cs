@@ -1,0 +1,36 @@
+using System;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using dalnefen.ScorpioPlayer.Core;
+
+namespace WhisperUI;
+
+public sealed partial class LogoLeftTopLargeControl : UserControl
+{
+    public SimpleCommand BackCommand;
+    public LogoLeftTopLargeControl()
+    {
+        InitializeComponent();
+        this.BackCommand = new SimpleCommand((_ =>
+        {
+            AppGlobalSettings.RuntimeIsAIPhotoVideoUpscalerApp = null;
+            AppGlobalSettings.RuntimeIsMegaZoomApp = null;
+            MainWindow.NavigateRootCallback?.Invoke(typeof(AppSelectionPage));
+        }));
+
+        MainWindow.NavigateRootChanged += (object a, EventArgs b) =>
+        {
+            if (AppGlobalSettings.IsAIPhotoVideoUpscalerAppForced)
+            {
+                if (a is AppSelectionPage)
+                {
+                    backbutton.Visibility = Visibility.Collapsed;
+                }
+                else
+                {
+                    backbutton.Visibility = Visibility.Visible;
+                }
+            }
+        };
+    }
+}

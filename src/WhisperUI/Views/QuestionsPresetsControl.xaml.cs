@@ -1,0 +1,51 @@
+namespace WhisperUI;
+
+public sealed partial class QuestionsPresetsControl : UserControl
+{
+    private SimpleCommand RevealExplorerCommand;
+    private ParallaxGalleryControl.ParallaxGallery ParallaxGalleryInstance;
+    private QuestionsPresetsControlViewModel VM = IOC.Container.GetInstance<QuestionsPresetsControlViewModel>();
+
+    public QuestionsPresetsControl()
+    {
+        RevealExplorerCommand = new SimpleCommand(async c =>
+        {
+            if (c is ChatGPTPreset chatGPTPreset)
+            {
+                await GPTCommon.GetCurrentModelGPTPathAsync();
+            }
+        });
+        this.InitializeComponent();
+        Loaded += BSPage_Loaded;
+    }
+
+    private async void BSPage_Loaded(object sender, RoutedEventArgs e)
+    {
+        root.Children.Clear();
+        var presets = await VM.GetPresetsAsync();
+
+        var stackPanel = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            Margin = new Thickness(4),
+            Spacing = 8
+        };
+        foreach (var border in presets.Select(CreateTile))
+        {
+            stackPanel.Children.Add(border);
+        }
+        root.Children.Add(stackPanel);
+    }
+
+    private QuestionsPresetTile CreateTile(ChatGPTPreset c)
+    {
+        return new QuestionsPresetTile()
+        {
+            Description = c.desciption.Translate(),
+            DataContext = c,
+            Title = c.title.Translate(),
+            ClickCommand = RevealExplorerCommand,
+            Source = new FuncConverter().Convert(c.icon, null, "IconFileToImageConverter_", null)
+        };
+    }
+}

@@ -1,0 +1,33 @@
+namespace WhisperUI;
+public sealed partial class RootPage : Page
+{
+    public static RootPage Instance;
+    public UIElementCollection TheParent => rootPageGrid.Children;
+    public RootPage()
+    {
+        Instance = this;
+        InitializeComponent();
+        Loaded += MainPage_Loaded;
+    }
+    public Action HideSelf { get; set; }
+    private void MainPage_Loaded(object sender, RoutedEventArgs e)
+    {
+    }
+
+    protected override void OnNavigatedTo(NavigationEventArgs e)
+    {
+        RaiseOnNavigatedTo(e.Content);
+    }
+
+    public void RaiseOnNavigatedTo(object e)
+    {
+        if (e is string t)
+        {
+            switch (t)
+            {
+                case "LOADSUBS":
+                    break;
+            }
+        }
+    }
+}

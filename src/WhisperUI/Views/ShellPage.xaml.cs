@@ -1,0 +1,185 @@
+using VideoCtrl.ViewModels;
+using System.Threading.Tasks;
+using ScorpioPlayer_Framework_XAML.ControlExt;
+using bosxixi.Toolkit14;
+using PesterClient.Pages;
+using ScorpioPlayer_Framework_XAML.Services;
+using ScorpioPlayer_Framework_XAML.Pages;
+using PersonalVpnServer.Features;
+using WhisperUI.Tools;
+using WhisperUI.Views;
+using bosxixi.Toolkit;
+using System;
+using Microsoft.UI;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Media;
+using bosxixi.WindowsAPI;
+using ScorpioPlayer_Framework_XAML;
+using bosxixi.Toolkit3;
+using bosxixi.driver;
+using BootstrapApp.Class.Helpers;
+using BootstrapApp.Pages;
+using AIDOCX.Pages;
+using AIDOCX;
+using bosxixi.Toolkit6;
+using PesterClient.Controls;
+using WhisperUI.Pages;
+
+namespace WhisperUI
+{
+    public sealed partial class ShellPage : Page
+    {
+        public ShellPageViewModel VM = IOC.Container.GetInstance<ShellPageViewModel>();
+        public ThemeColorViewModel ThemeColorVM = IOC.Container.GetInstance<ThemeColorViewModel>();
+        public ShellPage()
+        {
+            InitializeComponent();
+
+            if (AppGlobalSettings.IsWhisperUIApp)
+            {
+                HeroOverlayImage.Visibility = Visibility.Visible;
+
+            }
+
+            if (AppGlobalSettings.IsSkiaMacOSApp)
+            {
+                HeroOverlayImage.Visibility = Visibility.Collapsed;
+
+            }
+
+            bosxixi.Toolkit14.UIMessageCenter.Action = (c) => { };
+
+
+
+            this.Loaded += Page_Loaded;
+
+            VM.GetXamlRootCallback = () => { return this.XamlRoot; };
+            VM.AddNewCallback = (c) =>
+            {
+                root.Children.Add(c);
+
+            };
+
+
+            VM.AddNewGrid = root;
+            logvb.Visibility = Visibility.Visible;
+
+            navUI2.Visibility = Visibility.Visible;
+            navUI2.SelectionChanged += async (a, b) =>
+            {
+                await NavigateToMenuItem(b);
+            };
+
+            VM.PropertyChanged += (a, b) =>
+            {
+                if (b.PropertyName == "CanGoBack")
+                {
+                    if (VM.CanGoBack == true)
+                    {
+                        ReAlignGoBackButtonScreenPosition();
+
+                    }
+                }
+            };
+
+
+            if (AppGlobalSettings.IsUno5App)
+            {
+
+                ThemeColorVM.GetXamlRootCallback = () => { return this.XamlRoot; };
+                ThemeColorVM.DarkThemeColor = ((41, 43, 48));
+                ThemeColorVM.LightThemeColor = ((219, 219, 219));
+
+                ThemeColorVM.BrushCallback = (c) =>
+                {
+                    this.Background = c;
+                };
+
+                ThemeColorVM.ReloadThemeColor();
+            }
+
+
+            this.SizeChanged += ShellPage_SizeChanged;
+
+
+        }
+
+
+        private void ShellPage_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            ReAlignGoBackButtonScreenPosition();
+        }
+
+        void ReAlignGoBackButtonScreenPosition()
+        {
+            var nextbtn = ViewManagementService.FindVisualChild<Button>(navUI2);
+            if (nextbtn != null)
+            {
+
+
+
+                var transform2 = nextbtn.TransformToVisual(this) as Microsoft.UI.Xaml.Media.MatrixTransform;
+
+                if (transform2 != null)
+                {
+                    gobackbtnrender.TranslateX = transform2.Matrix.OffsetX - 110;
+                    gobackbtnrender.TranslateY = transform2.Matrix.OffsetY;
+
+                }
+
+
+
+            }
+        }
+
+
+
+
+
+
+        public object MainGrid
+        {
+            get { return root; }
+        }
+
+        private async void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            _ = LoadViewModelDelayedAsync();
+        }
+
+        async Task NavigateToMenuItem(MenuItem menu)
+        {
+            if (VM.Frames.ContainsKey(menu.Title))
+            {
+
+                if (menu.PageType != null)
+                {
+                    if (VM.Frame.CurrentSourcePageType == menu.PageType && VM.Frame.Content is IReloadData iReloadData)
+                    {
+                        await iReloadData.ReloadDataAsync();
+                    }
+                    else
+                    {
+                        VM.Frame.Navigate(menu.PageType, menu.Parameter);
+
+                    }
+                }
+
+                VM.RaisePropertyChanged("CanGoBack");
+            }
+        }
+
+        public UIElementCollection Root => root.Children;
+
+        private async Task LoadViewModelDelayedAsync()
+        {
+            await System.Threading.Tasks.Task.Delay(500);
+
+            IOC.RunAtUI(async () =>
+            {
+                await VM.LoadAsync();
+            });
+        }
+    }
+}

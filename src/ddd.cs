@@ -1,0 +1,79 @@
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using System;
+using System.Linq;
+
+namespace ParallaxGalleryControl
+{
+    public sealed partial class MultiValueCellControl : UserControl, System.INotifyPropertyChangedSystem, System.ComponentModel.INotifyPropertyChanged, ICellUserControl
+    {
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public CellViewModel VM;
+
+        public dalnefen.Toolkit14.SetttingsGroup.Item CellItem => VM._item;
+        
+        public MultiValueCellControl(dalnefen.Toolkit14.SetttingsGroup.Item item)
+        {
+            VM = new();
+            VM._item = item;
+            this.InitializeComponent();
+
+            Initializer.CurrentOption.UIElementPassthrough?.Invoke("MultiValueCellControl_ComboBox", combo, new() { UISource = this, SelectedItem = item });
+            Initializer.CurrentOption.UIElementPassthrough?.Invoke("UserControlCell", this, new() { UISource = this, SelectedItem = item });
+            Loaded += Control_Loaded;
+        }
+        
+        void Control_Loaded(object sender, RoutedEventArgs e)
+        {
+            Loaded -= Control_Loaded;
+            int a = GetIndex(VM._item);
+            if (a != -1)
+            {
+                combo.SelectedIndex = a;
+            }
+            combo.SelectionChanged += ComboBox_SelectionChanged;
+        }
+        
+        int GetIndex(dalnefen.Toolkit14.SetttingsGroup.Item b)
+        {
+            if (b.Type == "MultiValue")
+            {
+                var accessor = Initializer.CurrentOption.DefaultSettingsAccessor;
+                if (accessor != null)
+                {
+                    if (SettingsViewController.EditGroup?.RuntimeSettings is null)
+                    {
+                        var dd = accessor.GetValue<string>(b.Key, b.DefaultValue);
+                        return b.Values.Select(c => c.Key).ToList().IndexOf(dd);
+                    }
+                }
+
+                int iii = b.Values.Select(c => c.Key).ToList().IndexOf(b.DefaultValue);
+                if (SettingsViewController.EditGroup?.RuntimeSettings is not null)
+                {
+                    if (iii != -1)
+                    {
+                        SettingsViewController.EditGroup.RuntimeSettings[b.Key] = b.Values[iii].Key.ToString();
+                    }
+                }
+                return iii;
+            }
+            return -1;
+        }
+
+        public void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (e.AddedItems?.FirstOrDefault() is dalnefen.Toolkit14.SetttingsGroup.Item item)
+            {
+                if (SettingsViewController.EditGroup?.RuntimeSettings is not null)
+                {
+                    SettingsViewController.EditGroup.RuntimeSettings[VM._item.Key] = item.Key.ToString();
+                }
+                else if (Initializer.CurrentOption.DefaultSettingsAccessor is var ddd && ddd is not null)
+                {
+                    ddd.SetValue(VM._item.Key, item.Key);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.IO;
+using bosxixi.ScorpioPlayer;
+using CliWrap;
+using Microsoft.UI.Xaml.Media.Imaging;
+using Newtonsoft.Json.Linq;
+using SoftDeck.Plugins.Models;
+using Windows.Storage;
+using Windows.Storage.Pickers;
+using WinRT.Interop;
+
+namespace WhisperUI;
+
+public class SoftDeckIconPickerPackage
+{
+    public string Path { get; set; }
+    public BitmapImage Image { get; set; }
+
+}

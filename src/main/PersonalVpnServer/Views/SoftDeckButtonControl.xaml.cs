@@ -1,0 +1,68 @@
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using bosxixi.ScorpioPlayer.Infrastructure.Models;
+using bosxixi.ScorpioPlayer.Models.DbModels;
+using bosxixi.ScorpioPlayer.Services;
+using bosxixi.ScorpioPlayer.ViewModels;
+using iTunesSearch.Library;
+using Microsoft.UI.Xaml;
+using Microsoft.UI.Xaml.Controls;
+using Microsoft.UI.Xaml.Media.Imaging;
+using SoftDeck.Pages;
+using SoftDeck.Plugins.Models;
+using SoftDeck.Views;
+using Windows.Foundation;
+using Windows.Media.Playback;
+using Windows.Storage;
+using Windows.Storage.AccessCache;
+using Windows.Storage.Pickers;
+
+// To learn more about WinUI, the WinUI project structure,
+// and more about our project templates, see: http://aka.ms/winui-project-info.
+
+namespace WhisperUI;
+
+public sealed partial class SoftDeckButtonControl : UserControl
+{
+    public static readonly DependencyProperty TitleProperty =
+        DependencyProperty.Register("Title", typeof(string), typeof(SoftDeckPluginOpenControl), new PropertyMetadata(null));
+
+    public string Title
+    {
+        get => (string)GetValue(TitleProperty);
+        set => SetValue(TitleProperty, value);
+    }
+
+    public static readonly DependencyProperty SourceProperty =
+        DependencyProperty.Register("Source", typeof(object), typeof(SoftDeckPluginOpenControl), new PropertyMetadata(null));
+
+    public object? Source
+    {
+        get => GetValue(SourceProperty);
+        set => SetValue(SourceProperty, value);
+    }
+
+    public SoftDeckButtonControl()
+    {
+        this.InitializeComponent();
+
+        this.ClickedButtonCommand = new SimpleCommand(async storageFile =>
+        {
+            PropertyChanged?.Invoke(this, new("Clicked"));
+        });
+
+        RegisterPropertyChangedCallback(TitleProperty, (a, b) =>
+        {
+            PropertyChanged?.Invoke(this, new(nameof(Title)));
+        });
+    }
+
+    public SimpleCommand ClickedButtonCommand;
+
+    public event PropertyChangedEventHandler? PropertyChanged;
+
+    private void OnDeleteClick(object sender, RoutedEventArgs e)
+    {
+        PropertyChanged?.Invoke(this, new("Deleted"));
+    }
+}
