@@ -10,7 +10,7 @@ namespace WhisperUI
     /// </summary>
     [global::WinRT.WinRTRuntimeClassNameAttribute("Microsoft.UI.Xaml.IUIElementOverrides")]
     [global::WinRT.WinRTExposedTypeAttribute(typeof(global::WinRT.PersonalVpnServerVtableClasses.ParallaxGalleryControl_DefaultCellControlWinRTTypeDetails))]
-    public sealed partial class GenreControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.ComponentModel.INotifyPropertyChanged, global::bosxixi.Toolkit14.ISupportSkeletonMode, global::bosxixi.Toolkit14.IPlaylistSpotlightUpdater, global::Microsoft.UI.Xaml.Markup.IComponentConnector
+    public sealed partial class GenreControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.ComponentModel.INotifyPropertyChanged, global::dalnefen.Toolkit14.ISupportSkeletonMode, global::dalnefen.Toolkit14.IPlaylistSpotlightUpdater, global::Microsoft.UI.Xaml.Markup.IComponentConnector
     {
         private bool _IsSkeletonMode;
 
@@ -38,11 +38,11 @@ namespace WhisperUI
         }
 
         public event global::System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-        public event global::System.EventHandler<bosxixi.ScorpioPlayer.Core.NewPlayback.TypedEventArgs<object>> ViewClicked;
+        public event global::System.EventHandler<dalnefen.ScorpioPlayer.Core.NewPlayback.TypedEventArgs<object>> ViewClicked;
 
-        private bosxixi.Toolkit14.IdValue _backitem;
+        private dalnefen.Toolkit14.IdValue _backitem;
 
-        public bosxixi.Toolkit14.IdValue Spotlight
+        public dalnefen.Toolkit14.IdValue Spotlight
         {
             get => _backitem;
             set
@@ -50,9 +50,9 @@ namespace WhisperUI
                 Set(nameof(Spotlight), ref _backitem, value);
             }
         }
-        private bosxixi.Toolkit14.IdValue[] _AllGenres;
+        private dalnefen.Toolkit14.IdValue[] _AllGenres;
 
-        public bosxixi.Toolkit14.IdValue[] AllGenres { get => _AllGenres; set => Set(nameof(AllGenres), ref _AllGenres, value); }
+        public dalnefen.Toolkit14.IdValue[] AllGenres { get => _AllGenres; set => Set(nameof(AllGenres), ref _AllGenres, value); }
         private bool _showSeeAll;
 
         public bool ShowSeeAll { get => _showSeeAll; set => Set(nameof(ShowSeeAll), ref _showSeeAll, value); }
@@ -76,7 +76,7 @@ namespace WhisperUI
 
         public bool IsExplore { get => _IsExplore; set => Set(nameof(IsExplore), ref _IsExplore, value); }
         public int CircleSize { get; set; }
-        readonly bosxixi.Toolkit14.ICustomEvent CustomEvent = IOC.Container.GetInstance<bosxixi.Toolkit14.ICustomEvent>();
+        readonly dalnefen.Toolkit14.ICustomEvent CustomEvent = IOC.Container.GetInstance<dalnefen.Toolkit14.ICustomEvent>();
         /// <summary>
         /// Initializes a new instance of the <see cref="GenreControl"/> class.
         /// </summary>
@@ -93,7 +93,7 @@ namespace WhisperUI
                 {
                     if (this.ViewClicked is not null)
                     {
-                        this.ViewClicked?.Invoke(AllSpotlights, new bosxixi.ScorpioPlayer.Core.NewPlayback.TypedEventArgs<object>() { Value = ItemSpotlight });
+                        this.ViewClicked?.Invoke(AllSpotlights, new dalnefen.ScorpioPlayer.Core.NewPlayback.TypedEventArgs<object>() { Value = ItemSpotlight });
                         return;
                     }
                     if (IsExplore)
@@ -107,8 +107,8 @@ namespace WhisperUI
                     {
                         var VM = IOC.Container.GetInstance<PlaylistPageViewModel>();
                         VM.PlaylistType = "SourceGroup";
-                        VM.CurrentPlaylist = new bosxixi.Toolkit14.IDGroup() { Key = Spotlight.Id, Value = Spotlight.Value };
-                        VM.Playlists = AllGenres.Select(c => new bosxixi.Toolkit14.IDGroup()
+                        VM.CurrentPlaylist = new dalnefen.Toolkit14.IDGroup() { Key = Spotlight.Id, Value = Spotlight.Value };
+                        VM.Playlists = AllGenres.Select(c => new dalnefen.Toolkit14.IDGroup()
                         {
                             Key = c.Id,
                             Value = c.Value
@@ -168,15 +168,15 @@ namespace WhisperUI
         /// Update the Spotlight item from VM.
         /// </summary>
         /// <param name="item"></param>
-        public void UpdatePlaylistSpotlight(bosxixi.Toolkit14.PlaylistSpotlight item, bosxixi.Toolkit14.PlaylistSpotlight[] parent)
+        public void UpdatePlaylistSpotlight(dalnefen.Toolkit14.PlaylistSpotlight item, dalnefen.Toolkit14.PlaylistSpotlight[] parent)
         {
             IsExplore = item.Items.IsEmptyItems();
-            Spotlight = new bosxixi.Toolkit14.IdValue { Id = item.Title, Value = item.Items };
-            AllGenres = parent.Select(c => new bosxixi.Toolkit14.IdValue() { Id = c.Title, Value = c.Items }).ToArray();
+            Spotlight = new dalnefen.Toolkit14.IdValue { Id = item.Title, Value = item.Items };
+            AllGenres = parent.Select(c => new dalnefen.Toolkit14.IdValue() { Id = c.Title, Value = c.Items }).ToArray();
             this.AllSpotlights = parent;
             this.ItemSpotlight = item;
         }
-        public bosxixi.Toolkit14.PlaylistSpotlight[] AllSpotlights { get; set; }
-        public bosxixi.Toolkit14.PlaylistSpotlight ItemSpotlight { get; set; }
+        public dalnefen.Toolkit14.PlaylistSpotlight[] AllSpotlights { get; set; }
+        public dalnefen.Toolkit14.PlaylistSpotlight ItemSpotlight { get; set; }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using bosxixi.ScorpioPlayer.Core.IMDb;
+using dalnefen.ScorpioPlayer.Core.IMDb;
 using Microsoft.UI.Xaml.Controls;
 
 namespace TPlayer.Views;

@@ -1,4 +1,4 @@
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using CommunityToolkit.WinUI.Animations.Expressions;
 using CommunityToolkit.WinUI.UI.Animations.Expressions;
 using ScorpioPlayer.Common;

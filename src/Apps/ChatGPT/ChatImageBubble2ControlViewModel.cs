@@ -1,4 +1,4 @@
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 using Windows.Foundation;

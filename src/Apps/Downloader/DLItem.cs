@@ -1,4 +1,4 @@
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using MonoTorrent.Client;
 using MonoTorrent.Client.Tracker;
 using System.Text;

@@ -1,4 +1,4 @@
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Graphics.Canvas;
 using Microsoft.UI.Xaml;

@@ -8,7 +8,7 @@ using Microsoft.UI.Xaml.Media.Animation;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 
 namespace WhisperUI;
 

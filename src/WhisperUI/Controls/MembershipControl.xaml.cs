@@ -3,11 +3,11 @@ namespace WhisperUI;
 public sealed partial class MembershipControl : UserControl
 {
     public static readonly DependencyProperty ItemProperty =
-        DependencyProperty.Register("Item", typeof(bosxixi.Toolkit14.Membership), typeof(MembershipControl), new PropertyMetadata(default(string)));
+        DependencyProperty.Register("Item", typeof(dalnefen.Toolkit14.Membership), typeof(MembershipControl), new PropertyMetadata(default(string)));
 
-    public bosxixi.Toolkit14.Membership Item
+    public dalnefen.Toolkit14.Membership Item
     {
-        get { return (bosxixi.Toolkit14.Membership)GetValue(ItemProperty); }
+        get { return (dalnefen.Toolkit14.Membership)GetValue(ItemProperty); }
         set { SetValue(ItemProperty, value); }
     }
 

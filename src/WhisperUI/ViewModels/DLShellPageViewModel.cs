@@ -1,4 +1,4 @@
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
@@ -46,7 +46,7 @@ public class DLShellPageViewModel : ViewModelBase
 
     public IDownloadManager DownloadManager { get; }
 
-    public ObservableCollection<bosxixi.Toolkit14.MenuItem> MenuItems = new();
+    public ObservableCollection<dalnefen.Toolkit14.MenuItem> MenuItems = new();
     public Dictionary<string, Frame> Frames = new();
 
     public DLShellPageViewModel(INavigation navigation,             

@@ -1,4 +1,4 @@
-using bosxixi.ScorpioPlayer.Core;
+using dalnefen.ScorpioPlayer.Core;
 using CommunityToolkit.WinUI;
 using FFmpegInteropX;
 using Microsoft.UI.Xaml;

@@ -1,7 +1,7 @@
 using VideoCtrl.ViewModels;
 using System.Threading.Tasks;
 using ScorpioPlayer_Framework_XAML.ControlExt;
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using PesterClient.Pages;
 using ScorpioPlayer_Framework_XAML.Services;
 using ScorpioPlayer_Framework_XAML.Pages;
@@ -48,7 +48,7 @@ namespace WhisperUI
 
             }
 
-            bosxixi.Toolkit14.UIMessageCenter.Action = (c) => { };
+            dalnefen.Toolkit14.UIMessageCenter.Action = (c) => { };
 
 
 

@@ -1,13 +1,13 @@
 namespace WhisperUI;
 
-using bosxixi.Toolkit14;
-using bosxixi.ScorpioPlayer.Core.NewPlayback;
+using dalnefen.Toolkit14;
+using dalnefen.ScorpioPlayer.Core.NewPlayback;
 using Microsoft.UI.Xaml.Controls;
 using System;
 
 public sealed partial class DropdownControl : UserControl, IStatusUpdatable, ITitleUpdatable
 {
-    public event EventHandler<bosxixi.ScorpioPlayer.Core.NewPlayback.TypedEventArgs<string>> TitleChanged;
+    public event EventHandler<dalnefen.ScorpioPlayer.Core.NewPlayback.TypedEventArgs<string>> TitleChanged;
     public DropdownControl(string json = null)
     {
         this.InitializeComponent();

@@ -2,7 +2,7 @@ using System;
 
 using Microsoft.UI.Xaml.Controls;
 
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml;

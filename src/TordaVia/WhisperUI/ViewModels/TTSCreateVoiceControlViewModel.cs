@@ -1,4 +1,4 @@
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using CLIWrap.Common.WhisperNet.Whisper.net;
 using ScorpioDownloadManager;
 using System;

@@ -1,5 +1,5 @@
 using System.IO;
-using bosxixi.ScorpioPlayer;
+using dalnefen.ScorpioPlayer;
 using CliWrap;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Newtonsoft.Json.Linq;

@@ -1,9 +1,9 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using bosxixi.ScorpioPlayer.Infrastructure.Models;
-using bosxixi.ScorpioPlayer.Models.DbModels;
-using bosxixi.ScorpioPlayer.Services;
-using bosxixi.ScorpioPlayer.ViewModels;
+using dalnefen.ScorpioPlayer.Infrastructure.Models;
+using dalnefen.ScorpioPlayer.Models.DbModels;
+using dalnefen.ScorpioPlayer.Services;
+using dalnefen.ScorpioPlayer.ViewModels;
 using iTunesSearch.Library;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;

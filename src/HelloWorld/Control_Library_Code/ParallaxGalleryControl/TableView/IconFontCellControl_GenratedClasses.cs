@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using Microsoft.UI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
@@ -9,14 +9,14 @@ namespace ParallaxGalleryControl {
     public sealed partial class IconFontCellControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.INotifyPropertyChangedSystem, global::System.ComponentModel.INotifyPropertyChanged, ICellUserControl {
         public global::ParallaxGalleryControl.CellViewModel VM;
         
-        public bosxixi.Toolkit14.SetttingsGroup.Item CellItem
+        public dalnefen.Toolkit14.SetttingsGroup.Item CellItem
         {
             get
             {
                 return VM._item;
             }
         }
-        public IconFontCellControl(bosxixi.Toolkit14.SetttingsGroup.Item item, bool useButton)
+        public IconFontCellControl(dalnefen.Toolkit14.SetttingsGroup.Item item, bool useButton)
         {
             VM = new CellViewModel();
             VM._item = item;

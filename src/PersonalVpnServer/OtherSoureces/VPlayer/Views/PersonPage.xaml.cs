@@ -1,7 +1,7 @@
 using bosxixi.Toolkit;
 using bosxixi.Toolkit.View;
-using bosxixi.Toolkit14;
-using bosxixi.ScorpioPlayer.Core.IMDb;
+using dalnefen.Toolkit14;
+using dalnefen.ScorpioPlayer.Core.IMDb;
 using MoviesFinder;
 using System;
 using System.Collections.Generic;

@@ -11,16 +11,16 @@ namespace ParallaxGalleryControl
     {
     private global::Microsoft.UI.Xaml.Controls.ContentControl CurrentSelected;
     private double _maxHeight;
-    public event global::Windows.Foundation.TypedEventHandler<NavigationCapsule, global::bosxixi.Toolkit14.MenuItem> SelectionChanged;
+    public event global::Windows.Foundation.TypedEventHandler<NavigationCapsule, global::dalnefen.Toolkit14.MenuItem> SelectionChanged;
     public event global::System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
     public void RaiseItemsChanged()
     {
         PropertyChanged?.Invoke(this, new global::System.ComponentModel.PropertyChangedEventArgs("Items"));
     }
 
-    public global::System.Collections.ObjectModel.ObservableCollection<global::bosxixi.Toolkit14.MenuItem> Items
+    public global::System.Collections.ObjectModel.ObservableCollection<global::dalnefen.Toolkit14.MenuItem> Items
     {
-        get => (global::System.Collections.ObjectModel.ObservableCollection<global::bosxixi.Toolkit14.MenuItem>)GetValue(ItemsProperty);
+        get => (global::System.Collections.ObjectModel.ObservableCollection<global::dalnefen.Toolkit14.MenuItem>)GetValue(ItemsProperty);
         set
         {
             SetValue(ItemsProperty, value);
@@ -110,14 +110,14 @@ namespace ParallaxGalleryControl
             SelectItemAtIndex(index);
         }
     }
-    private global::bosxixi.Toolkit14.MenuItem CurrentItem
+    private global::dalnefen.Toolkit14.MenuItem CurrentItem
     {
         get
         {
-            var itm = CurrentSelected?.DataContext as global::bosxixi.Toolkit14.MenuItem;
+            var itm = CurrentSelected?.DataContext as global::dalnefen.Toolkit14.MenuItem;
             if (itm == null)
             {
-                itm = list.FindVisualChild<global::Microsoft.UI.Xaml.Controls.Button>()?.DataContext as global::bosxixi.Toolkit14.MenuItem;
+                itm = list.FindVisualChild<global::Microsoft.UI.Xaml.Controls.Button>()?.DataContext as global::dalnefen.Toolkit14.MenuItem;
             }
             return itm;
         }
@@ -151,7 +151,7 @@ namespace ParallaxGalleryControl
     }
     private void SelectMenuItem(global::Microsoft.UI.Xaml.Controls.ContentControl uie, bool animation = true)
     {
-        var itm = uie.DataContext as global::bosxixi.Toolkit14.MenuItem;
+        var itm = uie.DataContext as global::dalnefen.Toolkit14.MenuItem;
         if (itm != null)
         {
             var current = Items.FirstOrDefault(c => c.Selected);
@@ -182,7 +182,7 @@ namespace ParallaxGalleryControl
     }
     private void Sb2_Completed(object sender, object e)
     {
-        var itm = CurrentSelected?.DataContext as global::bosxixi.Toolkit14.MenuItem;
+        var itm = CurrentSelected?.DataContext as global::dalnefen.Toolkit14.MenuItem;
         if (itm != null)
         {
             SelectionChanged?.Invoke(this, itm);
@@ -190,7 +190,7 @@ namespace ParallaxGalleryControl
     }
     public static readonly global::Microsoft.UI.Xaml.DependencyProperty ItemsProperty = global::Microsoft.UI.Xaml.DependencyProperty.Register(
         "Items",
-        typeof(global::System.Collections.ObjectModel.ObservableCollection<global::bosxixi.Toolkit14.MenuItem>),
+        typeof(global::System.Collections.ObjectModel.ObservableCollection<global::dalnefen.Toolkit14.MenuItem>),
         typeof(NavigationCapsule),
         new global::Microsoft.UI.Xaml.PropertyMetadata(null, (d, args) =>
         {

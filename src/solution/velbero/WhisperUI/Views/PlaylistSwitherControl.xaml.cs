@@ -1,5 +1,5 @@
-using bosxixi.ScorpioPlayer.Core.NewPlayback;
-using bosxixi.Toolkit14;
+using dalnefen.ScorpioPlayer.Core.NewPlayback;
+using dalnefen.Toolkit14;
 using System;
 using System.ComponentModel;
 using System.Runtime.InteropServices.WindowsRuntime;
@@ -56,7 +56,7 @@ namespace WhisperUI
         {
             if (json != null)
             {
-                var data = json.FromJSONObject<bosxixi.Toolkit14.bp<string, string[]>>(new bosxixi.Toolkit14.bp<string, string[]>("", new string[0]));
+                var data = json.FromJSONObject<dalnefen.Toolkit14.bp<string, string[]>>(new dalnefen.Toolkit14.bp<string, string[]>("", new string[0]));
                 _labels = data.Labels;
                 this.TextTitle = data?.Title;
             }

@@ -1,4 +1,4 @@
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 
 namespace WhisperUI;
 [Microsoft.UI.Xaml.Data.Bindable]

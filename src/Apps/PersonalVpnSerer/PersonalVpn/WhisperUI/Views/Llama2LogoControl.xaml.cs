@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using bosxixi.Toolkit14;
+using dalnefen.Toolkit14;
 using ComputeSharp;
 using FFmpegInteropX;
 using Microsoft.UI;

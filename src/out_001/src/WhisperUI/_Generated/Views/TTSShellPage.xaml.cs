@@ -22,7 +22,7 @@ namespace WhisperUI
             }
 
             VM.GetXamlRootCallback = () => { return XamlRoot; };
-            bosxixi.Toolkit14.UIMessageCenter.Action = (c) =>
+            dalnefen.Toolkit14.UIMessageCenter.Action = (c) =>
             {
             };
             this.Loaded += Page_Loaded;
@@ -85,13 +85,13 @@ namespace WhisperUI
         private async void Page_Loaded(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
         {
         }
-        private async Task NavigateToMenuItem(bosxixi.Toolkit14.MenuItem menu)
+        private async Task NavigateToMenuItem(dalnefen.Toolkit14.MenuItem menu)
         {
             if (VM.Frames.ContainsKey(menu.Title))
             {
                 if (menu.PageType != null)
                 {
-                    if (menu.PageType == VM.Frame.CurrentSourcePageType && (this.VM.Frame.Content as bosxixi.Toolkit14.IReloadData) is { } handler)
+                    if (menu.PageType == VM.Frame.CurrentSourcePageType && (this.VM.Frame.Content as dalnefen.Toolkit14.IReloadData) is { } handler)
                     {
                         await handler.ReloadDataAsync();
                     }

@@ -1,0 +1,27 @@
+namespace WhisperUI.Tests;
+
+[Singleton]
+public class OnceService { }
+
+public class AnewService { }
+
+public class StartTests
+{
+    [Fact]
+    public void SingletonClassIsResolvedOnceAndOtherClassesAnew()
+    {
+        Assert.Same(IOC.Container.GetInstance<OnceService>(), IOC.Container.GetInstance<OnceService>());
+        Assert.NotSame(IOC.Container.GetInstance<AnewService>(), IOC.Container.GetInstance<AnewService>());
+    }
+
+    [Fact]
+    public void LaunchArgumentSetsItsFlavourAndPicksTheRootPage()
+    {
+        AppGlobalSettings.SetFlavour("YtDlp");
+        Assert.True(AppGlobalSettings.IsYtDlpApp);
+        AppGlobalSettings.SetFlavour(null);
+        Assert.True(AppGlobalSettings.IsWhisperUIApp);
+        Assert.Throws<ArgumentException>(() => AppGlobalSettings.SetFlavour("NoSuch"));
+        Assert.Equal(typeof(RootPage), AppGlobalSettings.RootPageType);
+    }
+}
