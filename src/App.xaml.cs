@@ -1,3 +1,4 @@
+using dalnefen.Toolkit14;
 using SimpleInjector;
 
 namespace WhisperUI;
@@ -17,6 +18,9 @@ public partial class App : Application
         if (_registered) return;
         _registered = true;
         var c = IOC.Container;
+        c.Register<ICustomEvent, CustomEvent>(Lifestyle.Singleton);
+        c.Register<INavigation, Navigation>(Lifestyle.Singleton);
+        c.Register<IAppSettings, AppSettings>(Lifestyle.Singleton);
     }
 
     protected override void OnLaunched(LaunchActivatedEventArgs args)
@@ -25,6 +29,7 @@ public partial class App : Application
         RegisterServices();
         var window = new MainWindow();
         IOC.MainDispatcher = window.DispatcherQueue;
+        GlobalApp.Window = window;
         window.Activate();
     }
 }

@@ -3,7 +3,7 @@ using System.Reflection;
 namespace WhisperUI;
 
 /// <summary>The app's flavour flags: the first launch argument names the flavour (e.g. "YtDlp" sets IsYtDlpApp).</summary>
-public static class AppGlobalSettings
+public static partial class AppGlobalSettings
 {
     public static bool IsWhisperUIApp { get; set; }
     public static bool IsUno5App { get; set; }
@@ -66,6 +66,16 @@ public static class AppGlobalSettings
         flag.SetValue(null, true);
     }
 
+    static List<(Func<bool> When, Type Page)> _rootPages;
+
+    /// <summary>Registers the root page (a shell) of the flavours for which the condition holds; each area adds
+    /// its shells in a static field initialised with this.</summary>
+    public static int AddRootPage(Func<bool> when, Type page)
+    {
+        (_rootPages ??= new()).Add((when, page));
+        return _rootPages.Count;
+    }
+
     /// <summary>The page the main window opens for the flavour.</summary>
-    public static Type RootPageType => typeof(RootPage);
+    public static Type RootPageType => _rootPages?.FirstOrDefault(r => r.When()).Page ?? typeof(RootPage);
 }
