@@ -27,6 +27,7 @@ public partial class App : Application
     {
         AppGlobalSettings.SetFlavour(Environment.GetCommandLineArgs().Skip(1).FirstOrDefault());
         RegisterServices();
+        ParallaxGalleryControl.Initializer.CurrentOption = ParallaxGalleryControl.Initializer.CreateDefault();
         var window = new MainWindow();
         IOC.MainDispatcher = window.DispatcherQueue;
         GlobalApp.Window = window;

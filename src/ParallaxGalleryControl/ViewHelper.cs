@@ -25,6 +25,18 @@ namespace ParallaxGalleryControl
             return FindParent<T>(parentObject);
         }
 
+        /// <summary>
+        /// The first descendant of the type, breadth first
+        /// </summary>
+        public static T FindVisualChild<T>(this DependencyObject obj) where T : DependencyObject
+        {
+            foreach (var child in obj.ChildrenBreadthFirst())
+            {
+                if (child is T found) return found;
+            }
+            return null;
+        }
+
         public static IEnumerable<DependencyObject> ChildrenBreadthFirst(this DependencyObject obj, bool includeSelf = false)
         {
             if (includeSelf)

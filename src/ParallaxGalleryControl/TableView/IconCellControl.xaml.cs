@@ -31,6 +31,8 @@ public class CellViewModel : INotifyPropertyChanged
     public event PropertyChangedEventHandler PropertyChanged;
     public dalnefen.Toolkit14.SetttingsGroup.Item? _item { get; set; }
 
+    public void RaisePropertyChanged(string propertyName) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+
 
     public bool IsOn
     {

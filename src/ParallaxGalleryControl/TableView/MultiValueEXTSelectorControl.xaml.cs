@@ -1,5 +1,4 @@
 using dalnefen.Toolkit14;
-using CommunityToolkit.WinUI;
 using ParallaxGalleryControl;
 using System;
 using System.Collections.Generic;

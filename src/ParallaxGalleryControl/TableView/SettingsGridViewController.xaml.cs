@@ -19,7 +19,6 @@ using Microsoft.UI.Xaml.Shapes;
 using System.ComponentModel.Design;
 using System.Text.RegularExpressions;
 using dalnefen.Toolkit14;
-using dalnefen.ToolkitRT;
 using System.Threading.Tasks;
 using static dalnefen.Toolkit14.SetttingsGroup;
 using Windows.UI.Popups;

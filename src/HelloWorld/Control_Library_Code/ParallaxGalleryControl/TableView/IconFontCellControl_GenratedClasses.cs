@@ -4,6 +4,7 @@ using Microsoft.UI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
+using WhisperUI.Helpers;
 
 namespace ParallaxGalleryControl {
     public sealed partial class IconFontCellControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.INotifyPropertyChangedSystem, global::System.ComponentModel.INotifyPropertyChanged, ICellUserControl {

@@ -109,7 +109,7 @@ namespace ParallaxGalleryControl
 
             var border = new Grid()
             {
-                Background = AppGlobalSettings.UseLightTheme ? (Brush)Resources["CustomAcrylicInAppBrush"] : (Brush)Resources["CustomAcrylicInAppLuminosity"]
+                Background = AppGlobalSettings.UseLightTheme ? (Brush)Application.Current.Resources["CustomAcrylicInAppBrush"] : (Brush)Application.Current.Resources["CustomAcrylicInAppLuminosity"]
             };
 
             var border2 = new Grid();

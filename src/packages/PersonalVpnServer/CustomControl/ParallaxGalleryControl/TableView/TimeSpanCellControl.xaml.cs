@@ -6,7 +6,7 @@ using System.CodeDom.Compiler;
 using Windows.ApplicationModel.Background;
 using Windows.UI;
 using dalnefen.Toolkit14;
-using dalnefen.Toolkit14.SetttingsGroup;
+using static dalnefen.Toolkit14.SetttingsGroup;
 
 namespace ParallaxGalleryControl
 {

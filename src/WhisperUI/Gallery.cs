@@ -1,0 +1,19 @@
+using Newtonsoft.Json;
+
+namespace WhisperUI
+{
+    public static partial class AppGlobalSettings
+    {
+        /// <summary>The user's choice of the light theme (when the theme does not follow the system).</summary>
+        public static bool UseLightTheme { get; set; }
+    }
+}
+
+namespace System
+{
+    public static partial class TemplateJsonExtensions
+    {
+        /// <summary>Reads JSON into an object shaped like the template (e.g. an anonymous type).</summary>
+        public static T FromJSONObject<T>(this string json, T template) => JsonConvert.DeserializeAnonymousType(json, template);
+    }
+}
