@@ -10,6 +10,7 @@ public class StartTests
     [Fact]
     public void SingletonClassIsResolvedOnceAndOtherClassesAnew()
     {
+        App.RegisterServices();
         Assert.Same(IOC.Container.GetInstance<OnceService>(), IOC.Container.GetInstance<OnceService>());
         Assert.NotSame(IOC.Container.GetInstance<AnewService>(), IOC.Container.GetInstance<AnewService>());
     }
