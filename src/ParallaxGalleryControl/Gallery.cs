@@ -166,3 +166,9 @@ public static partial class SettingsCells
         return [new Item { DisplayName = string.Join(", ", names) }, new Item { Key = UpdateValuesKey, DisplayName = "Change" }];
     }
 }
+
+/// <summary>The gallery control (only named as a field type so far).</summary>
+public partial class ParallaxGallery { }
+
+/// <summary>The page of stored histories (only imported with `using static` so far).</summary>
+public partial class HistoriesDataViewPage { }

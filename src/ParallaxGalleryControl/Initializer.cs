@@ -19,9 +19,19 @@ public static partial class Initializer
         PageBrush = () => AppBrush("ApplicationPageBackgroundThemeBrush"),
         BitmapImageRequester = name => new BitmapImage(new Uri($"ms-appx:///Assets/{name}")),
         UIElementGettr = SettingsCells.Create,
-        NativeHandlerExecutor = (name, e) => IOC.Container.GetInstance<ICustomEvent>().TrackEvent(name,
-            new Dictionary<string, string> { ["Group"] = e?.Group?.Key, ["Item"] = e?.SelectedItem?.Key }),
+        NativeHandlerExecutor = RunNativeHandler,
     };
+
+    /// <summary>Runs the handler the app registered under the name in ConstantValues.NativeHandlers; an action
+    /// with no handler is only recorded.</summary>
+    static void RunNativeHandler(string name, SetttingsGroupEventArgs e)
+    {
+        if (name != null && ConstantValues.NativeHandlers.TryGetValue(name, out var handler) && handler != null)
+            _ = handler(e);
+        else
+            IOC.Container.GetInstance<ICustomEvent>().TrackEvent(name,
+                new Dictionary<string, string> { ["Group"] = e?.Group?.Key, ["Item"] = e?.SelectedItem?.Key });
+    }
 
     static Brush AppBrush(string key) => Application.Current.Resources.TryGetValue(key, out var brush) ? brush as Brush : null;
 }

@@ -31,6 +31,9 @@ public sealed partial class SettingsUINavigationController : UserControl, IReloa
 
     public bool CanGoBack => _frame.CanGoBack;
 
+    /// <summary>The group shown now (the opened sub-group, or the group itself).</summary>
+    SetttingsGroup CurrentGroup => (_frame.Content as IHasSetttingsGroup)?.Group ?? _group;
+
     public void GoBack()
     {
         if (_frame.CanGoBack) _frame.GoBack();
@@ -60,6 +63,9 @@ public sealed partial class SettingsUINavigationController : UserControl, IReloa
             return;
         }
         if (sender is Control control) GotFocusableControl?.Invoke(control, e.SelectedItem);
+        var item = e.SelectedItem;
+        if (item?.Type is { Length: > 0 } handler)
+            Initializer.CurrentOption?.NativeHandlerExecutor?.Invoke(handler, new SetttingsGroupEventArgs { UISource = sender, SelectedItem = item, Group = CurrentGroup });
     }
 
     public void UpdateGroupData(SetttingsGroup group)

@@ -7,9 +7,9 @@ public partial class SetttingsGroup
 {
     public SetttingsGroup() { }
 
-    public SetttingsGroup(List<Setting> settings)
+    public SetttingsGroup(IEnumerable<Setting> settings)
     {
-        Settings = settings;
+        Settings = settings.ToList();
     }
 
     public string Key { get; set; }
@@ -42,10 +42,10 @@ public partial class SetttingsGroup
     {
         public Setting() { }
 
-        public Setting(string key, List<Item> items)
+        public Setting(string key, IEnumerable<Item> items)
         {
             Key = key;
-            Items = items;
+            Items = items.ToList();
         }
 
         public List<Item> Items { get; set; } = new();

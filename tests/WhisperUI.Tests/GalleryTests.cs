@@ -49,6 +49,28 @@ public class GalleryTests
     }
 
     [Fact]
+    public async Task SettingsActionsRunTheHandlerTheAppRegisteredUnderTheirName()
+    {
+        App.RegisterServices();
+        var name = "GalleryTests_" + Guid.NewGuid().ToString("N");
+        var ran = new TaskCompletionSource<SetttingsGroupEventArgs>();
+        ConstantValues.NativeHandlers[name] = e => { ran.SetResult(e); return Task.FromResult<object>(null); };
+        var args = new SetttingsGroupEventArgs { SelectedItem = new Item("Downloads", "") { Type = name } };
+        try
+        {
+            var option = Initializer.CreateDefault();
+            option.NativeHandlerExecutor(name, args);
+            Assert.Same(args, await ran.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            // An action with no handler is only recorded.
+            option.NativeHandlerExecutor("GalleryTests_NoHandler", args);
+        }
+        finally
+        {
+            ConstantValues.NativeHandlers.Remove(name);
+        }
+    }
+
+    [Fact]
     public void SettingsGridShowsEachItemInTheCellOfItsTypeAndPagesThroughTheQueue()
     {
         Assert.Equal(typeof(MultiValueCellControl), SettingsCells.CellType(new Item { Type = "MultiValue" }));
