@@ -134,19 +134,7 @@ public static partial class SettingsCells
         if (type == typeof(IconFontCellControl)) return new IconFontCellControl(item, useButton: false);
         return type == null ? null : Activator.CreateInstance(type, item);
     }
-}
 
-/// <summary>The text colour of a capsule menu entry: on the accent when selected.</summary>
-public partial class SelectedTextColorConverter : IValueConverter
-{
-    public object Convert(object value, Type targetType, object parameter, string language) =>
-        Application.Current.Resources[value is true ? "TextOnAccentFillColorPrimaryBrush" : "TextFillColorPrimaryBrush"];
-
-    public object ConvertBack(object value, Type targetType, object parameter, string language) => throw new NotSupportedException();
-}
-
-public static partial class SettingsCells
-{
     public const string UpdateValuesKey = "IXREVIK_Code_UpdateValues";
 
     /// <summary>The item's value: the one chosen in the group being edited, else the stored one, else its default.</summary>
@@ -165,6 +153,15 @@ public static partial class SettingsCells
         var names = item.Values?.Where(v => chosen.Contains(v.Key)).Select(v => v.ToString()) ?? [];
         return [new Item { DisplayName = string.Join(", ", names) }, new Item { Key = UpdateValuesKey, DisplayName = "Change" }];
     }
+}
+
+/// <summary>The text colour of a capsule menu entry: on the accent when selected.</summary>
+public partial class SelectedTextColorConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, string language) =>
+        Application.Current.Resources[value is true ? "TextOnAccentFillColorPrimaryBrush" : "TextFillColorPrimaryBrush"];
+
+    public object ConvertBack(object value, Type targetType, object parameter, string language) => throw new NotSupportedException();
 }
 
 /// <summary>The gallery control (only named as a field type so far).</summary>

@@ -4,7 +4,7 @@ namespace ParallaxGalleryControl;
 
 /// <summary>
 /// Shows a settings group as a SettingsGridViewController in its own frame; a PageGroup item opens its group
-/// in the same frame, and the back button of the frame returns.
+/// in the same frame, another item runs the app's handler named by its Type.
 /// </summary>
 public sealed partial class SettingsUINavigationController : UserControl, IReloadData, IHasSetttingsGroup
 {
@@ -29,15 +29,8 @@ public sealed partial class SettingsUINavigationController : UserControl, IReloa
     /// <summary>Raised with the control that should take the keyboard focus (the shown grid or the clicked cell).</summary>
     public event EventHandler<object> GotFocusableControl;
 
-    public bool CanGoBack => _frame.CanGoBack;
-
     /// <summary>The group shown now (the opened sub-group, or the group itself).</summary>
     SetttingsGroup CurrentGroup => (_frame.Content as IHasSetttingsGroup)?.Group ?? _group;
-
-    public void GoBack()
-    {
-        if (_frame.CanGoBack) _frame.GoBack();
-    }
 
     public void NavToGroup(SetttingsGroup group)
     {
