@@ -168,7 +168,7 @@ public sealed partial class HeaderdHListControl : UserControl, INotifyPropertyCh
             stack.Children.Add(cast);
             return;
         }
-        CoverControl coverControl = new((item as IIMDbItem), _tryLoadFull: false) { IsSkeletonMode = this.IsSkeletonMode };
+        CoverControl coverControl = new((item as IIMDbItem)) { IsSkeletonMode = this.IsSkeletonMode };
         if (ItemSize.HasValue)
             coverControl.Width = ItemSize.Value.Width;
         stack.Children.Add(coverControl);
