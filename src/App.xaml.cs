@@ -21,6 +21,13 @@ public partial class App : Application
         c.Register<ICustomEvent, CustomEvent>(Lifestyle.Singleton);
         c.Register<INavigation, Navigation>(Lifestyle.Singleton);
         c.Register<IAppSettings, AppSettings>(Lifestyle.Singleton);
+        c.Register<IHostNavigator, HostNavigator>(Lifestyle.Singleton);
+        c.Register<ISMSAppSettings, SMSAppSettings>(Lifestyle.Singleton);
+        c.Register<IMessageHub, MessageHub>(Lifestyle.Singleton);
+        c.Register<ISysTray, SysTray>(Lifestyle.Singleton);
+        c.Register<IPageAccessor, PageAccessor>(Lifestyle.Singleton);
+        c.Register<IUserNotificationCenter, UserNotificationCenter>(Lifestyle.Singleton);
+        c.Register<IMembershipService, MembershipService>(Lifestyle.Singleton);
     }
 
     protected override void OnLaunched(LaunchActivatedEventArgs args)

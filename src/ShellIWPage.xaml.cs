@@ -1,14 +1,4 @@
-using AppDatabase;
-using Azure.Core;
-using dalnefen.Core;
-using dalnefen.Datas.DataModels;
-using dalnefen.Datas.Services;
-using dalnefen.Helpers.Common;
-using dalnefen.Helpers.Services;
-using dalnefen.Shell;
 using dalnefen.Toolkit14;
-using CommunityToolkit.WinUI.Animations;
-using ComputeSharp.WinUI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
@@ -17,16 +7,13 @@ using Microsoft.UI.Xaml.Navigation;
 using ParallaxGalleryControl;
 using System.ComponentModel;
 using System.Threading.Tasks;
-using WhisperUI.Apps.WhisperUI;
 using Windows.ApplicationModel.VoiceCommands;
 using Windows.ApplicationModel.Wallet;
 using Windows.Foundation;
 using Windows.System;
 using Windows.UI.ApplicationSettings;
 using Windows.UI.Popups;
-using FS = IOC.OServices.FontService;
 using Page = Microsoft.UI.Xaml.Controls.Page;
-using ToastNotification = dalnefen.Toolkit14.ToastNotification;
 
 
 namespace WhisperUI;
@@ -116,6 +103,7 @@ public sealed partial class ShellIWPage : Microsoft.UI.Xaml.Controls.Page
     {
         if (VM.Frames.ContainsKey(menu.Title))
         {
+            VM.Frame = VM.Frames[menu.Title];
             if (menu.PageType != null)
             {
                 if (menu.PageType == VM.Frame.CurrentSourcePageType && VM.Frame.Content is IReloadData reloadable)

@@ -9,7 +9,6 @@ using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.UI.Xaml.Shapes;
-using WhisperUI.Apps.WhisperUI;
 
 namespace WhisperUI;
 
@@ -96,6 +95,7 @@ public sealed partial class ShellMainPage : Page
         }
         else
         {
+            VM.Frame = VM.Frames[menu.Title];
             if (menu.PageType is not null)
             {
                 if (menu.PageType == VM.Frame.CurrentSourcePageType)

@@ -5,11 +5,13 @@ public class OnceService { }
 
 public class AnewService { }
 
+[Collection("Flavour flags")]
 public class StartTests
 {
     [Fact]
     public void SingletonClassIsResolvedOnceAndOtherClassesAnew()
     {
+        App.RegisterServices();
         Assert.Same(IOC.Container.GetInstance<OnceService>(), IOC.Container.GetInstance<OnceService>());
         Assert.NotSame(IOC.Container.GetInstance<AnewService>(), IOC.Container.GetInstance<AnewService>());
     }
@@ -22,6 +24,7 @@ public class StartTests
         AppGlobalSettings.SetFlavour(null);
         Assert.True(AppGlobalSettings.IsWhisperUIApp);
         Assert.Throws<ArgumentException>(() => AppGlobalSettings.SetFlavour("NoSuch"));
+        AppGlobalSettings.IsYtDlpApp = AppGlobalSettings.IsWhisperUIApp = false;
         Assert.Equal(typeof(RootPage), AppGlobalSettings.RootPageType);
     }
 }

@@ -1,5 +1,3 @@
-using dalnefen.Toolkit6;
-using dalnefen.WinUIExtension;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;

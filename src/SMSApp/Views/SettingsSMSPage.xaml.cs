@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using dalnefen.Toolkit14;
-using dalnefen.WinUIExtension;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
@@ -21,6 +20,7 @@ namespace WhisperUI
         public SettingsSMSPage()
         {
             this.InitializeComponent();
+            VM.GetXamlRootCallback = () => XamlRoot;
         }
     }
 
@@ -31,6 +31,8 @@ namespace WhisperUI
         private readonly ISMSAppSettings appSettings;
 
         public Func<string> GetIMDbIDAction;
+
+        public Func<XamlRoot> GetXamlRootCallback;
 
         public SettingSMSPageViewModel(IHostNavigator hostNavigator, ISMSAppSettings appSettings)
         {
@@ -66,6 +68,12 @@ namespace WhisperUI
         }
 
         public SimpleCommand WebSiteCommand
+        {
+            get;
+            set;
+        }
+
+        public SimpleCommand ConnectDeviceCommand
         {
             get;
             set;
@@ -150,6 +158,12 @@ namespace WhisperUI
                 }
 
             }); ;
+
+            this.ConnectDeviceCommand = new SimpleCommand(async (p) => {
+
+                await new TheContentDialog { XamlRoot = GetXamlRootCallback?.Invoke() }.ShowAsync();
+
+            });
 
         }
 

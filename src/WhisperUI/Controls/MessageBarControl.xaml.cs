@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace WhisperUI;
 
 public sealed partial class MessageBarControl : Page, INotifyPropertyChangedSystem, INotifyPropertyChanged

@@ -1,3 +1,6 @@
+using System.Collections.Concurrent;
+using dalnefen.Toolkit14;
+
 #nullable enable
 
 namespace WhisperUI;
@@ -25,9 +28,9 @@ public class MessageBarControlViewModel : ViewModelBase
         _messageHub.MessageReceived += (sender, e) =>
         {
             queue.Enqueue(e.Message);
-            Message = string.Join(Environment.NewLine, queue);
             int lines =  MaxLines == 0 ? 10 : MaxLines;
             if (queue.Count > lines) queue.TryDequeue(out _);
+            Message = string.Join(Environment.NewLine, queue);
         };
         IsRunnning = true;
     }

@@ -1,4 +1,3 @@
-using Humanizer;
 using System;
 using Microsoft.UI.Xaml.Data;
 
@@ -63,9 +62,9 @@ public class TimeSpanTick : IValueConverter
                 {
                     return ts.ToString(@"m\m\ s\s");
                 }
-                else if (ts < TimeSpan.FromHours(24))
+                else
                 {
-                    return $"{ts.Hours}h {ts.Minutes}m {ts.Seconds}s";
+                    return $"{(int)ts.TotalHours}h {ts.Minutes}m {ts.Seconds}s";
                 }
             }
         }

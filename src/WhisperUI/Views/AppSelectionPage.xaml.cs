@@ -2,11 +2,8 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media.Animation;
 using System.Runtime.InteropServices.ComTypes;
-using WhisperUI.Models;
-using OpenAI.Chat;
 using System.Text.Json;
 using System.Net.Http;
-using System.ClientModel;
 
 namespace WhisperUI
 {

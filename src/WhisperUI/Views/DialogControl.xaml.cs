@@ -3,7 +3,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
-using MoviesFinder;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -15,7 +14,6 @@ using Windows.Media.Core;
 using Windows.Networking.NetworkOperators;
 using Windows.UI;
 using Windows.UI.ViewManagement;
-using YTplayer.Models;
 using static System.Net.WebRequestMethods;
 
 // To learn more about WinUI, the WinUI project structure,
@@ -75,7 +73,7 @@ namespace WhisperUI
         {
             get
             {
-                return !(this.Dispatcher.HasThreadAccess);
+                return !(this.DispatcherQueue.HasThreadAccess);
             }
         }
         public void AddAction<T>(T item, Action<T> action, Func<T, string> labelFunc)

@@ -1,13 +1,10 @@
 using Microsoft.UI.Xaml.Controls;
-using Plugin.InAppBilling;
 
-using dalnefen.ScorpioPlayer.Core;
 using Microsoft.UI.Text;
 using Microsoft.UI.Xaml;
 using Windows.System;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
-using WhisperUI.Constants;
 
 namespace WhisperUI;
 

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using dalnefen.ScorpioPlayer.Core;
 
 namespace WhisperUI;
 

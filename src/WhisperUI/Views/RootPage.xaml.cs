@@ -16,7 +16,7 @@ public sealed partial class RootPage : Page
 
     protected override void OnNavigatedTo(NavigationEventArgs e)
     {
-        RaiseOnNavigatedTo(e.Content);
+        RaiseOnNavigatedTo(e.Parameter);
     }
 
     public void RaiseOnNavigatedTo(object e)

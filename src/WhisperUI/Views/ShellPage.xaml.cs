@@ -1,30 +1,10 @@
-using VideoCtrl.ViewModels;
 using System.Threading.Tasks;
-using ScorpioPlayer_Framework_XAML.ControlExt;
 using dalnefen.Toolkit14;
-using PesterClient.Pages;
-using ScorpioPlayer_Framework_XAML.Services;
-using ScorpioPlayer_Framework_XAML.Pages;
-using PersonalVpnServer.Features;
-using WhisperUI.Tools;
-using WhisperUI.Views;
-using bosxixi.Toolkit;
 using System;
 using Microsoft.UI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
-using bosxixi.WindowsAPI;
-using ScorpioPlayer_Framework_XAML;
-using bosxixi.Toolkit3;
-using bosxixi.driver;
-using BootstrapApp.Class.Helpers;
-using BootstrapApp.Pages;
-using AIDOCX.Pages;
-using AIDOCX;
-using bosxixi.Toolkit6;
-using PesterClient.Controls;
-using WhisperUI.Pages;
 
 namespace WhisperUI
 {
@@ -152,6 +132,7 @@ namespace WhisperUI
         {
             if (VM.Frames.ContainsKey(menu.Title))
             {
+                VM.Frame = VM.Frames[menu.Title];
 
                 if (menu.PageType != null)
                 {

@@ -13,7 +13,6 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Navigation;
 using WhisperUI;
 using dalnefen.Toolkit14;
-using MicrosoftTranslator;
 
 namespace WhisperUI;
 
@@ -30,6 +29,8 @@ public sealed partial class SubscriptionPage : Page
     public static bool IsEmbed { get; set; }
 
     public async Task ReloadAsync() { await VM.LoadAsync(); }
+
+    async void Page_Loaded(object sender, RoutedEventArgs e) => await VM.LoadAsync();
 
     protected override void OnNavigatedTo(NavigationEventArgs e)
     {

@@ -1,5 +1,4 @@
 using dalnefen.Toolkit14;
-using Humanizer;
 using Microsoft.UI.Xaml;
 using WhisperUI;
 using System;

@@ -1,0 +1,15 @@
+namespace dalnefen.Toolkit14;
+
+/// <summary>A page that reloads its data when its menu item is chosen again.</summary>
+public partial interface IReloadData
+{
+    Task ReloadDataAsync();
+}
+
+/// <summary>A membership (subscription plan) the user holds: its name and its type.</summary>
+public partial class Membership
+{
+    public string Name { get; set; }
+
+    public string Type { get; set; }
+}

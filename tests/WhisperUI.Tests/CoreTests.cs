@@ -1,0 +1,212 @@
+using dalnefen.Toolkit14;
+
+namespace WhisperUI.Tests;
+
+[Collection("Flavour flags")]
+public class CoreRootPageTests
+{
+    [Fact]
+    public void EachFlavourOpensItsShellAndTheUpscalerAppOpensTheChoiceUntilTheUserMadeIt()
+    {
+        try
+        {
+            AppGlobalSettings.IsWhisperUIApp = true;
+            Assert.Equal(typeof(ShellPage), AppGlobalSettings.RootPageType);
+            AppGlobalSettings.IsWhisperUIApp = false;
+            AppGlobalSettings.IsTranscribeProApp = true;
+            Assert.Equal(typeof(ShellMainPage), AppGlobalSettings.RootPageType);
+            AppGlobalSettings.IsTranscribeProApp = false;
+            AppGlobalSettings.IsFastTranscribeApp = true;
+            Assert.Equal(typeof(ShellIWPage), AppGlobalSettings.RootPageType);
+            AppGlobalSettings.IsFastTranscribeApp = false;
+
+            AppGlobalSettings.SetFlavour("AIPhotoVideoUpscaler");
+            Assert.True(AppGlobalSettings.IsAIPhotoVideoUpscalerAppForced);
+            Assert.Equal(typeof(AppSelectionPage), AppGlobalSettings.RootPageType);
+            AppGlobalSettings.RuntimeIsMegaZoomApp = true;
+            AppGlobalSettings.RuntimeIsAIPhotoVideoUpscalerApp = false;
+            Assert.Equal(typeof(MegaZoomPage), AppGlobalSettings.RootPageType);
+            AppGlobalSettings.RuntimeIsMegaZoomApp = false;
+            AppGlobalSettings.RuntimeIsAIPhotoVideoUpscalerApp = true;
+            Assert.Equal(typeof(VideoUpscalerPage), AppGlobalSettings.RootPageType);
+            AppGlobalSettings.RuntimeIsMegaZoomApp = AppGlobalSettings.RuntimeIsAIPhotoVideoUpscalerApp = null;
+            Assert.Equal(typeof(AppSelectionPage), AppGlobalSettings.RootPageType);
+        }
+        finally
+        {
+            AppGlobalSettings.IsWhisperUIApp = AppGlobalSettings.IsTranscribeProApp = AppGlobalSettings.IsFastTranscribeApp = false;
+            AppGlobalSettings.IsAIPhotoVideoUpscalerAppForced = false;
+            AppGlobalSettings.RuntimeIsMegaZoomApp = AppGlobalSettings.RuntimeIsAIPhotoVideoUpscalerApp = null;
+        }
+    }
+}
+
+[Collection("Flavour flags")]
+public class CoreTests
+{
+    [Fact]
+    public void ShellsListTheirFlavoursPagesUnderDistinctTranslatedTitles()
+    {
+        App.RegisterServices();
+        ShellViewModelBase[] shells =
+        [
+            IOC.Container.GetInstance<ShellPageViewModel>(),
+            IOC.Container.GetInstance<ShellMainPageViewModel>(),
+            IOC.Container.GetInstance<ShellIWPageViewModel>(),
+        ];
+        Assert.Same(shells[0], IOC.Container.GetInstance<ShellPageViewModel>());
+        Assert.Equal(typeof(TranscribePage), shells[0].CreateMenuItems().First().PageType);
+        Assert.Contains(shells[2].CreateMenuItems(), m => m.PageType == typeof(MessageBarPage));
+        foreach (var shell in shells)
+        {
+            var items = shell.CreateMenuItems().ToList();
+            Assert.Equal(items.Count, items.Select(m => m.Title).Distinct().Count());
+            Assert.All(items, m => Assert.DoesNotContain("_", m.Title));
+            Assert.All(items, m => Assert.True(typeof(Microsoft.UI.Xaml.Controls.Page).IsAssignableFrom(m.PageType)));
+            Assert.False(shell.CanGoBack);
+        }
+    }
+
+    [Fact]
+    public async Task SubscriptionOffersThePaypalLinkToASignedInUserTheBillingServiceFindsUnpaid()
+    {
+        App.RegisterServices();
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        var userId = settings.UserID;
+        try
+        {
+            settings.UserID = null;
+            var vm = IOC.Container.GetInstance<SubscriptionPageViewModel>();
+            await vm.LoadAsync();
+            Assert.False(vm.CanSubscribe);
+            Assert.Null(vm.PaypalLink);
+
+            settings.UserID = "core-test-user";
+            await vm.LoadAsync();
+            Assert.Empty(vm.Items);
+            Assert.True(vm.CanSubscribe);
+            Assert.Contains("user=core-test-user", vm.PaypalLink.ToString());
+            Assert.False(vm.IsBusy);
+
+            vm.PageType = SubscriptionPageType.List;
+            await vm.LoadAsync();
+            Assert.False(vm.CanSubscribe);
+
+            var member = new SubscriptionPageViewModel(settings, new HeldMembership(), vm.CustomEvent);
+            await member.LoadAsync();
+            Assert.Equal("Premium", Assert.Single(member.Items).Name);
+            Assert.False(member.CanSubscribe);
+        }
+        finally
+        {
+            settings.UserID = userId;
+        }
+    }
+
+    class HeldMembership : IMembershipService
+    {
+        public Task<List<Membership>> GetMembershipsAsync(string userId) =>
+            Task.FromResult(new List<Membership> { new() { Name = "Premium", Type = "Monthly" } });
+    }
+
+    [Fact]
+    public async Task MembershipCardDescribesThePlanOfItsType()
+    {
+        App.RegisterServices();
+        var vm = IOC.Container.GetInstance<MembershipControlViewModel>();
+        vm.Item = new Membership { Name = "Premium", Type = "Monthly" };
+        await vm.LoadAsync();
+        Assert.StartsWith("Renews every month", vm.Desc);
+        vm.ToggleManageCommand.Execute(null);
+        Assert.True(vm.ManageExpanded);
+    }
+
+    [Fact]
+    public void MessageBarKeepsOnlyTheLastLinesOfTheLog()
+    {
+        App.RegisterServices();
+        var vm = IOC.Container.GetInstance<MessageBarControlViewModel>();
+        vm.MaxLines = 3;
+        var hub = IOC.Container.GetInstance<IMessageHub>();
+        foreach (var i in Enumerable.Range(1, 5)) hub.Publish($"line {i}");
+        Assert.Equal(string.Join(Environment.NewLine, "line 3", "line 4", "line 5"), vm.Message);
+    }
+
+    [Fact]
+    public void SettingsReadUnsetSwitchesAsOffAndKeepWhatTheUserSets()
+    {
+        App.RegisterServices();
+        var settings = IOC.Container.GetInstance<ISMSAppSettings>();
+        var sendLog = settings.SendLog;
+        try
+        {
+            var vm = IOC.Container.GetInstance<SettingSMSPageViewModel>();
+            settings.SendLog = null;
+            Assert.False(vm.SendLog);
+            vm.SendLog = true;
+            Assert.Equal("True", settings.SendLog);
+            Assert.True(IOC.Container.GetInstance<SettingSMSPageViewModel>().SendLog);
+            Assert.Equal(settings.UserIDTracker, settings.UserIDTracker);
+        }
+        finally
+        {
+            settings.SendLog = sendLog;
+        }
+    }
+
+    [Fact]
+    public async Task PairingNeedsACodeTheDeviceRegisteredAndDoesNotRegisterTheCodeItself()
+    {
+        var path = Path.Combine(Path.GetTempPath(), $"core-finder-{Guid.NewGuid():N}.json");
+        try
+        {
+            var finder = new KeyValueFinder(path);
+            Assert.Empty(await finder.GetValuesAsync("SMF_Devices_ABC123"));
+            await finder.SetValueAsync("SMF_Devices_ABC123", "{}");
+            Assert.NotEmpty(await finder.GetValuesAsync("SMF_Devices_ABC123"));
+
+            Assert.True(await finder.SetValueAsync(finder.DevicesKeyFull("XYZ999"), "Living room"));
+            Assert.Equal("Living room", (await finder.GetValuesAsync(finder.DevicesKey))[finder.DevicesKeyFull("XYZ999")]);
+            Assert.Empty(await finder.GetValuesAsync("SMF_Devices_XYZ999"));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+
+    [Fact]
+    public async Task FilePickerShowsHowManyFilesItHoldsAndLoadingForgetsThem()
+    {
+        App.RegisterServices();
+        var vm = new MultiplePickerControlViewModel(IOC.Container.GetInstance<INavigation>(), IOC.Container.GetInstance<ICustomEvent>(), null);
+        Assert.Equal("0 files", vm.AppHost);
+        vm.PickedFiles = ["a.pdf", "b.pdf"];
+        MultiplePickerControlViewModel.PickedFilesStatic = vm.PickedFiles;
+        Assert.Equal("2 files", vm.AppHost);
+        await vm.LoadAsync();
+        Assert.Null(MultiplePickerControlViewModel.PickedFilesStatic);
+    }
+
+    [Fact]
+    public void TimelineTicksNameWholeUnitsAndLongSpansInHours()
+    {
+        var tick = new TimeSpanTick();
+        var scale = HalfTick.TimelineScale;
+        try
+        {
+            HalfTick.TimelineScale = 50;
+            Assert.Equal("5s", tick.Convert(TimeSpan.FromSeconds(5), typeof(string), null, ""));
+            Assert.Equal("2m 5s", tick.Convert(TimeSpan.FromSeconds(125), typeof(string), null, ""));
+            Assert.Equal("25h 0m 1s", tick.Convert(TimeSpan.FromHours(25) + TimeSpan.FromSeconds(1), typeof(string), null, ""));
+            HalfTick.TimelineScale = 10;
+            Assert.Equal("1h 30m", tick.Convert(TimeSpan.FromMinutes(90), typeof(string), null, ""));
+            Assert.Equal(string.Empty, tick.Convert(TimeSpan.FromSeconds(61), typeof(string), null, ""));
+            Assert.Equal(30.0, new TimeSpanDouble().Convert(TimeSpan.FromSeconds(3), typeof(double), null, ""));
+        }
+        finally
+        {
+            HalfTick.TimelineScale = scale;
+        }
+    }
+}
