@@ -17,6 +17,9 @@ public static partial class AppGlobalSettings
     /// <summary>The launch argument "AIPhotoVideoUpscaler" starts the Photo/Video upscaler app.</summary>
     public static bool IsAIPhotoVideoUpscalerApp { get => IsAIPhotoVideoUpscalerAppForced; set => IsAIPhotoVideoUpscalerAppForced = value; }
 
+    /// <summary>The settings groups the app knows; the user's settings page lists them.</summary>
+    public static List<dalnefen.Toolkit14.SetttingsGroup> SettingsFiles { get; } = new();
+
     /// <summary>Whether the movie detail page blurs its frame (read by the dialogs).</summary>
     public static bool SMF_MovieDetailPage_FrameBlur { get; set; }
 }
@@ -69,3 +72,22 @@ public partial class HalfTick
 
 /// <summary>A speech model (the speech area's); MultiplePickerControlViewModel only holds one.</summary>
 public partial class WhisperModelViewModel { }
+
+public static partial class ApplicationShared
+{
+    /// <summary>The user's settings page: one item per settings group the app knows, each opening its group.</summary>
+    public static Task<dalnefen.Toolkit14.SetttingsGroup> GetUserPageGroupAsync() => Task.FromResult(new dalnefen.Toolkit14.SetttingsGroup
+    {
+        Key = "UserPage",
+        Settings =
+        [
+            new("SCORPIOX_UIElement_Settings", AppGlobalSettings.SettingsFiles.Select(g => new dalnefen.Toolkit14.SetttingsGroup.Item
+            {
+                Key = g.Key,
+                DisplayName = g.DisplayName,
+                Type = "PageGroup",
+                Group = g,
+            })),
+        ],
+    });
+}

@@ -155,6 +155,24 @@ public class CoreTests
     }
 
     [Fact]
+    public async Task UserSettingsPageOpensEverySettingsGroupTheAppKnows()
+    {
+        var group = new SetttingsGroup { Key = "CoreTests_Group", DisplayName = "Core tests" };
+        AppGlobalSettings.SettingsFiles.Add(group);
+        try
+        {
+            var page = await ApplicationShared.GetUserPageGroupAsync();
+            var item = Assert.Single(page.Settings.SelectMany(s => s.Items), i => i.Key == "CoreTests_Group");
+            Assert.Equal("PageGroup", item.Type);
+            Assert.Same(group, item.Group);
+        }
+        finally
+        {
+            AppGlobalSettings.SettingsFiles.Remove(group);
+        }
+    }
+
+    [Fact]
     public async Task PairingNeedsACodeTheDeviceRegisteredAndDoesNotRegisterTheCodeItself()
     {
         var path = Path.Combine(Path.GetTempPath(), $"core-finder-{Guid.NewGuid():N}.json");

@@ -54,6 +54,7 @@ namespace WhisperUI
         private async void SettingsPage_Loaded(object sender, RoutedEventArgs e)
         {
             var groups = await ApplicationShared.GetUserPageGroupAsync();
+            if (nv == null) root.Children.Add(nv = new SettingsUINavigationController(groups));
             this.nv.UpdateGroupData(groups);
             await this.nv.ReloadDataAsync();
         }

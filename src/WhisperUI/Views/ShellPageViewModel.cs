@@ -98,5 +98,6 @@ public class ShellPageViewModel(INavigation navigation, ICustomEvent customEvent
         Item("Core_Menu_Transcribe", typeof(TranscribePage)),
         Item("Core_Menu_Subscription", typeof(SubscriptionPage)),
         Item("SCORPIOX_UIElement_Settings", typeof(SettingsSMSPage)),
+        Item("Core_Menu_AllSettings", typeof(SettingsPage)),
     ];
 }
