@@ -86,6 +86,7 @@ public class CoreTests
             Assert.Empty(vm.Items);
             Assert.True(vm.CanSubscribe);
             Assert.Contains("user=core-test-user", vm.PaypalLink.ToString());
+            Assert.True(File.Exists(DocumentPage.PathOf("ios_premium.html")));
             Assert.False(vm.IsBusy);
 
             vm.PageType = SubscriptionPageType.List;

@@ -23,6 +23,9 @@ public class SubscriptionPageViewModel : ViewModelBase
 
     public ICustomEvent CustomEvent { get; }
 
+    /// <summary>Asks the billing service again (the "no data" control's Reload).</summary>
+    public SimpleCommand ReloadCommand => new(async _ => await LoadAsync());
+
     public SubscriptionPageType PageType { get; set; }
 
     public string UserId => appSettings.UserID;
