@@ -208,6 +208,22 @@ public class CoreTests
     }
 
     [Fact]
+    public void SpinnerShowsTheCachedSkinImageElseTheImageShippedWithTheApp()
+    {
+        Assert.Null(ConstantValues.ImagesCachesRead($"core-tests-{Guid.NewGuid():N}.png"));
+        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, XamarinExtension.ProgressRingBytes[..4]);
+    }
+
+    [Fact]
+    public void ReloadRunsAtMostOncePerSecondForEachKey()
+    {
+        var key = $"CoreTests_{Guid.NewGuid():N}";
+        Assert.True(RateLimitor.CanEnter(key, TimeSpan.FromSeconds(1)));
+        Assert.False(RateLimitor.CanEnter(key, TimeSpan.FromSeconds(1)));
+        Assert.True(RateLimitor.CanEnter(key + "_other", TimeSpan.FromSeconds(1)));
+    }
+
+    [Fact]
     public void TimelineTicksNameWholeUnitsAndLongSpansInHours()
     {
         var tick = new TimeSpanTick();
