@@ -5,6 +5,7 @@ namespace WhisperUI;
 
 public partial class App : Application
 {
+    static readonly object RegistrationLock = new();
     static bool _registered;
 
     public App()
@@ -15,12 +16,22 @@ public partial class App : Application
     /// <summary>Registers the service interfaces with their implementations, once.</summary>
     public static void RegisterServices()
     {
-        if (_registered) return;
-        _registered = true;
-        var c = IOC.Container;
-        c.Register<ICustomEvent, CustomEvent>(Lifestyle.Singleton);
-        c.Register<INavigation, Navigation>(Lifestyle.Singleton);
-        c.Register<IAppSettings, AppSettings>(Lifestyle.Singleton);
+        lock (RegistrationLock)
+        {
+            if (_registered) return;
+            var c = IOC.Container;
+            c.Register<ICustomEvent, CustomEvent>(Lifestyle.Singleton);
+            c.Register<INavigation, Navigation>(Lifestyle.Singleton);
+            c.Register<IAppSettings, AppSettings>(Lifestyle.Singleton);
+            c.Register<IHostNavigator, HostNavigator>(Lifestyle.Singleton);
+            c.Register<ISMSAppSettings, SMSAppSettings>(Lifestyle.Singleton);
+            c.Register<IMessageHub, MessageHub>(Lifestyle.Singleton);
+            c.Register<ISysTray, SysTray>(Lifestyle.Singleton);
+            c.Register<IPageAccessor, PageAccessor>(Lifestyle.Singleton);
+            c.Register<IUserNotificationCenter, UserNotificationCenter>(Lifestyle.Singleton);
+            c.Register<IMembershipService, MembershipService>(Lifestyle.Singleton);
+            _registered = true;
+        }
     }
 
     protected override void OnLaunched(LaunchActivatedEventArgs args)

@@ -5,6 +5,7 @@ public class OnceService { }
 
 public class AnewService { }
 
+[Collection("Flavour flags")]
 public class StartTests
 {
     [Fact]
@@ -23,6 +24,7 @@ public class StartTests
         AppGlobalSettings.SetFlavour(null);
         Assert.True(AppGlobalSettings.IsWhisperUIApp);
         Assert.Throws<ArgumentException>(() => AppGlobalSettings.SetFlavour("NoSuch"));
+        AppGlobalSettings.IsYtDlpApp = AppGlobalSettings.IsWhisperUIApp = false;
         Assert.Equal(typeof(RootPage), AppGlobalSettings.RootPageType);
     }
 }
