@@ -21,6 +21,15 @@ public partial class App : Application
         c.Register<ICustomEvent, CustomEvent>(Lifestyle.Singleton);
         c.Register<INavigation, Navigation>(Lifestyle.Singleton);
         c.Register<IAppSettings, AppSettings>(Lifestyle.Singleton);
+        c.Register<dalnefen.Toolkit14.IIMDbIItemStore<dalnefen.Toolkit14.IMovieBasic>, IMDbStore>(Lifestyle.Singleton);
+        c.Register<dalnefen.Toolkit14.IMovieLocalizer, MovieLocalizer>(Lifestyle.Singleton);
+        c.Register<ISPIMDbService, SPIMDbService>(Lifestyle.Singleton);
+        c.Register<ITheFileItemService, TheFileItemService>(Lifestyle.Singleton);
+        c.Register<IMemCacheIDGroup, MemCacheIDGroup>(Lifestyle.Singleton);
+        c.Register<IDeviceTunnel, DeviceTunnel>(Lifestyle.Singleton);
+        c.Register<IUserManagement, UserManagement>(Lifestyle.Singleton);
+        c.Register<IUserNotificationCenter, UserNotificationCenter>(Lifestyle.Singleton);
+        c.Register<IWebView2Hub, WebView2Hub>(Lifestyle.Singleton);
     }
 
     protected override void OnLaunched(LaunchActivatedEventArgs args)

@@ -1,4 +1,3 @@
-using Microsoft.ApplicationInsights.DataContracts;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Automation.Peers;
 using Microsoft.UI.Xaml.Controls;
@@ -88,7 +87,7 @@ namespace WhisperUI
         {
             if (await PasswordHello.Services.MicrosoftPassportHelper.CreatePassportKeyAsync())
             {
-                Frame.Navigate(typeof(PassMainPage));
+                Frame.Navigate(typeof(UserPage));
             }
             else
             {

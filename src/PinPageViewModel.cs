@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using dalnefen.Toolkit14;
-using Humanizer;
 using Windows.Media.Casting;
 
 namespace WhisperUI

@@ -14,7 +14,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Windows.UI.Popups;
-using WinRT;
 using Application = Microsoft.UI.Xaml.Application;
 
 namespace WhisperUI;
@@ -63,7 +62,7 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
 
     public event EventHandler<UIViewLazyerEventArgs> Selected;
 
-    public UIElementCollection TheParent => MockMainPage.Instance.TheParent;
+    public UIElementCollection TheParent => RootPage.Instance.TheParent;
 
     public string Id => Item?.IdOrName;
 

@@ -9,8 +9,7 @@ using MoviesFinder;
 
 namespace WhisperUI;
 
-public sealed partial class ContinueControl : UserControl, INotifyPropertyChanged, dalnefen.Toolkit14.IIMDbUpdater,
-    IComponentConnector
+public sealed partial class ContinueControl : UserControl, INotifyPropertyChanged, dalnefen.Toolkit14.IIMDbUpdater
 {
     private bool isBusy;
     private IContinueItem _item;

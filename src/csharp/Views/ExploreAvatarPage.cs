@@ -10,28 +10,16 @@ using System.Linq;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using MoviesFinder;
-using ScorpioDownloadManager;
-using dalnefen.ScorpioPlayer.Core;
-using dalnefen.Storage;
-using dalnefen.Toolkit;
 using Microsoft.UI.Xaml.Media.Animation;
 using Microsoft.UI.Xaml.Navigation;
-using MoviesFinder.HttpUtilities;
-using MoviesFinder.iOS;
-using Navigation;
-using Sv;
 using Windows.System;
 using Windows.UI.ViewManagement;
-using WinUIEx;
 using Microsoft.UI.Xaml.Input;
-using static MoviesFinder.ImdbDataSource;
-using MoviesFinder.VpnService;
-using Providers;
 using System.Linq.Expressions;
 
 namespace WhisperUI;
 
-public sealed partial class ExploreAvatarPage : global::Microsoft.UI.Xaml.Controls.Page, global::System.ComponentModel.INotifyPropertyChanged, global::MoviesFinder.NativeNavigable, global::IDismissable, global::Microsoft.UI.Xaml.Markup.IComponentConnector
+public sealed partial class ExploreAvatarPage : global::Microsoft.UI.Xaml.Controls.Page, global::System.ComponentModel.INotifyPropertyChanged, global::MoviesFinder.NativeNavigable, global::IDismissable
 {
     SimpleCommand ShowCommand;
     SimpleCommand GoBackCommand;
@@ -60,6 +48,15 @@ public sealed partial class ExploreAvatarPage : global::Microsoft.UI.Xaml.Contro
     
     string KEY;
     public static ProfileItem _ProfileItem;
+
+    /// <summary>The avatar goes to the profile being edited, or to a new profile when none is.</summary>
+    public static ProfileItem ChooseAvatar(string poster)
+    {
+        var item = _ProfileItem ?? new ProfileItem { ID = -1 };
+        item.Poster = poster;
+        item.Raise();
+        return item;
+    }
     public ExploreAvatarPage()
     {
         GoBackCommand = new(where =>
@@ -164,10 +161,7 @@ public sealed partial class ExploreAvatarPage : global::Microsoft.UI.Xaml.Contro
         IsBusy = true;
         try
         {
-            if (e is ProfileItem avatarItem)
-            {
-                _ProfileItem = avatarItem;
-            }
+            _ProfileItem = e as ProfileItem;
             
             var itemMargin = 16;
             if (XamarinExtension.IsiPad)

@@ -1,11 +1,9 @@
 using MoviesFinder;
-using System.SystemExtension;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using System.ComponentModel;
 using System.Linq;
 using Microsoft.UI.Xaml.Input;
-using WhisperUI.Pages;
 
 namespace WhisperUI;
 
@@ -63,7 +61,7 @@ public sealed partial class ProfileDetailControl : UserControl, INotifyPropertyC
                 var r = await GlobalApp.Finder.SetValueAsync($"{GlobalApp.Finder.UserProfileKey}_{p.ID}", p.ToJSONString());
                 if(r && AppGlobalSettings.ProfileID == p.ID)
                 {
-                    var listN = UserPage.Instance?.UserProfiles?.FirstOrDefault();
+                    var listN = UserPage.Instance?.UserProfiles?.FirstOrDefault(c => !c.Deleted && !c.IsEmpty);
                     if (listN != null)
                     {
                         AppGlobalSettings.ProfileID = listN?.ID ?? 0;

@@ -1,5 +1,3 @@
-using bosxixi.Toolkit;
-using bosxixi.Toolkit.View;
 using dalnefen.Toolkit14;
 using dalnefen.ScorpioPlayer.Core.IMDb;
 using MoviesFinder;

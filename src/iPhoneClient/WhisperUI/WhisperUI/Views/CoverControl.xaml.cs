@@ -16,9 +16,7 @@ using Microsoft.UI.Xaml.Shapes;
 using dalnefen.ScorpioPlayer.Core.NewPlayback;
 using dalnefen.Toolkit14;
 using MoviesFinder;
-using DORTAREL.Toolkit.Std;
 using System.Runtime.CompilerServices;
-using System.SystemExtension;
 using Windows.ApplicationModel.Core;
 using Windows.Devices.PointOfService;
 
@@ -88,7 +86,7 @@ namespace WhisperUI
 
         CoverControlViewModel VM = IOC.Container.GetInstance<CoverControlViewModel>();
         IIMDbIItemStore<IMovieBasic> _source = IOC.Container.GetInstance<IIMDbIItemStore<IMovieBasic>>();
-		public CoverControl(IIMDbItem item , double cwidth = 126 , double cheight = 188 , double maxItem = 2 , bool fixedWid = false)
+		public CoverControl(IIMDbItem item , double cwidth = 126 , double cheight = 188 , double maxItem = 2 , bool fixedWid = false, bool _tryLoadFull = true)
 		{
             _item = item;
             this.InitializeComponent();

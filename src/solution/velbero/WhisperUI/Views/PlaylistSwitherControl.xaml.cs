@@ -12,7 +12,6 @@ using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Navigation;
-using static ScorpioXInc.Toolkit.Std.JavaInetHandler;
 using Generic = System.Collections.Generic;
 
 namespace WhisperUI

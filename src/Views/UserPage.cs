@@ -1,0 +1,78 @@
+using dalnefen.Toolkit14;
+using MoviesFinder;
+
+namespace WhisperUI;
+
+/// <summary>
+/// The movie app's main page, opened after the Windows Hello unlock: "Who's watching?" with the viewer
+/// profiles (tap one to make it active, the empty tile starts a new one), Edit profiles, and the movie home.
+/// The profile pages navigate in this page's Frame.
+/// </summary>
+public sealed partial class UserPage : Page
+{
+    public static UserPage Instance { get; private set; }
+
+    public UserPageViewModel VM { get; } = IOC.Container.GetInstance<UserPageViewModel>();
+
+    readonly StackPanel _profiles = new() { Orientation = Orientation.Horizontal, Spacing = 16, HorizontalAlignment = HorizontalAlignment.Center };
+    readonly StackPanel _home = new() { Spacing = 24 };
+
+    public IEnumerable<ProfileItem> UserProfiles => VM.UserProfiles;
+
+    public UserPage()
+    {
+        Instance = this;
+        var edit = new Button { Content = "EditprofilesText".Translate(), HorizontalAlignment = HorizontalAlignment.Center };
+        edit.Click += (s, e) => Frame.Navigate(typeof(EditProfilesPage), VM.UserProfiles.Where(p => !p.IsEmpty).ToArray());
+        Content = new ScrollViewer
+        {
+            Content = new StackPanel
+            {
+                Margin = new Thickness(24),
+                Spacing = 16,
+                Children =
+                {
+                    new TextBlock { Text = "UserPage_WhoIsWatching".Translate(), Style = Application.Current.Resources["TitleTextBlockStyle"] as Style, HorizontalAlignment = HorizontalAlignment.Center },
+                    _profiles,
+                    edit,
+                    _home,
+                },
+            },
+        };
+    }
+
+    protected override async void OnNavigatedTo(NavigationEventArgs e)
+    {
+        base.OnNavigatedTo(e);
+        Instance = this;
+        IOC.Container.GetInstance<INavigation>().AppFrame = Frame;
+        await VM.LoadAsync();
+        _profiles.Children.Clear();
+        foreach (var profile in VM.UserProfiles)
+            _profiles.Children.Add(new ProfileControl(profile));
+    }
+}
+
+public class UserPageViewModel : ViewModelBase
+{
+    ProfileItem[] _userProfiles = [];
+
+    /// <summary>The saved profiles (deleted ones left out, by ID), the active one marked, then the empty "add" slot.</summary>
+    public ProfileItem[] UserProfiles { get => _userProfiles; private set => Set(ref _userProfiles, value); }
+
+    public override async Task LoadAsync()
+    {
+        using var _ = MakeBusy();
+        var values = await GlobalApp.Finder.GetValuesAsync(GlobalApp.Finder.UserProfileKey, true);
+        var profiles = values.Values.Select(v => v.FromJSONObject<ProfileItem>()).Where(p => p is { Deleted: false }).OrderBy(p => p.ID).ToList();
+        foreach (var p in profiles) p.IsEnabled = p.ID == AppGlobalSettings.ProfileID;
+        profiles.Add(new ProfileItem { IsEmpty = true, Name = "UserPage_AddProfile".Translate() });
+        UserProfiles = profiles.ToArray();
+    }
+}
+
+public partial class KeyValueFinder
+{
+    /// <summary>The key prefix of the viewer profiles ("{UserProfileKey}_{ID}").</summary>
+    public string UserProfileKey => "UserProfile";
+}

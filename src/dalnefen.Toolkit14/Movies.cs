@@ -1,0 +1,159 @@
+using dalnefen.ScorpioPlayer.Core.NewPlayback;
+
+namespace dalnefen.Toolkit14;
+
+/// <summary>A title's metadata as the covers show it (OMDb/TMDb shaped).</summary>
+public partial interface IMovieBasic
+{
+    string IMDbId { get; }
+
+    string Title { get; set; }
+
+    string PosterUrl { get; }
+
+    string PictureUrl { get; }
+
+    string TagLine { get; }
+
+    /// <summary>Rating source (IMDb, Rotten Tomatoes, Metacritic...) to its value.</summary>
+    Dictionary<string, string> Ratings { get; }
+}
+
+public partial class MovieBasic : IMovieBasic
+{
+    public string IMDbId { get; set; }
+
+    public string Title { get; set; }
+
+    public string Year { get; set; }
+
+    public string PosterUrl { get; set; }
+
+    public string PictureUrl { get; set; }
+
+    public string TagLine { get; set; }
+
+    public Dictionary<string, string> Ratings { get; set; }
+
+    /// <summary>The title in other languages: two-letter language code to title.</summary>
+    public Dictionary<string, string> LocalTitles { get; set; }
+
+    /// <summary>The user's sources that hold the title (ScorpioPlus, Chromecast, HighSpeed).</summary>
+    public string[] Sources { get; set; }
+}
+
+/// <summary>A cache of items fetched by IMDb id; ItemUpdated tells when one arrives.</summary>
+public partial interface IIMDbIItemStore<T>
+{
+    event EventHandler<TypedEventArgs<T>> ItemUpdated;
+
+    /// <summary>The cached item, or null (then it is fetched and ItemUpdated raised).</summary>
+    T TryRequestItem(string imdbId);
+
+    void RequestItem(string imdbId);
+
+    Task<T> RequestItemAsync(string imdbId);
+}
+
+/// <summary>Shows a title in the user's language.</summary>
+public partial interface IMovieLocalizer
+{
+    void Localize(IMovieBasic item);
+}
+
+/// <summary>A tile that can be pointed at another title, resized, or given watching progress.</summary>
+public partial interface IIMDbUpdater
+{
+    void UpdateIMDbID(string imdbId);
+
+    void UpdateSize(int width, int height);
+
+    void UpdateIContinue(IIMDbProgress item);
+}
+
+/// <summary>How far a title was watched: Value is the part watched (0..1).</summary>
+public partial interface IIMDbProgress
+{
+    string IMDbId { get; }
+
+    TimeSpan Duration { get; }
+
+    double Value { get; }
+
+    DateTime UpdatedAt { get; }
+}
+
+/// <summary>A control that shows a placeholder until its content is loaded.</summary>
+public partial interface ISupportSkeletonMode
+{
+    bool IsSkeletonMode { get; set; }
+}
+
+public partial interface IPlaylistSpotlightUpdater
+{
+    void UpdatePlaylistSpotlight(PlaylistSpotlight item, PlaylistSpotlight[] parent);
+}
+
+/// <summary>A featured playlist: Items are its comma-separated IMDb ids.</summary>
+public partial class PlaylistSpotlight
+{
+    public string Title { get; set; }
+
+    public string Logo { get; set; }
+
+    public string Items { get; set; }
+}
+
+public partial class IdValue
+{
+    public string Id { get; set; }
+
+    public string Value { get; set; }
+}
+
+/// <summary>A named list of ids: Value holds them comma-separated.</summary>
+public partial class IDGroup
+{
+    public string Key { get; set; }
+
+    public string Value { get; set; }
+}
+
+/// <summary>A title with its labels (a playlist switcher's data).</summary>
+public partial class bp<T1, T2>
+{
+    public bp(T1 title, T2 labels)
+    {
+        Title = title;
+        Labels = labels;
+    }
+
+    public T1 Title { get; set; }
+
+    public T2 Labels { get; set; }
+}
+
+/// <summary>A busy mark a view can show.</summary>
+public partial interface IIndicator { }
+
+public partial class UIViewLazyerEventArgs : EventArgs { }
+
+/// <summary>A view that is created when it is first shown and tells when it is chosen.</summary>
+public partial interface IUIViewLazyer
+{
+    string Id { get; }
+
+    IIndicator Indicator { get; set; }
+
+    UIElement CreateView { get; }
+
+    event EventHandler<UIViewLazyerEventArgs> Selected;
+}
+
+/// <summary>Shows an element over the current page, and takes it away.</summary>
+public partial interface IUIElementPresenter
+{
+    void Present(UIElement element);
+
+    void DismissPresented();
+}

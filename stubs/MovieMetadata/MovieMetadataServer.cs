@@ -1,0 +1,73 @@
+// Stand-in for the movie-metadata service (OMDb/TMDb shaped title and person look-ups), which cannot be had
+// here. A small HTTP server on this machine that answers from the data it is given (a JSON object with
+// "titles" and "people"): GET title/{imdbId}, GET person/{IMDb or TMDb id}, GET search?query=text (the ids of
+// the titles whose title or actors hold the text; an empty text gives all). The app reaches it through the
+// setting IAppSettings.MovieMetadataUrl.
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json.Linq;
+
+namespace MovieMetadataStandIn;
+
+public sealed class MovieMetadataServer : IDisposable
+{
+    readonly HttpListener _listener = new();
+    readonly JArray _titles, _people;
+
+    public MovieMetadataServer(string dataJson)
+    {
+        var data = JObject.Parse(dataJson);
+        _titles = data["titles"] as JArray ?? new JArray();
+        _people = data["people"] as JArray ?? new JArray();
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Url = $"http://localhost:{port}/";
+        _listener.Prefixes.Add(Url);
+        _listener.Start();
+        _ = ServeAsync();
+    }
+
+    public string Url { get; }
+
+    async Task ServeAsync()
+    {
+        while (_listener.IsListening)
+        {
+            HttpListenerContext context;
+            try { context = await _listener.GetContextAsync(); }
+            catch (Exception) { return; }
+            var answer = Answer(context.Request.Url);
+            context.Response.StatusCode = answer == null ? 404 : 200;
+            context.Response.ContentType = "application/json";
+            var bytes = Encoding.UTF8.GetBytes(answer?.ToString() ?? "{}");
+            await context.Response.OutputStream.WriteAsync(bytes);
+            context.Response.Close();
+        }
+    }
+
+    JToken Answer(Uri url)
+    {
+        var parts = url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
+        switch (parts[0])
+        {
+            case "title" when parts.Length == 2:
+                return _titles.FirstOrDefault(t => (string)t["IMDbId"] == parts[1]);
+            case "person" when parts.Length == 2:
+                return _people.FirstOrDefault(p => (string)p["IMDbId"] == parts[1] || (string)p["ID"] == parts[1]);
+            case "search":
+                var query = System.Web.HttpUtility.ParseQueryString(url.Query)["query"] ?? "";
+                return new JArray(_titles
+                    .Where(t => Holds(t["Title"], query) || Holds(t["Actors"], query))
+                    .Select(t => (string)t["IMDbId"]));
+            default:
+                return null;
+        }
+    }
+
+    static bool Holds(JToken field, string query) => ((string)field ?? "").Contains(query, StringComparison.OrdinalIgnoreCase);
+
+    public void Dispose() => _listener.Close();
+}

@@ -1,0 +1,206 @@
+using System.Globalization;
+using dalnefen.ScorpioPlayer.Core.IMDb;
+using dalnefen.Toolkit14;
+using MovieMetadataStandIn;
+using MoviesFinder;
+using Microsoft.UI.Xaml;
+using WhisperUI.Helpers;
+
+namespace WhisperUI.Tests;
+
+/// <summary>Registers the services before any test resolves from the container (which locks it).</summary>
+static class MoviesTestsStart
+{
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Start() => App.RegisterServices();
+}
+
+/// <summary>The movie-metadata stand-in, started once with the tests' data; the settings point the app at it.</summary>
+static class MovieData
+{
+    const string Json = """
+    {
+      "titles": [
+        { "IMDbId": "tt0111161", "Title": "The Shawshank Redemption", "Year": "1994", "Actors": "Tim Robbins, Morgan Freeman",
+          "Ratings": { "IMDb": "9.3/10", "Metacritic": "N/A" }, "Sources": [ "HighSpeed" ], "LocalTitles": { "fr": "Les Évadés" } },
+        { "IMDbId": "tt0068646", "Title": "The Godfather", "Year": "1972", "Actors": "Marlon Brando, Al Pacino" },
+        { "IMDbId": "tt0071562", "Title": "The Godfather Part II", "Year": "1974", "Actors": "Al Pacino, Robert De Niro" }
+      ],
+      "people": [
+        { "ID": 1158, "IMDbId": "nm0000199", "Name": "Al Pacino", "Biography": "American actor." },
+        { "ID": 192, "IMDbId": "nm0000151", "Name": "Morgan Freeman", "RelatedIMDbIds": [ "tt0111161" ] }
+      ]
+    }
+    """;
+
+    static readonly Lazy<MovieMetadataServer> Server = new(() => new MovieMetadataServer(Json));
+
+    public static void Use()
+    {
+        App.RegisterServices();
+        IOC.Container.GetInstance<IAppSettings>().MovieMetadataUrl = Server.Value.Url;
+    }
+}
+
+public class MoviesTests
+{
+    public MoviesTests() => MovieData.Use();
+
+    [Fact]
+    public async Task CoverGetsItsTitleOnceFromTheMetadataServiceWithItsSources()
+    {
+        var store = IOC.Container.GetInstance<IIMDbIItemStore<IMovieBasic>>();
+        var updates = new List<string>();
+        store.ItemUpdated += (s, e) => updates.Add(e.Value.IMDbId);
+        var item = await store.RequestItemAsync("tt0068646");
+        Assert.Equal("The Godfather", item.Title);
+        Assert.Same(item, await store.RequestItemAsync("tt0068646"));
+        Assert.Same(item, store.TryRequestItem("tt0068646"));
+        Assert.Equal(["tt0068646"], updates);
+
+        Assert.Null(await store.RequestItemAsync("tt9999999"));
+        Assert.Null(store.TryRequestItem("tt9999999"));
+
+        await store.RequestItemAsync("tt0111161");
+        var files = IOC.Container.GetInstance<ITheFileItemService>();
+        Assert.True(files.IsInHighSpeed("tt0111161"));
+        Assert.False(files.IsInChromecast("tt0111161"));
+        Assert.False(files.IsInScorpioPlus("tt0068646"));
+    }
+
+    [Fact]
+    public async Task TitleIsShownInTheUsersLanguageWhereTheMetadataHasIt()
+    {
+        var culture = CultureInfo.CurrentUICulture;
+        try
+        {
+            var localizer = IOC.Container.GetInstance<IMovieLocalizer>();
+            CultureInfo.CurrentUICulture = new CultureInfo("fr-FR");
+            var french = new MovieBasic { Title = "The Shawshank Redemption", LocalTitles = new() { ["fr"] = "Les Évadés" } };
+            localizer.Localize(french);
+            Assert.Equal("Les Évadés", french.Title);
+            var other = new MovieBasic { Title = "The Godfather" };
+            localizer.Localize(other);
+            Assert.Equal("The Godfather", other.Title);
+        }
+        finally
+        {
+            CultureInfo.CurrentUICulture = culture;
+        }
+    }
+
+    [Fact]
+    public async Task PersonPageLoadsThePersonAndFindsTheirTitlesByNameWhenNoneAreListed()
+    {
+        var vm = IOC.Container.GetInstance<PersonPageViewModel>();
+        vm.IMDbId = "nm0000199";
+        await vm.LoadAsync();
+        Assert.Equal("American actor.", vm.ItemDetail.Biography);
+        Assert.Equal(["tt0068646", "tt0071562"], vm.ItemDetail.RelatedIMDbIds);
+        Assert.False(vm.IsBusy);
+
+        var byTmdbId = IOC.Container.GetInstance<PersonPageViewModel>();
+        byTmdbId.IMDbId = "192";
+        await byTmdbId.LoadAsync();
+        Assert.Equal(["tt0111161"], byTmdbId.ItemDetail.RelatedIMDbIds);
+
+        var unknown = IOC.Container.GetInstance<PersonPageViewModel>();
+        unknown.IMDbId = "nm9999999";
+        await unknown.LoadAsync();
+        Assert.Null(unknown.ItemDetail);
+        Assert.False(unknown.IsBusy);
+    }
+
+    [Fact]
+    public async Task CastSearchFindsTheTitlesOfANameAndNothingWhenTheServiceFails()
+    {
+        Assert.Equal(["tt0068646", "tt0071562"], await IMDbService.TryScorpioSearchMultipleIdAsync("pacino"));
+        Assert.Empty(await IMDbService.TryScorpioSearchMultipleIdAsync("Nobody Known"));
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        settings.MovieMetadataUrl = "http://localhost:1/";
+        Assert.Empty(await IMDbService.TryScorpioSearchMultipleIdAsync("pacino"));
+        settings.MovieMetadataUrl = "";
+        Assert.Empty(await IMDbService.TryScorpioSearchMultipleIdAsync("pacino"));
+    }
+
+    [Fact]
+    public async Task PlaylistShowsAllMoviesOrTheIdsOfItsPlaylistAndSwitchesBetweenPlaylists()
+    {
+        var all = IOC.Container.GetInstance<PlaylistPageViewModel>();
+        all.PlaylistType = "Movies";
+        await all.LoadAsync();
+        Assert.Equal(["tt0111161", "tt0068646", "tt0071562"], all.Items.Select(i => i.IMDbId));
+
+        var group = IOC.Container.GetInstance<PlaylistPageViewModel>();
+        group.PlaylistType = "SourceGroup";
+        group.Playlists = [new IDGroup { Key = "Drama", Value = "tt0111161, tt0068646,tt0111161," }, new IDGroup { Key = "Crime", Value = "tt0071562" }];
+        group.CurrentPlaylist = group.Playlists[0];
+        await group.LoadAsync();
+        Assert.Equal(["tt0111161", "tt0068646"], group.Items.Select(i => i.IMDbId));
+        await group.SwitchToAsync(group.Playlists[1]);
+        Assert.Equal("Crime", group.CurrentPlaylist.Key);
+        Assert.Equal(["tt0071562"], group.Items.Select(i => i.IMDbId));
+    }
+
+    [Fact]
+    public async Task ProfilesListsTheSavedProfilesMarksTheActiveOneAndEndsWithTheAddSlot()
+    {
+        var finder = GlobalApp.Finder;
+        foreach (var key in (await finder.GetValuesAsync(finder.UserProfileKey, true)).Keys) await finder.DeleteAsync(key);
+        await finder.SetValueAsync($"{finder.UserProfileKey}_1", new ProfileItem { ID = 1, Name = "Kids", Poster = "p1" }.ToJSONString());
+        await finder.SetValueAsync($"{finder.UserProfileKey}_0", new ProfileItem { ID = 0, Name = "Me", Poster = "p0" }.ToJSONString());
+        await finder.SetValueAsync($"{finder.UserProfileKey}_2", new ProfileItem { ID = 2, Name = "Gone", Deleted = true }.ToJSONString());
+        AppGlobalSettings.ProfileID = 1;
+
+        var vm = IOC.Container.GetInstance<UserPageViewModel>();
+        await vm.LoadAsync();
+        Assert.Equal(["Me", "Kids"], vm.UserProfiles.Where(p => !p.IsEmpty).Select(p => p.Name));
+        Assert.Equal([false, true], vm.UserProfiles.Where(p => !p.IsEmpty).Select(p => p.IsEnabled));
+        Assert.True(vm.UserProfiles.Last().IsEmpty);
+    }
+
+    [Fact]
+    public void ChosenAvatarGoesToTheProfileBeingEditedOrStartsANewOne()
+    {
+        var edited = new ProfileItem { ID = 3, Name = "Me", Poster = "old.png" };
+        ExploreAvatarPage._ProfileItem = edited;
+        Assert.Same(edited, ExploreAvatarPage.ChooseAvatar("icons/7.png"));
+        Assert.Equal("icons/7.png", edited.Poster);
+
+        ExploreAvatarPage._ProfileItem = null;
+        var created = ExploreAvatarPage.ChooseAvatar("icons/8.png");
+        Assert.Equal(-1, created.ID);
+        Assert.Equal("icons/8.png", created.Poster);
+    }
+
+    [Fact]
+    public async Task PinPageUnlocksOnlyThroughWindowsHello()
+    {
+        Assert.NotNull(IOC.Container.GetInstance<PinPageViewModel>().CustomEvent);
+        Assert.False(await PasswordHello.Services.MicrosoftPassportHelper.MicrosoftPassportAvailableCheckAsync());
+        Assert.False(await PasswordHello.Services.MicrosoftPassportHelper.CreatePassportKeyAsync());
+    }
+
+    [Fact]
+    public void CoverConvertersShowProgressTimeLeftRatingsAndSavedProfilesOnly()
+    {
+        var converter = new FuncConverter();
+        object Convert(object value, string parameter) => converter.Convert(value, typeof(object), parameter, "");
+        Assert.Equal(25.0, Convert(0.25, "ProgressValueConverter_"));
+        Assert.Equal(100.0, Convert(1.5, "ProgressValueConverter_"));
+        Assert.Equal(Visibility.Collapsed, Convert(-1, "StringIsVisibilityConverter_-1"));
+        Assert.Equal(Visibility.Visible, Convert(4, "StringIsVisibilityConverter_-1"));
+        Assert.Equal("Season 2", Convert("2", "SeasonStringConverter_"));
+        Assert.Equal("Extras", Convert("Extras", "SeasonStringConverter_"));
+
+        var watched = new ContinueIMDbItem { Duration = TimeSpan.FromMinutes(120), Progress = 0.75 };
+        Assert.Equal(TimeSpan.FromMinutes(30), watched.Remaining);
+        Assert.Equal("30 minutes left", Convert(watched.Remaining, "TimeSpanHumanizeConverter_"));
+        Assert.Equal(TimeSpan.Zero, new ContinueIMDbItem { Duration = TimeSpan.FromMinutes(90), Progress = 1.2 }.Remaining);
+
+        var movie = new MovieBasic { Year = "1994", Ratings = new() { ["IMDb"] = "9.3/10", ["Metacritic"] = "N/A" } };
+        Assert.Equal("1994 · 9.3/10", Convert(movie, "MovieBasicToInfoBarConverter_"));
+        Assert.Equal([("IMDb", "9.3/10")], MovieBasicToRatingsConverter.Ratings(movie));
+        Assert.Equal("1972", Convert(new MovieBasic { Year = "1972" }, "MovieBasicToInfoBarConverter_"));
+    }
+}
