@@ -9,8 +9,7 @@ namespace WhisperUI
     /// GenreControl.
     /// </summary>
     [global::WinRT.WinRTRuntimeClassNameAttribute("Microsoft.UI.Xaml.IUIElementOverrides")]
-    [global::WinRT.WinRTExposedTypeAttribute(typeof(global::WinRT.PersonalVpnServerVtableClasses.ParallaxGalleryControl_DefaultCellControlWinRTTypeDetails))]
-    public sealed partial class GenreControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.ComponentModel.INotifyPropertyChanged, global::dalnefen.Toolkit14.ISupportSkeletonMode, global::dalnefen.Toolkit14.IPlaylistSpotlightUpdater, global::Microsoft.UI.Xaml.Markup.IComponentConnector
+    public sealed partial class GenreControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.ComponentModel.INotifyPropertyChanged, global::dalnefen.Toolkit14.ISupportSkeletonMode, global::dalnefen.Toolkit14.IPlaylistSpotlightUpdater
     {
         private bool _IsSkeletonMode;
 

@@ -11,8 +11,6 @@ using Microsoft.UI.Xaml.Markup;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Animation;
 using MoviesFinder;
-using WhisperUI.ViewModel;
-using ScorpioPlayer.Core;
 
 
 namespace WhisperUI

@@ -50,10 +50,26 @@ public sealed partial class UserPage : Page
         _profiles.Children.Clear();
         foreach (var profile in VM.UserProfiles)
             _profiles.Children.Add(new ProfileControl(profile));
+        _home.Children.Clear();
+        _home.Children.Add(Row(VM.Spotlights, () => new SpotlightControl()));
+        _home.Children.Add(Row(VM.Genres, () => new GenreControl()));
+    }
+
+    /// <summary>A horizontal strip of playlist tiles, each given its playlist and the others.</summary>
+    static ScrollViewer Row<T>(PlaylistSpotlight[] playlists, Func<T> create) where T : UIElement, IPlaylistSpotlightUpdater
+    {
+        var row = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 12 };
+        foreach (var playlist in playlists)
+        {
+            var tile = create();
+            tile.UpdatePlaylistSpotlight(playlist, playlists);
+            row.Children.Add(tile);
+        }
+        return new ScrollViewer { Content = row, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Disabled, HorizontalScrollMode = ScrollMode.Enabled };
     }
 }
 
-public class UserPageViewModel : ViewModelBase
+public class UserPageViewModel(MovieMetadataClient metadata) : ViewModelBase
 {
     ProfileItem[] _userProfiles = [];
 
@@ -68,6 +84,31 @@ public class UserPageViewModel : ViewModelBase
         foreach (var p in profiles) p.IsEnabled = p.ID == AppGlobalSettings.ProfileID;
         profiles.Add(new ProfileItem { IsEmpty = true, Name = "UserPage_AddProfile".Translate() });
         UserProfiles = profiles.ToArray();
+        try
+        {
+            var home = await metadata.GetAsync<MovieHome>("home");
+            Spotlights = home?.Spotlights ?? [];
+            Genres = [new PlaylistSpotlight { Title = "PlaylistPage_AllMovies".Translate() }, .. home?.Genres ?? []];
+        }
+        catch (Exception e)
+        {
+            e.TrackError();
+        }
+    }
+
+    PlaylistSpotlight[] _spotlights = [];
+    /// <summary>The featured playlists of the movie home.</summary>
+    public PlaylistSpotlight[] Spotlights { get => _spotlights; private set => Set(ref _spotlights, value); }
+
+    PlaylistSpotlight[] _genres = [];
+    /// <summary>The genres of the movie home, "All movies" first (a playlist with no items explores every title).</summary>
+    public PlaylistSpotlight[] Genres { get => _genres; private set => Set(ref _genres, value); }
+
+    class MovieHome
+    {
+        public PlaylistSpotlight[] Spotlights { get; set; }
+
+        public PlaylistSpotlight[] Genres { get; set; }
     }
 }
 

@@ -1,8 +1,9 @@
 // Stand-in for the movie-metadata service (OMDb/TMDb shaped title and person look-ups), which cannot be had
 // here. A small HTTP server on this machine that answers from the data it is given (a JSON object with
-// "titles" and "people"): GET title/{imdbId}, GET person/{IMDb or TMDb id}, GET search?query=text (the ids of
-// the titles whose title or actors hold the text; an empty text gives all). The app reaches it through the
-// setting IAppSettings.MovieMetadataUrl.
+// "titles", "people" and "spotlights"): GET title/{imdbId}, GET person/{IMDb or TMDb id}, GET search?query=text
+// (the ids of the titles whose title or actors hold the text; an empty text gives all), GET home (the spotlights,
+// and a playlist per genre of the titles' "Genre" lists). The app reaches it through the setting
+// IAppSettings.MovieMetadataUrl.
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -13,13 +14,14 @@ namespace MovieMetadataStandIn;
 public sealed class MovieMetadataServer : IDisposable
 {
     readonly HttpListener _listener = new();
-    readonly JArray _titles, _people;
+    readonly JArray _titles, _people, _spotlights;
 
     public MovieMetadataServer(string dataJson)
     {
         var data = JObject.Parse(dataJson);
         _titles = data["titles"] as JArray ?? new JArray();
         _people = data["people"] as JArray ?? new JArray();
+        _spotlights = data["spotlights"] as JArray ?? new JArray();
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         var port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -62,6 +64,14 @@ public sealed class MovieMetadataServer : IDisposable
                 return new JArray(_titles
                     .Where(t => Holds(t["Title"], query) || Holds(t["Actors"], query))
                     .Select(t => (string)t["IMDbId"]));
+            case "home":
+                var genres = _titles
+                    .SelectMany(t => ((string)t["Genre"] ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+                        .Select(genre => (Genre: genre, Id: (string)t["IMDbId"])))
+                    .GroupBy(g => g.Genre)
+                    .OrderBy(g => g.Key)
+                    .Select(g => new JObject { ["Title"] = g.Key, ["Items"] = string.Join(",", g.Select(x => x.Id)) });
+                return new JObject { ["Spotlights"] = _spotlights, ["Genres"] = new JArray(genres) };
             default:
                 return null;
         }

@@ -21,15 +21,16 @@ static class MovieData
     const string Json = """
     {
       "titles": [
-        { "IMDbId": "tt0111161", "Title": "The Shawshank Redemption", "Year": "1994", "Actors": "Tim Robbins, Morgan Freeman",
+        { "IMDbId": "tt0111161", "Title": "The Shawshank Redemption", "Year": "1994", "Genre": "Drama", "Actors": "Tim Robbins, Morgan Freeman",
           "Ratings": { "IMDb": "9.3/10", "Metacritic": "N/A" }, "Sources": [ "HighSpeed" ], "LocalTitles": { "fr": "Les Évadés" } },
-        { "IMDbId": "tt0068646", "Title": "The Godfather", "Year": "1972", "Actors": "Marlon Brando, Al Pacino" },
-        { "IMDbId": "tt0071562", "Title": "The Godfather Part II", "Year": "1974", "Actors": "Al Pacino, Robert De Niro" }
+        { "IMDbId": "tt0068646", "Title": "The Godfather", "Year": "1972", "Genre": "Crime, Drama", "Actors": "Marlon Brando, Al Pacino" },
+        { "IMDbId": "tt0071562", "Title": "The Godfather Part II", "Year": "1974", "Genre": "Crime, Drama", "Actors": "Al Pacino, Robert De Niro" }
       ],
       "people": [
         { "ID": 1158, "IMDbId": "nm0000199", "Name": "Al Pacino", "Biography": "American actor." },
         { "ID": 192, "IMDbId": "nm0000151", "Name": "Morgan Freeman", "RelatedIMDbIds": [ "tt0111161" ] }
-      ]
+      ],
+      "spotlights": [ { "Title": "The 70s", "Logo": "http://localhost/70s.png", "Items": "tt0068646,tt0071562" } ]
     }
     """;
 
@@ -157,6 +158,17 @@ public class MoviesTests
         Assert.Equal(["Me", "Kids"], vm.UserProfiles.Where(p => !p.IsEmpty).Select(p => p.Name));
         Assert.Equal([false, true], vm.UserProfiles.Where(p => !p.IsEmpty).Select(p => p.IsEnabled));
         Assert.True(vm.UserProfiles.Last().IsEmpty);
+    }
+
+    [Fact]
+    public async Task MovieHomeShowsTheSpotlightsAndAllMoviesThenAPlaylistPerGenre()
+    {
+        var vm = IOC.Container.GetInstance<UserPageViewModel>();
+        await vm.LoadAsync();
+        Assert.Equal("tt0068646,tt0071562", vm.Spotlights.Single(s => s.Title == "The 70s").Items);
+        Assert.Equal(["All movies", "Crime", "Drama"], vm.Genres.Select(g => g.Title));
+        Assert.True(vm.Genres[0].Items.IsEmptyItems());
+        Assert.Equal("tt0111161,tt0068646,tt0071562", vm.Genres[2].Items);
     }
 
     [Fact]
