@@ -118,3 +118,14 @@ public partial interface HasModalParent
 public enum MessageTarget { Console, All }
 
 public enum LogLevel { Info, Warning, Error }
+
+/// <summary>A production company's or a collection's playlist, shown by its cover.</summary>
+public partial class CollectionPlaylist : IItem
+{
+    public string Name { get; set; }
+
+    public string Cover { get; set; }
+
+    /// <summary>The comma-separated IMDb ids of its titles.</summary>
+    public string Items { get; set; }
+}

@@ -16,6 +16,7 @@ public sealed partial class UserPage : Page
 
     readonly StackPanel _profiles = new() { Orientation = Orientation.Horizontal, Spacing = 16, HorizontalAlignment = HorizontalAlignment.Center };
     readonly StackPanel _home = new() { Spacing = 24 };
+    readonly ContentControl _activeProfile = new() { HorizontalAlignment = HorizontalAlignment.Right };
 
     public IEnumerable<ProfileItem> UserProfiles => VM.UserProfiles;
 
@@ -32,10 +33,12 @@ public sealed partial class UserPage : Page
                 Spacing = 16,
                 Children =
                 {
+                    _activeProfile,
                     new TextBlock { Text = "UserPage_WhoIsWatching".Translate(), Style = Application.Current.Resources["TitleTextBlockStyle"] as Style, HorizontalAlignment = HorizontalAlignment.Center },
                     _profiles,
                     edit,
                     _home,
+                    new PhoneStorageControl(),
                 },
             },
         };
@@ -46,13 +49,29 @@ public sealed partial class UserPage : Page
         base.OnNavigatedTo(e);
         Instance = this;
         IOC.Container.GetInstance<INavigation>().AppFrame = Frame;
+        ConstantValues.UserProfileChanged += UserProfileChanged;
         await VM.LoadAsync();
         _profiles.Children.Clear();
         foreach (var profile in VM.UserProfiles)
             _profiles.Children.Add(new ProfileControl(profile));
+        ShowActiveProfile();
         _home.Children.Clear();
         _home.Children.Add(Row(VM.Spotlights, () => new SpotlightControl()));
         _home.Children.Add(Row(VM.Genres, () => new GenreControl()));
+    }
+
+    protected override void OnNavigatedFrom(NavigationEventArgs e)
+    {
+        base.OnNavigatedFrom(e);
+        ConstantValues.UserProfileChanged -= UserProfileChanged;
+    }
+
+    void UserProfileChanged(object sender, EventArgs e) => ShowActiveProfile();
+
+    void ShowActiveProfile()
+    {
+        var active = VM.UserProfiles.FirstOrDefault(p => !p.IsEmpty && p.ID == AppGlobalSettings.ProfileID);
+        _activeProfile.Content = active == null ? null : new NewProfileControl(active, 4, false, true, 48, 48);
     }
 
     /// <summary>A horizontal strip of playlist tiles, each given its playlist and the others.</summary>

@@ -28,3 +28,21 @@ namespace dalnefen.ScorpioPlayer.Core.IMDb
         }
     }
 }
+
+namespace dalnefen.ScorpioPlayer.Core.Email
+{
+    /// <summary>Error reports by e-mail: to the setting "ErrorReportMailTo" through the SMTP server of
+    /// "ErrorReportSmtpHost"; without them the report goes to the log only.</summary>
+    public static partial class MailingService
+    {
+        public static async Task SendMailTextAsync(string text)
+        {
+            XamarinExtension.WriteMessage(text);
+            var host = dalnefen.Toolkit.UrlService.Get("ErrorReportSmtpHost", "");
+            var to = dalnefen.Toolkit.UrlService.Get("ErrorReportMailTo", "");
+            if (host == "" || to == "") return;
+            using var smtp = new System.Net.Mail.SmtpClient(host);
+            await smtp.SendMailAsync(new System.Net.Mail.MailMessage(to, to, "Error report", text));
+        }
+    }
+}

@@ -157,3 +157,31 @@ public partial interface IUIElementPresenter
 
     void DismissPresented();
 }
+
+/// <summary>A title's specifications as the metadata service gives them (OMDb shaped; "N/A" when unknown).</summary>
+public partial class TitleSpecs
+{
+    public string Title { get; set; }
+
+    public string OriginalTitle { get; set; }
+
+    public string Plot { get; set; }
+
+    public string Runtime { get; set; }
+
+    public string Released { get; set; }
+
+    public string Genre { get; set; }
+
+    public string Rated { get; set; }
+
+    public string Director { get; set; }
+
+    public string Production { get; set; }
+
+    public string BoxOffice { get; set; }
+
+    public string Awards { get; set; }
+
+    public string Actors { get; set; }
+}

@@ -32,6 +32,15 @@ public sealed partial class PhoneStorageControl : UserControl, INotifyPropertyCh
         }
 
         iPhoneStorageText.Text = defaultText;
+        (TotalSize, FreeSize, AppSize) = Measure(SettingsStore.DataFolder);
+        UsedSize = TotalSize - FreeSize;
+    }
+
+    /// <summary>The size and free space of the folder's drive, and the bytes the folder holds.</summary>
+    public static (double Total, double Free, double App) Measure(string folder)
+    {
+        var drive = new DriveInfo(Path.GetPathRoot(Path.GetFullPath(folder)));
+        return (drive.TotalSize, drive.AvailableFreeSpace, Directory.Exists(folder) ? DirSize(new DirectoryInfo(folder)) : 0);
     }
 
     public static long DirSize(DirectoryInfo d)

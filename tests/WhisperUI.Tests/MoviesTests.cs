@@ -194,6 +194,26 @@ public class MoviesTests
     }
 
     [Fact]
+    public void StorageBarCountsTheAppFolderWithItsSubfoldersAndTheDrive()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        try
+        {
+            File.WriteAllBytes(Path.Combine(folder, "a.bin"), new byte[10]);
+            File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(folder, "sub")).FullName, "b.bin"), new byte[20]);
+            var (total, free, app) = PhoneStorageControl.Measure(folder);
+            Assert.Equal(30, app);
+            Assert.InRange(free, 0, total);
+            Assert.Equal(0, PhoneStorageControl.Measure(Path.Combine(folder, "none")).App);
+            Assert.Equal("Free 1.5 KB", new FuncConverter().Convert(1536d, typeof(string), "StorageSizeConverter_Free", ""));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
     public void CoverConvertersShowProgressTimeLeftRatingsAndSavedProfilesOnly()
     {
         var converter = new FuncConverter();

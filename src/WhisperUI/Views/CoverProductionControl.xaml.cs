@@ -86,7 +86,7 @@ namespace WhisperUI
             this.headerText = item;
         }
 
-        public Microsoft.UI.Xaml.Controls.UIElementCollection TheParent => MockMainPage.Instance?.TheParent;
+        public Microsoft.UI.Xaml.Controls.UIElementCollection TheParent => RootPage.Instance?.TheParent;
 
 
 

@@ -63,7 +63,8 @@ public sealed partial class WrapHListControl : UserControl, IHasMoreItems
         {
             ProfileItem profile => new ProfileControl(profile, _itemWidth > 0 ? _itemWidth * 0.75 : 90) { SuppressClick = true },
             ICastItem cast => new CoverCastControl(cast),
-            IContinueItem progress => new ContinueControl(progress),
+            IContinueItem progress => new CoverPicControl(progress),
+            CollectionPlaylist collection => new CoverProductionControl(collection, calc: false),
             IIMDbItem title => new CoverControl(title),
             _ => new TextBlock { Text = item.ToString() },
         };
