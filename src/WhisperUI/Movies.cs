@@ -89,9 +89,26 @@ namespace WhisperUI
             return IOC.RunAtUI(() => IOC.Container.GetInstance<INavigation>().Navigate(page, viewModel));
         }
 
-        /// <summary>Opens a title (its detail page), or the page given with its parameter.</summary>
+        /// <summary>Opens a title (its detail page), or the page given with its parameter; modal: in a frame over
+        /// the window (DroidFrameControl) with Back and Close.</summary>
         public static Task IIMDbItemTappedStatic(string imdbId, object sender, object arg = null, Type pageType = null, object parameter = null, bool modal = false, bool animated = false) =>
-            IOC.RunAtUI(() => IOC.Container.GetInstance<INavigation>().Navigate(pageType ?? typeof(MovieDetailPage), parameter ?? imdbId));
+            IOC.RunAtUI(() =>
+            {
+                pageType ??= typeof(MovieDetailPage);
+                parameter ??= imdbId;
+                if (modal && sender is UIElement { XamlRoot: { } root })
+                {
+                    var popup = new Microsoft.UI.Xaml.Controls.Primitives.Popup { XamlRoot = root };
+                    var frame = new DroidFrameControl(pageType, parameter, null) { Width = root.Size.Width, Height = root.Size.Height };
+                    frame.CloseCallback = () => popup.IsOpen = false;
+                    popup.Child = frame;
+                    popup.IsOpen = true;
+                }
+                else
+                {
+                    IOC.Container.GetInstance<INavigation>().Navigate(pageType, parameter);
+                }
+            });
     }
 
     public static partial class XamarinExtension
@@ -115,6 +132,28 @@ namespace WhisperUI
             }
             presenter.Present(menu);
         }
+    }
+
+    /// <summary>Shows an element over the current page, and takes it away.</summary>
+    public partial interface IUIElementPresenter
+    {
+        void Present(UIElement element);
+
+        void DismissPresented();
+    }
+
+    /// <summary>A frame shown over the app (modal) that can go back and be closed.</summary>
+    public partial interface IPageNavigator
+    {
+        Frame Frame { get; set; }
+
+        Action CloseCallback { get; set; }
+
+        bool TryGoBack();
+
+        bool TryClose();
+
+        void NavigateToPage(Type page, object parameter, object payload);
     }
 
     /// <summary>The title page (the downloader area's); covers open it with an IMDb id.</summary>

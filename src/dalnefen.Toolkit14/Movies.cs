@@ -150,14 +150,6 @@ public partial interface IUIViewLazyer
     event EventHandler<UIViewLazyerEventArgs> Selected;
 }
 
-/// <summary>Shows an element over the current page, and takes it away.</summary>
-public partial interface IUIElementPresenter
-{
-    void Present(UIElement element);
-
-    void DismissPresented();
-}
-
 /// <summary>A title's specifications as the metadata service gives them (OMDb shaped; "N/A" when unknown).</summary>
 public partial class TitleSpecs
 {
