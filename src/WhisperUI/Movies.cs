@@ -46,8 +46,9 @@ namespace WhisperUI
 
     public static partial class ConstantValues
     {
-        /// <summary>The download server of the avatar icons (setting "DefaultCDN").</summary>
-        public static string DefaultCDN => dalnefen.Toolkit.UrlService.Get(nameof(DefaultCDN), "");
+        /// <summary>The download server of the avatar icons (setting "DefaultCDN"); by default the icons shipped
+        /// with the app (dl/img/icons).</summary>
+        public static string DefaultCDN => dalnefen.Toolkit.UrlService.Get(nameof(DefaultCDN), "ms-appx://");
 
         /// <summary>The cast member last opened: (IMDb or TMDb id, name).</summary>
         public static (string, string) CurrentCast { get; set; }

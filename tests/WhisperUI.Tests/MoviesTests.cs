@@ -113,6 +113,46 @@ public class MoviesTests
     }
 
     [Fact]
+    public async Task PersonPageIsSentToTheCastDeviceOnlyWhenCastingIsOn()
+    {
+        using var device = new System.Net.HttpListener();
+        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        port.Start();
+        var url = $"http://localhost:{((System.Net.IPEndPoint)port.LocalEndpoint).Port}/";
+        port.Stop();
+        device.Prefixes.Add(url);
+        device.Start();
+        var received = device.GetContextAsync();
+        try
+        {
+            AppGlobalSettings.CurrentDevice = url;
+            AppGlobalSettings.CastToDevice = false;
+            var quiet = IOC.Container.GetInstance<PersonPageViewModel>();
+            quiet.IMDbId = "nm0000151";
+            await quiet.LoadAsync();
+            Assert.False(received.IsCompleted);
+
+            AppGlobalSettings.CastToDevice = true;
+            AppGlobalSettings.ProfileID = 4;
+            var cast = IOC.Container.GetInstance<PersonPageViewModel>();
+            cast.IMDbId = "nm0000151";
+            var loading = cast.LoadAsync();
+            var context = await received.WaitAsync(TimeSpan.FromSeconds(10));
+            var command = new StreamReader(context.Request.InputStream).ReadToEnd().FromJSONObject<DeviceCommand>();
+            context.Response.Close();
+            await loading;
+            Assert.Equal("PersonPage", command.Command);
+            Assert.Equal(4, command.ProfileID);
+            Assert.Equal("Morgan Freeman", command.Payload.FromJSONObject<PeopleDetail>().Name);
+        }
+        finally
+        {
+            AppGlobalSettings.CastToDevice = false;
+            AppGlobalSettings.CurrentDevice = null;
+        }
+    }
+
+    [Fact]
     public async Task CastSearchFindsTheTitlesOfANameAndNothingWhenTheServiceFails()
     {
         Assert.Equal(["tt0068646", "tt0071562"], await IMDbService.TryScorpioSearchMultipleIdAsync("pacino"));
