@@ -89,8 +89,7 @@ public sealed partial class WrapHListControl : UserControl, IHasMoreItems
     }
 }
 
-/// <summary>The loading ring (the core area's control); the profile pages only set IsActive.</summary>
+/// <summary>The loading ring the profile pages show: the core area's control (its members are written there).</summary>
 public sealed partial class ProgressRingControl : UserControl
 {
-    public bool IsActive { get; set; }
 }
