@@ -43,6 +43,11 @@ namespace WhisperUI
             InitializeComponent();
             Frame = new Frame();
             Scroller = new ScrollViewer();
+            Scroller.ViewChanged += (a, b) =>
+            {
+                if (Scroller.ScrollableHeight > 0 && Scroller.VerticalOffset > Scroller.ScrollableHeight * 0.7)
+                    (Frame.Content as MoviesFinder.IHasMoreItems)?.LoadMore();
+            };
 
             ApplyPageConfig(payload);
 

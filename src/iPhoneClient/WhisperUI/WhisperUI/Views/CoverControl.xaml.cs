@@ -179,6 +179,7 @@ namespace WhisperUI
 								this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Poster)));
 							}
 							this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsInHighSpeed)));
+							this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsInChromecast)));
 							this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsInScorpioPlus)));
 						}
 					});
