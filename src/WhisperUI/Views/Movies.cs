@@ -21,7 +21,7 @@ public sealed partial class WrapHListControl : UserControl, IHasMoreItems
         ItemMargin = new Thickness(marginX / 2.0, marginY / 2.0, marginX / 2.0, marginY / 2.0);
         _itemWidth = itemWidth;
         _itemHeight = itemHeight;
-        _header = new TextBlock { Style = Application.Current.Resources["SubtitleTextBlockStyle"] as Style, Margin = new Thickness(12, 0, 0, 8) };
+        _header = new TextBlock { Style = Application.Current.Resources["SubtitleTextBlockStyle"] as Style, Margin = new Thickness(12, 0, 0, 8), Visibility = Visibility.Collapsed };
         _grid = new VariableSizedWrapGrid { Orientation = Orientation.Horizontal, MaximumRowsOrColumns = maxColumns, HorizontalAlignment = HorizontalAlignment.Center };
         Content = new StackPanel { Children = { _header, _grid } };
     }
