@@ -82,6 +82,13 @@ namespace WhisperUI
     {
         public static void WriteMessage(this string message, MessageTarget target, LogLevel level) => WriteMessage($"{level}: {message}");
 
+        /// <summary>Gives a message dialog the main window (a desktop app's dialogs need one to show).</summary>
+        public static Windows.UI.Popups.MessageDialog ForWindow(this Windows.UI.Popups.MessageDialog dialog)
+        {
+            GlobalApp.Initialize(dialog);
+            return dialog;
+        }
+
         /// <summary>Opens the page of a view model (its name without "ViewModel"), the view model as parameter.</summary>
         public static Task GotoPage(this object sender, object viewModel, object arg1 = null, object arg2 = null)
         {

@@ -152,7 +152,7 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
                             var results = await IMDbService.TryScorpioSearchMultipleIdAsync(query);
                             if (results.IsEmptyItems())
                             {
-                                await new MessageDialog($"No Results").ShowAsync();
+                                await new MessageDialog($"No Results").ForWindow().ShowAsync();
                             }
                             else
                             {
@@ -172,7 +172,7 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
                         }
                         catch (Exception ex)
                         {
-                            await new MessageDialog(ex.Message).ShowAsync();
+                            await new MessageDialog(ex.Message).ForWindow().ShowAsync();
                         }
                     }
                     finally
