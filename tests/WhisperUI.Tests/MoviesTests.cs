@@ -70,7 +70,7 @@ public class MoviesTests
     }
 
     [Fact]
-    public async Task TitleIsShownInTheUsersLanguageWhereTheMetadataHasIt()
+    public void TitleIsShownInTheUsersLanguageWhereTheMetadataHasIt()
     {
         var culture = CultureInfo.CurrentUICulture;
         try
