@@ -30,6 +30,14 @@ public partial class App : Application
             c.Register<IPageAccessor, PageAccessor>(Lifestyle.Singleton);
             c.Register<IUserNotificationCenter, UserNotificationCenter>(Lifestyle.Singleton);
             c.Register<IMembershipService, MembershipService>(Lifestyle.Singleton);
+            c.Register<dalnefen.Toolkit14.IIMDbIItemStore<dalnefen.Toolkit14.IMovieBasic>, IMDbStore>(Lifestyle.Singleton);
+            c.Register<dalnefen.Toolkit14.IMovieLocalizer, MovieLocalizer>(Lifestyle.Singleton);
+            c.Register<ISPIMDbService, SPIMDbService>(Lifestyle.Singleton);
+            c.Register<ITheFileItemService, TheFileItemService>(Lifestyle.Singleton);
+            c.Register<IMemCacheIDGroup, MemCacheIDGroup>(Lifestyle.Singleton);
+            c.Register<IDeviceTunnel, DeviceTunnel>(Lifestyle.Singleton);
+            c.Register<IUserManagement, UserManagement>(Lifestyle.Singleton);
+            c.Register<IWebView2Hub, WebView2Hub>(Lifestyle.Singleton);
             _registered = true;
         }
     }

@@ -15,7 +15,6 @@ using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Navigation;
-using WinUIEx;
 
 namespace WhisperUI
 {
@@ -44,6 +43,11 @@ namespace WhisperUI
             InitializeComponent();
             Frame = new Frame();
             Scroller = new ScrollViewer();
+            Scroller.ViewChanged += (a, b) =>
+            {
+                if (Scroller.ScrollableHeight > 0 && Scroller.VerticalOffset > Scroller.ScrollableHeight * 0.7)
+                    (Frame.Content as MoviesFinder.IHasMoreItems)?.LoadMore();
+            };
 
             ApplyPageConfig(payload);
 

@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-
 namespace WhisperUI
 {
     public static partial class AppGlobalSettings
@@ -16,11 +14,3 @@ namespace WhisperUI
     }
 }
 
-namespace System
-{
-    public static partial class TemplateJsonExtensions
-    {
-        /// <summary>Reads JSON into an object shaped like the template (e.g. an anonymous type).</summary>
-        public static T FromJSONObject<T>(this string json, T template) => JsonConvert.DeserializeAnonymousType(json, template);
-    }
-}

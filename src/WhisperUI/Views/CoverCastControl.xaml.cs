@@ -14,7 +14,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Windows.UI.Popups;
-using WinRT;
 using Application = Microsoft.UI.Xaml.Application;
 
 namespace WhisperUI;
@@ -63,7 +62,7 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
 
     public event EventHandler<UIViewLazyerEventArgs> Selected;
 
-    public UIElementCollection TheParent => MockMainPage.Instance.TheParent;
+    public UIElementCollection TheParent => RootPage.Instance.TheParent;
 
     public string Id => Item?.IdOrName;
 
@@ -153,7 +152,7 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
                             var results = await IMDbService.TryScorpioSearchMultipleIdAsync(query);
                             if (results.IsEmptyItems())
                             {
-                                await new MessageDialog($"No Results").ShowAsync();
+                                await new MessageDialog($"No Results").ForWindow().ShowAsync();
                             }
                             else
                             {
@@ -173,7 +172,7 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
                         }
                         catch (Exception ex)
                         {
-                            await new MessageDialog(ex.Message).ShowAsync();
+                            await new MessageDialog(ex.Message).ForWindow().ShowAsync();
                         }
                     }
                     finally
