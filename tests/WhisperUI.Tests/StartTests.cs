@@ -19,6 +19,8 @@ public class StartTests
     {
         AppGlobalSettings.SetFlavour("YtDlp");
         Assert.True(AppGlobalSettings.IsYtDlpApp);
+        Assert.Equal(typeof(DLShellPage), AppGlobalSettings.RootPageType);
+        AppGlobalSettings.IsYtDlpApp = false;
         AppGlobalSettings.SetFlavour(null);
         Assert.True(AppGlobalSettings.IsWhisperUIApp);
         Assert.Throws<ArgumentException>(() => AppGlobalSettings.SetFlavour("NoSuch"));

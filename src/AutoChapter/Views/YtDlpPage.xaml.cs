@@ -4,7 +4,6 @@
 
 namespace TPlayer.Views
 {
-    using Microsoft.Graphics.Canvas.UI.Xaml;
     using Microsoft.UI.Xaml;
     using Microsoft.UI.Xaml.Controls;
     using Microsoft.UI.Xaml.Controls.Primitives;
@@ -28,20 +27,20 @@ namespace TPlayer.Views
 
             if (WhisperUI.AppGlobalSettings.IsYtDlpMusicApp)
             {
-                downloadNowBtn.Background = Resources["Brush3"] as Brush;
-                downloadNowBtn2.Background = Resources["Brush3"] as Brush;
+                downloadNowBtn.Background = Application.Current.Resources["Brush3"] as Brush;
+                downloadNowBtn2.Background = Application.Current.Resources["Brush3"] as Brush;
             }
 
             if (WhisperUI.AppGlobalSettings.IsYtDlpApp)
             {
-                downloadNowBtn.Background = Resources["Brush6"] as Brush;
-                downloadNowBtn2.Background = Resources["Brush6"] as Brush;
+                downloadNowBtn.Background = Application.Current.Resources["Brush6"] as Brush;
+                downloadNowBtn2.Background = Application.Current.Resources["Brush6"] as Brush;
             }
 
             if (WhisperUI.AppGlobalSettings.IsPodcastDLApp)
             {
-                downloadNowBtn.Background = Resources["Brush7"] as Brush;
-                downloadNowBtn2.Background = Resources["Brush7"] as Brush;
+                downloadNowBtn.Background = Application.Current.Resources["Brush7"] as Brush;
+                downloadNowBtn2.Background = Application.Current.Resources["Brush7"] as Brush;
             }
 
             if (WhisperUI.AppGlobalSettings.IsUno5App)

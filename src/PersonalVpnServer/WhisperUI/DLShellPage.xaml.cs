@@ -1,13 +1,10 @@
 using dalnefen.Toolkit14;
-using Microsoft.AspNetCore.SignalR.Client;
-using Microsoft.Graphics.Canvas;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Markup;
 using Microsoft.UI.Xaml.Media.Animation;
 using Newtonsoft.Json;
-using PersonalVpnServer;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Concurrent;
@@ -123,12 +120,15 @@ namespace WhisperUI
 
         async void Page_Loaded(object sender, RoutedEventArgs e)
         {
+            await Task.Delay(500);
+            await IOC.RunAtUI(async () => await VM.LoadAsync());
         }
 
         private async Task NavigateToMenuItem(MenuItem menu)
         {
             if (VM.Frames.ContainsKey(menu.Title))
             {
+                VM.Navigation.AppFrame = VM.Frame = VM.Frames[menu.Title];
                 if (menu.PageType != null)
                 {
                     if (menu.PageType == VM.Frame.CurrentSourcePageType && VM.Frame.Content is IReloadData r)

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using WhisperUI;
-using WhisperUI.IOC;
 using WhisperUI.Apps.Downloader;
 using Windows.Storage;
 using Page = Microsoft.UI.Xaml.Controls.Page;
@@ -16,8 +15,8 @@ namespace TPlayer.Views;
 
 public sealed partial class SubhubPage : Page, INotifyPropertyChangedSystem, INotifyPropertyChanged
 {
-    public SubhubPageViewModel VM = Container.GetInstance<SubhubPageViewModel>();
-    public ThemeColorViewModel ThemeColorVM = Container.GetInstance<ThemeColorViewModel>();
+    public SubhubPageViewModel VM = IOC.Container.GetInstance<SubhubPageViewModel>();
+    public ThemeColorViewModel ThemeColorVM = IOC.Container.GetInstance<ThemeColorViewModel>();
 
     public event PropertyChangedEventHandler PropertyChanged;
 

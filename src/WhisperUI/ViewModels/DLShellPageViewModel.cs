@@ -5,15 +5,12 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.Windows.AppLifecycle;
-using SCORPIOXINC.Toolkit.Std.Convertor;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using TPlayer.Configs;
-using TPlayer.Podcast;
 using Windows.ApplicationModel.Core;
 
 namespace WhisperUI;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using dalnefen.Toolkit14;
 
 namespace WhisperUI;
 
@@ -97,7 +98,7 @@ public class DLStatusBarControlViewModel : ViewModelBase
             {
                 _ConnectionDownload = DownloadManager.Speed.Item1.PerSec() ?? "";
             }
-            RaisePropertyChanged(nameof(ConnectionState), nameof(ConnectionUpload), nameof(ConnectionDownload));
+            RaisePropertyChanged(nameof(ConnectionState)); RaisePropertyChanged(nameof(ConnectionUpload)); RaisePropertyChanged(nameof(ConnectionDownload));
         }, null, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
     }
     public void StopListen()

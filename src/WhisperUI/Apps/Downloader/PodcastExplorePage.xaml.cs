@@ -20,17 +20,17 @@ public sealed partial class PodcastExplorePage : Page, System.INotifyPropertyCha
 
         if (WhisperUI.AppGlobalSettings.IsYtDlpMusicApp)
         {
-            this.downloadNowBtn.Background = Resources["Brush3"] as Brush;
+            this.downloadNowBtn.Background = Application.Current.Resources["Brush3"] as Brush;
         }
 
         if (WhisperUI.AppGlobalSettings.IsYtDlpApp)
         {
-            this.downloadNowBtn.Background = Resources["Brush6"] as Brush;
+            this.downloadNowBtn.Background = Application.Current.Resources["Brush6"] as Brush;
         }
 
 		if (WhisperUI.AppGlobalSettings.IsPodcastDLApp)
 		{
-			this.downloadNowBtn.Background = Resources["Brush7"] as Brush;
+			this.downloadNowBtn.Background = Application.Current.Resources["Brush7"] as Brush;
 		}
 
 

@@ -18,17 +18,17 @@ public sealed partial class FRPUIPage : Page, INotifyPropertyChangedSystem, INot
 
         if (AppGlobalSettings.IsYtDlpMusicApp)
         {
-            downloadNowBtn.Background = Resources["Brush3"] as Brush;
+            downloadNowBtn.Background = Application.Current.Resources["Brush3"] as Brush;
         }
         
         if (AppGlobalSettings.IsYtDlpApp)
         {
-            downloadNowBtn.Background = Resources["Brush6"] as Brush;
+            downloadNowBtn.Background = Application.Current.Resources["Brush6"] as Brush;
         }
         
         if (AppGlobalSettings.IsPodcastDLApp)
         {
-            downloadNowBtn.Background = Resources["Brush7"] as Brush;
+            downloadNowBtn.Background = Application.Current.Resources["Brush7"] as Brush;
         }
 
         VM.GetXamlRootCallback = () => this.XamlRoot;

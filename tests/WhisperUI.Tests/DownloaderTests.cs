@@ -1,0 +1,286 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using WhisperUI.Apps.Downloader;
+
+namespace WhisperUI.Tests;
+
+/// <summary>Serves fixed answers on 127.0.0.1 (the outside services' stand-in in these tests); records the queries.</summary>
+sealed class LocalServer : IDisposable
+{
+    readonly HttpListener _listener = new();
+    public readonly Dictionary<string, (string Type, byte[] Body)> Files = new();
+    public readonly List<string> Queries = new();
+    public string Url { get; }
+
+    public LocalServer()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        var port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        Url = $"http://127.0.0.1:{port}";
+        _listener.Prefixes.Add(Url + "/");
+        _listener.Start();
+        _ = Task.Run(async () =>
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext c;
+                try { c = await _listener.GetContextAsync(); } catch (Exception) { return; }
+                lock (Queries) Queries.Add(c.Request.Url.PathAndQuery);
+                if (Files.TryGetValue(c.Request.Url.AbsolutePath, out var f))
+                {
+                    c.Response.ContentType = f.Type;
+                    c.Response.ContentLength64 = f.Body.Length;
+                    if (c.Request.HttpMethod != "HEAD") await c.Response.OutputStream.WriteAsync(f.Body);
+                }
+                else c.Response.StatusCode = 404;
+                c.Response.Close();
+            }
+        });
+    }
+
+    public void Add(string path, string type, string text) => Files[path] = (type, Encoding.UTF8.GetBytes(text));
+
+    public void Dispose() => _listener.Stop();
+}
+
+public class DownloaderTests : IDisposable
+{
+    /// <summary>The services are registered before any test resolves from IOC (a resolve locks the container).</summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void RegisterServices() => App.RegisterServices();
+
+    readonly string _folder = Directory.CreateTempSubdirectory("dl-tests").FullName;
+    readonly LocalServer _server = new();
+    static readonly byte[] Audio = Enumerable.Range(0, 20000).Select(i => (byte)(i * 7)).ToArray();
+
+    public DownloaderTests()
+    {
+        AppGlobalSettings.SaveLocationPath = _folder;
+        _server.Files["/media/episode.mp3"] = ("audio/mpeg", Audio);
+    }
+
+    public void Dispose()
+    {
+        _server.Dispose();
+        Directory.Delete(_folder, true);
+    }
+
+    [Fact]
+    public async Task YtDlpDownloadsAUrlIntoTheSaveFolder()
+    {
+        var vm = IOC.Container.GetInstance<YtDlpPageViewModel>();
+        vm.QueryText = _server.Url + "/media/episode.mp3";
+        vm.DownloadNowCommand.Execute(null);
+        var item = vm.Messages.First();
+        for (var i = 0; i < 300 && !item.Finished; i++) await Task.Delay(100);
+
+        Assert.True(item.HasFile, item.Log);
+        Assert.Equal(_folder, Path.GetDirectoryName(item.FilePath));
+        Assert.Equal(Audio, File.ReadAllBytes(item.FilePath));
+        Assert.Equal(100, item.ProgressValue);
+        Assert.Same(vm, IOC.Container.GetInstance<YtDlpPageViewModel>()); // the status bar sums this list's speeds
+        item.DeleteCommand.Execute(null);
+        Assert.False(File.Exists(item.FilePath));
+        Assert.DoesNotContain(item, vm.Messages);
+    }
+
+    [Fact]
+    public void YtDlpOutputLinesSetTitleProgressSpeedFileAndErrors()
+    {
+        var item = new YtDlpItemViewModel(new YtDlpPageViewModel());
+        item.ReadLine("[info] A talk|https://img/x.jpg");
+        Assert.Equal(("A talk", "https://img/x.jpg"), (item.DisplayName, item.ImageUrl));
+        item.ReadLine("[info] No thumb|NA");
+        Assert.Equal("https://img/x.jpg", item.ImageUrl);
+        item.ReadLine("[progress] 250|NA|1000|2048.5");      // no total: the estimate counts
+        Assert.Equal((25.0, 2048.5), (item.ProgressValue, item.BytesPerSeconds));
+        item.ReadLine("[progress] 500|NA|NA|NA");            // nothing to measure by: progress stays, speed 0
+        Assert.Equal((25.0, 0.0), (item.ProgressValue, item.BytesPerSeconds));
+        item.ReadLine("ERROR: Unsupported URL");
+        Assert.Equal("ERROR: Unsupported URL", item.Status);
+        item.ReadLine("[file] /no/such/file.mp3");
+        Assert.Equal(100, item.ProgressValue);
+        Assert.False(item.HasFile);
+        Assert.Contains("Unsupported URL", item.Log);
+    }
+
+    [Fact]
+    public void SpeedsReadInUnitsAndNothingMovingReadsEmpty()
+    {
+        Assert.Null(0.0.PerSec());
+        Assert.Equal("512 B/s", 512.0.PerSec());
+        Assert.Equal("1.5 KB/s", 1536.0.PerSec());
+        Assert.Equal("2 MB/s", (2.0 * 1024 * 1024).PerSec());
+    }
+
+    [Fact]
+    public void StatusBarShowsTheDownloadManagersMessages()
+    {
+        var vm = IOC.Container.GetInstance<DLStatusBarControlViewModel>();
+        ((DownloadManager)IOC.Container.GetInstance<IDownloadManager>()).Report("folder changed");
+        Assert.Equal("folder changed", vm.Message);
+    }
+
+    [Fact]
+    public async Task Aria2DownloadsAndListsTasksPerRoute()
+    {
+        await IOC.Container.GetInstance<IHttpStartServer>().StartServerAsync();
+        await ((DownloadManager)IOC.Container.GetInstance<IDownloadManager>()).CallAsync("aria2.changeGlobalOption", new Dictionary<string, string> { ["dir"] = _folder });
+        var downloading = IOC.Container.GetInstance<Aria2NgPageViewModel>();
+        var stopped = IOC.Container.GetInstance<Aria2NgPageViewModel>();
+        stopped.Route = "#!/stopped";
+        downloading.QueryText = _server.Url + "/media/episode.mp3";
+        var gid = await downloading.AddAsync();
+        Assert.True(gid != null, downloading.Status);
+        Aria2Task done = null;
+        for (var i = 0; i < 100 && done?.State != "complete"; i++)
+        {
+            await Task.Delay(100);
+            await stopped.LoadAsync();
+            done = stopped.Items.FirstOrDefault(t => t.Gid == gid);
+        }
+        Assert.Equal(("episode.mp3", 100.0), (done.Name, done.Progress));
+        Assert.Equal(Audio, File.ReadAllBytes(Path.Combine(_folder, "episode.mp3")));
+        stopped.SelectedItem = done;
+        stopped.RemoveCommand.Execute(null);
+        for (var i = 0; i < 50 && stopped.Items.Any(t => t.Gid == gid); i++) await Task.Delay(100);
+        Assert.DoesNotContain(stopped.Items, t => t.Gid == gid);
+        Assert.Null(stopped.Status);
+    }
+
+    [Fact]
+    public async Task Aria2ErrorAnswersAndTaskNamesFollowTheirRules()
+    {
+        var aria2 = (DownloadManager)IOC.Container.GetInstance<IDownloadManager>();
+        await aria2.StartAsync();
+        var e = await Assert.ThrowsAsync<HttpRequestException>(() => aria2.CallAsync("aria2.tellStatus", "0000000000000000"));
+        Assert.Contains("0000000000000000", e.Message);
+
+        var torrent = JToken.Parse("""{"gid":"1","status":"active","totalLength":"200","completedLength":"50","downloadSpeed":"0","bittorrent":{"info":{"name":"A show"}},"files":[{"path":"/d/x.mkv"}]}""");
+        Assert.Equal(new Aria2Task("1", "A show", 25, "", "active"), Aria2NgPageViewModel.ToTask(torrent));
+        var noPathYet = JToken.Parse("""{"gid":"2","status":"waiting","totalLength":"0","completedLength":"0","downloadSpeed":"2048","files":[{"path":"","uris":[{"uri":"http://h/f.iso"}]}]}""");
+        Assert.Equal(new Aria2Task("2", "http://h/f.iso", 0, "2 KB/s", "waiting"), Aria2NgPageViewModel.ToTask(noPathYet));
+    }
+
+    void AddFeed()
+    {
+        _server.Add("/feed.xml", "application/rss+xml", $"""
+            <rss xmlns:itunes="http://www.itunes.com/dtds/podcast-1.0.dtd"><channel><title>Show</title><itunes:image href="http://img/show.jpg"/>
+            <item><title>Ep 1</title><enclosure url="{_server.Url}/media/episode.mp3" type="audio/mpeg"/></item>
+            <item><title>Trailer page only</title><link>http://x</link></item>
+            </channel></rss>
+            """);
+    }
+
+    [Fact]
+    public async Task PodcastSearchListsEpisodesAndChoosingOneDownloadsIt()
+    {
+        AddFeed();
+        _server.Add("/search", "application/json", $$"""{"results":[{"collectionName":"Show","feedUrl":"{{_server.Url}}/feed.xml"}]}""");
+        AppGlobalSettings.PodcastSearchUrl = _server.Url + "/search";
+        var vm = IOC.Container.GetInstance<PodcastExplorePageViewModel>();
+        vm.QueryText = "show name";
+        await vm.SearchAsync();
+
+        var episode = Assert.Single(vm.Messages);
+        Assert.Equal(("Ep 1", "Show", "http://img/show.jpg"), (episode.Title, episode.PlaylistName, episode.ImageUrl));
+        Assert.Contains(_server.Queries, q => q.StartsWith("/search?media=podcast") && q.Contains("term=show%20name"));
+        vm.SelectedItem = episode;
+        for (var i = 0; i < 300 && !episode.Finished; i++) await Task.Delay(100);
+        Assert.True(episode.HasFile, episode.Log);
+        Assert.Contains(episode, IOC.Container.GetInstance<YtDlpPageViewModel>().Messages);
+        episode.DeleteCommand.Execute(null);
+    }
+
+    [Fact]
+    public async Task PodcastFeedUrlIsReadWithoutSearching()
+    {
+        AddFeed();
+        AppGlobalSettings.PodcastSearchUrl = _server.Url + "/no-search";
+        var vm = IOC.Container.GetInstance<PodcastExplorePageViewModel>();
+        vm.QueryText = _server.Url + "/feed.xml";
+        await vm.SearchAsync();
+        Assert.Single(vm.Messages);
+        Assert.DoesNotContain(_server.Queries, q => q.StartsWith("/no-search"));
+    }
+
+    static byte[] Zip(params (string Name, string Text)[] entries)
+    {
+        var ms = new MemoryStream();
+        using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+            foreach (var (name, text) in entries)
+                using (var w = new StreamWriter(zip.CreateEntry(name).Open())) w.Write(text);
+        return ms.ToArray();
+    }
+
+    SubhubPageViewModel SubtitleService(string answer)
+    {
+        _server.Add("/api/subtitles", "application/json", answer);
+        AppGlobalSettings.SubtitleSearchUrl = _server.Url + "/api/subtitles";
+        AppGlobalSettings.SubtitleDownloadUrl = _server.Url;
+        AppGlobalSettings.LanguageIso6392 = "fre";
+        var vm = IOC.Container.GetInstance<SubhubPageViewModel>();
+        File.WriteAllText(Path.Combine(_folder, "The.Movie.2020.mkv"), "");
+        vm.SelectMediaFile(Path.Combine(_folder, "The.Movie.2020.mkv"));
+        return vm;
+    }
+
+    [Fact]
+    public async Task SubtitlesForAMediaFileAreFoundAndSavedBesideIt()
+    {
+        _server.Files["/subtitle/1.zip"] = ("application/zip", Zip(("sub/a.srt", "1\n00:00:01,000 --> 00:00:02,000\nSalut\n"), ("readme.txt", "x")));
+        var vm = SubtitleService("""{"status":true,"subtitles":[{"release_name":"The.Movie.2020.1080p","author":"ann","lang":"french","hi":true,"url":"/subtitle/1.zip"}]}""");
+        Assert.Equal("The Movie 2020", vm.QueryText);
+        await vm.SearchAsync();
+
+        var item = Assert.Single(vm.Messages);
+        Assert.Equal(("The.Movie.2020.1080p", "zip", "ann"), (item.DisplayName, item.ToFormat, item.Uploader));
+        Assert.Equal(new[] { "french", "HI" }, item.TagValues);
+        Assert.Contains(_server.Queries, q => q.Contains("film_name=The%20Movie%202020") && q.Contains("languages=FR"));
+        var saved = await item.DownloadAsync();
+        Assert.Equal(new[] { Path.Combine(_folder, "The.Movie.2020.srt") }, saved);
+        Assert.Contains("Salut", File.ReadAllText(saved[0]));
+    }
+
+    [Fact]
+    public async Task SubtitleFilesAreNamedByCountAndFormatAndRefusalsListNothing()
+    {
+        _server.Files["/subtitle/2.zip"] = ("application/zip", Zip(("en.srt", "a"), ("en.forced.srt", "b")));
+        _server.Add("/subtitle/3.vtt", "text/vtt", "WEBVTT");
+        var vm = SubtitleService("""{"status":true,"subtitles":[{"name":"two","url":"/subtitle/2.zip"},{"name":"one","url":"/subtitle/3.vtt"},{"name":"gone","url":"/subtitle/4.zip"}]}""");
+        await vm.SearchAsync();
+        Assert.Equal(
+            new[] { Path.Combine(_folder, "The.Movie.2020.en.srt"), Path.Combine(_folder, "The.Movie.2020.en.forced.srt") },
+            await vm.Messages[0].DownloadAsync());
+        Assert.Equal(new[] { Path.Combine(_folder, "The.Movie.2020.vtt") }, await vm.Messages[1].DownloadAsync());
+        Assert.Empty(await vm.Messages[2].DownloadAsync());
+        Assert.Contains("404", vm.Messages[2].Status);
+
+        _server.Add("/api/subtitles", "application/json", """{"status":false,"error":"bad key"}""");
+        await vm.SearchAsync();
+        Assert.Empty(vm.Messages);
+    }
+
+    [Fact]
+    public async Task FrpcRunsWithTheConfigAndItsOutputReachesTheStatusBar()
+    {
+        var frpc = Path.Combine(_folder, "frpc");
+        File.WriteAllText(frpc, "#!/bin/sh\necho \"start proxy with $2\"\n");
+        File.SetUnixFileMode(frpc, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        AppGlobalSettings.FrpcPath = frpc;
+        var status = IOC.Container.GetInstance<DLStatusBarControlViewModel>();
+        var vm = IOC.Container.GetInstance<FRPUIPageViewModel>();
+        vm.QueryText = "/etc/frpc.toml";
+        Assert.Equal(0, await vm.RunAsync());
+        Assert.Equal("start proxy with /etc/frpc.toml", status.Message);
+
+        AppGlobalSettings.FrpcPath = Path.Combine(_folder, "missing");
+        Assert.Equal(-1, await vm.RunAsync());
+        Assert.Contains("missing", vm.Output.Last());
+    }
+}
