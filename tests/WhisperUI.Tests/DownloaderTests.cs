@@ -14,6 +14,8 @@ sealed class LocalServer : IDisposable
     public readonly Dictionary<string, (string Type, byte[] Body)> Files = new();
     public readonly List<string> Queries = new();
     public string Url { get; }
+    /// <summary>Answers the paths that are not files (path, posted form).</summary>
+    public Func<string, System.Collections.Specialized.NameValueCollection, string> Handler;
 
     public LocalServer()
     {
@@ -36,6 +38,12 @@ sealed class LocalServer : IDisposable
                     c.Response.ContentType = f.Type;
                     c.Response.ContentLength64 = f.Body.Length;
                     if (c.Request.HttpMethod != "HEAD") await c.Response.OutputStream.WriteAsync(f.Body);
+                }
+                else if (Handler != null)
+                {
+                    var form = await new StreamReader(c.Request.InputStream).ReadToEndAsync();
+                    var body = Encoding.UTF8.GetBytes(Handler(c.Request.Url.AbsolutePath, System.Web.HttpUtility.ParseQueryString(form)));
+                    await c.Response.OutputStream.WriteAsync(body);
                 }
                 else c.Response.StatusCode = 404;
                 c.Response.Close();
@@ -282,5 +290,69 @@ public class DownloaderTests : IDisposable
         AppGlobalSettings.FrpcPath = Path.Combine(_folder, "missing");
         Assert.Equal(-1, await vm.RunAsync());
         Assert.Contains("missing", vm.Output.Last());
+    }
+
+    /// <summary>A Download Station stand-in: one account, tasks kept in a list.</summary>
+    DownloadStationForSynologyPageViewModel SynologyStandIn(List<JObject> tasks)
+    {
+        _server.Handler = (path, f) =>
+        {
+            if (path == "/webapi/auth.cgi")
+                return f["method"] == "logout" || (f["account"] == "admin" && f["passwd"] == "pw")
+                    ? """{"success":true,"data":{"sid":"S1"}}""" : """{"success":false,"error":{"code":400}}""";
+            if (f["_sid"] != "S1") return """{"success":false,"error":{"code":119}}""";
+            var task = tasks.FirstOrDefault(t => (string)t["id"] == f["id"]);
+            switch (f["method"])
+            {
+                case "create": tasks.Add(JObject.FromObject(new { id = $"dbid_{tasks.Count + 1}", title = f["uri"].Split('/').Last(), size = 1000, status = "downloading",
+                    additional = new { transfer = new { size_downloaded = 250, speed_download = 2048 } } })); break;
+                case "pause": task["status"] = "paused"; break;
+                case "resume": task["status"] = "downloading"; break;
+                case "delete": tasks.Remove(task); break;
+            }
+            return new JObject { ["success"] = true, ["data"] = new JObject { ["tasks"] = new JArray(tasks), ["total"] = tasks.Count } }.ToString();
+        };
+        var address = new Uri(_server.Url);
+        return new DownloadStationForSynologyPageViewModel(new SettingsStore())
+        {
+            Protocol = "http", NasAddress = address.Host, Port = address.Port.ToString(), Username = "admin", Password = "pw",
+        };
+    }
+
+    [Fact]
+    public async Task DownloadStationConnectsAddsPausesResumesAndDeletesTasks()
+    {
+        var tasks = new List<JObject>();
+        var vm = SynologyStandIn(tasks);
+        vm.ConnectCommand.Execute(null);
+        for (var i = 0; i < 50 && !vm.IsConnected; i++) await Task.Delay(50);
+        Assert.True(vm.HasNoDownloads);
+        vm.DownloadUrl = "http://files/big.iso";
+        await vm.AddAsync();
+
+        var task = Assert.Single(vm.Downloads);
+        Assert.Equal(("big.iso", "downloading", 25.0, "2 KB/s", 1), (task.Title, task.Status, task.Progress, vm.TotalDownloadSpeed, vm.ActiveDownloadsCount));
+        vm.PauseResumeCommand.Execute(task);
+        for (var i = 0; i < 50 && vm.Downloads.Single().Status != "paused"; i++) await Task.Delay(50);
+        vm.PauseResumeCommand.Execute(vm.Downloads.Single());
+        for (var i = 0; i < 50 && vm.Downloads.Single().Status != "downloading"; i++) await Task.Delay(50);
+        vm.DeleteDownloadCommand.Execute(vm.Downloads.Single());
+        for (var i = 0; i < 50 && !vm.HasNoDownloads; i++) await Task.Delay(50);
+        Assert.Empty(tasks);
+        await vm.DisconnectAsync();
+        Assert.False(vm.IsConnected);
+        vm.StopRefreshTimer();
+    }
+
+    [Fact]
+    public async Task DownloadStationRefusalsShowTheirCodeAndKeepTheListEmpty()
+    {
+        var vm = SynologyStandIn(new List<JObject>());
+        vm.Password = "wrong";
+        Assert.False(await vm.ConnectAsync());
+        Assert.Equal("Synology error 400", vm.StatusMessage);
+        vm.DownloadUrl = "http://files/x";
+        await vm.AddAsync();   // not connected: nothing is sent
+        Assert.DoesNotContain(_server.Queries, q => q.Contains("task.cgi"));
     }
 }

@@ -12,6 +12,7 @@ namespace WhisperUI
         public DownloadStationForSynologyPage()
         {
             this.InitializeComponent();
+            DataContext = VM; // the list's buttons bind DataContext.PauseResumeCommand / DeleteDownloadCommand
             
             // Cleanup timer when page is unloaded
             this.Loaded += DownloadStationForSynologyPage_Loaded;
