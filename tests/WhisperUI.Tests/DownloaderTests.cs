@@ -355,4 +355,111 @@ public class DownloaderTests : IDisposable
         await vm.AddAsync();   // not connected: nothing is sent
         Assert.DoesNotContain(_server.Queries, q => q.Contains("task.cgi"));
     }
+
+    static byte[] BEncode(object v) => v switch
+    {
+        long n => Encoding.ASCII.GetBytes($"i{n}e"),
+        int n => Encoding.ASCII.GetBytes($"i{n}e"),
+        string t => BEncode(Encoding.UTF8.GetBytes(t)),
+        byte[] b => [.. Encoding.ASCII.GetBytes($"{b.Length}:"), .. b],
+        System.Collections.IDictionary d => [(byte)'d', .. d.Keys.Cast<string>().Order(StringComparer.Ordinal).SelectMany(k => BEncode(k).Concat(BEncode(d[k]))), (byte)'e'],
+        System.Collections.IEnumerable l => [(byte)'l', .. l.Cast<object>().SelectMany(BEncode), (byte)'e'],
+        _ => throw new ArgumentException(),
+    };
+
+    /// <summary>A .torrent of one file (16 KB pieces) whose data is in the save folder (all of it or only the first piece).</summary>
+    string TorrentOf(string name, byte[] data, bool onlyFirstPiece = false)
+    {
+        const int piece = 16384;
+        var hashes = data.Chunk(piece).SelectMany(c => System.Security.Cryptography.SHA1.HashData(c)).ToArray();
+        var torrent = Path.Combine(_folder, name + ".torrent");
+        File.WriteAllBytes(torrent, BEncode(new Dictionary<string, object>
+        {
+            ["announce"] = "http://tracker.local/announce",
+            ["info"] = new Dictionary<string, object> { ["name"] = name, ["length"] = (long)data.Length, ["piece length"] = (long)piece, ["pieces"] = hashes },
+        }));
+        File.WriteAllBytes(Path.Combine(_folder, name), onlyFirstPiece ? [.. data[..piece], .. new byte[data.Length - piece]] : data);
+        return torrent;
+    }
+
+    [Fact]
+    public async Task TorrentAddedFromAFileIsCheckedListedAndDetailed()
+    {
+        var torrents = IOC.Container.GetInstance<TPlayer.Apps.Downloader.TorrentService>();
+        var add = IOC.Container.GetInstance<TPlayer.Views.DLAddNewPageViewModel>();
+        add.FilePath = TorrentOf("complete.bin", Audio);
+        Assert.Equal("Torrent file", add.TypeFileLabel);
+        Assert.True(await add.AddAsync(start: true));
+
+        var item = torrents.Items.Single(i => i.Name == "complete.bin");
+        Assert.Equal(("Seeding", 100.0, "11"), (item.State, item.Progress, item.Bits));
+        Assert.Equal("http://tracker.local/announce", item.Trackers);
+        var list = IOC.Container.GetInstance<TPlayer.Views.DLItemsPageViewModel>();
+        list.Number = 1;
+        await list.LoadAsync();
+        Assert.Contains(item, list.Items);
+
+        var detail = IOC.Container.GetInstance<TPlayer.Views.DLItemDetailPageViewModel>();
+        detail.SelectedItem = item;
+        var file = Assert.Single(detail.Files);
+        Assert.Equal((_folder, "100 %", "19.5 KB", "1 files"), (detail.DownloadDir, detail.Progress, detail.Size, detail.Count));
+        Assert.Equal(("complete.bin", 100.0, Path.Combine(_folder, "complete.bin")), (file.Name, file.Progress, file.FullPath));
+
+        list.SelectedItems = [item];
+        list.StopCommand.Execute(null);
+        Assert.Equal("Stopped", item.State);
+        list.DeleteCommand.Execute(null);
+        Assert.DoesNotContain(item, torrents.Items);
+    }
+
+    [Fact]
+    public async Task TorrentListsFilterAndSortAndPartialDataShowsInTheBits()
+    {
+        var torrents = IOC.Container.GetInstance<TPlayer.Apps.Downloader.TorrentService>();
+        var partial = await torrents.AddAsync(TorrentOf("partial.bin", Audio, onlyFirstPiece: true), start: true);
+        var later = await torrents.AddAsync(TorrentOf("later-a.bin", Audio[..1000]), start: false);
+        Assert.Equal(("Downloading", 50.0, "10"), (partial.State, partial.Progress, partial.Bits));
+        Assert.Equal(("Stopped", 0.0), (later.State, later.Progress));
+
+        var list = IOC.Container.GetInstance<TPlayer.Views.DLItemsPageViewModel>();
+        list.Number = 2;
+        await list.LoadAsync();
+        Assert.Contains(later, list.Items);
+        Assert.DoesNotContain(partial, list.Items);
+        list.Number = 0;
+        list.SelectSortCommand.Execute("ByFileSize");
+        Assert.True(list.Items.IndexOf(partial) < list.Items.IndexOf(later));
+        list.SelectSortCommand.Execute("ByFileName");
+        Assert.True(list.Items.IndexOf(later) < list.Items.IndexOf(partial));
+        list.SelectedItems = [partial];
+        list.PauseCommand.Execute(null);
+        Assert.Equal("Paused", partial.State);
+
+        await Assert.ThrowsAsync<InvalidOperationException>(() => torrents.AddAsync(Path.Combine(_folder, "partial.bin.torrent"), false));
+        await torrents.RemoveAsync(partial);
+        await torrents.RemoveAsync(later);
+    }
+
+    [Fact]
+    public async Task MagnetLinksAreReadAndWhatIsNotATorrentIsRefused()
+    {
+        var torrents = IOC.Container.GetInstance<TPlayer.Apps.Downloader.TorrentService>();
+        var add = IOC.Container.GetInstance<TPlayer.Views.DLAddNewPageViewModel>();
+        add.QueryText = "magnet:?xt=urn:btih:0123456789ABCDEF0123456789ABCDEF01234567&dn=My+Show&tr=udp%3A%2F%2Ft1%3A80&tr=http%3A%2F%2Ft2%2Fa";
+        Assert.Equal("Magnet link", add.TypeFileLabel);
+        Assert.True(await add.AddAsync(start: true));
+        var magnet = torrents.Items.Single(i => i.Name == "My Show");
+        Assert.Equal(("0123456789ABCDEF0123456789ABCDEF01234567", "Metadata", 0), (magnet.InfoHash, magnet.State, magnet.Count));
+        Assert.Equal("udp://t1:80/" + Environment.NewLine + "http://t2/a", magnet.Trackers);
+
+        var notTorrent = Path.Combine(_folder, "notes.txt");
+        File.WriteAllText(notTorrent, "hello");
+        add.FilePath = notTorrent;
+        Assert.False(await add.AddAsync(start: false));
+        Assert.NotNull(add.Status);
+        add.FilePath = null;
+        add.QueryText = "magnet:?dn=no-hash";
+        Assert.False(await add.AddAsync(start: false));
+        await torrents.RemoveAsync(magnet);
+    }
 }

@@ -17,6 +17,9 @@ public partial class FuncConverter
             "error" => Microsoft.UI.Colors.IndianRed,
             _ => Microsoft.UI.Colors.Gray,
         })) +
+        Add("BoolToListViewSelectionModeConverter", (v, a) => v is true ? ListViewSelectionMode.Multiple : ListViewSelectionMode.Single) +
+        // A check mark on the sort entry in use.
+        Add("DownloadListSortByConverter", (v, a) => v as string == a ? new FontIcon { Glyph = "\uE73E" } : null) +
         Add("StatusToPauseResumeTooltipConverter", (v, a) => v as string == "paused" ? "Resume" : "Pause") +
         Add("StatusToPauseResumeGlyphConverter", (v, a) => v as string == "paused" ? "\uE768" : "\uE769");
 }

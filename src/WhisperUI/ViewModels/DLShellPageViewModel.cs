@@ -209,6 +209,34 @@ public class DLShellPageViewModel : ViewModelBase
             }
                 );
         }
+        else if (AppGlobalSettings.IsTorrentApp == true)
+        {
+            MenuItems.Add(new MenuItem
+            {
+                ID = Guid.NewGuid().ToString(),
+                Title = Extension.Translate("SCORPIOX_Code_Downloading"),
+                Key = Extension.Translate("SCORPIOX_Code_Downloading"),
+                PageType = typeof(TPlayer.Views.DLHomePage),
+            }
+                );
+            MenuItems.Add(new MenuItem
+            {
+                ID = Guid.NewGuid().ToString(),
+                Title = Extension.Translate("SCORPIOX_Code_Manage"),
+                Key = Extension.Translate("SCORPIOX_Code_Manage"),
+                PageType = typeof(TPlayer.Views.DLItemsPage),
+                Parameter = "0",
+            }
+                );
+            MenuItems.Add(new MenuItem
+            {
+                ID = Guid.NewGuid().ToString(),
+                Title = Extension.Translate("SCORPIOX_UIElement_Settings"),
+                Key = Extension.Translate("SCORPIOX_UIElement_Settings"),
+                PageType = typeof(DLSettingsPage),
+            }
+                );
+        }
         else
         {
             MenuItems.Add(new MenuItem
