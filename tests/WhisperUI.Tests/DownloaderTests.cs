@@ -14,8 +14,8 @@ sealed class LocalServer : IDisposable
     public readonly Dictionary<string, (string Type, byte[] Body)> Files = new();
     public readonly List<string> Queries = new();
     public string Url { get; }
-    /// <summary>Answers the paths that are not files (path, posted form).</summary>
-    public Func<string, System.Collections.Specialized.NameValueCollection, string> Handler;
+    /// <summary>Answers the paths that are not files (path, posted body).</summary>
+    public Func<string, string, string> Handler;
 
     public LocalServer()
     {
@@ -42,7 +42,7 @@ sealed class LocalServer : IDisposable
                 else if (Handler != null)
                 {
                     var form = await new StreamReader(c.Request.InputStream).ReadToEndAsync();
-                    var body = Encoding.UTF8.GetBytes(Handler(c.Request.Url.AbsolutePath, System.Web.HttpUtility.ParseQueryString(form)));
+                    var body = Encoding.UTF8.GetBytes(Handler(c.Request.Url.AbsolutePath, form));
                     await c.Response.OutputStream.WriteAsync(body);
                 }
                 else c.Response.StatusCode = 404;
@@ -295,8 +295,9 @@ public class DownloaderTests : IDisposable
     /// <summary>A Download Station stand-in: one account, tasks kept in a list.</summary>
     DownloadStationForSynologyPageViewModel SynologyStandIn(List<JObject> tasks)
     {
-        _server.Handler = (path, f) =>
+        _server.Handler = (path, body) =>
         {
+            var f = System.Web.HttpUtility.ParseQueryString(body);
             if (path == "/webapi/auth.cgi")
                 return f["method"] == "logout" || (f["account"] == "admin" && f["passwd"] == "pw")
                     ? """{"success":true,"data":{"sid":"S1"}}""" : """{"success":false,"error":{"code":400}}""";
@@ -461,5 +462,46 @@ public class DownloaderTests : IDisposable
         add.QueryText = "magnet:?dn=no-hash";
         Assert.False(await add.AddAsync(start: false));
         await torrents.RemoveAsync(magnet);
+    }
+
+    const string WhisperJson = """{"transcription":[{"offsets":{"from":0,"to":1500},"text":" Hello"},{"offsets":{"from":61500,"to":3723004},"text":" world "}]}""";
+
+    [Fact]
+    public async Task EditorConvertsWhisperJsonToSrtAndSavesIt()
+    {
+        var vm = new WhisperUI.Apps.WhisperUI.EditorPageViewModel { SuggestFile = "talk" };
+        var text = WhisperJson;
+        vm.GetTextCallback = () => text;
+        vm.SetTextCallback = t => text = t;
+        var path = await vm.ConvertAsync();
+        var srt = "1\n00:00:00,000 --> 00:00:01,500\nHello\n\n2\n00:01:01,500 --> 01:02:03,004\nworld\n\n".Replace("\n", Environment.NewLine);
+        Assert.Equal((Path.Combine(_folder, "talk.srt"), srt, srt), (path, text, File.ReadAllText(path)));
+        Assert.Equal("plain text", WhisperUI.Apps.WhisperUI.EditorPageViewModel.ToSrt("plain text"));
+        Assert.Equal("{\"other\":1}", WhisperUI.Apps.WhisperUI.EditorPageViewModel.ToSrt("{\"other\":1}"));
+    }
+
+    [Fact]
+    public async Task EditorTranslatesThroughTheChatServiceAndShowsItsErrors()
+    {
+        string asked = null;
+        _server.Handler = (path, body) =>
+        {
+            asked = body;
+            return JObject.Parse(body)["model"]?.ToString() == "m1"
+                ? new JObject { ["choices"] = new JArray(new JObject { ["message"] = new JObject { ["content"] = "Bonjour" } }) }.ToString()
+                : """{"error":{"message":"unknown model"}}""";
+        };
+        AppGlobalSettings.TranslateUrl = _server.Url + "/v1/chat/completions";
+        AppGlobalSettings.TranslateModel = "m1";
+        AppGlobalSettings.TranslateLanguage = "French";
+        var text = "Hello";
+        var vm = new WhisperUI.Apps.WhisperUI.EditorPageViewModel { GetTextCallback = () => text, SetTextCallback = t => text = t };
+        await vm.TranslateAsync();
+        Assert.Equal("Bonjour", text);
+        Assert.Contains("into French", asked);
+
+        AppGlobalSettings.TranslateModel = "m2";
+        await vm.TranslateAsync();
+        Assert.Equal(("Bonjour", "unknown model"), (text, vm.Status));
     }
 }
