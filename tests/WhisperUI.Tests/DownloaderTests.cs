@@ -137,8 +137,10 @@ public class DownloaderTests : IDisposable
     [Fact]
     public async Task Aria2DownloadsAndListsTasksPerRoute()
     {
-        await IOC.Container.GetInstance<IHttpStartServer>().StartServerAsync();
-        await ((DownloadManager)IOC.Container.GetInstance<IDownloadManager>()).CallAsync("aria2.changeGlobalOption", new Dictionary<string, string> { ["dir"] = _folder });
+        var aria2 = (DownloadManager)IOC.Container.GetInstance<IDownloadManager>();
+        await aria2.StartAsync();
+        aria2.UpdateCurrentDirectory(_folder);
+        for (var i = 0; i < 50 && (string)(await aria2.CallAsync("aria2.getGlobalOption"))["dir"] != _folder; i++) await Task.Delay(50);
         var downloading = IOC.Container.GetInstance<Aria2NgPageViewModel>();
         var stopped = IOC.Container.GetInstance<Aria2NgPageViewModel>();
         stopped.Route = "#!/stopped";

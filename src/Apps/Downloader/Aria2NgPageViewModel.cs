@@ -89,6 +89,7 @@ public class Aria2NgPageViewModel : ViewModelBase
         if (uri.IsEmptyItems()) return null;
         try
         {
+            await _aria2.StartAsync();
             var gid = (string)await _aria2.CallAsync("aria2.addUri", (object)new[] { uri });
             QueryText = string.Empty;
             await LoadAsync();
