@@ -407,6 +407,8 @@ public class DownloaderTests : IDisposable
         var file = Assert.Single(detail.Files);
         Assert.Equal((_folder, "100 %", "19.5 KB", "1 files"), (detail.DownloadDir, detail.Progress, detail.Size, detail.Count));
         Assert.Equal(("complete.bin", 100.0, Path.Combine(_folder, "complete.bin")), (file.Name, file.Progress, file.FullPath));
+        var fileRow = new TPlayer.Controls.DLItemFileControlViewModel { SelectedItem = file };
+        Assert.Equal(("19.5 KB", "100 %"), (fileRow.Size, fileRow.Progress));
 
         list.SelectedItems = [item];
         list.StopCommand.Execute(null);
