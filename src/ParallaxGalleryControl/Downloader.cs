@@ -37,7 +37,8 @@ public sealed partial class ProgressBarBits : UserControl
             grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(length, GridUnitType.Star) });
             if (bit)
             {
-                var r = new Microsoft.UI.Xaml.Shapes.Rectangle { Fill = (Brush)Application.Current.Resources["AccentFillColorDefaultBrush"] };
+                var fill = Application.Current.Resources.TryGetValue("AccentFillColorDefaultBrush", out var accent) ? accent as Brush : null;
+                var r = new Microsoft.UI.Xaml.Shapes.Rectangle { Fill = fill ?? new SolidColorBrush(Microsoft.UI.Colors.SteelBlue) };
                 Grid.SetColumn(r, grid.ColumnDefinitions.Count - 1);
                 grid.Children.Add(r);
             }
