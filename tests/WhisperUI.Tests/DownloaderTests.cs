@@ -58,9 +58,14 @@ sealed class LocalServer : IDisposable
 
 public class DownloaderTests : IDisposable
 {
-    /// <summary>The services are registered before any test resolves from IOC (a resolve locks the container).</summary>
+    /// <summary>The services are registered before any test resolves from IOC (a resolve locks the container);
+    /// the settings file of the test run is kept in a temp folder, not the user's.</summary>
     [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void RegisterServices() => App.RegisterServices();
+    internal static void RegisterServices()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("dl-tests-data").FullName);
+        App.RegisterServices();
+    }
 
     readonly string _folder = Directory.CreateTempSubdirectory("dl-tests").FullName;
     readonly LocalServer _server = new();
