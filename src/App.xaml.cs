@@ -38,6 +38,8 @@ public partial class App : Application
             c.Register<IDeviceTunnel, DeviceTunnel>(Lifestyle.Singleton);
             c.Register<IUserManagement, UserManagement>(Lifestyle.Singleton);
             c.Register<IWebView2Hub, WebView2Hub>(Lifestyle.Singleton);
+            c.Register<IDownloadManager, DownloadManager>(Lifestyle.Singleton);
+            c.Register<IHttpStartServer, HttpStartServer>(Lifestyle.Singleton);
             _registered = true;
         }
     }

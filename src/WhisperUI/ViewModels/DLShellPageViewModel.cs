@@ -5,15 +5,12 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.Windows.AppLifecycle;
-using SCORPIOXINC.Toolkit.Std.Convertor;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using TPlayer.Configs;
-using TPlayer.Podcast;
 using Windows.ApplicationModel.Core;
 
 namespace WhisperUI;
@@ -203,6 +200,34 @@ public class DLShellPageViewModel : ViewModelBase
                 PageType = typeof(TPlayer.Views.FRPUIPage),
             }
               );
+            MenuItems.Add(new MenuItem
+            {
+                ID = Guid.NewGuid().ToString(),
+                Title = Extension.Translate("SCORPIOX_UIElement_Settings"),
+                Key = Extension.Translate("SCORPIOX_UIElement_Settings"),
+                PageType = typeof(DLSettingsPage),
+            }
+                );
+        }
+        else if (AppGlobalSettings.IsTorrentApp == true)
+        {
+            MenuItems.Add(new MenuItem
+            {
+                ID = Guid.NewGuid().ToString(),
+                Title = Extension.Translate("SCORPIOX_Code_Downloading"),
+                Key = Extension.Translate("SCORPIOX_Code_Downloading"),
+                PageType = typeof(TPlayer.Views.DLHomePage),
+            }
+                );
+            MenuItems.Add(new MenuItem
+            {
+                ID = Guid.NewGuid().ToString(),
+                Title = Extension.Translate("SCORPIOX_Code_Manage"),
+                Key = Extension.Translate("SCORPIOX_Code_Manage"),
+                PageType = typeof(TPlayer.Views.DLItemsPage),
+                Parameter = "0",
+            }
+                );
             MenuItems.Add(new MenuItem
             {
                 ID = Guid.NewGuid().ToString(),
