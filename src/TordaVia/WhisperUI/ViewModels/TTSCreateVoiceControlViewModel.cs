@@ -1,6 +1,5 @@
 using dalnefen.Toolkit14;
 using CLIWrap.Common.WhisperNet.Whisper.net;
-using ScorpioDownloadManager;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -84,6 +84,7 @@ namespace WhisperUI
         public object MainGrid { get => root; }
         private async void Page_Loaded(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
         {
+            await xut();
         }
         private async Task NavigateToMenuItem(dalnefen.Toolkit14.MenuItem menu)
         {

@@ -1,0 +1,6 @@
+namespace WhisperUI;
+
+public static partial class AppGlobalSettings
+{
+    static readonly int SpeechRootPages = AddRootPage(() => IsTTSApp || IsFasterSpeechStudioApp, typeof(TTSShellPage));
+}

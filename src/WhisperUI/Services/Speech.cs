@@ -1,0 +1,118 @@
+using System.Diagnostics;
+using Microsoft.UI.Xaml.Media;
+using Windows.Media.Core;
+using Windows.Media.Playback;
+
+namespace WhisperUI;
+
+/// <summary>Paths of the outside programs the speech pages run (ffmpeg, espeak-ng); empty means the one on PATH.</summary>
+public partial interface IAppSettings
+{
+    string FFmpegPath { get; set; }
+}
+
+public partial class AppSettings
+{
+    public string FFmpegPath { get => _store.Get<string>(nameof(FFmpegPath)); set => _store.Set(nameof(FFmpegPath), value); }
+}
+
+/// <summary>Where the outside programs are, from the settings.</summary>
+public static partial class NativeResource
+{
+    public static string FFmpegExecutable => IOC.Container.GetInstance<IAppSettings>().FFmpegPath.IfEmptyUse("ffmpeg");
+}
+
+/// <summary>The app's folders on disk.</summary>
+public static partial class FileSystemService
+{
+    /// <summary>The root of the text-to-speech projects and voices.</summary>
+    public static string TTSRootFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "WhisperUI", "TTS");
+
+    /// <summary>The voice clones: one PCM WAV per voice, named after it.</summary>
+    public static string TTSProjectsFolderVoiceClone => Directory.CreateDirectory(Path.Combine(TTSRootFolder, "VoiceClone")).FullName;
+}
+
+/// <summary>Runs the command-line media tools.</summary>
+public static partial class CLIToolBox
+{
+    /// <summary>Cuts [start, end] of a media file (either may be null: from the start, to the end) to a 16 kHz mono
+    /// PCM WAV; returns destPath, or null when ffmpeg fails.</summary>
+    public static async Task<string> ConverToPCMAsync(string videopath, string destPath, string start, string end, Action<string> log)
+    {
+        var args = new List<string> { "-y", "-hide_banner" };
+        if (start.IsNotEmptyItems()) args.AddRange(new[] { "-ss", start });
+        if (end.IsNotEmptyItems()) args.AddRange(new[] { "-to", end });
+        args.AddRange(new[] { "-i", videopath, "-vn", "-ac", "1", "-ar", "16000", "-c:a", "pcm_s16le", destPath });
+        var (code, _) = await RunAsync(NativeResource.FFmpegExecutable, args, log);
+        return code == 0 && File.Exists(destPath) ? destPath : null;
+    }
+
+    /// <summary>Runs a program to its end; returns its exit code and its standard output.</summary>
+    public static async Task<(int ExitCode, string Output)> RunAsync(string exe, IEnumerable<string> args, Action<string> log = null, CancellationToken token = default)
+    {
+        var info = new ProcessStartInfo(exe) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, CreateNoWindow = true };
+        foreach (var a in args) info.ArgumentList.Add(a);
+        using var process = new Process { StartInfo = info };
+        process.ErrorDataReceived += (s, e) => { if (e.Data != null) log?.Invoke(e.Data); };
+        process.Start();
+        process.BeginErrorReadLine();
+        using var kill = token.Register(() => { try { process.Kill(true); } catch (InvalidOperationException) { } });
+        var output = await process.StandardOutput.ReadToEndAsync();
+        await process.WaitForExitAsync();
+        token.ThrowIfCancellationRequested();
+        return (process.ExitCode, output);
+    }
+}
+
+/// <summary>The one media player that plays the app's sound (voice samples, generated speech).</summary>
+public partial interface IMediaPlayerInstance
+{
+    void Play(string path);
+    void Pause();
+    void Stop();
+}
+
+public partial class MediaPlayerInstance : IMediaPlayerInstance
+{
+    MediaPlayer _player;
+
+    public void Play(string path)
+    {
+        _player ??= new MediaPlayer();
+        _player.Source = MediaSource.CreateFromUri(new Uri(path));
+        _player.Play();
+    }
+
+    public void Pause() => _player?.Pause();
+
+    public void Stop()
+    {
+        if (_player == null) return;
+        _player.Pause();
+        _player.Source = null;
+    }
+}
+
+/// <summary>The main window's look (accent colour); each area adds the members it uses.</summary>
+public partial interface IWindowAccessor
+{
+}
+
+public partial class WindowAccessor : IWindowAccessor
+{
+}
+
+public static partial class ViewManagementService
+{
+    /// <summary>The first descendant of the given type, depth first.</summary>
+    public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
+    {
+        for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+        {
+            var child = VisualTreeHelper.GetChild(parent, i);
+            if (child is T found) return found;
+            if (FindVisualChild<T>(child) is { } inner) return inner;
+        }
+        return null;
+    }
+}
