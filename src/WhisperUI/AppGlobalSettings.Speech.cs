@@ -3,4 +3,9 @@ namespace WhisperUI;
 public static partial class AppGlobalSettings
 {
     static readonly int SpeechRootPages = AddRootPage(() => IsTTSApp || IsFasterSpeechStudioApp, typeof(TTSShellPage));
+
+    /// <summary>The window size the macOS (Skia) flavours ask for, and the size they have.</summary>
+    public static Windows.Foundation.Size PreferWindowSize { get; set; } = new(1200, 800);
+    public static uint WindowWidth { get; set; }
+    public static uint WindowHeight { get; set; }
 }

@@ -76,4 +76,25 @@ public class SpeechTests : IDisposable
         await page.LoadAsync();
         Assert.Equal(new[] { "greeting" }, page.Messages.Select(m => m.Name));
     }
+
+    [Fact]
+    public async Task FasterTTSSpeaksTheTextIntoAWav()
+    {
+        var vm = IOC.Container.GetInstance<FasterTTSPageViewModel>();
+        Assert.Null(await vm.GenerateAsync());
+        vm.PromptText = "Speech made from text.";
+        var wav = await vm.GenerateAsync();
+        Assert.Equal(wav, vm.OutputReferenceAudioPath);
+        Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(wav), 0, 4));
+        Assert.False(vm.IsResponding);
+    }
+
+    [Fact]
+    public async Task VoiceDescriptionSetsTheSpeechRate()
+    {
+        var text = "One two three four five six seven eight nine ten.";
+        var slow = await CLIToolBox.TextToSpeechAsync(text, "a slow voice", Path.Combine(folder, "slow.wav"));
+        var fast = await CLIToolBox.TextToSpeechAsync(text, "a FAST female voice", Path.Combine(folder, "fast.wav"));
+        Assert.True(new FileInfo(slow).Length > new FileInfo(fast).Length * 1.3);
+    }
 }

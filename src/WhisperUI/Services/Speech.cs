@@ -9,17 +9,21 @@ namespace WhisperUI;
 public partial interface IAppSettings
 {
     string FFmpegPath { get; set; }
+    string EspeakPath { get; set; }
 }
 
 public partial class AppSettings
 {
     public string FFmpegPath { get => _store.Get<string>(nameof(FFmpegPath)); set => _store.Set(nameof(FFmpegPath), value); }
+    public string EspeakPath { get => _store.Get<string>(nameof(EspeakPath)); set => _store.Set(nameof(EspeakPath), value); }
 }
 
 /// <summary>Where the outside programs are, from the settings.</summary>
 public static partial class NativeResource
 {
     public static string FFmpegExecutable => IOC.Container.GetInstance<IAppSettings>().FFmpegPath.IfEmptyUse("ffmpeg");
+
+    public static string EspeakExecutable => IOC.Container.GetInstance<IAppSettings>().EspeakPath.IfEmptyUse("espeak-ng");
 }
 
 /// <summary>The app's folders on disk.</summary>
@@ -44,6 +48,23 @@ public static partial class CLIToolBox
         if (end.IsNotEmptyItems()) args.AddRange(new[] { "-to", end });
         args.AddRange(new[] { "-i", videopath, "-vn", "-ac", "1", "-ar", "16000", "-c:a", "pcm_s16le", destPath });
         var (code, _) = await RunAsync(NativeResource.FFmpegExecutable, args, log);
+        return code == 0 && File.Exists(destPath) ? destPath : null;
+    }
+
+    /// <summary>Speaks the text with espeak-ng to a WAV in the voice the description asks for ("a slow, deep female
+    /// voice": female/woman, slow/fast, deep/low/high); returns destPath, or null when espeak-ng fails.</summary>
+    public static async Task<string> TextToSpeechAsync(string text, string description, string destPath, string voice = "en")
+    {
+        var words = (description ?? "").ToLowerInvariant();
+        bool Has(params string[] any) => any.Any(w => System.Text.RegularExpressions.Regex.IsMatch(words, $@"\b{w}\b"));
+        var args = new List<string>
+        {
+            "-v", voice + (Has("female", "woman", "girl") ? "+f3" : ""),
+            "-s", Has("slow", "slowly") ? "130" : Has("fast", "quick", "quickly") ? "220" : "175",
+            "-p", Has("deep", "low") ? "30" : Has("high") ? "70" : "50",
+            "-w", destPath, text ?? "",
+        };
+        var (code, _) = await RunAsync(NativeResource.EspeakExecutable, args);
         return code == 0 && File.Exists(destPath) ? destPath : null;
     }
 

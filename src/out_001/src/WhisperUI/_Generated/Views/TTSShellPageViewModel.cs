@@ -41,6 +41,7 @@ public class TTSShellPageViewModel : ViewModelBase
     public static List<(string Key, Type Page)> MenuPages()
     {
         var pages = new List<(string, Type)>();
+        pages.Add(("TTS_Speak", typeof(FasterTTSPage)));
         pages.Add(("TTS_Voices", typeof(TTSVoicePage)));
         return pages;
     }
