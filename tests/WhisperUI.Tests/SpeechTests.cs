@@ -27,6 +27,18 @@ public class SpeechTests : IDisposable
         return path;
     }
 
+    /// <summary>A 1-second MKV made with ffmpeg: video, English audio, a French SRT subtitle, titled "Demo".</summary>
+    string Movie()
+    {
+        var srt = Path.Combine(folder, "sub.srt");
+        File.WriteAllText(srt, "1\n00:00:00,000 --> 00:00:00,900\nBonjour\n");
+        var path = Path.Combine(folder, "movie.mkv");
+        Process.Start("ffmpeg", new[] { "-v", "error", "-f", "lavfi", "-i", "color=size=64x48:duration=1", "-f", "lavfi", "-i", "sine=duration=1",
+            "-i", srt, "-map", "0", "-map", "1", "-map", "2", "-metadata", "title=Demo", "-metadata:s:a:0", "language=eng",
+            "-metadata:s:s:0", "language=fre", "-disposition:s:0", "forced", "-c:v", "mpeg4", "-c:a", "aac", "-c:s", "srt", path }).WaitForExit();
+        return path;
+    }
+
     /// <summary>Seconds of sound in a 16 kHz mono 16-bit PCM WAV (a 44-byte header).</summary>
     static double PcmSeconds(string wav) => (new FileInfo(wav).Length - 44) / 32000.0;
 
@@ -96,5 +108,26 @@ public class SpeechTests : IDisposable
         var slow = await CLIToolBox.TextToSpeechAsync(text, "a slow voice", Path.Combine(folder, "slow.wav"));
         var fast = await CLIToolBox.TextToSpeechAsync(text, "a FAST female voice", Path.Combine(folder, "fast.wav"));
         Assert.True(new FileInfo(slow).Length > new FileInfo(fast).Length * 1.3);
+    }
+
+    [Fact]
+    public async Task MediaInfoShowsTheFfprobeSectionsAndTracksOfAFile()
+    {
+        var vm = IOC.Container.GetInstance<MediaInfoPageViewModel>();
+        await vm.OpenAsync(Movie());
+        Assert.Equal("Demo", vm.Title);
+        Assert.Equal(new[] { "Format", "#0 video", "#1 audio", "#2 subtitle" }, vm.SelectedItem.Sections.Select(s => s.Name));
+        Assert.InRange(vm.SelectedItem.GetDuration().TotalSeconds, 0.9, 1.2);
+        Assert.Contains(new KeyValuePair<string, string>("forced", "1"), vm.SelectedItem.Sections[3].Disposition);
+        Assert.DoesNotContain(vm.SelectedItem.Sections[3].Disposition, d => d.Value == "0");
+        Assert.Collection(vm.MediaInfoTracks,
+            a => Assert.True(a.IsAudioTrack && a.Name == "#1 aac eng"),
+            s => Assert.True(s.IsSubtitleTrack && s.Name == "#2 subrip fre"));
+
+        var bad = Path.Combine(folder, "bad.mp4");
+        File.WriteAllText(bad, "not media");
+        await vm.OpenAsync(bad);
+        Assert.Null(vm.SelectedItem);
+        Assert.Empty(vm.MediaInfoTracks);
     }
 }

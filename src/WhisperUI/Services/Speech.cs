@@ -23,6 +23,9 @@ public static partial class NativeResource
 {
     public static string FFmpegExecutable => IOC.Container.GetInstance<IAppSettings>().FFmpegPath.IfEmptyUse("ffmpeg");
 
+    /// <summary>ffprobe, beside the ffmpeg of the settings.</summary>
+    public static string FFprobeExecutable => Path.Combine(Path.GetDirectoryName(FFmpegExecutable) ?? "", "ffprobe" + Path.GetExtension(FFmpegExecutable));
+
     public static string EspeakExecutable => IOC.Container.GetInstance<IAppSettings>().EspeakPath.IfEmptyUse("espeak-ng");
 }
 
@@ -49,6 +52,14 @@ public static partial class CLIToolBox
         args.AddRange(new[] { "-i", videopath, "-vn", "-ac", "1", "-ar", "16000", "-c:a", "pcm_s16le", destPath });
         var (code, _) = await RunAsync(NativeResource.FFmpegExecutable, args, log);
         return code == 0 && File.Exists(destPath) ? destPath : null;
+    }
+
+    /// <summary>The ffprobe report (format and streams) of a media file or URL; null when ffprobe cannot read it.</summary>
+    public static async Task<MediaInfoFile> OpenMediaInfoFileAsync(string path)
+    {
+        var (code, json) = await RunAsync(NativeResource.FFprobeExecutable,
+            new[] { "-v", "error", "-print_format", "json", "-show_format", "-show_streams", path });
+        return code == 0 ? new MediaInfoFile(path, json) : null;
     }
 
     /// <summary>Speaks the text with espeak-ng to a WAV in the voice the description asks for ("a slow, deep female

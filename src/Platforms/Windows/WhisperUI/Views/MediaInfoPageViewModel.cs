@@ -1,0 +1,127 @@
+using System.Collections.ObjectModel;
+using dalnefen.Toolkit14;
+using Microsoft.UI.Windowing;
+using Windows.Storage;
+using Windows.Storage.Pickers;
+
+namespace WhisperUI;
+
+/// <summary>Media info (MediaInfoPagePage, MediaInfoSrtPage): ffprobe's sections, tracks and raw report of a file or URL; play, save.</summary>
+[Singleton]
+public class MediaInfoPageViewModel : ViewModelBase
+{
+    readonly ICustomEvent customEvent;
+    readonly IMediaPlayerInstance mediaPlayerInstance;
+
+    public Func<XamlRoot> GetXamlRootCallback;
+
+    /// <summary>Set by MediaInfoSrtPage in the ChatVideo app: the chosen caption URL and internal track.</summary>
+    public Func<string> SelectedSubtitle;
+    public Func<MediaInfoInternalTrack> SelectedMediaInfoTrack;
+
+    public SimpleCommand OpenFileCommand { get; }
+    public SimpleCommand PickFileCommand { get; }
+    public SimpleCommand PlaybackCommand { get; }
+    public SimpleCommand CloseCommand { get; }
+    public SimpleCommand InfoCommand { get; }
+    public SimpleCommand SaveCommand { get; }
+
+    public MediaInfoPageViewModel(ICustomEvent customEvent, IMediaPlayerInstance mediaPlayerInstance)
+    {
+        this.customEvent = customEvent;
+        this.mediaPlayerInstance = mediaPlayerInstance;
+        OpenFileCommand = new SimpleCommand(async f => { if (f is StorageFile file) await OpenAsync(file.Path); });
+        PickFileCommand = new SimpleCommand(async _ => await PickFileAsync());
+        PlaybackCommand = new SimpleCommand(async _ => await PlayAsync());
+        CloseCommand = new SimpleCommand(_ => Close());
+        InfoCommand = new SimpleCommand(_ => DisplayInfo = !DisplayInfo);
+        SaveCommand = new SimpleCommand(async _ => await SaveAsync());
+    }
+
+    string _referenceAudioPath;
+    public string ReferenceAudioPath { get => _referenceAudioPath; set => Set(ref _referenceAudioPath, value); }
+
+    MediaInfoFile _selectedItem;
+    public MediaInfoFile SelectedItem { get => _selectedItem; set => Set(ref _selectedItem, value); }
+
+    bool _displayInfo;
+    public bool DisplayInfo { get => _displayInfo; set => Set(ref _displayInfo, value); }
+
+    bool _alwaysOnTop;
+    public bool AlwaysOnTop
+    {
+        get => _alwaysOnTop;
+        set
+        {
+            if (Set(ref _alwaysOnTop, value) && GlobalApp.Window?.AppWindow.Presenter is OverlappedPresenter presenter)
+                presenter.IsAlwaysOnTop = value;
+        }
+    }
+
+    string _title;
+    public string Title { get => _title; set => Set(ref _title, value); }
+
+    string _thumbnailUrl;
+    public string ThumbnailUrl { get => _thumbnailUrl; set => Set(ref _thumbnailUrl, value); }
+
+    ObservableCollection<MediaInfoInternalTrack> _mediaInfoTracks = new();
+    public ObservableCollection<MediaInfoInternalTrack> MediaInfoTracks { get => _mediaInfoTracks; set => Set(ref _mediaInfoTracks, value); }
+
+    ObservableCollection<MediaInfoStreamTrack> _mediaStreams = new();
+    public ObservableCollection<MediaInfoStreamTrack> MediaStreams { get => _mediaStreams; set => Set(ref _mediaStreams, value); }
+
+    ObservableCollection<MediaInfoCaptionTrack> _subtitles = new();
+    public ObservableCollection<MediaInfoCaptionTrack> Subtitles { get => _subtitles; set => Set(ref _subtitles, value); }
+
+    /// <summary>Reads the file or URL with ffprobe and shows it; a source ffprobe cannot read leaves nothing shown.</summary>
+    public async Task OpenAsync(string path)
+    {
+        using var _ = MakeBusy();
+        using var op = customEvent.StartOp(nameof(MediaInfoPageViewModel) + "_" + nameof(OpenAsync));
+        ReferenceAudioPath = path;
+        var info = await CLIToolBox.OpenMediaInfoFileAsync(path);
+        SelectedItem = info;
+        Title = info?.Title ?? (info == null ? null : Path.GetFileName(path));
+        MediaInfoTracks = new(info?.Tracks ?? new());
+    }
+
+    async Task PickFileAsync()
+    {
+        var picker = new FileOpenPicker { SuggestedStartLocation = PickerLocationId.VideosLibrary };
+        picker.FileTypeFilter.Add("*");
+        GlobalApp.Initialize(picker);
+        var file = await picker.PickSingleFileAsync();
+        if (file != null) await OpenAsync(file.Path);
+    }
+
+    /// <summary>Plays ReferenceAudioPath, reading its info first when it is not the one shown.</summary>
+    async Task PlayAsync()
+    {
+        if (ReferenceAudioPath.IsEmptyItems()) return;
+        if (SelectedItem?.Path != ReferenceAudioPath) await OpenAsync(ReferenceAudioPath);
+        mediaPlayerInstance.Play(ReferenceAudioPath);
+    }
+
+    public void Close()
+    {
+        mediaPlayerInstance.Stop();
+        SelectedItem = null;
+        ReferenceAudioPath = null;
+        Title = null;
+        ThumbnailUrl = null;
+        DisplayInfo = false;
+        MediaInfoTracks = new();
+        MediaStreams = new();
+        Subtitles = new();
+    }
+
+    async Task SaveAsync()
+    {
+        if (SelectedItem == null) return;
+        var picker = new FileSavePicker { SuggestedFileName = Path.GetFileNameWithoutExtension(SelectedItem.Path) + ".json" };
+        picker.FileTypeChoices.Add("JSON", new List<string> { ".json" });
+        GlobalApp.Initialize(picker);
+        var file = await picker.PickSaveFileAsync();
+        if (file != null) await File.WriteAllTextAsync(file.Path, SelectedItem.Info);
+    }
+}
