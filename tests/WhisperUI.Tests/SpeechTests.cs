@@ -27,6 +27,16 @@ public class SpeechTests : IDisposable
         return path;
     }
 
+    /// <summary>Two spoken phrases with 1.5 s of silence between them.</summary>
+    string TwoPhrases()
+    {
+        var phrase = Speech("Good morning everybody.", "phrase.wav");
+        var path = Path.Combine(folder, "two.wav");
+        Process.Start("ffmpeg", new[] { "-v", "error", "-i", phrase, "-f", "lavfi", "-t", "1.5", "-i", "anullsrc=r=22050:cl=mono", "-i", phrase,
+            "-filter_complex", "[0][1][2]concat=n=3:v=0:a=1", path }).WaitForExit();
+        return path;
+    }
+
     /// <summary>A 1-second MKV made with ffmpeg: video, English audio, a French SRT subtitle, titled "Demo".</summary>
     string Movie()
     {
@@ -43,9 +53,10 @@ public class SpeechTests : IDisposable
     static double PcmSeconds(string wav) => (new FileInfo(wav).Length - 44) / 32000.0;
 
     [Fact]
-    public void TTSShellListsTheVoicesPage()
+    public void TTSShellListsThePagesOfItsFlavour()
     {
-        Assert.Contains(TTSShellPageViewModel.MenuPages(), p => p.Page == typeof(TTSVoicePage));
+        Assert.Equal(new[] { typeof(SubtitleGeneratorPage), typeof(FasterTTSPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
+        Assert.DoesNotContain(TTSShellPageViewModel.MenuPages(false), p => p.Page == typeof(SubtitleGeneratorPage));
     }
 
     [Fact]
@@ -129,5 +140,36 @@ public class SpeechTests : IDisposable
         await vm.OpenAsync(bad);
         Assert.Null(vm.SelectedItem);
         Assert.Empty(vm.MediaInfoTracks);
+    }
+
+    [Fact]
+    public async Task SubtitleGeneratorWritesACuePerSpokenPhraseBesideTheFile()
+    {
+        var vm = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.SubtitleGeneratorViewModel>();
+        await vm.LoadAsync();
+        vm.SelectedItem = new() { Id = TwoPhrases() };
+        var srt = await vm.GenerateAsync();
+        Assert.Equal(Path.Combine(folder, "two.srt"), srt);
+        var cues = File.ReadAllText(srt).Split("\n\n", StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(2, cues.Length);
+        Assert.StartsWith("1\n00:00:00,", cues[0]);
+        Assert.StartsWith("2\n00:00:0", cues[1]);
+        Assert.Equal(100, vm.Percentage);
+        Assert.False(vm.IsRecording);
+
+        var bad = Path.Combine(folder, "bad.mp4");
+        File.WriteAllText(bad, "not media");
+        vm.SelectedItem = new() { Id = bad };
+        Assert.Null(await vm.GenerateAsync());
+        Assert.False(File.Exists(Path.Combine(folder, "bad.srt")));
+    }
+
+    [Fact]
+    public void SubtitlesAreSrtOrVttWithTheirLinesWrapped()
+    {
+        var cue = new[] { new CLIWrap.Common.WhisperNet.Whisper.net.WhisperSegment { Start = TimeSpan.FromMilliseconds(61_500), End = TimeSpan.FromHours(1.5), Text = " one two three four " } };
+        Assert.Equal("1\n00:01:01,500 --> 01:30:00,000\none two three four\n\n", Subtitles.Write(cue, "SRT", 0));
+        Assert.Equal("WEBVTT\n\n00:01:01.500 --> 01:30:00.000\none two\nthree\nfour\n\n", Subtitles.Write(cue, "VTT", 9));
+        Assert.Equal(new[] { "a", "extraordinary", "b c" }, Subtitles.SplitLines("a extraordinary b c", 3));
     }
 }

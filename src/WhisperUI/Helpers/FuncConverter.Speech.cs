@@ -5,6 +5,7 @@ namespace WhisperUI.Helpers;
 public partial class FuncConverter
 {
     static readonly int SpeechConverters =
+        Add("ntb", (v, a) => (v == null) != (a == "r")) +
         Add("MediaFileItemVisibility", (v, a) => Show(v is MediaInfoFile, a)) +
         Add("ImageSourceConverter", (v, a) => v is string url && url.IsNotEmptyItems() ? new BitmapImage(new Uri(url)) : null) +
         Add("IconFileToImageConverter", (v, a) => v is string path && path.IsNotEmptyItems() ? new Image { Source = new BitmapImage(new Uri(path)), Width = 32, Height = 32 } : null);

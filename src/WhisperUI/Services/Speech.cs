@@ -1,4 +1,6 @@
 using System.Diagnostics;
+using CLIWrap.Common.WhisperNet.Whisper.net;
+using Windows.Storage;
 using Microsoft.UI.Xaml.Media;
 using Windows.Media.Core;
 using Windows.Media.Playback;
@@ -60,6 +62,52 @@ public static partial class CLIToolBox
         var (code, json) = await RunAsync(NativeResource.FFprobeExecutable,
             new[] { "-v", "error", "-print_format", "json", "-show_format", "-show_streams", path });
         return code == 0 ? new MediaInfoFile(path, json) : null;
+    }
+
+    /// <summary>Transcribes a media file (a picked file, or a path) with the Whisper engine; returns whisper.cpp's JSON
+    /// report ({"result":{"language"},"transcription":[{"timestamps","offsets","text"}]}), or null when ffmpeg cannot read it.</summary>
+    public static async Task<string> TranscribeTheFileAsync(StorageFile file = null, string usethispath = null, string language = "auto", bool translate = false)
+    {
+        var segments = await TranscribeAsync(file?.Path ?? usethispath, language, translate);
+        if (segments == null) return null;
+        static string Stamp(TimeSpan t) => t.ToString(@"hh\:mm\:ss\,fff");
+        return new Newtonsoft.Json.Linq.JObject
+        {
+            ["result"] = new Newtonsoft.Json.Linq.JObject { ["language"] = language },
+            ["transcription"] = new Newtonsoft.Json.Linq.JArray(segments.Select(s => new Newtonsoft.Json.Linq.JObject
+            {
+                ["timestamps"] = new Newtonsoft.Json.Linq.JObject { ["from"] = Stamp(s.Start), ["to"] = Stamp(s.End) },
+                ["offsets"] = new Newtonsoft.Json.Linq.JObject { ["from"] = (long)s.Start.TotalMilliseconds, ["to"] = (long)s.End.TotalMilliseconds },
+                ["text"] = s.Text,
+            })),
+        }.ToString();
+    }
+
+    /// <summary>The speech segments of a media file; null when ffmpeg cannot read it.</summary>
+    public static async Task<List<WhisperSegment>> TranscribeAsync(string path, string language, bool translate)
+    {
+        var samples = await ReadSamplesAsync(path);
+        return samples == null ? null : WhisperEngine.Transcribe(samples, language, translate);
+    }
+
+    /// <summary>A media file's sound as 16 kHz mono 16-bit samples (ffmpeg converts it); null when ffmpeg cannot read it.</summary>
+    public static async Task<short[]> ReadSamplesAsync(string path)
+    {
+        var wav = await ConverToPCMAsync(path, "wav".GetTmpFileWithExtension(), null, null, null);
+        if (wav == null) return null;
+        try
+        {
+            var bytes = await File.ReadAllBytesAsync(wav);
+            // RIFF chunks after the 12-byte header: 4-byte id, 4-byte size; the samples are in "data".
+            for (int i = 12; i + 8 <= bytes.Length; i += 8 + BitConverter.ToInt32(bytes, i + 4))
+                if (System.Text.Encoding.ASCII.GetString(bytes, i, 4) == "data")
+                    return System.Runtime.InteropServices.MemoryMarshal.Cast<byte, short>(bytes.AsSpan(i + 8, Math.Min(BitConverter.ToInt32(bytes, i + 4), bytes.Length - i - 8) & ~1)).ToArray();
+            return null;
+        }
+        finally
+        {
+            File.Delete(wav);
+        }
     }
 
     /// <summary>Speaks the text with espeak-ng to a WAV in the voice the description asks for ("a slow, deep female

@@ -37,10 +37,14 @@ public class TTSShellPageViewModel : ViewModelBase
 
     public bool CanGoBack => Frame != null && Frame.CanGoBack;
 
-    /// <summary>The pages of the running flavour: (title key, page type).</summary>
-    public static List<(string Key, Type Page)> MenuPages()
+    /// <summary>The pages of the flavour (Faster Speech Studio, or TTS): (title key, page type).</summary>
+    public static List<(string Key, Type Page)> MenuPages(bool fasterSpeechStudio)
     {
         var pages = new List<(string, Type)>();
+        if (fasterSpeechStudio)
+        {
+            pages.Add(("TTS_Subtitles", typeof(SubtitleGeneratorPage)));
+        }
         pages.Add(("TTS_Speak", typeof(FasterTTSPage)));
         pages.Add(("TTS_Voices", typeof(TTSVoicePage)));
         return pages;
@@ -51,7 +55,7 @@ public class TTSShellPageViewModel : ViewModelBase
         if (MenuItems.Count > 0) return;
         using var _ = MakeBusy();
         using var op = customEvent.StartOp("TTSShellPageViewModel_LoadAsync");
-        foreach (var (key, page) in MenuPages())
+        foreach (var (key, page) in MenuPages(AppGlobalSettings.IsFasterSpeechStudioApp))
         {
             MenuItems.Add(new MenuItem { ID = Guid.NewGuid().ToString(), Title = Extension.Translate(key), Key = key, PageType = page });
             var frame = new Frame();
