@@ -55,7 +55,7 @@ public class SpeechTests : IDisposable
     [Fact]
     public void TTSShellListsThePagesOfItsFlavour()
     {
-        Assert.Equal(new[] { typeof(SubtitleGeneratorPage), typeof(FasterTTSPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
+        Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(FasterTTSPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
         Assert.DoesNotContain(TTSShellPageViewModel.MenuPages(false), p => p.Page == typeof(SubtitleGeneratorPage));
     }
 
@@ -171,5 +171,23 @@ public class SpeechTests : IDisposable
         Assert.Equal("1\n00:01:01,500 --> 01:30:00,000\none two three four\n\n", Subtitles.Write(cue, "SRT", 0));
         Assert.Equal("WEBVTT\n\n00:01:01.500 --> 01:30:00.000\none two\nthree\nfour\n\n", Subtitles.Write(cue, "VTT", 9));
         Assert.Equal(new[] { "a", "extraordinary", "b c" }, Subtitles.SplitLines("a extraordinary b c", 3));
+    }
+
+    [Fact]
+    public async Task FasterWhisperWritesEachFilesSubtitlesInTheFormatItsArgumentsAsk()
+    {
+        var vm = IOC.Container.GetInstance<FasterWhisperPageViewModel>();
+        var bad = Path.Combine(folder, "bad.mp4");
+        File.WriteAllText(bad, "not media");
+        vm.InputFiles.Add(bad);
+        vm.InputFiles.Add(TwoPhrases());
+        vm.TranslateTask = true;
+        vm.FasterWhisperAdditionalArgs = "--output_format vtt --beam_size 5";
+        var written = await vm.GenerateAsync();
+        Assert.Equal(new[] { Path.Combine(folder, "two.vtt") }, written);
+        Assert.StartsWith("WEBVTT", File.ReadAllText(written[0]));
+        Assert.Contains("--task translate", vm.Commands[1]);
+        Assert.StartsWith("bad.mp4: ", vm.Messages[0]);
+        Assert.Equal("0", FasterWhisperPageViewModel.Option("--max_line_width", "max_line_width", "0"));
     }
 }

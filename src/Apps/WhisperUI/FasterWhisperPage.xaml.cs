@@ -65,6 +65,8 @@ namespace WhisperUI
             }
         }
 
+        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e) => await LoadViewModelDelayedAsync();
+
         private async Task LoadViewModelDelayedAsync()
         {
             await Task.Delay(500);

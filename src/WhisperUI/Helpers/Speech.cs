@@ -7,3 +7,4 @@ public partial class ExpandCollapseGlyphConverter : IValueConverter
 
     public object ConvertBack(object value, Type targetType, object parameter, string language) => throw new NotSupportedException();
 }
+

@@ -176,10 +176,13 @@ public partial class MediaPlayerInstance : IMediaPlayerInstance
 /// <summary>The main window's look (accent colour); each area adds the members it uses.</summary>
 public partial interface IWindowAccessor
 {
+    /// <summary>Raised when the accent colour changes.</summary>
+    event EventHandler ColorChanged;
 }
 
 public partial class WindowAccessor : IWindowAccessor
 {
+    public event EventHandler ColorChanged;
 }
 
 public static partial class ViewManagementService
