@@ -1,6 +1,4 @@
-using H.Pickers;
-
-using HtmlAgilityPack;
+using System.Diagnostics;
 
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml.Input;
@@ -12,7 +10,6 @@ using Windows.Media.Protection.PlayReady;
 using Windows.Security.Authentication.Web.Core;
 using Windows.Storage;
 
-using static WhisperUI.ChatLLMPage;
 namespace WhisperUI;
 
 public sealed partial class FasterSpeakerPage : Page
@@ -60,6 +57,9 @@ public sealed partial class FasterSpeakerPage : Page
 
     private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
     {
+        await VM.LoadAsync();
+        gv.ItemsSource = VM.Items;
+        ic.ItemsSource = VM.Items.GroupBy(c => c.Folder).ToList();
     }
 
     private void gv_ItemClick(object sender, ItemClickEventArgs e)

@@ -15,6 +15,7 @@ public class SpeechTests : IDisposable
     public SpeechTests()
     {
         FileSystemService.TTSRootFolder = folder;
+        AppGlobalSettings.TTSFastTTSItem = AppGlobalSettings.TTSFastTTSItemSpeakerFilePath = null;
     }
 
     public void Dispose() => Directory.Delete(folder, true);
@@ -55,7 +56,7 @@ public class SpeechTests : IDisposable
     [Fact]
     public void TTSShellListsThePagesOfItsFlavour()
     {
-        Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(FasterTTSPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
+        Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
         Assert.DoesNotContain(TTSShellPageViewModel.MenuPages(false), p => p.Page == typeof(SubtitleGeneratorPage));
     }
 
@@ -189,5 +190,27 @@ public class SpeechTests : IDisposable
         Assert.Contains("--task translate", vm.Commands[1]);
         Assert.StartsWith("bad.mp4: ", vm.Messages[0]);
         Assert.Equal("0", FasterWhisperPageViewModel.Option("--max_line_width", "max_line_width", "0"));
+    }
+
+    [Fact]
+    public async Task ChosenSpeakerOfAMultiSpeakerModelIsTheVoiceFasterTTSSpeaksIn()
+    {
+        var models = IOC.Container.GetInstance<FasterSpeakerPageViewModel>();
+        await models.LoadAsync();
+        var vctk = models.Items.Single(i => i.Name == "en_GB-vctk #0");
+        Assert.Equal("en-GB", vctk.Folder);
+
+        var speakers = IOC.Container.GetInstance<FasterSpeakerPageViewModel>();
+        speakers.ParentFastTTSItem = vctk.SpeakerWAV;
+        await speakers.LoadAsync();
+        Assert.Equal(4, speakers.Items.Count);
+        speakers.SelectedItem = speakers.Items[2];
+        Assert.Equal("en_GB-vctk", AppGlobalSettings.TTSFastTTSItem);
+        Assert.Equal("en-gb-x-rp+f4", FastTTSItem.ChosenVoice());
+        Assert.Equal(speakers.Items[2].Path, await speakers.Items[2].SpeakerWAV.EnsureSampleAsync());
+        Assert.True(File.Exists(speakers.Items[2].Path));
+
+        speakers.ClearSelectionCommand.Execute(null);
+        Assert.Equal("en", FastTTSItem.ChosenVoice());
     }
 }

@@ -5,6 +5,7 @@ namespace WhisperUI.Helpers;
 public partial class FuncConverter
 {
     static readonly int SpeechConverters =
+        Add("SpeakerWAVToImageConverter", (v, a) => v is SpeakerWAV s ? new FontIcon { Glyph = s.Voice.Contains("+f") ? "\uE77B" : "\uE7EE", FontSize = 24 } : null) +
         Add("ntb", (v, a) => (v == null) != (a == "r")) +
         Add("MediaFileItemVisibility", (v, a) => Show(v is MediaInfoFile, a)) +
         Add("ImageSourceConverter", (v, a) => v is string url && url.IsNotEmptyItems() ? new BitmapImage(new Uri(url)) : null) +

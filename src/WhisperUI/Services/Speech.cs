@@ -118,7 +118,7 @@ public static partial class CLIToolBox
         bool Has(params string[] any) => any.Any(w => System.Text.RegularExpressions.Regex.IsMatch(words, $@"\b{w}\b"));
         var args = new List<string>
         {
-            "-v", voice + (Has("female", "woman", "girl") ? "+f3" : ""),
+            "-v", voice + (Has("female", "woman", "girl") && !voice.Contains('+') ? "+f3" : ""),
             "-s", Has("slow", "slowly") ? "130" : Has("fast", "quick", "quickly") ? "220" : "175",
             "-p", Has("deep", "low") ? "30" : Has("high") ? "70" : "50",
             "-w", destPath, text ?? "",

@@ -2,15 +2,24 @@ using dalnefen.Toolkit14;
 
 namespace WhisperUI;
 
-/// <summary>A voice: a WAV sample that speech is generated in; Click plays it, Delete removes its file.</summary>
+/// <summary>A voice: a voice clone's WAV, or a speaker of the catalogue with its sample. Click plays it, Delete removes a clone's file.</summary>
 public class TTSVoiceCloneViewModel : ViewModelBase
 {
     public string Name { get; set; }
 
     public string Path { get; set; }
 
+    /// <summary>The group the voice is shown in (a speaker's language).</summary>
+    public string Folder { get; set; }
+
     /// <summary>An image file shown beside the voice; none for a clone.</summary>
     public string Icon { get; set; }
+
+    /// <summary>The catalogue speaker, for a speaker.</summary>
+    public SpeakerWAV SpeakerWAV { get; }
+
+    /// <summary>Whether there is a sound to play.</summary>
+    public bool HasPath => Path.IsNotEmptyItems();
 
     public SimpleCommand ClickCommand { get; }
 
@@ -26,6 +35,18 @@ public class TTSVoiceCloneViewModel : ViewModelBase
             player.Stop();
             File.Delete(Path);
             deleted?.Invoke(this);
+        });
+    }
+
+    public TTSVoiceCloneViewModel(SpeakerWAV speaker, IMediaPlayerInstance player)
+    {
+        SpeakerWAV = speaker;
+        Name = speaker.Name;
+        Path = speaker.Path;
+        Folder = (speaker.RuntimeObj as FastTTSItem)?.language;
+        ClickCommand = new SimpleCommand(async _ =>
+        {
+            if (await speaker.EnsureSampleAsync() is { } sample) player.Play(sample);
         });
     }
 }

@@ -47,6 +47,7 @@ public class TTSShellPageViewModel : ViewModelBase
             pages.Add(("TTS_Subtitles", typeof(SubtitleGeneratorPage)));
         }
         pages.Add(("TTS_Speak", typeof(FasterTTSPage)));
+        pages.Add(("TTS_Speakers", typeof(FasterSpeakerPage)));
         pages.Add(("TTS_Voices", typeof(TTSVoicePage)));
         return pages;
     }
