@@ -57,7 +57,7 @@ public class SpeechTests : IDisposable
     public void TTSShellListsThePagesOfItsFlavour()
     {
         Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
-        Assert.DoesNotContain(TTSShellPageViewModel.MenuPages(false), p => p.Page == typeof(SubtitleGeneratorPage));
+        Assert.Equal(new[] { typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(false).Select(p => p.Page));
     }
 
     [Fact]
@@ -212,5 +212,20 @@ public class SpeechTests : IDisposable
 
         speakers.ClearSelectionCommand.Execute(null);
         Assert.Equal("en", FastTTSItem.ChosenVoice());
+    }
+
+    [Fact]
+    public async Task ProjectVoiceIsPickedAmongTheClonesAndShownPickedAgain()
+    {
+        var clone = Path.Combine(FileSystemService.TTSProjectsFolderVoiceClone, "Ann.wav");
+        File.Copy(Speech("Hi."), clone);
+        var vm = IOC.Container.GetInstance<TTSSpeakerPageViewModel>();
+        await vm.Setup();
+        vm.SelectedItem = Assert.Single(vm.Items);
+        Assert.Equal(clone, AppGlobalSettings.TTSFastTTSItemSpeakerFilePath);
+
+        var again = IOC.Container.GetInstance<TTSSpeakerPageViewModel>();
+        await again.Setup();
+        Assert.Equal(clone, again.SelectedItem.Path);
     }
 }

@@ -39,6 +39,7 @@ public sealed partial class TTSSpeakerPage : Page
         {
 
             await VM.Setup();
+            gv.ItemsSource = VM.Items;
 
         }
         catch (Exception ex)

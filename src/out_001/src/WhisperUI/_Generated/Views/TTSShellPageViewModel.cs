@@ -48,6 +48,10 @@ public class TTSShellPageViewModel : ViewModelBase
         }
         pages.Add(("TTS_Speak", typeof(FasterTTSPage)));
         pages.Add(("TTS_Speakers", typeof(FasterSpeakerPage)));
+        if (!fasterSpeechStudio)
+        {
+            pages.Add(("TTS_VoiceOfProject", typeof(TTSSpeakerPage)));
+        }
         pages.Add(("TTS_Voices", typeof(TTSVoicePage)));
         return pages;
     }
