@@ -6,3 +6,16 @@ public static partial class SystemExtension
     public static string GetTmpFileWithExtension(this string extension) =>
         IO.Path.Combine(IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + "." + extension.TrimStart('.'));
 }
+
+public static partial class SystemExtension
+{
+    /// <summary>The number in the text (invariant culture), or null.</summary>
+    public static double? AsDouble(this string text) =>
+        double.TryParse(text, Globalization.NumberStyles.Float, Globalization.CultureInfo.InvariantCulture, out var d) ? d : null;
+
+    /// <summary>Adds the elements to a panel's children.</summary>
+    public static void AddRangeEX(this Microsoft.UI.Xaml.Controls.UIElementCollection children, Collections.Generic.IEnumerable<Microsoft.UI.Xaml.UIElement> items)
+    {
+        foreach (var item in items) children.Add(item);
+    }
+}

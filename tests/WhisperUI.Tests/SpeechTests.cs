@@ -57,7 +57,7 @@ public class SpeechTests : IDisposable
     public void TTSShellListsThePagesOfItsFlavour()
     {
         Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
-        Assert.Equal(new[] { typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(false).Select(p => p.Page));
+        Assert.Equal(new[] { typeof(ChatTTSPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(false).Select(p => p.Page));
     }
 
     [Fact]
@@ -227,5 +227,58 @@ public class SpeechTests : IDisposable
         var again = IOC.Container.GetInstance<TTSSpeakerPageViewModel>();
         await again.Setup();
         Assert.Equal(clone, again.SelectedItem.Path);
+    }
+
+    [Fact]
+    public async Task TTSProjectBreaksTextIntoBlocksSpeaksThemAndIsSavedAndReopened()
+    {
+        var vm = IOC.Container.GetInstance<ChatTTSPageViewModel>();
+        vm.SelectedItem = null;
+        await vm.LoadAsync();
+        vm.ProjectName = "Demo";
+        vm.InputMessage = "Hello there. How are you?\nFine!";
+        vm.Breakdown();
+        Assert.Equal(new[] { "Hello there.", "How are you?", "Fine!" }, vm.Messages.Select(m => m.Message));
+        await vm.GenerateAllAsync();
+        Assert.All(vm.Messages, m => Assert.True(File.Exists(m.ActiveFileName) && m.Duration > TimeSpan.FromSeconds(0.3)));
+        vm.SaveProjectCommand.Execute(null);
+
+        var reopened = TTSProjectViewModel.OpenLatest();
+        Assert.Equal("Demo", reopened.Project.Name);
+        Assert.Equal(vm.Messages.Select(m => m.ActiveFileName), reopened.Project.Blocks.Select(b => b.ActiveFileName));
+
+        var block = IOC.Container.GetInstance<TTSBlockControlViewModel>();
+        block.SelectedItem = vm.Messages[2];
+        await block.LoadAsync();
+        block.InputMessage = "Fine, thank you very much, and you?";
+        var before = vm.Messages[2].Duration;
+        Assert.True(await block.SendAsync());
+        Assert.Equal("Fine, thank you very much, and you?", vm.Messages[2].Message);
+        Assert.True(vm.Messages[2].Duration > before);
+    }
+
+    [Fact]
+    public async Task TimelinePlacesBlocksInTurnOrWhereDraggedAndMixesTheirSpeech()
+    {
+        HalfTick.TimelineScale = 50;
+        var one = new TTSMessageBlock { Message = "One." };
+        var two = new TTSMessageBlock { Message = "Two." };
+        await one.GenerateAsync(folder);
+        await two.GenerateAsync(folder);
+        var vm = IOC.Container.GetInstance<TimelineBlocksControlViewModel>();
+        vm.Messages = new() { one, two };
+        await vm.LoadAsync();
+        Assert.Equal(one.Duration, two.TranformedStartTime);
+
+        two.TranslateX = 150;
+        Assert.Equal(TimeSpan.FromSeconds(3), two.TranformedStartTime);
+        vm.Messages.Add(new TTSMessageBlock { Duration = TimeSpan.FromSeconds(1) });
+        Assert.Equal(TimeSpan.FromSeconds(3) + two.Duration, vm.Messages[2].TranformedStartTime);
+        vm.RebuildHalfTicks();
+        Assert.Equal(2 * (4 + two.Duration.TotalSeconds + 5), vm.ContainerWidth / 25, 1);
+
+        var mix = Path.Combine(folder, "mix.wav");
+        Assert.True(await vm.MixAsync(mix));
+        Assert.InRange(PcmSeconds(mix), 3 + two.Duration.TotalSeconds - 0.05, 3 + two.Duration.TotalSeconds + 0.05);
     }
 }

@@ -110,6 +110,27 @@ public static partial class CLIToolBox
         }
     }
 
+    /// <summary>The length of a PCM WAV, from its header's byte rate and data size.</summary>
+    public static TimeSpan WavDuration(string wav)
+    {
+        var bytes = File.ReadAllBytes(wav);
+        var byteRate = BitConverter.ToInt32(bytes, 28);
+        for (int i = 12; i + 8 <= bytes.Length; i += 8 + BitConverter.ToInt32(bytes, i + 4))
+            if (System.Text.Encoding.ASCII.GetString(bytes, i, 4) == "data")
+                return TimeSpan.FromSeconds((double)Math.Min(BitConverter.ToInt32(bytes, i + 4), bytes.Length - i - 8) / byteRate);
+        return TimeSpan.Zero;
+    }
+
+    /// <summary>Writes 16 kHz mono 16-bit samples as a WAV.</summary>
+    public static void WriteWav(string path, short[] samples)
+    {
+        using var w = new BinaryWriter(File.Create(path));
+        w.Write("RIFF"u8); w.Write(36 + samples.Length * 2); w.Write("WAVEfmt "u8);
+        w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(WhisperEngine.SampleRate); w.Write(WhisperEngine.SampleRate * 2); w.Write((short)2); w.Write((short)16);
+        w.Write("data"u8); w.Write(samples.Length * 2);
+        foreach (var s in samples) w.Write(s);
+    }
+
     /// <summary>Speaks the text with espeak-ng to a WAV in the voice the description asks for ("a slow, deep female
     /// voice": female/woman, slow/fast, deep/low/high); returns destPath, or null when espeak-ng fails.</summary>
     public static async Task<string> TextToSpeechAsync(string text, string description, string destPath, string voice = "en")
@@ -147,6 +168,8 @@ public static partial class CLIToolBox
 /// <summary>The one media player that plays the app's sound (voice samples, generated speech).</summary>
 public partial interface IMediaPlayerInstance
 {
+    /// <summary>0 (mute) to 1.</summary>
+    double Volume { get; set; }
     void Play(string path);
     void Pause();
     void Stop();
@@ -155,10 +178,21 @@ public partial interface IMediaPlayerInstance
 public partial class MediaPlayerInstance : IMediaPlayerInstance
 {
     MediaPlayer _player;
+    double _volume = 1;
+
+    public double Volume
+    {
+        get => _volume;
+        set
+        {
+            _volume = value;
+            if (_player != null) _player.Volume = value;
+        }
+    }
 
     public void Play(string path)
     {
-        _player ??= new MediaPlayer();
+        _player ??= new MediaPlayer { Volume = _volume };
         _player.Source = MediaSource.CreateFromUri(new Uri(path));
         _player.Play();
     }

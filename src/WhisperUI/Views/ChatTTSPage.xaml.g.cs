@@ -79,6 +79,7 @@ namespace WhisperUI
 
         private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
         {
+            await VM.LoadAsync();
 
         }
     }

@@ -50,6 +50,7 @@ public class TTSShellPageViewModel : ViewModelBase
         pages.Add(("TTS_Speakers", typeof(FasterSpeakerPage)));
         if (!fasterSpeechStudio)
         {
+            pages.Insert(0, ("TTS_Project", typeof(ChatTTSPage)));
             pages.Add(("TTS_VoiceOfProject", typeof(TTSSpeakerPage)));
         }
         pages.Add(("TTS_Voices", typeof(TTSVoicePage)));
