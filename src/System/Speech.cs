@@ -19,3 +19,9 @@ public static partial class SystemExtension
         foreach (var item in items) children.Add(item);
     }
 }
+
+public static partial class SystemExtension
+{
+    /// <summary>Adds a property to a telemetry operation (ICustomEvent.StartOp); written to the trace log.</summary>
+    public static void AddUpdate(this IDisposable op, string key, string value) => Diagnostics.Trace.WriteLine($"op {key}={value}");
+}

@@ -15,6 +15,7 @@ public class SpeechTests : IDisposable
     public SpeechTests()
     {
         FileSystemService.TTSRootFolder = folder;
+        Word.Folder = Path.Combine(folder, "Words");
         AppGlobalSettings.TTSFastTTSItem = AppGlobalSettings.TTSFastTTSItemSpeakerFilePath = null;
     }
 
@@ -56,7 +57,7 @@ public class SpeechTests : IDisposable
     [Fact]
     public void TTSShellListsThePagesOfItsFlavour()
     {
-        Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
+        Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(AddWordPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
         Assert.Equal(new[] { typeof(ChatTTSPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(false).Select(p => p.Page));
     }
 
@@ -280,5 +281,15 @@ public class SpeechTests : IDisposable
         var mix = Path.Combine(folder, "mix.wav");
         Assert.True(await vm.MixAsync(mix));
         Assert.InRange(PcmSeconds(mix), 3 + two.Duration.TotalSeconds - 0.05, 3 + two.Duration.TotalSeconds + 0.05);
+    }
+
+    [Fact]
+    public void CustomWordIsCreatedOnceAndFoundWhateverItsCase()
+    {
+        Assert.Null(Word.Load("Kubernetes"));
+        Word.Create("Kubernetes").Save();
+        Assert.Equal("Kubernetes", Word.Load("kubernetes").Name);
+        Word.Load("KUBERNETES").Save();
+        Assert.Single(Word.All());
     }
 }

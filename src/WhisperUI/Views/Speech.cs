@@ -27,3 +27,13 @@ public static partial class ApplicationShared
         return Extension.Translate("AppName_" + (flavour?.Name[2..^3] ?? "WhisperUI"));
     }
 }
+
+public static partial class WinUI3Helper
+{
+    /// <summary>Shows a dialog with the title and content, closed with OK.</summary>
+    public static async Task DisplayDialogAsync(XamlRoot xamlRoot, object title, object content)
+    {
+        var dialog = new ContentDialog { XamlRoot = xamlRoot, Title = title, Content = content, CloseButtonText = "OK".Translate() };
+        await dialog.ShowAsync();
+    }
+}
