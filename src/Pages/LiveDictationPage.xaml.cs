@@ -1,4 +1,3 @@
-using dalnefen.Toolkit;
 using dalnefen.Toolkit14;
 using Microsoft.UI.Xaml;
 using System;

@@ -25,3 +25,11 @@ public static partial class SystemExtension
     /// <summary>Adds a property to a telemetry operation (ICustomEvent.StartOp); written to the trace log.</summary>
     public static void AddUpdate(this IDisposable op, string key, string value) => Diagnostics.Trace.WriteLine($"op {key}={value}");
 }
+
+public static partial class SystemExtension
+{
+    public static void AddRange<T>(this Collections.ObjectModel.ObservableCollection<T> collection, Collections.Generic.IEnumerable<T> items)
+    {
+        foreach (var item in items) collection.Add(item);
+    }
+}

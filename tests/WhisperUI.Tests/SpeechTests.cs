@@ -57,7 +57,7 @@ public class SpeechTests : IDisposable
     [Fact]
     public void TTSShellListsThePagesOfItsFlavour()
     {
-        Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(AddWordPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
+        Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(AddWordPage), typeof(LiveDictationPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
         Assert.Equal(new[] { typeof(ChatTTSPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(false).Select(p => p.Page));
     }
 
@@ -291,5 +291,26 @@ public class SpeechTests : IDisposable
         Assert.Equal("Kubernetes", Word.Load("kubernetes").Name);
         Word.Load("KUBERNETES").Save();
         Assert.Single(Word.All());
+    }
+
+    [Fact]
+    public async Task LiveDictationShowsTheLinesAndLiveLineStreamedToTheLocalServer()
+    {
+        var server = WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.StartGlobal(0);
+        Assert.StartsWith("http://127.0.0.1:", server.Url);
+        var vm = IOC.Container.GetInstance<LiveDictationPageViewModel>();
+        await vm.LoadAsync();
+        vm.Texts.Clear();
+
+        var pcm = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
+        var bytes = System.Runtime.InteropServices.MemoryMarshal.AsBytes(pcm.AsSpan()).ToArray();
+        using var http = new HttpClient();
+        await http.PostAsync(server.Url + "reset", null);
+        var reply = await http.PostAsync(server.Url + "stream", new ByteArrayContent(bytes));
+        var json = Newtonsoft.Json.Linq.JObject.Parse(await reply.Content.ReadAsStringAsync());
+        Assert.Single(json["lines"]);
+        Assert.Equal(json["lines"][0].ToString(), Assert.Single(vm.Texts));
+        Assert.Equal(json["live"].ToString(), vm.LiveText);
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, (await http.GetAsync(server.Url + "stream")).StatusCode);
     }
 }

@@ -12,12 +12,16 @@ public partial interface IAppSettings
 {
     string FFmpegPath { get; set; }
     string EspeakPath { get; set; }
+
+    /// <summary>The port of the local streaming-Whisper server; 0 picks a free one.</summary>
+    int StreamWhisperPort { get; set; }
 }
 
 public partial class AppSettings
 {
     public string FFmpegPath { get => _store.Get<string>(nameof(FFmpegPath)); set => _store.Set(nameof(FFmpegPath), value); }
     public string EspeakPath { get => _store.Get<string>(nameof(EspeakPath)); set => _store.Set(nameof(EspeakPath), value); }
+    public int StreamWhisperPort { get => _store.Get(nameof(StreamWhisperPort), 0); set => _store.Set(nameof(StreamWhisperPort), value); }
 }
 
 /// <summary>Where the outside programs are, from the settings.</summary>

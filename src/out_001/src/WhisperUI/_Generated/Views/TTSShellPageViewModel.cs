@@ -46,6 +46,7 @@ public class TTSShellPageViewModel : ViewModelBase
             pages.Add(("TTS_Transcribe", typeof(FasterWhisperPage)));
             pages.Add(("TTS_Subtitles", typeof(SubtitleGeneratorPage)));
             pages.Add(("TTS_Words", typeof(AddWordPage)));
+            pages.Add(("TTS_Live", typeof(LiveDictationPage)));
         }
         pages.Add(("TTS_Speak", typeof(FasterTTSPage)));
         pages.Add(("TTS_Speakers", typeof(FasterSpeakerPage)));
