@@ -313,4 +313,18 @@ public class SpeechTests : IDisposable
         Assert.Equal(json["live"].ToString(), vm.LiveText);
         Assert.Equal(System.Net.HttpStatusCode.NotFound, (await http.GetAsync(server.Url + "stream")).StatusCode);
     }
+
+    [Fact]
+    public async Task DictationOfAFileGivesALinePerPhraseAndShowsTheServerAddress()
+    {
+        var vm = IOC.Container.GetInstance<DictationPageViewModel>();
+        await vm.LoadAsync();
+        Assert.Equal(WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.Instance.Url, vm.AppHost);
+        vm.ResetCommand.Execute(null);
+        vm.SelectedItem = new AudioDevice { Id = TwoPhrases(), IsFile = true };
+        await vm.RecordAsync();
+        Assert.Equal(2, vm.Texts.Count);
+        Assert.Equal(100, vm.Percentage);
+        Assert.False(vm.IsRecording);
+    }
 }

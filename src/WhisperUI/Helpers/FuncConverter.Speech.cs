@@ -8,6 +8,7 @@ public partial class FuncConverter
         Add("SpeakerWAVToImageConverter", (v, a) => v is SpeakerWAV s ? new FontIcon { Glyph = s.Voice.Contains("+f") ? "\uE77B" : "\uE7EE", FontSize = 24 } : null) +
         Add("ZeroTimeSpanConverter", (v, a) => v is TimeSpan t && t > TimeSpan.Zero ? t.ToString(@"m\:ss\.f") : "") +
         Add("BoolToThicknessConverter", (v, a) => new Thickness(double.Parse(a.Split('-')[v is true ? 0 : 1], System.Globalization.CultureInfo.InvariantCulture))) +
+        Add("DeviceNameToImageConverter", (v, a) => v is AudioDevice d ? new FontIcon { Glyph = d.IsFile || d.Id == null ? "\uE8A5" : "\uE720", FontSize = 24 } : null) +
         Add("ntb", (v, a) => (v == null) != (a == "r")) +
         Add("MediaFileItemVisibility", (v, a) => Show(v is MediaInfoFile, a)) +
         Add("ImageSourceConverter", (v, a) => v is string url && url.IsNotEmptyItems() ? new BitmapImage(new Uri(url)) : null) +

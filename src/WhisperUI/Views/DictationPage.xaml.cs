@@ -1,16 +1,12 @@
 using System;
 using System.Linq;
-using ComputeSharp;
 using ComputeSharp.SwapChain.Shaders;
 using ComputeSharp.WinUI;
-using FFmpegInteropX;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Microsoft.UI.Xaml.Navigation;
-using Scorpio.Tools.AudioDevice;
-using SCORPIOXINC.Common.Helper;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 using WinRT;
@@ -33,6 +29,8 @@ public sealed partial class DictationPage : Page
 
     private async void DictationPage_Loaded(object sender, RoutedEventArgs e)
     {
+        await VM.LoadAsync();
+
         AudioDevice mainAudioDevice = VM.Devices.Where(c => c.IsWorkingDevice == true).FirstOrDefault();
 
         if (mainAudioDevice != null)

@@ -1,0 +1,182 @@
+using System.Collections.ObjectModel;
+using dalnefen.Toolkit14;
+using WhisperUI.HttpStartServers;
+using Windows.Devices.Enumeration;
+using Windows.Media.Audio;
+using Windows.Media.Capture;
+using Windows.Media.MediaProperties;
+using Windows.Storage.Pickers;
+using WinRT;
+
+namespace WhisperUI;
+
+/// <summary>A sound source of the dictation page: a capture device, or a file (IsFile) that is dictated as if spoken.</summary>
+public class AudioDevice
+{
+    public string Id { get; set; }
+    public string Name { get; set; }
+    public string Description { get; set; }
+    public bool? IsWorkingDevice { get; set; }
+    public bool IsFile { get; set; }
+    public SimpleCommand ClickCommand { get; set; }
+}
+
+/// <summary>Dictation: records from a device (or plays a file through) the streaming transcriber, a line per pause;
+/// its page also starts the local streaming-Whisper server and shows its address.</summary>
+[Singleton]
+public class DictationPageViewModel : ViewModelBase
+{
+    readonly ICustomEvent customEvent;
+    readonly IAppSettings appSettings;
+    readonly StreamTranscriber transcriber = new();
+    CancellationTokenSource _cancel;
+
+    public Func<XamlRoot> GetXamlRootCallback;
+
+    public ObservableCollection<AudioDevice> Devices { get; } = new();
+
+    /// <summary>Sources that are actions: pick a file.</summary>
+    public ObservableCollection<AudioDevice> ActionItems { get; } = new();
+
+    public ObservableCollection<string> Texts { get; } = new();
+
+    public SimpleCommand RecodingCommand { get; }
+    public SimpleCommand StopCommand { get; }
+    public SimpleCommand ResetCommand { get; }
+
+    public DictationPageViewModel(ICustomEvent customEvent, IAppSettings appSettings)
+    {
+        this.customEvent = customEvent;
+        this.appSettings = appSettings;
+        UseLocalDispather = true;
+        RecodingCommand = new SimpleCommand(async _ => await RecordAsync());
+        StopCommand = new SimpleCommand(_ => _cancel?.Cancel());
+        ResetCommand = new SimpleCommand(_ => { Texts.Clear(); transcriber.Reset(); });
+        ActionItems.Add(new AudioDevice { Name = "Dictation_File".Translate(), Description = "Dictation_FileDescription".Translate(), ClickCommand = new SimpleCommand(async _ => await PickFileAsync()) });
+    }
+
+    AudioDevice _selectedItem;
+    public AudioDevice SelectedItem { get => _selectedItem; set => Set(ref _selectedItem, value); }
+
+    bool _isRecording;
+    public bool IsRecording { get => _isRecording; set => Set(ref _isRecording, value); }
+
+    bool _isIndeterminate;
+    public bool IsIndeterminate { get => _isIndeterminate; set => Set(ref _isIndeterminate, value); }
+
+    bool _shouldShowProgrossBar;
+    public bool ShouldShowProgrossBar { get => _shouldShowProgrossBar; set => Set(ref _shouldShowProgrossBar, value); }
+
+    double _percentage;
+    public double Percentage { get => _percentage; set => Set(ref _percentage, value); }
+
+    string _appHost;
+    /// <summary>The address of the local streaming-Whisper server.</summary>
+    public string AppHost { get => _appHost; set => Set(ref _appHost, value); }
+
+    /// <summary>Starts the local server and lists the capture devices (Windows' device API: none elsewhere).</summary>
+    public override async Task LoadAsync()
+    {
+        using var _ = MakeBusy();
+        AppHost = StreamWhisperHttpStartServerMini.StartGlobal(appSettings.StreamWhisperPort).Url;
+        if (Devices.Count > 0 || !OperatingSystem.IsWindows()) return;
+        try
+        {
+            var defaultId = Windows.Media.Devices.MediaDevice.GetDefaultAudioCaptureId(Windows.Media.Devices.AudioDeviceRole.Default);
+            foreach (var d in await DeviceInformation.FindAllAsync(DeviceClass.AudioCapture))
+            {
+                var device = new AudioDevice { Id = d.Id, Name = d.Name, Description = d.IsEnabled ? null : "Dictation_Disabled".Translate(), IsWorkingDevice = d.Id == defaultId };
+                device.ClickCommand = new SimpleCommand(_ => SelectedItem = device);
+                Devices.Add(device);
+            }
+        }
+        catch (Exception e)
+        {
+            customEvent.TrackError(e);
+        }
+    }
+
+    async Task PickFileAsync()
+    {
+        var picker = new FileOpenPicker { SuggestedStartLocation = PickerLocationId.MusicLibrary };
+        picker.FileTypeFilter.Add("*");
+        GlobalApp.Initialize(picker);
+        var file = await picker.PickSingleFileAsync();
+        if (file != null) SelectedItem = new AudioDevice { Id = file.Path, Name = file.Name, IsFile = true };
+    }
+
+    void Add((List<string> Lines, string Live) heard)
+    {
+        IOC.RunAtUI(() => Texts.AddRange(heard.Lines));
+    }
+
+    /// <summary>Dictates from the selected source until it ends or Stop.</summary>
+    public async Task RecordAsync()
+    {
+        if (SelectedItem == null || IsRecording) return;
+        using var op = customEvent.StartOp(nameof(DictationPageViewModel) + "_" + nameof(RecordAsync));
+        _cancel = new CancellationTokenSource();
+        IsRecording = ShouldShowProgrossBar = true;
+        IsIndeterminate = !SelectedItem.IsFile;
+        try
+        {
+            if (SelectedItem.IsFile) await DictateFileAsync(SelectedItem.Id, _cancel.Token);
+            else await CaptureAsync(SelectedItem.Id, _cancel.Token);
+            Add(transcriber.Feed(new short[WhisperEngineSilence]));
+        }
+        finally
+        {
+            IsRecording = ShouldShowProgrossBar = IsIndeterminate = false;
+        }
+    }
+
+    /// <summary>A second of silence: it ends the line being spoken.</summary>
+    const int WhisperEngineSilence = CLIWrap.Common.WhisperNet.Whisper.net.WhisperEngine.SampleRate;
+
+    async Task DictateFileAsync(string path, CancellationToken token)
+    {
+        var samples = await CLIToolBox.ReadSamplesAsync(path) ?? Array.Empty<short>();
+        for (int at = 0; at < samples.Length && !token.IsCancellationRequested; at += WhisperEngineSilence)
+        {
+            var part = samples.AsMemory(at, Math.Min(WhisperEngineSilence, samples.Length - at));
+            Add(transcriber.Feed(part.Span));
+            Percentage = 100.0 * (at + part.Length) / samples.Length;
+        }
+    }
+
+    /// <summary>Records 16 kHz mono from the device with an AudioGraph, feeding the transcriber about every 100 ms.</summary>
+    async Task CaptureAsync(string deviceId, CancellationToken token)
+    {
+        var settings = new AudioGraphSettings(Windows.Media.Render.AudioRenderCategory.Speech)
+        {
+            EncodingProperties = AudioEncodingProperties.CreatePcm(16000, 1, 32),
+        };
+        settings.EncodingProperties.Subtype = MediaEncodingSubtypes.Float;
+        var graph = (await AudioGraph.CreateAsync(settings)).Graph;
+        using var _ = graph;
+        var device = await DeviceInformation.CreateFromIdAsync(deviceId);
+        var input = (await graph.CreateDeviceInputNodeAsync(MediaCategory.Speech, graph.EncodingProperties, device)).DeviceInputNode;
+        var output = graph.CreateFrameOutputNode(graph.EncodingProperties);
+        input.AddOutgoingConnection(output);
+        graph.Start();
+        while (!token.IsCancellationRequested)
+        {
+            await Task.Delay(100);
+            using var frame = output.GetFrame();
+            using var buffer = frame.LockBuffer(Windows.Media.AudioBufferAccessMode.Read);
+            using var reference = buffer.CreateReference();
+            var floats = new float[buffer.Length / 4];
+            reference.As<IMemoryBufferByteAccess>().GetBuffer(out IntPtr data, out uint capacity);
+            System.Runtime.InteropServices.Marshal.Copy(data, floats, 0, floats.Length);
+            Add(transcriber.Feed(floats.Select(f => (short)Math.Clamp(f * short.MaxValue, short.MinValue, short.MaxValue)).ToArray()));
+        }
+        graph.Stop();
+    }
+
+    [System.Runtime.InteropServices.ComImport, System.Runtime.InteropServices.Guid("5B0D3235-4DBA-4D44-865E-8F1D0E4FD04D"),
+     System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
+    interface IMemoryBufferByteAccess
+    {
+        void GetBuffer(out IntPtr buffer, out uint capacity);
+    }
+}
