@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 namespace WhisperUI;
 
-/// <summary>A text-to-speech model of the speaker catalogue (Speakers/speakers.json, fields as in a Piper .onnx.json):
+/// <summary>A text-to-speech model of the speaker catalogue (SpeechData/speakers.json, fields as in a Piper .onnx.json):
 /// an espeak-ng voice and its speakers (espeak-ng variants).</summary>
 public class FastTTSItem
 {
@@ -12,7 +12,7 @@ public class FastTTSItem
     public int num_speakers { get; set; }
     public List<string> speakers { get; set; } = new();
 
-    static readonly string CatalogueFile = Path.Combine(AppContext.BaseDirectory, "Speakers", "speakers.json");
+    static readonly string CatalogueFile = Path.Combine(AppContext.BaseDirectory, "SpeechData", "speakers.json");
 
     public static List<FastTTSItem> Catalogue() => JsonConvert.DeserializeObject<List<FastTTSItem>>(File.ReadAllText(CatalogueFile));
 

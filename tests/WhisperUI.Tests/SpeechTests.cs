@@ -16,6 +16,7 @@ public class SpeechTests : IDisposable
     {
         FileSystemService.TTSRootFolder = folder;
         Word.Folder = Path.Combine(folder, "Words");
+        FileSystemService.WhisperModelsFolder = Path.Combine(folder, "Models");
         AppGlobalSettings.TTSFastTTSItem = AppGlobalSettings.TTSFastTTSItemSpeakerFilePath = null;
     }
 
@@ -57,7 +58,7 @@ public class SpeechTests : IDisposable
     [Fact]
     public void TTSShellListsThePagesOfItsFlavour()
     {
-        Assert.Equal(new[] { typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(AddWordPage), typeof(LiveDictationPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
+        Assert.Equal(new[] { typeof(TranscribePage), typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(AddWordPage), typeof(LiveDictationPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
         Assert.Equal(new[] { typeof(ChatTTSPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(false).Select(p => p.Page));
     }
 
@@ -326,5 +327,66 @@ public class SpeechTests : IDisposable
         Assert.Equal(2, vm.Texts.Count);
         Assert.Equal(100, vm.Percentage);
         Assert.False(vm.IsRecording);
+    }
+
+    [Fact]
+    public async Task TranscribeHubAnswersAPathSentToTheDebugServerWithWhispersJson()
+    {
+        await IOC.Container.GetInstance<TranscribePageViewModel>().LoadAsync();
+        await IOC.Container.GetInstance<TranscribePageViewModel>().LoadAsync();
+        using var client = new System.Net.Sockets.TcpClient();
+        await client.ConnectAsync(System.Net.IPAddress.Loopback, DebugTcpServer.Instance.Port);
+        var stream = client.GetStream();
+        var reader = new StreamReader(stream);
+        var writer = new StreamWriter(stream) { AutoFlush = true };
+
+        await writer.WriteLineAsync(TwoPhrases());
+        var done = Newtonsoft.Json.Linq.JObject.Parse(await reader.ReadLineAsync());
+        Assert.Equal("done", done["type"].ToString());
+        Assert.Equal(2, done["result"]["transcription"].Count());
+        Assert.StartsWith("00:00:0", done["result"]["transcription"][1]["timestamps"]["from"].ToString());
+
+        await writer.WriteLineAsync(Path.Combine(folder, "missing.wav"));
+        Assert.Equal("{\"type\":\"done\",\"result\":null}", await reader.ReadLineAsync());
+    }
+
+    [Fact]
+    public async Task ModelIsDownloadedOnlyWithItsMD5AndThenSelected()
+    {
+        var models = IOC.Container.GetInstance<ModelsPageViewModel>();
+        await models.LoadAsync();
+        Assert.Contains(models.Models, m => m.Item.Name == "ggml-small.bin" && m.IsNotAvailable);
+
+        var bytes = System.Text.Encoding.ASCII.GetBytes("ggml model weights");
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var url = $"http://127.0.0.1:{((System.Net.IPEndPoint)probe.LocalEndpoint).Port}/";
+        probe.Stop();
+        using var web = new System.Net.HttpListener();
+        web.Prefixes.Add(url);
+        web.Start();
+        _ = Task.Run(async () =>
+        {
+            while (web.IsListening)
+            {
+                var c = await web.GetContextAsync();
+                c.Response.ContentLength64 = bytes.Length;
+                c.Response.OutputStream.Write(bytes);
+                c.Response.Close();
+            }
+        });
+
+        var wrong = new WhisperModelViewModel(new WhisperModelItem { Name = "ggml-x.bin", Url = url + "x", MD5 = "00", Size = 18 }, null);
+        Assert.False(await wrong.DownloadAsync());
+        Assert.True(wrong.IsNotAvailable);
+        Assert.Empty(Directory.GetFiles(FileSystemService.WhisperModelsFolder));
+
+        var md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(bytes));
+        var right = new WhisperModelViewModel(new WhisperModelItem { Name = "ggml-x.bin", Url = url + "x", MD5 = md5, Size = 18 }, null);
+        right.ClickCommand.Execute(null);
+        for (int i = 0; i < 100 && !right.IsSelected; i++) await Task.Delay(50);
+        Assert.False(right.IsNotAvailable);
+        Assert.Equal(100, right.Percentage);
+        Assert.True(right.IsSelected);
     }
 }

@@ -1,10 +1,7 @@
-using CommunityToolkit.WinUI.Helpers;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using System;
 using WhisperUI.Apps.WhisperUI;
-using WhisperUI.ViewModels;
-using static WhisperUI.Helpers.WhisperGlobals;
 
 namespace WhisperUI;
 

@@ -9,6 +9,7 @@ public partial class FuncConverter
         Add("ZeroTimeSpanConverter", (v, a) => v is TimeSpan t && t > TimeSpan.Zero ? t.ToString(@"m\:ss\.f") : "") +
         Add("BoolToThicknessConverter", (v, a) => new Thickness(double.Parse(a.Split('-')[v is true ? 0 : 1], System.Globalization.CultureInfo.InvariantCulture))) +
         Add("DeviceNameToImageConverter", (v, a) => v is AudioDevice d ? new FontIcon { Glyph = d.IsFile || d.Id == null ? "\uE8A5" : "\uE720", FontSize = 24 } : null) +
+        Add("StringEqualsVisibility", (v, a) => Show(v?.ToString() == a, "")) +
         Add("ntb", (v, a) => (v == null) != (a == "r")) +
         Add("MediaFileItemVisibility", (v, a) => Show(v is MediaInfoFile, a)) +
         Add("ImageSourceConverter", (v, a) => v is string url && url.IsNotEmptyItems() ? new BitmapImage(new Uri(url)) : null) +

@@ -15,12 +15,20 @@ public partial interface IAppSettings
 
     /// <summary>The port of the local streaming-Whisper server; 0 picks a free one.</summary>
     int StreamWhisperPort { get; set; }
+
+    /// <summary>The port of the debug TCP server (transcription requests by path).</summary>
+    int DebugTcpPort { get; set; }
+
+    /// <summary>Where the Whisper models are downloaded from.</summary>
+    string WhisperModelsUrl { get; set; }
 }
 
 public partial class AppSettings
 {
     public string FFmpegPath { get => _store.Get<string>(nameof(FFmpegPath)); set => _store.Set(nameof(FFmpegPath), value); }
     public string EspeakPath { get => _store.Get<string>(nameof(EspeakPath)); set => _store.Set(nameof(EspeakPath), value); }
+    public string WhisperModelsUrl { get => _store.Get(nameof(WhisperModelsUrl), "https://huggingface.co/ggerganov/whisper.cpp/resolve/main/"); set => _store.Set(nameof(WhisperModelsUrl), value); }
+    public int DebugTcpPort { get => _store.Get(nameof(DebugTcpPort), 39127); set => _store.Set(nameof(DebugTcpPort), value); }
     public int StreamWhisperPort { get => _store.Get(nameof(StreamWhisperPort), 0); set => _store.Set(nameof(StreamWhisperPort), value); }
 }
 
@@ -40,6 +48,9 @@ public static partial class FileSystemService
 {
     /// <summary>The root of the text-to-speech projects and voices.</summary>
     public static string TTSRootFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "WhisperUI", "TTS");
+
+    /// <summary>The downloaded Whisper models.</summary>
+    public static string WhisperModelsFolder { get; set; } = Path.Combine(SettingsStore.DataFolder, "Models");
 
     /// <summary>The voice clones: one PCM WAV per voice, named after it.</summary>
     public static string TTSProjectsFolderVoiceClone => Directory.CreateDirectory(Path.Combine(TTSRootFolder, "VoiceClone")).FullName;
@@ -84,7 +95,7 @@ public static partial class CLIToolBox
                 ["offsets"] = new Newtonsoft.Json.Linq.JObject { ["from"] = (long)s.Start.TotalMilliseconds, ["to"] = (long)s.End.TotalMilliseconds },
                 ["text"] = s.Text,
             })),
-        }.ToString();
+        }.ToString(Newtonsoft.Json.Formatting.None);
     }
 
     /// <summary>The speech segments of a media file; null when ffmpeg cannot read it.</summary>

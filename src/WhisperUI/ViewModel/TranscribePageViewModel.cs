@@ -7,7 +7,7 @@ namespace WhisperUI;
 
 
 
-public class TranscribePageViewModel : Toolkit14.ViewModelBase
+public class TranscribePageViewModel : dalnefen.Toolkit14.ViewModelBase
 {
     public INavigation Navigation { get; }
     public SimpleCommand PickFileCommand;
@@ -17,9 +17,9 @@ public class TranscribePageViewModel : Toolkit14.ViewModelBase
     public SimpleCommand ModelsCommand;
 
     private object _item;
-    private readonly Toolkit14.ICustomEvent customEvent;
+    private readonly dalnefen.Toolkit14.ICustomEvent customEvent;
 
-    public TranscribePageViewModel(INavigation navigation, Toolkit14.ICustomEvent customEvent)
+    public TranscribePageViewModel(INavigation navigation, dalnefen.Toolkit14.ICustomEvent customEvent)
     {
         Navigation = navigation;
         this.customEvent = customEvent;

@@ -11,6 +11,8 @@ public sealed partial class TranscribePage : Page
     {
         this.InitializeComponent();
 
+        this.Loaded += async (s, e) => await VM.LoadAsync();
+
         if (AppGlobalSettings.IsTranscribeProApp)
         {
             openai.Visibility = Visibility.Collapsed;

@@ -32,6 +32,7 @@ public sealed partial class ModelsPage : Page
 
     private async void DictationPage_Loaded(object sender, RoutedEventArgs e)
     {
+        await VM.LoadAsync();
 
     }
 }

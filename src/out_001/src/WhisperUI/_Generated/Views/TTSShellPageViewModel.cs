@@ -43,6 +43,7 @@ public class TTSShellPageViewModel : ViewModelBase
         var pages = new List<(string, Type)>();
         if (fasterSpeechStudio)
         {
+            pages.Add(("TTS_Hub", typeof(TranscribePage)));
             pages.Add(("TTS_Transcribe", typeof(FasterWhisperPage)));
             pages.Add(("TTS_Subtitles", typeof(SubtitleGeneratorPage)));
             pages.Add(("TTS_Words", typeof(AddWordPage)));
