@@ -2,11 +2,7 @@ using System.Collections.ObjectModel;
 using dalnefen.Toolkit14;
 using WhisperUI.HttpStartServers;
 using Windows.Devices.Enumeration;
-using Windows.Media.Audio;
-using Windows.Media.Capture;
-using Windows.Media.MediaProperties;
 using Windows.Storage.Pickers;
-using WinRT;
 
 namespace WhisperUI;
 
@@ -121,7 +117,7 @@ public class DictationPageViewModel : ViewModelBase
         try
         {
             if (SelectedItem.IsFile) await DictateFileAsync(SelectedItem.Id, _cancel.Token);
-            else await CaptureAsync(SelectedItem.Id, _cancel.Token);
+            else await AudioCapture.RecordAsync(SelectedItem.Id, samples => Add(transcriber.Feed(samples)), _cancel.Token);
             Add(transcriber.Feed(new short[WhisperEngineSilence]));
         }
         finally
@@ -144,39 +140,4 @@ public class DictationPageViewModel : ViewModelBase
         }
     }
 
-    /// <summary>Records 16 kHz mono from the device with an AudioGraph, feeding the transcriber about every 100 ms.</summary>
-    async Task CaptureAsync(string deviceId, CancellationToken token)
-    {
-        var settings = new AudioGraphSettings(Windows.Media.Render.AudioRenderCategory.Speech)
-        {
-            EncodingProperties = AudioEncodingProperties.CreatePcm(16000, 1, 32),
-        };
-        settings.EncodingProperties.Subtype = MediaEncodingSubtypes.Float;
-        var graph = (await AudioGraph.CreateAsync(settings)).Graph;
-        using var _ = graph;
-        var device = await DeviceInformation.CreateFromIdAsync(deviceId);
-        var input = (await graph.CreateDeviceInputNodeAsync(MediaCategory.Speech, graph.EncodingProperties, device)).DeviceInputNode;
-        var output = graph.CreateFrameOutputNode(graph.EncodingProperties);
-        input.AddOutgoingConnection(output);
-        graph.Start();
-        while (!token.IsCancellationRequested)
-        {
-            await Task.Delay(100);
-            using var frame = output.GetFrame();
-            using var buffer = frame.LockBuffer(Windows.Media.AudioBufferAccessMode.Read);
-            using var reference = buffer.CreateReference();
-            var floats = new float[buffer.Length / 4];
-            reference.As<IMemoryBufferByteAccess>().GetBuffer(out IntPtr data, out uint capacity);
-            System.Runtime.InteropServices.Marshal.Copy(data, floats, 0, floats.Length);
-            Add(transcriber.Feed(floats.Select(f => (short)Math.Clamp(f * short.MaxValue, short.MinValue, short.MaxValue)).ToArray()));
-        }
-        graph.Stop();
-    }
-
-    [System.Runtime.InteropServices.ComImport, System.Runtime.InteropServices.Guid("5B0D3235-4DBA-4D44-865E-8F1D0E4FD04D"),
-     System.Runtime.InteropServices.InterfaceType(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIUnknown)]
-    interface IMemoryBufferByteAccess
-    {
-        void GetBuffer(out IntPtr buffer, out uint capacity);
-    }
 }
