@@ -58,7 +58,7 @@ public class SpeechTests : IDisposable
     [Fact]
     public void TTSShellListsThePagesOfItsFlavour()
     {
-        Assert.Equal(new[] { typeof(TranscribePage), typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(AddWordPage), typeof(LiveDictationPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
+        Assert.Equal(new[] { typeof(TranscribePage), typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(AddWordPage), typeof(LiveDictationPage), typeof(AIVoiceTypingPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
         Assert.Equal(new[] { typeof(ChatTTSPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(false).Select(p => p.Page));
     }
 
@@ -388,5 +388,19 @@ public class SpeechTests : IDisposable
         Assert.False(right.IsNotAvailable);
         Assert.Equal(100, right.Percentage);
         Assert.True(right.IsSelected);
+    }
+
+    [Fact]
+    public async Task VoiceTypingTranscribesEachRecordingAfresh()
+    {
+        var vm = IOC.Container.GetInstance<AIVoiceTypingPageViewModel>();
+        Assert.Equal("Ctrl+Shift+Space", vm.HotkeyDisplayText);
+        var sound = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
+        await vm.TranscribeAsync(sound);
+        await vm.TranscribeAsync(sound);
+        Assert.Equal(2, vm.TranscribedText.Split('\n').Length);
+        await vm.CorrectTextAsync();
+        Assert.All(vm.TranscribedText.Split('\n'), line => Assert.EndsWith(".", line));
+        Assert.False(vm.IsProcessing);
     }
 }

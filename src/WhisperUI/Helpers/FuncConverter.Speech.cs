@@ -10,6 +10,8 @@ public partial class FuncConverter
         Add("BoolToThicknessConverter", (v, a) => new Thickness(double.Parse(a.Split('-')[v is true ? 0 : 1], System.Globalization.CultureInfo.InvariantCulture))) +
         Add("DeviceNameToImageConverter", (v, a) => v is AudioDevice d ? new FontIcon { Glyph = d.IsFile || d.Id == null ? "\uE8A5" : "\uE720", FontSize = 24 } : null) +
         Add("StringEqualsVisibility", (v, a) => Show(v?.ToString() == a, "")) +
+        Add("RecordingIconConverter", (v, a) => v is true ? "\uE71A" : "\uE720") +
+        Add("RecordingTextConverter", (v, a) => (v is true ? "VoiceTyping_Stop" : "VoiceTyping_Record").Translate()) +
         Add("ntb", (v, a) => (v == null) != (a == "r")) +
         Add("MediaFileItemVisibility", (v, a) => Show(v is MediaInfoFile, a)) +
         Add("ImageSourceConverter", (v, a) => v is string url && url.IsNotEmptyItems() ? new BitmapImage(new Uri(url)) : null) +

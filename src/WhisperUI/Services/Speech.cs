@@ -21,12 +21,28 @@ public partial interface IAppSettings
 
     /// <summary>Where the Whisper models are downloaded from.</summary>
     string WhisperModelsUrl { get; set; }
+
+    /// <summary>The voice typing options and hotkey (modifiers: Alt 1, Ctrl 2, Shift 4).</summary>
+    bool VoiceTypingAutoType { get; set; }
+    bool VoiceTypingAutoCorrect { get; set; }
+    bool VoiceTypingClearOnNewRecording { get; set; }
+    bool VoiceTypingAutoCopy { get; set; }
+    bool VoiceTypingHotkeyEnabled { get; set; }
+    int VoiceTypingHotkeyModifiers { get; set; }
+    string VoiceTypingHotkeyKey { get; set; }
 }
 
 public partial class AppSettings
 {
     public string FFmpegPath { get => _store.Get<string>(nameof(FFmpegPath)); set => _store.Set(nameof(FFmpegPath), value); }
     public string EspeakPath { get => _store.Get<string>(nameof(EspeakPath)); set => _store.Set(nameof(EspeakPath), value); }
+    public bool VoiceTypingAutoType { get => _store.Get<bool>(nameof(VoiceTypingAutoType)); set => _store.Set(nameof(VoiceTypingAutoType), value); }
+    public bool VoiceTypingAutoCorrect { get => _store.Get<bool>(nameof(VoiceTypingAutoCorrect)); set => _store.Set(nameof(VoiceTypingAutoCorrect), value); }
+    public bool VoiceTypingClearOnNewRecording { get => _store.Get(nameof(VoiceTypingClearOnNewRecording), true); set => _store.Set(nameof(VoiceTypingClearOnNewRecording), value); }
+    public bool VoiceTypingAutoCopy { get => _store.Get(nameof(VoiceTypingAutoCopy), true); set => _store.Set(nameof(VoiceTypingAutoCopy), value); }
+    public bool VoiceTypingHotkeyEnabled { get => _store.Get<bool>(nameof(VoiceTypingHotkeyEnabled)); set => _store.Set(nameof(VoiceTypingHotkeyEnabled), value); }
+    public int VoiceTypingHotkeyModifiers { get => _store.Get(nameof(VoiceTypingHotkeyModifiers), 2 | 4); set => _store.Set(nameof(VoiceTypingHotkeyModifiers), value); }
+    public string VoiceTypingHotkeyKey { get => _store.Get(nameof(VoiceTypingHotkeyKey), "Space"); set => _store.Set(nameof(VoiceTypingHotkeyKey), value); }
     public string WhisperModelsUrl { get => _store.Get(nameof(WhisperModelsUrl), "https://huggingface.co/ggerganov/whisper.cpp/resolve/main/"); set => _store.Set(nameof(WhisperModelsUrl), value); }
     public int DebugTcpPort { get => _store.Get(nameof(DebugTcpPort), 39127); set => _store.Set(nameof(DebugTcpPort), value); }
     public int StreamWhisperPort { get => _store.Get(nameof(StreamWhisperPort), 0); set => _store.Set(nameof(StreamWhisperPort), value); }

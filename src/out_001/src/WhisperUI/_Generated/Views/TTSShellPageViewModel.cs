@@ -48,6 +48,7 @@ public class TTSShellPageViewModel : ViewModelBase
             pages.Add(("TTS_Subtitles", typeof(SubtitleGeneratorPage)));
             pages.Add(("TTS_Words", typeof(AddWordPage)));
             pages.Add(("TTS_Live", typeof(LiveDictationPage)));
+            pages.Add(("TTS_VoiceTyping", typeof(AIVoiceTypingPage)));
         }
         pages.Add(("TTS_Speak", typeof(FasterTTSPage)));
         pages.Add(("TTS_Speakers", typeof(FasterSpeakerPage)));
