@@ -403,4 +403,25 @@ public class SpeechTests : IDisposable
         Assert.All(vm.TranscribedText.Split('\n'), line => Assert.EndsWith(".", line));
         Assert.False(vm.IsProcessing);
     }
+
+    [Fact]
+    public async Task NssmInstallsTheServerAsAServiceAndRemovesIt()
+    {
+        var nssm = Path.Combine(folder, "nssm");
+        File.WriteAllText(nssm, "#!/bin/sh\nm=\"$(dirname \"$0\")/installed\"\ncase \"$1\" in\n status) [ -f \"$m\" ] ;;\n install) echo \"$2 $3\" > \"$m\" ;;\n remove) rm \"$m\" ;;\nesac\n");
+        File.SetUnixFileMode(nssm, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var vm = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.NssmControlViewModel>();
+        vm.NssmExecutable = nssm;
+        await vm.LoadAsync();
+        Assert.False(vm.Installed);
+        await vm.ToggleInstallAsync();
+        Assert.True(vm.Installed);
+        Assert.Equal($"WhisperUIServer {Environment.ProcessPath}", File.ReadAllText(Path.Combine(folder, "installed")).Trim());
+        await vm.ToggleInstallAsync();
+        Assert.False(vm.Installed);
+
+        vm.NssmExecutable = Path.Combine(folder, "no-nssm");
+        await vm.ToggleInstallAsync();
+        Assert.False(vm.Installed);
+    }
 }

@@ -1,6 +1,5 @@
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
-using dalnefen.Toolkit10;
 using WhisperUI.Apps.WhisperUI;
 
 namespace WhisperUI
@@ -19,6 +18,7 @@ namespace WhisperUI
  
         private async void BuyProControl_Loaded(object sender, RoutedEventArgs e)
         {
+            await VM.LoadAsync();
 
         }
     }

@@ -12,6 +12,7 @@ public partial class FuncConverter
         Add("StringEqualsVisibility", (v, a) => Show(v?.ToString() == a, "")) +
         Add("RecordingIconConverter", (v, a) => v is true ? "\uE71A" : "\uE720") +
         Add("RecordingTextConverter", (v, a) => (v is true ? "VoiceTyping_Stop" : "VoiceTyping_Record").Translate()) +
+        Add("BoolToTranslate", (v, a) => a.Split('-')[v is true ? 0 : 1].Translate()) +
         Add("ntb", (v, a) => (v == null) != (a == "r")) +
         Add("MediaFileItemVisibility", (v, a) => Show(v is MediaInfoFile, a)) +
         Add("ImageSourceConverter", (v, a) => v is string url && url.IsNotEmptyItems() ? new BitmapImage(new Uri(url)) : null) +

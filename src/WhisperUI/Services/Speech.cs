@@ -22,6 +22,9 @@ public partial interface IAppSettings
     /// <summary>Where the Whisper models are downloaded from.</summary>
     string WhisperModelsUrl { get; set; }
 
+    /// <summary>nssm, the Windows service manager; empty means the one on PATH.</summary>
+    string NssmPath { get; set; }
+
     /// <summary>The voice typing options and hotkey (modifiers: Alt 1, Ctrl 2, Shift 4).</summary>
     bool VoiceTypingAutoType { get; set; }
     bool VoiceTypingAutoCorrect { get; set; }
@@ -43,6 +46,7 @@ public partial class AppSettings
     public bool VoiceTypingHotkeyEnabled { get => _store.Get<bool>(nameof(VoiceTypingHotkeyEnabled)); set => _store.Set(nameof(VoiceTypingHotkeyEnabled), value); }
     public int VoiceTypingHotkeyModifiers { get => _store.Get(nameof(VoiceTypingHotkeyModifiers), 2 | 4); set => _store.Set(nameof(VoiceTypingHotkeyModifiers), value); }
     public string VoiceTypingHotkeyKey { get => _store.Get(nameof(VoiceTypingHotkeyKey), "Space"); set => _store.Set(nameof(VoiceTypingHotkeyKey), value); }
+    public string NssmPath { get => _store.Get<string>(nameof(NssmPath)); set => _store.Set(nameof(NssmPath), value); }
     public string WhisperModelsUrl { get => _store.Get(nameof(WhisperModelsUrl), "https://huggingface.co/ggerganov/whisper.cpp/resolve/main/"); set => _store.Set(nameof(WhisperModelsUrl), value); }
     public int DebugTcpPort { get => _store.Get(nameof(DebugTcpPort), 39127); set => _store.Set(nameof(DebugTcpPort), value); }
     public int StreamWhisperPort { get => _store.Get(nameof(StreamWhisperPort), 0); set => _store.Set(nameof(StreamWhisperPort), value); }
