@@ -8,6 +8,7 @@ namespace WhisperUI
     {
         public static RangeSelector GetRangeSelector(this dalnefen.Toolkit14.ViewModelBase VM, Microsoft.UI.Xaml.ResourceDictionary Resources)
         {
+            var converter = (Microsoft.UI.Xaml.Data.IValueConverter?)(Resources.TryGetValue("TimeSpanTimeSpanDoubleValueConverter", out var c) ? c : Microsoft.UI.Xaml.Application.Current.Resources["TimeSpanTimeSpanDoubleValueConverter"]);
             var r = new RangeSelector
             {
 
@@ -28,7 +29,7 @@ namespace WhisperUI
                 Source = VM,
                 Path = new Microsoft.UI.Xaml.PropertyPath("StartTimeTS"),
                 Mode = BindingMode.TwoWay,
-                Converter = (Microsoft.UI.Xaml.Data.IValueConverter?)Resources["TimeSpanTimeSpanDoubleValueConverter"],
+                Converter = converter,
                 ConverterParameter = "Start"
             });
 
@@ -37,7 +38,7 @@ namespace WhisperUI
                 Source = VM,
                 Path = new Microsoft.UI.Xaml.PropertyPath("EndTimeTS"),
                 Mode = BindingMode.TwoWay,
-                Converter = (Microsoft.UI.Xaml.Data.IValueConverter?)Resources["TimeSpanTimeSpanDoubleValueConverter"],
+                Converter = converter,
                 ConverterParameter = "End"
             });
 
