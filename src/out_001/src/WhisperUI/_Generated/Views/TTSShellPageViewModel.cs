@@ -38,44 +38,45 @@ public class TTSShellPageViewModel : ViewModelBase
     public bool CanGoBack => Frame != null && Frame.CanGoBack;
 
     /// <summary>The pages of the flavour (Faster Speech Studio, or TTS): (title key, page type).</summary>
-    public static List<(string Key, Type Page)> MenuPages(bool fasterSpeechStudio)
-    {
-        var pages = new List<(string, Type)>();
-        if (fasterSpeechStudio)
+    public static List<(string Key, Type Page)> MenuPages(bool fasterSpeechStudio) => fasterSpeechStudio
+        ? new()
         {
-            pages.Add(("TTS_Hub", typeof(TranscribePage)));
-            pages.Add(("TTS_Transcribe", typeof(FasterWhisperPage)));
-            pages.Add(("TTS_Subtitles", typeof(SubtitleGeneratorPage)));
-            pages.Add(("TTS_Words", typeof(AddWordPage)));
-            pages.Add(("TTS_Live", typeof(LiveDictationPage)));
-            pages.Add(("TTS_VoiceTyping", typeof(AIVoiceTypingPage)));
+            ("TTS_Hub", typeof(TranscribePage)),
+            ("TTS_Transcribe", typeof(FasterWhisperPage)),
+            ("TTS_Subtitles", typeof(SubtitleGeneratorPage)),
+            ("TTS_Words", typeof(AddWordPage)),
+            ("TTS_Live", typeof(LiveDictationPage)),
+            ("TTS_VoiceTyping", typeof(AIVoiceTypingPage)),
+            ("TTS_Speak", typeof(FasterTTSPage)),
+            ("TTS_Speakers", typeof(FasterSpeakerPage)),
+            ("TTS_Voices", typeof(TTSVoicePage)),
         }
-        pages.Add(("TTS_Speak", typeof(FasterTTSPage)));
-        pages.Add(("TTS_Speakers", typeof(FasterSpeakerPage)));
-        if (!fasterSpeechStudio)
+        : new()
         {
-            pages.Insert(0, ("TTS_Project", typeof(ChatTTSPage)));
-            pages.Add(("TTS_VoiceOfProject", typeof(TTSSpeakerPage)));
-        }
-        pages.Add(("TTS_Voices", typeof(TTSVoicePage)));
-        return pages;
-    }
+            ("TTS_Project", typeof(ChatTTSPage)),
+            ("TTS_Speak", typeof(FasterTTSPage)),
+            ("TTS_Speakers", typeof(FasterSpeakerPage)),
+            ("TTS_VoiceOfProject", typeof(TTSSpeakerPage)),
+            ("TTS_Voices", typeof(TTSVoicePage)),
+        };
 
-    public override async Task LoadAsync()
+    /// <summary>Builds the menu once; the pages open in one frame, which the back button and INavigation use.</summary>
+    public override Task LoadAsync()
     {
-        if (MenuItems.Count > 0) return;
+        if (MenuItems.Count > 0) return Task.CompletedTask;
         using var _ = MakeBusy();
         using var op = customEvent.StartOp("TTSShellPageViewModel_LoadAsync");
+        var frame = new Frame();
+        frame.Navigated += (a, b) => RaisePropertyChanged(nameof(CanGoBack));
         foreach (var (key, page) in MenuPages(AppGlobalSettings.IsFasterSpeechStudioApp))
         {
             MenuItems.Add(new MenuItem { ID = Guid.NewGuid().ToString(), Title = Extension.Translate(key), Key = key, PageType = page });
-            var frame = new Frame();
-            frame.Navigated += (a, b) => RaisePropertyChanged(nameof(CanGoBack));
             Frames[Extension.Translate(key)] = frame;
         }
-        Frame = Frames[MenuItems[0].Title];
+        Frame = frame;
         Frame.Navigate(MenuItems[0].PageType);
         Navigation.AppFrame = Frame;
+        return Task.CompletedTask;
     }
 
     public void BackRequested(object sender, object args)
