@@ -146,6 +146,32 @@ public class SpeechTests : IDisposable
     }
 
     [Fact]
+    public async Task MediaInfoOfAWebPageListsItsStreamsAndCaptionsFromYtDlp()
+    {
+        var ytdlp = Path.Combine(folder, "yt-dlp");
+        var page = new Newtonsoft.Json.Linq.JObject
+        {
+            ["title"] = "Talk",
+            ["thumbnail"] = "https://img.example/t.jpg",
+            ["formats"] = Newtonsoft.Json.Linq.JArray.Parse("[{'format_id':'140','ext':'m4a','resolution':'audio only','url':'https://media.example/a'},{'format_id':'sb0','ext':'mhtml'}]"),
+            ["subtitles"] = Newtonsoft.Json.Linq.JObject.Parse("{'en':[{'ext':'json3','url':'https://s.example/en.json3'},{'ext':'vtt','url':'https://s.example/en.vtt'}]}"),
+            ["automatic_captions"] = Newtonsoft.Json.Linq.JObject.Parse("{'fr':[{'ext':'srv1','url':'https://s.example/fr.srv1'}]}"),
+        };
+        File.WriteAllText(Path.Combine(folder, "page.json"), page.ToString());
+        File.WriteAllText(ytdlp, "#!/bin/sh\n[ \"$1\" = -J ] && cat \"$(dirname \"$0\")/page.json\"\n");
+        File.SetUnixFileMode(ytdlp, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var vm = IOC.Container.GetInstance<MediaInfoPageViewModel>();
+        vm.YtDlpExecutable = ytdlp;
+        await vm.OpenAsync("https://video.example/watch?v=1");
+        Assert.Equal("Talk", vm.Title);
+        Assert.Equal("https://img.example/t.jpg", vm.ThumbnailUrl);
+        Assert.Equal("140 m4a audio only", Assert.Single(vm.MediaStreams).Name);
+        Assert.Equal(new[] { "https://s.example/en.vtt", "https://s.example/fr.srv1" }, vm.Subtitles.Select(c => c.Url));
+        vm.CloseCommand.Execute(null);
+        Assert.Empty(vm.MediaStreams);
+    }
+
+    [Fact]
     public async Task SubtitleGeneratorWritesACuePerSpokenPhraseBesideTheFile()
     {
         var vm = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.SubtitleGeneratorViewModel>();

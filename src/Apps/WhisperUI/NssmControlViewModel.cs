@@ -55,16 +55,5 @@ public class NssmControlViewModel : ViewModelBase
         Installed = await NssmAsync("status", ServiceName) == 0;
     }
 
-    async Task<int> NssmAsync(params string[] args)
-    {
-        try
-        {
-            return (await CLIToolBox.RunAsync(NssmExecutable, args)).ExitCode;
-        }
-        catch (System.ComponentModel.Win32Exception e)
-        {
-            customEvent.TrackError(e);
-            return -1;
-        }
-    }
+    async Task<int> NssmAsync(params string[] args) => (await CLIToolBox.RunAsync(NssmExecutable, args, line => SxDebugLog.Log("nssm", line))).ExitCode;
 }

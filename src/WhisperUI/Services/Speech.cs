@@ -25,6 +25,9 @@ public partial interface IAppSettings
     /// <summary>nssm, the Windows service manager; empty means the one on PATH.</summary>
     string NssmPath { get; set; }
 
+    /// <summary>yt-dlp; empty means the one on PATH.</summary>
+    string YtDlpPath { get; set; }
+
     /// <summary>The voice typing options and hotkey (modifiers: Alt 1, Ctrl 2, Shift 4).</summary>
     bool VoiceTypingAutoType { get; set; }
     bool VoiceTypingAutoCorrect { get; set; }
@@ -46,6 +49,7 @@ public partial class AppSettings
     public bool VoiceTypingHotkeyEnabled { get => _store.Get<bool>(nameof(VoiceTypingHotkeyEnabled)); set => _store.Set(nameof(VoiceTypingHotkeyEnabled), value); }
     public int VoiceTypingHotkeyModifiers { get => _store.Get(nameof(VoiceTypingHotkeyModifiers), 2 | 4); set => _store.Set(nameof(VoiceTypingHotkeyModifiers), value); }
     public string VoiceTypingHotkeyKey { get => _store.Get(nameof(VoiceTypingHotkeyKey), "Space"); set => _store.Set(nameof(VoiceTypingHotkeyKey), value); }
+    public string YtDlpPath { get => _store.Get<string>(nameof(YtDlpPath)); set => _store.Set(nameof(YtDlpPath), value); }
     public string NssmPath { get => _store.Get<string>(nameof(NssmPath)); set => _store.Set(nameof(NssmPath), value); }
     public string WhisperModelsUrl { get => _store.Get(nameof(WhisperModelsUrl), "https://huggingface.co/ggerganov/whisper.cpp/resolve/main/"); set => _store.Set(nameof(WhisperModelsUrl), value); }
     public int DebugTcpPort { get => _store.Get(nameof(DebugTcpPort), 39127); set => _store.Set(nameof(DebugTcpPort), value); }
@@ -183,14 +187,22 @@ public static partial class CLIToolBox
         return code == 0 && File.Exists(destPath) ? destPath : null;
     }
 
-    /// <summary>Runs a program to its end; returns its exit code and its standard output.</summary>
+    /// <summary>Runs a program to its end; returns its exit code and its standard output (-1 when it cannot be started).</summary>
     public static async Task<(int ExitCode, string Output)> RunAsync(string exe, IEnumerable<string> args, Action<string> log = null, CancellationToken token = default)
     {
         var info = new ProcessStartInfo(exe) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, CreateNoWindow = true };
         foreach (var a in args) info.ArgumentList.Add(a);
         using var process = new Process { StartInfo = info };
         process.ErrorDataReceived += (s, e) => { if (e.Data != null) log?.Invoke(e.Data); };
-        process.Start();
+        try
+        {
+            process.Start();
+        }
+        catch (System.ComponentModel.Win32Exception e)
+        {
+            log?.Invoke(e.Message);
+            return (-1, "");
+        }
         process.BeginErrorReadLine();
         using var kill = token.Register(() => { try { process.Kill(true); } catch (InvalidOperationException) { } });
         var output = await process.StandardOutput.ReadToEndAsync();

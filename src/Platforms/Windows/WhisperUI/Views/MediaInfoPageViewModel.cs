@@ -26,10 +26,11 @@ public class MediaInfoPageViewModel : ViewModelBase
     public SimpleCommand InfoCommand { get; }
     public SimpleCommand SaveCommand { get; }
 
-    public MediaInfoPageViewModel(ICustomEvent customEvent, IMediaPlayerInstance mediaPlayerInstance)
+    public MediaInfoPageViewModel(ICustomEvent customEvent, IMediaPlayerInstance mediaPlayerInstance, IAppSettings appSettings)
     {
         this.customEvent = customEvent;
         this.mediaPlayerInstance = mediaPlayerInstance;
+        YtDlpExecutable = appSettings.YtDlpPath.IfEmptyUse("yt-dlp");
         OpenFileCommand = new SimpleCommand(async f => { if (f is StorageFile file) await OpenAsync(file.Path); });
         PickFileCommand = new SimpleCommand(async _ => await PickFileAsync());
         PlaybackCommand = new SimpleCommand(async _ => await PlayAsync());
@@ -37,6 +38,9 @@ public class MediaInfoPageViewModel : ViewModelBase
         InfoCommand = new SimpleCommand(_ => DisplayInfo = !DisplayInfo);
         SaveCommand = new SimpleCommand(async _ => await SaveAsync());
     }
+
+    /// <summary>yt-dlp, which reads a web page's title, thumbnail, streams and captions.</summary>
+    public string YtDlpExecutable { get; set; }
 
     string _referenceAudioPath;
     public string ReferenceAudioPath { get => _referenceAudioPath; set => Set(ref _referenceAudioPath, value); }
@@ -73,16 +77,40 @@ public class MediaInfoPageViewModel : ViewModelBase
     ObservableCollection<MediaInfoCaptionTrack> _subtitles = new();
     public ObservableCollection<MediaInfoCaptionTrack> Subtitles { get => _subtitles; set => Set(ref _subtitles, value); }
 
-    /// <summary>Reads the file or URL with ffprobe and shows it; a source ffprobe cannot read leaves nothing shown.</summary>
+    /// <summary>Reads a web page with yt-dlp, or the file or media URL with ffprobe, and shows it; a source neither can read leaves nothing shown.</summary>
     public async Task OpenAsync(string path)
     {
         using var _ = MakeBusy();
         using var op = customEvent.StartOp(nameof(MediaInfoPageViewModel) + "_" + nameof(OpenAsync));
         ReferenceAudioPath = path;
+        if (Uri.TryCreate(path, UriKind.Absolute, out var uri) && uri.Scheme is "http" or "https" && await OpenWebPageAsync(path)) return;
+        MediaStreams = new();
+        Subtitles = new();
+        ThumbnailUrl = null;
         var info = await CLIToolBox.OpenMediaInfoFileAsync(path);
         SelectedItem = info;
         Title = info?.Title ?? (info == null ? null : Path.GetFileName(path));
         MediaInfoTracks = new(info?.Tracks ?? new());
+    }
+
+    /// <summary>Reads a web page with yt-dlp: its title, thumbnail, the streams it offers and its caption tracks. False when yt-dlp cannot.</summary>
+    async Task<bool> OpenWebPageAsync(string url)
+    {
+        var (code, json) = await CLIToolBox.RunAsync(YtDlpExecutable, new[] { "-J", "--no-warnings", "--skip-download", url });
+        if (code != 0) return false;
+        var page = Newtonsoft.Json.Linq.JObject.Parse(json);
+        SelectedItem = null;
+        MediaInfoTracks = new();
+        Title = page.Value<string>("title");
+        ThumbnailUrl = page.Value<string>("thumbnail");
+        MediaStreams = new((page["formats"] ?? new Newtonsoft.Json.Linq.JArray()).Where(f => f.Value<string>("url") != null)
+            .Select(f => new MediaInfoStreamTrack { Name = string.Join(" ", new[] { f.Value<string>("format_id"), f.Value<string>("ext"), f.Value<string>("resolution"), f.Value<string>("format_note") }.Where(p => p.IsNotEmptyItems())), Source = f.Value<string>("url") }));
+        Subtitles = new(new[] { "subtitles", "automatic_captions" }
+            .SelectMany(kind => (page[kind] as Newtonsoft.Json.Linq.JObject)?.Properties() ?? Enumerable.Empty<Newtonsoft.Json.Linq.JProperty>())
+            .Select(lang => lang.Value.FirstOrDefault(t => t.Value<string>("ext") is "srt" or "vtt") ?? lang.Value.FirstOrDefault())
+            .Where(t => t?.Value<string>("url") != null)
+            .Select(t => new MediaInfoCaptionTrack { Url = t.Value<string>("url") }));
+        return true;
     }
 
     async Task PickFileAsync()
