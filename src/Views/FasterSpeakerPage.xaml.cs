@@ -59,7 +59,7 @@ public sealed partial class FasterSpeakerPage : Page
     {
         await VM.LoadAsync();
         gv.ItemsSource = VM.Items;
-        ic.ItemsSource = VM.Items.GroupBy(c => c.Folder).ToList();
+        ic.ItemsSource = VM.Groups();
     }
 
     private void gv_ItemClick(object sender, ItemClickEventArgs e)
