@@ -95,6 +95,7 @@ public class TimelineBlocksControlViewModel : ViewModelBase
         foreach (var block in Messages ?? new())
         {
             block.TranformedStartTime = block.TranslateX != 0 ? TimeSpan.FromSeconds(block.TranslateX / HalfTick.TimelineScale) : end;
+            block.ArrangePosition = block.TranformedStartTime.TotalSeconds * HalfTick.TimelineScale;
             end = block.TranformedStartTime + block.Duration;
         }
         RaisePropertyChanged("RaiseMessageChanged");

@@ -28,9 +28,9 @@ public partial class TTSMessageBlock : ViewModelBase
     [JsonIgnore]
     public bool Selected { get => _selected; set => Set(ref _selected, value); }
 
-    /// <summary>The block's start on the timeline, in pixels.</summary>
+    /// <summary>The block's start on the timeline, in pixels (set where it is arranged).</summary>
     [JsonIgnore]
-    public double ArrangePosition => TranformedStartTime.TotalSeconds * HalfTick.TimelineScale;
+    public double ArrangePosition { get; set; }
 
     /// <summary>Speaks Message with the chosen voice into a new WAV in the folder; false when there is no text or espeak-ng fails.</summary>
     public async Task<bool> GenerateAsync(string folder)

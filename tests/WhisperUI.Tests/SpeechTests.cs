@@ -300,6 +300,7 @@ public class SpeechTests : IDisposable
 
         two.TranslateX = 150;
         Assert.Equal(TimeSpan.FromSeconds(3), two.TranformedStartTime);
+        Assert.Equal(150, two.ArrangePosition);
         vm.Messages.Add(new TTSMessageBlock { Duration = TimeSpan.FromSeconds(1) });
         Assert.Equal(TimeSpan.FromSeconds(3) + two.Duration, vm.Messages[2].TranformedStartTime);
         vm.RebuildHalfTicks();
