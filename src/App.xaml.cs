@@ -40,6 +40,8 @@ public partial class App : Application
             c.Register<IWebView2Hub, WebView2Hub>(Lifestyle.Singleton);
             c.Register<IDownloadManager, DownloadManager>(Lifestyle.Singleton);
             c.Register<IHttpStartServer, HttpStartServer>(Lifestyle.Singleton);
+            c.Register<IMediaPlayerInstance, MediaPlayerInstance>(Lifestyle.Singleton);
+            c.Register<IWindowAccessor, WindowAccessor>(Lifestyle.Singleton);
             _registered = true;
         }
     }

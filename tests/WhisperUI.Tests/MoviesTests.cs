@@ -8,13 +8,6 @@ using WhisperUI.Helpers;
 
 namespace WhisperUI.Tests;
 
-/// <summary>Registers the services before any test resolves from the container (which locks it).</summary>
-static class MoviesTestsStart
-{
-    [System.Runtime.CompilerServices.ModuleInitializer]
-    internal static void Start() => App.RegisterServices();
-}
-
 /// <summary>The movie-metadata stand-in, started once with the tests' data; the settings point the app at it.</summary>
 static class MovieData
 {

@@ -92,7 +92,7 @@ public class SubhubPageViewModel : ViewModelBase
 }
 
 /// <summary>A subtitle found: Download saves its files beside the media file (or in the save folder).</summary>
-public class SubhubPageItemViewModel : ViewModelBase
+public partial class SubhubPageItemViewModel : ViewModelBase
 {
     readonly SubhubPageViewModel _owner;
 

@@ -1,0 +1,2 @@
+namespace dalnefen.Toolkit14;
+

@@ -1,0 +1,450 @@
+using System.Diagnostics;
+using dalnefen.Toolkit14;
+
+namespace WhisperUI.Tests;
+
+/// <summary>The speech area's jobs. One class: its tests share FileSystemService.TTSRootFolder, pointed at a temp folder.</summary>
+public class SpeechTests : IDisposable
+{
+    readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "speech-" + Guid.NewGuid().ToString("N"))).FullName;
+
+    public SpeechTests()
+    {
+        FileSystemService.TTSRootFolder = folder;
+        Word.Folder = Path.Combine(folder, "Words");
+        FileSystemService.WhisperModelsFolder = Path.Combine(folder, "Models");
+        AppGlobalSettings.TTSFastTTSItem = AppGlobalSettings.TTSFastTTSItemSpeakerFilePath = null;
+    }
+
+    public void Dispose() => Directory.Delete(folder, true);
+
+    /// <summary>A spoken WAV made with espeak-ng.</summary>
+    string Speech(string text, string name = "speech.wav")
+    {
+        var path = Path.Combine(folder, name);
+        Process.Start("espeak-ng", new[] { "-w", path, text }).WaitForExit();
+        return path;
+    }
+
+    /// <summary>Two spoken phrases with 1.5 s of silence between them.</summary>
+    string TwoPhrases()
+    {
+        var phrase = Speech("Good morning everybody.", "phrase.wav");
+        var path = Path.Combine(folder, "two.wav");
+        Process.Start("ffmpeg", new[] { "-v", "error", "-i", phrase, "-f", "lavfi", "-t", "1.5", "-i", "anullsrc=r=22050:cl=mono", "-i", phrase,
+            "-filter_complex", "[0][1][2]concat=n=3:v=0:a=1", path }).WaitForExit();
+        return path;
+    }
+
+    /// <summary>A 1-second MKV made with ffmpeg: video, English audio, a French SRT subtitle, titled "Demo".</summary>
+    string Movie()
+    {
+        var srt = Path.Combine(folder, "sub.srt");
+        File.WriteAllText(srt, "1\n00:00:00,000 --> 00:00:00,900\nBonjour\n");
+        var path = Path.Combine(folder, "movie.mkv");
+        Process.Start("ffmpeg", new[] { "-v", "error", "-f", "lavfi", "-i", "color=size=64x48:duration=1", "-f", "lavfi", "-i", "sine=duration=1",
+            "-i", srt, "-map", "0", "-map", "1", "-map", "2", "-metadata", "title=Demo", "-metadata:s:a:0", "language=eng",
+            "-metadata:s:s:0", "language=fre", "-disposition:s:0", "forced", "-c:v", "mpeg4", "-c:a", "aac", "-c:s", "srt", path }).WaitForExit();
+        return path;
+    }
+
+    /// <summary>Seconds of sound in a 16 kHz mono 16-bit PCM WAV (a 44-byte header).</summary>
+    static double PcmSeconds(string wav) => (new FileInfo(wav).Length - 44) / 32000.0;
+
+    [Fact]
+    public void TTSShellListsThePagesOfItsFlavour()
+    {
+        Assert.Equal(new[] { typeof(TranscribePage), typeof(FasterWhisperPage), typeof(SubtitleGeneratorPage), typeof(AddWordPage), typeof(LiveDictationPage), typeof(AIVoiceTypingPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(true).Select(p => p.Page));
+        Assert.Equal(new[] { typeof(ChatTTSPage), typeof(FasterTTSPage), typeof(FasterSpeakerPage), typeof(TTSSpeakerPage), typeof(TTSVoicePage) }, TTSShellPageViewModel.MenuPages(false).Select(p => p.Page));
+    }
+
+    [Fact]
+    public async Task CreatedVoiceIsTheCutOfTheSourceAndIsListedPlayedAndDeleted()
+    {
+        var create = IOC.Container.GetInstance<TTSCreateVoiceControlViewModel>();
+        create.VoiceName = "Ann: narrator";
+        create.SelectedItem = Speech("The quick brown fox jumps over the lazy dog, again and again.");
+        create.StartTime = "00:00:00.5";
+        create.EndTime = "00:00:02";
+        await create.TryCreateVoiceAsync();
+
+        var page = IOC.Container.GetInstance<TTSVoicePageViewModel>();
+        await page.LoadAsync();
+        var voice = Assert.Single(page.Messages);
+        Assert.Equal("Ann_ narrator", voice.Name);
+        Assert.InRange(PcmSeconds(voice.Path), 1.4, 1.6);
+
+        voice.DeleteCommand.Execute(null);
+        Assert.Empty(page.Messages);
+        Assert.False(File.Exists(voice.Path));
+    }
+
+    [Fact]
+    public async Task PickedFileBecomesAWholeVoiceAndAFileFfmpegCannotReadMakesNone()
+    {
+        var page = IOC.Container.GetInstance<TTSVoicePageViewModel>();
+        var source = Speech("Hello there.", "greeting.wav");
+        var voice = await page.CloneWholeFileAsync(source);
+        Assert.Equal("greeting.wav", Path.GetFileName(voice));
+        Assert.True(PcmSeconds(voice) > 0.5);
+
+        var bad = Path.Combine(folder, "bad.mp3");
+        File.WriteAllText(bad, "not media");
+        Assert.Null(await page.CloneWholeFileAsync(bad));
+        var create = IOC.Container.GetInstance<TTSCreateVoiceControlViewModel>();
+        create.VoiceName = "bad";
+        create.SelectedItem = bad;
+        await create.TryCreateVoiceAsync();
+        await page.LoadAsync();
+        Assert.Equal(new[] { "greeting" }, page.Messages.Select(m => m.Name));
+    }
+
+    [Fact]
+    public async Task FasterTTSSpeaksTheTextIntoAWav()
+    {
+        var vm = IOC.Container.GetInstance<FasterTTSPageViewModel>();
+        Assert.Null(await vm.GenerateAsync());
+        vm.PromptText = "Speech made from text.";
+        var wav = await vm.GenerateAsync();
+        Assert.Equal(wav, vm.OutputReferenceAudioPath);
+        Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(wav), 0, 4));
+        Assert.False(vm.IsResponding);
+    }
+
+    [Fact]
+    public async Task VoiceDescriptionSetsTheSpeechRate()
+    {
+        var text = "One two three four five six seven eight nine ten.";
+        var slow = await CLIToolBox.TextToSpeechAsync(text, "a slow voice", Path.Combine(folder, "slow.wav"));
+        var fast = await CLIToolBox.TextToSpeechAsync(text, "a FAST female voice", Path.Combine(folder, "fast.wav"));
+        Assert.True(new FileInfo(slow).Length > new FileInfo(fast).Length * 1.3);
+    }
+
+    [Fact]
+    public async Task MediaInfoShowsTheFfprobeSectionsAndTracksOfAFile()
+    {
+        var vm = IOC.Container.GetInstance<MediaInfoPageViewModel>();
+        await vm.OpenAsync(Movie());
+        Assert.Equal("Demo", vm.Title);
+        Assert.Equal(new[] { "Format", "#0 video", "#1 audio", "#2 subtitle" }, vm.SelectedItem.Sections.Select(s => s.Name));
+        Assert.InRange(vm.SelectedItem.GetDuration().TotalSeconds, 0.9, 1.2);
+        Assert.Contains(new KeyValuePair<string, string>("forced", "1"), vm.SelectedItem.Sections[3].Disposition);
+        Assert.DoesNotContain(vm.SelectedItem.Sections[3].Disposition, d => d.Value == "0");
+        Assert.Collection(vm.MediaInfoTracks,
+            a => Assert.True(a.IsAudioTrack && a.Name == "#1 aac eng"),
+            s => Assert.True(s.IsSubtitleTrack && s.Name == "#2 subrip fre"));
+
+        var bad = Path.Combine(folder, "bad.mp4");
+        File.WriteAllText(bad, "not media");
+        await vm.OpenAsync(bad);
+        Assert.Null(vm.SelectedItem);
+        Assert.Empty(vm.MediaInfoTracks);
+    }
+
+    [Fact]
+    public async Task MediaInfoOfAWebPageListsItsStreamsAndCaptionsFromYtDlp()
+    {
+        var ytdlp = Path.Combine(folder, "yt-dlp");
+        var page = new Newtonsoft.Json.Linq.JObject
+        {
+            ["title"] = "Talk",
+            ["thumbnail"] = "https://img.example/t.jpg",
+            ["formats"] = Newtonsoft.Json.Linq.JArray.Parse("[{'format_id':'140','ext':'m4a','resolution':'audio only','url':'https://media.example/a'},{'format_id':'sb0','ext':'mhtml'}]"),
+            ["subtitles"] = Newtonsoft.Json.Linq.JObject.Parse("{'en':[{'ext':'json3','url':'https://s.example/en.json3'},{'ext':'vtt','url':'https://s.example/en.vtt'}]}"),
+            ["automatic_captions"] = Newtonsoft.Json.Linq.JObject.Parse("{'fr':[{'ext':'srv1','url':'https://s.example/fr.srv1'}]}"),
+        };
+        File.WriteAllText(Path.Combine(folder, "page.json"), page.ToString());
+        File.WriteAllText(ytdlp, "#!/bin/sh\n[ \"$1\" = -J ] && cat \"$(dirname \"$0\")/page.json\"\n");
+        File.SetUnixFileMode(ytdlp, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var vm = IOC.Container.GetInstance<MediaInfoPageViewModel>();
+        vm.YtDlpExecutable = ytdlp;
+        await vm.OpenAsync("https://video.example/watch?v=1");
+        Assert.Equal("Talk", vm.Title);
+        Assert.Equal("https://img.example/t.jpg", vm.ThumbnailUrl);
+        Assert.Equal("140 m4a audio only", Assert.Single(vm.MediaStreams).Name);
+        Assert.Equal(new[] { "https://s.example/en.vtt", "https://s.example/fr.srv1" }, vm.Subtitles.Select(c => c.Url));
+        vm.CloseCommand.Execute(null);
+        Assert.Empty(vm.MediaStreams);
+    }
+
+    [Fact]
+    public async Task SubtitleGeneratorWritesACuePerSpokenPhraseBesideTheFile()
+    {
+        var vm = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.SubtitleGeneratorViewModel>();
+        await vm.LoadAsync();
+        vm.SelectedItem = new() { Id = TwoPhrases() };
+        var srt = await vm.GenerateAsync();
+        Assert.Equal(Path.Combine(folder, "two.srt"), srt);
+        var cues = File.ReadAllText(srt).Split("\n\n", StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(2, cues.Length);
+        Assert.StartsWith("1\n00:00:00,", cues[0]);
+        Assert.StartsWith("2\n00:00:0", cues[1]);
+        Assert.Equal(100, vm.Percentage);
+        Assert.False(vm.IsRecording);
+
+        var bad = Path.Combine(folder, "bad.mp4");
+        File.WriteAllText(bad, "not media");
+        vm.SelectedItem = new() { Id = bad };
+        Assert.Null(await vm.GenerateAsync());
+        Assert.False(File.Exists(Path.Combine(folder, "bad.srt")));
+    }
+
+    [Fact]
+    public void SubtitlesAreSrtOrVttWithTheirLinesWrapped()
+    {
+        var cue = new[] { new CLIWrap.Common.WhisperNet.Whisper.net.WhisperSegment { Start = TimeSpan.FromMilliseconds(61_500), End = TimeSpan.FromHours(1.5), Text = " one two three four " } };
+        Assert.Equal("1\n00:01:01,500 --> 01:30:00,000\none two three four\n\n", Subtitles.Write(cue, "SRT", 0));
+        Assert.Equal("WEBVTT\n\n00:01:01.500 --> 01:30:00.000\none two\nthree\nfour\n\n", Subtitles.Write(cue, "VTT", 9));
+        Assert.Equal(new[] { "a", "extraordinary", "b c" }, Subtitles.SplitLines("a extraordinary b c", 3));
+    }
+
+    [Fact]
+    public async Task FasterWhisperWritesEachFilesSubtitlesInTheFormatItsArgumentsAsk()
+    {
+        var vm = IOC.Container.GetInstance<FasterWhisperPageViewModel>();
+        var bad = Path.Combine(folder, "bad.mp4");
+        File.WriteAllText(bad, "not media");
+        vm.InputFiles.Add(bad);
+        vm.InputFiles.Add(TwoPhrases());
+        vm.TranslateTask = true;
+        vm.FasterWhisperAdditionalArgs = "--output_format vtt --beam_size 5";
+        var written = await vm.GenerateAsync();
+        Assert.Equal(new[] { Path.Combine(folder, "two.vtt") }, written);
+        Assert.StartsWith("WEBVTT", File.ReadAllText(written[0]));
+        Assert.Contains("--task translate", vm.Commands[1]);
+        Assert.StartsWith("bad.mp4: ", vm.Messages[0]);
+        Assert.Equal("0", FasterWhisperPageViewModel.Option("--max_line_width", "max_line_width", "0"));
+    }
+
+    [Fact]
+    public async Task ChosenSpeakerOfAMultiSpeakerModelIsTheVoiceFasterTTSSpeaksIn()
+    {
+        var models = IOC.Container.GetInstance<FasterSpeakerPageViewModel>();
+        await models.LoadAsync();
+        var vctk = models.Items.Single(i => i.Name == "en_GB-vctk #0");
+        Assert.Equal("en-GB", vctk.Folder);
+
+        var speakers = IOC.Container.GetInstance<FasterSpeakerPageViewModel>();
+        speakers.ParentFastTTSItem = vctk.SpeakerWAV;
+        await speakers.LoadAsync();
+        Assert.Equal(4, speakers.Items.Count);
+        speakers.SelectedItem = speakers.Items[2];
+        Assert.Equal("en_GB-vctk", AppGlobalSettings.TTSFastTTSItem);
+        Assert.Equal("en-gb-x-rp+f4", FastTTSItem.ChosenVoice());
+        Assert.Equal(speakers.Items[2].Path, await speakers.Items[2].SpeakerWAV.EnsureSampleAsync());
+        Assert.True(File.Exists(speakers.Items[2].Path));
+
+        speakers.ClearSelectionCommand.Execute(null);
+        Assert.Equal("en", FastTTSItem.ChosenVoice());
+    }
+
+    [Fact]
+    public async Task ProjectVoiceIsPickedAmongTheClonesAndShownPickedAgain()
+    {
+        var clone = Path.Combine(FileSystemService.TTSProjectsFolderVoiceClone, "Ann.wav");
+        File.Copy(Speech("Hi."), clone);
+        var vm = IOC.Container.GetInstance<TTSSpeakerPageViewModel>();
+        await vm.Setup();
+        vm.SelectedItem = Assert.Single(vm.Items);
+        Assert.Equal(clone, AppGlobalSettings.TTSFastTTSItemSpeakerFilePath);
+
+        var again = IOC.Container.GetInstance<TTSSpeakerPageViewModel>();
+        await again.Setup();
+        Assert.Equal(clone, again.SelectedItem.Path);
+    }
+
+    [Fact]
+    public async Task TTSProjectBreaksTextIntoBlocksSpeaksThemAndIsSavedAndReopened()
+    {
+        var vm = IOC.Container.GetInstance<ChatTTSPageViewModel>();
+        vm.SelectedItem = null;
+        await vm.LoadAsync();
+        vm.ProjectName = "Demo";
+        vm.InputMessage = "Hello there. How are you?\nFine!";
+        vm.Breakdown();
+        Assert.Equal(new[] { "Hello there.", "How are you?", "Fine!" }, vm.Messages.Select(m => m.Message));
+        await vm.GenerateAllAsync();
+        Assert.All(vm.Messages, m => Assert.True(File.Exists(m.ActiveFileName) && m.Duration > TimeSpan.FromSeconds(0.3)));
+        vm.SaveProjectCommand.Execute(null);
+
+        var reopened = TTSProjectViewModel.OpenLatest();
+        Assert.Equal("Demo", reopened.Project.Name);
+        Assert.Equal(vm.Messages.Select(m => m.ActiveFileName), reopened.Project.Blocks.Select(b => b.ActiveFileName));
+
+        var block = IOC.Container.GetInstance<TTSBlockControlViewModel>();
+        block.SelectedItem = vm.Messages[2];
+        await block.LoadAsync();
+        block.InputMessage = "Fine, thank you very much, and you?";
+        var before = vm.Messages[2].Duration;
+        Assert.True(await block.SendAsync());
+        Assert.Equal("Fine, thank you very much, and you?", vm.Messages[2].Message);
+        Assert.True(vm.Messages[2].Duration > before);
+    }
+
+    [Fact]
+    public async Task TimelinePlacesBlocksInTurnOrWhereDraggedAndMixesTheirSpeech()
+    {
+        HalfTick.TimelineScale = 50;
+        var one = new TTSMessageBlock { Message = "One." };
+        var two = new TTSMessageBlock { Message = "Two." };
+        await one.GenerateAsync(folder);
+        await two.GenerateAsync(folder);
+        var vm = IOC.Container.GetInstance<TimelineBlocksControlViewModel>();
+        vm.Messages = new() { one, two };
+        await vm.LoadAsync();
+        Assert.Equal(one.Duration, two.TranformedStartTime);
+
+        two.TranslateX = 150;
+        Assert.Equal(TimeSpan.FromSeconds(3), two.TranformedStartTime);
+        Assert.Equal(150, two.ArrangePosition);
+        vm.Messages.Add(new TTSMessageBlock { Duration = TimeSpan.FromSeconds(1) });
+        Assert.Equal(TimeSpan.FromSeconds(3) + two.Duration, vm.Messages[2].TranformedStartTime);
+        vm.RebuildHalfTicks();
+        Assert.Equal(2 * (4 + two.Duration.TotalSeconds + 5), vm.ContainerWidth / 25, 1);
+
+        var mix = Path.Combine(folder, "mix.wav");
+        Assert.True(await vm.MixAsync(mix));
+        Assert.InRange(PcmSeconds(mix), 3 + two.Duration.TotalSeconds - 0.05, 3 + two.Duration.TotalSeconds + 0.05);
+    }
+
+    [Fact]
+    public void CustomWordIsCreatedOnceAndFoundWhateverItsCase()
+    {
+        Assert.Null(Word.Load("Kubernetes"));
+        Word.Create("Kubernetes").Save();
+        Assert.Equal("Kubernetes", Word.Load("kubernetes").Name);
+        Word.Load("KUBERNETES").Save();
+        Assert.Single(Word.All());
+    }
+
+    [Fact]
+    public async Task LiveDictationShowsTheLinesAndLiveLineStreamedToTheLocalServer()
+    {
+        var server = WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.StartGlobal(0);
+        Assert.StartsWith("http://127.0.0.1:", server.Url);
+        var vm = IOC.Container.GetInstance<LiveDictationPageViewModel>();
+        await vm.LoadAsync();
+        vm.Texts.Clear();
+
+        var pcm = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
+        var bytes = System.Runtime.InteropServices.MemoryMarshal.AsBytes(pcm.AsSpan()).ToArray();
+        using var http = new HttpClient();
+        await http.PostAsync(server.Url + "reset", null);
+        var reply = await http.PostAsync(server.Url + "stream", new ByteArrayContent(bytes));
+        var json = Newtonsoft.Json.Linq.JObject.Parse(await reply.Content.ReadAsStringAsync());
+        Assert.Single(json["lines"]);
+        Assert.Equal(json["lines"][0].ToString(), Assert.Single(vm.Texts));
+        Assert.Equal(json["live"].ToString(), vm.LiveText);
+        Assert.Equal(System.Net.HttpStatusCode.NotFound, (await http.GetAsync(server.Url + "stream")).StatusCode);
+    }
+
+    [Fact]
+    public async Task DictationOfAFileGivesALinePerPhraseAndShowsTheServerAddress()
+    {
+        var vm = IOC.Container.GetInstance<DictationPageViewModel>();
+        await vm.LoadAsync();
+        Assert.Equal(WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.Instance.Url, vm.AppHost);
+        vm.ResetCommand.Execute(null);
+        vm.SelectedItem = new AudioDevice { Id = TwoPhrases(), IsFile = true };
+        await vm.RecordAsync();
+        Assert.Equal(2, vm.Texts.Count);
+        Assert.Equal(100, vm.Percentage);
+        Assert.False(vm.IsRecording);
+    }
+
+    [Fact]
+    public async Task TranscribeHubAnswersAPathSentToTheDebugServerWithWhispersJson()
+    {
+        await IOC.Container.GetInstance<TranscribePageViewModel>().LoadAsync();
+        await IOC.Container.GetInstance<TranscribePageViewModel>().LoadAsync();
+        using var client = new System.Net.Sockets.TcpClient();
+        await client.ConnectAsync(System.Net.IPAddress.Loopback, DebugTcpServer.Instance.Port);
+        var stream = client.GetStream();
+        var reader = new StreamReader(stream);
+        var writer = new StreamWriter(stream) { AutoFlush = true };
+
+        await writer.WriteLineAsync(TwoPhrases());
+        var done = Newtonsoft.Json.Linq.JObject.Parse(await reader.ReadLineAsync());
+        Assert.Equal("done", done["type"].ToString());
+        Assert.Equal(2, done["result"]["transcription"].Count());
+        Assert.StartsWith("00:00:0", done["result"]["transcription"][1]["timestamps"]["from"].ToString());
+
+        await writer.WriteLineAsync(Path.Combine(folder, "missing.wav"));
+        Assert.Equal("{\"type\":\"done\",\"result\":null}", await reader.ReadLineAsync());
+    }
+
+    [Fact]
+    public async Task ModelIsDownloadedOnlyWithItsMD5AndThenSelected()
+    {
+        var models = IOC.Container.GetInstance<ModelsPageViewModel>();
+        await models.LoadAsync();
+        Assert.Contains(models.Models, m => m.Item.Name == "ggml-small.bin" && m.IsNotAvailable);
+
+        var bytes = System.Text.Encoding.ASCII.GetBytes("ggml model weights");
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var url = $"http://127.0.0.1:{((System.Net.IPEndPoint)probe.LocalEndpoint).Port}/";
+        probe.Stop();
+        using var web = new System.Net.HttpListener();
+        web.Prefixes.Add(url);
+        web.Start();
+        _ = Task.Run(async () =>
+        {
+            while (web.IsListening)
+            {
+                var c = await web.GetContextAsync();
+                c.Response.ContentLength64 = bytes.Length;
+                c.Response.OutputStream.Write(bytes);
+                c.Response.Close();
+            }
+        });
+
+        var wrong = new WhisperModelViewModel(new WhisperModelItem { Name = "ggml-x.bin", Url = url + "x", MD5 = "00", Size = 18 }, null);
+        Assert.False(await wrong.DownloadAsync());
+        Assert.True(wrong.IsNotAvailable);
+        Assert.Empty(Directory.GetFiles(FileSystemService.WhisperModelsFolder));
+
+        var md5 = Convert.ToHexString(System.Security.Cryptography.MD5.HashData(bytes));
+        var right = new WhisperModelViewModel(new WhisperModelItem { Name = "ggml-x.bin", Url = url + "x", MD5 = md5, Size = 18 }, null);
+        right.ClickCommand.Execute(null);
+        for (int i = 0; i < 100 && !right.IsSelected; i++) await Task.Delay(50);
+        Assert.False(right.IsNotAvailable);
+        Assert.Equal(100, right.Percentage);
+        Assert.True(right.IsSelected);
+    }
+
+    [Fact]
+    public async Task VoiceTypingTranscribesEachRecordingAfresh()
+    {
+        var vm = IOC.Container.GetInstance<AIVoiceTypingPageViewModel>();
+        Assert.Equal("Ctrl+Shift+Space", vm.HotkeyDisplayText);
+        var sound = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
+        await vm.TranscribeAsync(sound);
+        await vm.TranscribeAsync(sound);
+        Assert.Equal(2, vm.TranscribedText.Split('\n').Length);
+        await vm.CorrectTextAsync();
+        Assert.All(vm.TranscribedText.Split('\n'), line => Assert.EndsWith(".", line));
+        Assert.False(vm.IsProcessing);
+    }
+
+    [Fact]
+    public async Task NssmInstallsTheServerAsAServiceAndRemovesIt()
+    {
+        var nssm = Path.Combine(folder, "nssm");
+        File.WriteAllText(nssm, "#!/bin/sh\nm=\"$(dirname \"$0\")/installed\"\ncase \"$1\" in\n status) [ -f \"$m\" ] ;;\n install) echo \"$2 $3\" > \"$m\" ;;\n remove) rm \"$m\" ;;\nesac\n");
+        File.SetUnixFileMode(nssm, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var vm = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.NssmControlViewModel>();
+        vm.NssmExecutable = nssm;
+        await vm.LoadAsync();
+        Assert.False(vm.Installed);
+        await vm.ToggleInstallAsync();
+        Assert.True(vm.Installed);
+        Assert.Equal($"WhisperUIServer {Environment.ProcessPath}", File.ReadAllText(Path.Combine(folder, "installed")).Trim());
+        await vm.ToggleInstallAsync();
+        Assert.False(vm.Installed);
+
+        vm.NssmExecutable = Path.Combine(folder, "no-nssm");
+        await vm.ToggleInstallAsync();
+        Assert.False(vm.Installed);
+    }
+}

@@ -1,0 +1,22 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace WhisperUI.Tests;
+
+/// <summary>Runs once before any test: the settings of the test run are kept in a temp folder, not the user's;
+/// the services are registered before any test resolves from IOC (a resolve locks the container); and an inert
+/// WinRT module stands in for the real one, whose finalizer calls Windows' COM (absent here) and would end the run
+/// once a test has reached a Windows API.</summary>
+static class TestSetup
+{
+    [ModuleInitializer]
+    internal static void Start()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("whisperui-tests-data").FullName);
+        App.RegisterServices();
+        var module = typeof(WinRT.IObjectReference).Assembly.GetType("WinRT.WinRTModule");
+        var inert = RuntimeHelpers.GetUninitializedObject(module);
+        GC.SuppressFinalize(inert);
+        module.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, inert);
+    }
+}
