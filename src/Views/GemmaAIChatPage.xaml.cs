@@ -1,6 +1,3 @@
-using ComputeSharp;
-using iAcademyStreamProcessor;
-using Microsoft.ApplicationInsights;
 using Microsoft.UI;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
@@ -14,7 +11,6 @@ using Windows.Foundation;
 using Windows.Graphics;
 using Windows.UI.Popups;
 using Windows.UI.WebUI;
-using static ParallaxGalleryControl.HistoriesDataViewPage;
 
 namespace WhisperUI;
 

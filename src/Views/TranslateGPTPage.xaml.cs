@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Windows.ApplicationModel;
-using WhisperUI.ViewModels;
 
 namespace WhisperUI;
 

@@ -1,7 +1,4 @@
 using dalnefen.Toolkit14;
-using CommunityToolkit.WinUI.Animations.Expressions;
-using CommunityToolkit.WinUI.UI.Animations.Expressions;
-using ScorpioPlayer.Common;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Concurrent;

@@ -2,12 +2,10 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using Newtonsoft.Json;
-using SixLabors.ImageSharp.Memory;
 using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Windows.Input;
 using Windows.ApplicationModel.DataTransfer;
-using WinUIEx;
 
 namespace WhisperUI;
 

@@ -81,6 +81,7 @@ namespace WhisperUI
 
         private async void Page_Loaded(object sender, RoutedEventArgs e)
         {
+            await VM.LoadAsync();
         }
 
         protected override void OnNavigatedTo(NavigationEventArgs e)

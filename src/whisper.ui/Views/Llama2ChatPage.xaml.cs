@@ -11,7 +11,6 @@ using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Markup;
 using Microsoft.UI.Xaml.Media;
 using Windows.System;
-using SCORPIOXINC.Toolkit.Std;
 using ParallaxGalleryControl;
 using Windows.ApplicationModel.DataTransfer;
 using System.Diagnostics;

@@ -12,9 +12,6 @@ using Windows.Graphics.Imaging;
 using Windows.Graphics.DirectX;
 using System.Text.Json;
 using System.Threading.Tasks;
-using ComputeSharp;
-using ComputeSharp.WinUI;
-using FFmpegInteropX;
 
 namespace WhisperUI;
 
@@ -84,6 +81,8 @@ public sealed partial class TranslateProPage : Page
 
     async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
     {
+        await LoadAfterDelayAsync();
+        VM.PropertyChanged += VM_PropertyChanged;
     }
 
     private async void VM_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

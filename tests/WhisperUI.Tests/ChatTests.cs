@@ -1,0 +1,204 @@
+using DocumentFormat.OpenXml;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
+using Newtonsoft.Json.Linq;
+using UglyToad.PdfPig.Writer;
+using WhisperUI.Stubs;
+
+namespace WhisperUI.Tests;
+
+// The chat tests set the flavour flags and the LLM settings that the whole app reads: they run one at a time,
+// in the collection of the start's tests, which set flavour flags too.
+[Collection("Test collection for WhisperUI.Tests.StartTests")]
+public class ChatTests : IDisposable
+{
+    static readonly LLMServiceStandIn Server = new();
+    readonly string _folder = Directory.CreateTempSubdirectory("chat-tests").FullName;
+
+    // Services are registered before any test resolves anything (the container locks on its first resolve).
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void RegisterServices() => App.RegisterServices();
+
+    public ChatTests()
+    {
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        settings.LLMEndpoint = Server.Url;
+        settings.LLMModel = "test-model";
+    }
+
+    public void Dispose() => Directory.Delete(_folder, true);
+
+    static Llama2ChatPageViewModel NewChat()
+    {
+        var vm = IOC.Container.GetInstance<Llama2ChatPageViewModel>();
+        vm.LoadAsync().Wait();
+        return vm;
+    }
+
+    static async Task<MessageItem> SendAsync(Llama2ChatPageViewModel vm, string text)
+    {
+        vm.InputMessage = text;
+        await vm.SendAsync();
+        return vm.Messages.Last();
+    }
+
+    static JArray SentMessages => (JArray)Server.LastRequest["messages"];
+
+    static string TextOf(JToken message) => message["content"] is JArray parts ? (string)parts[0]["text"] : (string)message["content"];
+
+    string WriteFile(string name, byte[] bytes)
+    {
+        var path = Path.Combine(_folder, name);
+        File.WriteAllBytes(path, bytes);
+        return path;
+    }
+
+    [Fact]
+    public async Task ChatSendsTheQuestionAndStreamsTheReplyIntoTheLastMessage()
+    {
+        var vm = NewChat();
+        Assert.True(vm.IsReady);
+        var reply = await SendAsync(vm, " Hello there ");
+        Assert.Equal(["Hello there", "[test-model] Hello there"], vm.Messages.Select(m => m.Message.Trim()));
+        Assert.True(reply.IsSystemMessage);
+        Assert.Equal("[test-model] Hello there", vm.TranslatedText);
+        Assert.Equal("", vm.InputMessage);
+        Assert.False(vm.IsResponding);
+
+        await SendAsync(vm, "And again");
+        Assert.Equal(["user", "assistant", "user"], SentMessages.Select(m => (string)m["role"]));
+
+        vm.ResetCommand.Execute(null);
+        Assert.Empty(vm.Messages);
+        vm.InputMessage = "   ";
+        await vm.SendAsync();
+        Assert.Empty(vm.Messages);
+    }
+
+    [Fact]
+    public async Task AddedDocumentsAreReadAndSentWithTheQuestion()
+    {
+        var docx = Path.Combine(_folder, "notes.docx");
+        using (var word = WordprocessingDocument.Create(docx, WordprocessingDocumentType.Document))
+        {
+            word.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("The password is swordfish.")))));
+        }
+        var pdf = new PdfDocumentBuilder();
+        var font = pdf.AddStandard14Font(UglyToad.PdfPig.Fonts.Standard14Fonts.Standard14Font.Helvetica);
+        pdf.AddPage(UglyToad.PdfPig.Content.PageSize.A4).AddText("Meeting on Tuesday", 12, new UglyToad.PdfPig.Core.PdfPoint(50, 700), font);
+        var pdfPath = WriteFile("agenda.pdf", pdf.Build());
+        var vm = NewChat();
+
+        await vm.AddDocumentAsync(docx);
+        await vm.AddDocumentAsync(pdfPath);
+        await vm.AddDocumentAsync(WriteFile("tool.exe", [1, 2]));
+        Assert.Equal(2, vm.Files.Count);
+        Assert.False(vm.CanDrop);
+
+        await SendAsync(vm, "What is the password?");
+        var context = (string)SentMessages[0]["content"];
+        Assert.Equal("system", (string)SentMessages[0]["role"]);
+        Assert.Contains("swordfish", context);
+        Assert.Contains("Meeting on Tuesday", context);
+
+        vm.SelectedFiles = new([vm.Files[1]]);
+        vm.RemoveSelectedCommand.Execute(null);
+        await SendAsync(vm, "And now?");
+        Assert.DoesNotContain("Tuesday", (string)SentMessages[0]["content"]);
+    }
+
+    [Fact]
+    public async Task PhotosGoWithTheQuestionAsAVisionMessage()
+    {
+        var vm = NewChat();
+        vm.AddPhoto(WriteFile("cat.png", [137, 80, 78, 71]));
+        vm.AddPhoto(WriteFile("cat.txt", [1]));
+        Assert.Single(vm.Photos);
+
+        var reply = await SendAsync(vm, "What is this?");
+        Assert.Equal("[test-model] (1 images) What is this?", reply.Message.Trim());
+        var image = SentMessages[0]["content"].Single(p => (string)p["type"] == "image_url");
+        Assert.Equal("data:image/png;base64,iVBORw==", (string)image["image_url"]["url"]);
+    }
+
+    [Fact]
+    public async Task TranslationSendsOnlyTheLastMessageWithTheTargetLanguage()
+    {
+        AppGlobalSettings.IsSubtitleTranslatorApp = true;
+        try
+        {
+            var vm = NewChat();
+            Assert.False(string.IsNullOrEmpty(vm.TargetLanguage));
+            vm.TargetLanguage = "French";
+            vm.SourceLanguage = "English";
+            await SendAsync(vm, "Good morning");
+            await SendAsync(vm, "Good night");
+            Assert.Equal(2, SentMessages.Count);
+            Assert.Equal("Translate the user's text from English into French. Reply with the translation only.", (string)SentMessages[0]["content"]);
+            Assert.Equal("Good night", TextOf(SentMessages[1]));
+            Assert.Equal("[test-model] Good night", vm.TranslatedText);
+
+            vm.TargetLanguageOverride = "Klingon";
+            await SendAsync(vm, "Hello");
+            Assert.Contains("into Klingon", (string)SentMessages[0]["content"]);
+        }
+        finally
+        {
+            AppGlobalSettings.IsSubtitleTranslatorApp = false;
+        }
+    }
+
+    [Fact]
+    public async Task LlamaCppServerModeAndAnUnreachableServer()
+    {
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        using var llama = new LLMServiceStandIn();
+        settings.LlamaCppServerUrl = llama.Url;
+        AppGlobalSettings.UseLlamaCppServer = true;
+        try
+        {
+            var vm = NewChat();
+            Assert.Equal(llama.Url, vm.ActiveLLM);
+            await SendAsync(vm, "Via llama");
+            Assert.Equal("Via llama", TextOf(llama.LastRequest["messages"][0]));
+
+            settings.LlamaCppServerUrl = "http://localhost:1/v1";
+            var reply = await SendAsync(vm, "Anyone?");
+            Assert.False(string.IsNullOrWhiteSpace(reply.Message));
+            Assert.DoesNotContain("Anyone?", reply.Message);
+            Assert.False(vm.IsResponding);
+            Assert.True(vm.IsReady);
+        }
+        finally
+        {
+            AppGlobalSettings.UseLlamaCppServer = false;
+        }
+    }
+
+    [Fact]
+    public void ChatFlavoursOpenTheGPTShellWithTheirPages()
+    {
+        AppGlobalSettings.IsChatPDFApp = true;
+        try
+        {
+            Assert.Equal(typeof(GPTShellPage), AppGlobalSettings.RootPageType);
+            Assert.Equal([typeof(ChatPDFPage)], GPTShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
+        }
+        finally
+        {
+            AppGlobalSettings.IsChatPDFApp = false;
+        }
+        AppGlobalSettings.IsSubtitleTranslatorApp = true;
+        try
+        {
+            var menu = GPTShellPageViewModel.CreateMenuItems();
+            Assert.Equal([typeof(TranslateGPTPage), typeof(TranslateProPage)], menu.Select(m => m.PageType));
+            Assert.Equal("Translate", menu[0].Title);
+        }
+        finally
+        {
+            AppGlobalSettings.IsSubtitleTranslatorApp = false;
+        }
+        Assert.Contains(typeof(Llama2ChatPage), GPTShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
+    }
+}
