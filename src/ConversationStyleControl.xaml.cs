@@ -1,10 +1,7 @@
-using BrowserControl;
-using CommunityToolkit.WinUI.UI.Controls;
 using Microsoft.UI.Composition;
 using Microsoft.UI.Xaml.Markup;
 using Microsoft.UI.Xaml.Media.Animation;
 using ParallaxGalleryControl;
-using SCORPIOXINC.Toolkit.Std.Extensions;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.UI.ViewManagement;
 using static Helpers.UserThemeHelpers;

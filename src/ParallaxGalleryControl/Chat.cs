@@ -4,6 +4,9 @@ using Microsoft.UI.Xaml.Controls;
 
 namespace ParallaxGalleryControl;
 
+/// <summary>The gallery of settings pages (the chat controls keep a field of this type).</summary>
+public partial class ParallaxGallery { }
+
 /// <summary>A progress bar shown while work runs (the chat pages' part: Start, Stop, Cancel).</summary>
 public sealed partial class RelativeProgressBar : UserControl
 {

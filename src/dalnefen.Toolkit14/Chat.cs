@@ -26,6 +26,21 @@ public partial class SetttingsGroup
         return Task.CompletedTask;
     }
 
+    /// <summary>A text known by its key in the app's strings, with the text to show when the key has none.</summary>
+    public partial class Translatable
+    {
+        public string Key { get; set; }
+        public string DisplayName { get; set; }
+
+        public string Translate()
+        {
+            var text = WhisperUI.Extension.Translate(Key);
+            return text == Key && DisplayName != null ? DisplayName : text;
+        }
+
+        public override string ToString() => Translate();
+    }
+
     public partial class Setting(string title, IEnumerable<Item> items)
     {
         public string Title { get; } = title;

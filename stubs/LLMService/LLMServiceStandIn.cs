@@ -1,6 +1,6 @@
 // Stand-in for the LLM service (an OpenAI-compatible chat server such as llama.cpp's server or the OpenAI API),
 // which cannot be had here. A plain HTTP server on this machine that answers POST /v1/chat/completions (whole or
-// streamed as server-sent events) and GET /v1/models. Its reply is computed from the request: the model's name,
+// streamed as server-sent events), GET /v1/models, and ChatPage's chat service (a POST of the history as a JSON array). Its reply is computed from the request: the model's name,
 // the number of images sent, and the last user message.
 using System.Net;
 using System.Net.Sockets;
@@ -68,7 +68,16 @@ public sealed class LLMServiceStandIn : IDisposable
             return;
         }
         using var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8);
-        var request = JObject.Parse(await reader.ReadToEndAsync());
+        var body = await reader.ReadToEndAsync();
+        if (body.TrimStart().StartsWith('['))
+        {
+            // ChatPage's chat service: the history as a JSON array of messages in, the reply as plain text out.
+            response.ContentType = "text/plain";
+            await WriteAsync(response, $"[chat-service] {JArray.Parse(body).LastOrDefault()?["Message"]}");
+            response.Close();
+            return;
+        }
+        var request = JObject.Parse(body);
         LastRequest = request;
         var reply = Reply(request);
         var id = "chatcmpl-" + Guid.NewGuid().ToString("N");

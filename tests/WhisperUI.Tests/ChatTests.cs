@@ -201,4 +201,26 @@ public class ChatTests : IDisposable
         }
         Assert.Contains(typeof(Llama2ChatPage), GPTShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
     }
+
+    [Fact]
+    public async Task PresetsShippedWithTheAppHaveAPromptAndATitle()
+    {
+        var presets = await IOC.Container.GetInstance<QuestionsPresetsControlViewModel>().GetPresetsAsync();
+        Assert.NotEmpty(presets);
+        Assert.All(presets, p => Assert.False(string.IsNullOrWhiteSpace(p.prompt)));
+        Assert.Equal("Explain simply", presets[0].title.Translate());
+        Assert.Equal("test-model", await GPTCommon.GetCurrentModelGPTPathAsync());
+    }
+
+    [Fact]
+    public void AGeneratedImageIsDownloadedUnderANameNotYetTaken()
+    {
+        var vm = IOC.Container.GetInstance<ChatImageBubbleControlViewModel>();
+        Assert.False(vm.HasImage);
+        vm.Item = new MessageItem { ImagePath = [Path.Combine(_folder, "missing.png"), WriteFile("photo.png", [1, 2, 3])] };
+        var downloads = Path.Combine(_folder, "Downloads");
+        Assert.Equal(Path.Combine(downloads, "photo.png"), vm.Download(downloads));
+        Assert.Equal(Path.Combine(downloads, "photo (1).png"), vm.Download(downloads));
+        Assert.Equal([1, 2, 3], File.ReadAllBytes(Path.Combine(downloads, "photo (1).png")));
+    }
 }

@@ -57,7 +57,7 @@ public sealed partial class ChatPage : Page
                 ClearMessageInput();
                 Messages.Add(new MessageItem() { Message = message });
 
-                string url = "https://chat-service.example/api/chatgpt/asks";
+                string url = IOC.Container.GetInstance<IAppSettings>().ChatServiceUrl;
                 var httpClient = new HttpClient();
                 var response = await httpClient.PostAsync(url, new StringContent(JsonConvert.SerializeObject(Messages.ToArray())));
                 var r = await response.Content.ReadAsStringAsync();

@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using Windows.Media.Core;
 using Windows.Storage;
 using WhisperUI.Apps.WhisperUI;
-using CommunityToolkit.WinUI.UI.Controls;
 
 namespace WhisperUI;
 

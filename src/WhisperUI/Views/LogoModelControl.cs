@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using dalnefen.ScorpioPlayer.Core;
 
 namespace WhisperUI;
 

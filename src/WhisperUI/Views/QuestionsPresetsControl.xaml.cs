@@ -1,18 +1,23 @@
+using WhisperUI.Helpers;
+
 namespace WhisperUI;
 
 public sealed partial class QuestionsPresetsControl : UserControl
 {
     private SimpleCommand RevealExplorerCommand;
     private ParallaxGalleryControl.ParallaxGallery ParallaxGalleryInstance;
+    /// <summary>Given the prompt of the preset the user clicks.</summary>
+    public Action<string> PresetSelected { get; set; }
+
     private QuestionsPresetsControlViewModel VM = IOC.Container.GetInstance<QuestionsPresetsControlViewModel>();
 
     public QuestionsPresetsControl()
     {
         RevealExplorerCommand = new SimpleCommand(async c =>
         {
-            if (c is ChatGPTPreset chatGPTPreset)
+            if (c is ChatGPTPreset chatGPTPreset && (await GPTCommon.GetCurrentModelGPTPathAsync()).IsNotEmptyItems())
             {
-                await GPTCommon.GetCurrentModelGPTPathAsync();
+                PresetSelected?.Invoke(chatGPTPreset.prompt);
             }
         });
         this.InitializeComponent();

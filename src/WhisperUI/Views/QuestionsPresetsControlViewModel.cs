@@ -1,3 +1,5 @@
+using dalnefen.Toolkit14;
+
 namespace WhisperUI;
 
 public class QuestionsPresetsControlViewModel : ViewModelBase
@@ -44,6 +46,13 @@ public class QuestionsPresetsControlViewModel : ViewModelBase
         set => Set(nameof(Message), ref _Message, value);
     }
     public INavigation Navigation { get; }
+
+    /// <summary>The suggested questions shipped with the app (gptapis/presets.json).</summary>
+    public async Task<List<ChatGPTPreset>> GetPresetsAsync()
+    {
+        var json = await File.ReadAllTextAsync(Path.Combine(AppContext.BaseDirectory, "gptapis", "presets.json"));
+        return json.FromJSONObject<List<ChatGPTPreset>>();
+    }
 
     public override async Task LoadAsync()
     {

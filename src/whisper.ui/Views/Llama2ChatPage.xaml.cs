@@ -38,6 +38,7 @@ namespace WhisperUI
                });
            };
             this.KeyDown += Llama2ChatPage_KeyDown;
+            presets.PresetSelected = (prompt) => { VM.InputMessage = prompt; VM.SendCommand.Execute(null); };
             if (AppGlobalSettings.IsChatPDFApp || AppGlobalSettings.IsChatGPTApp)
             {
                 toplogo.Visibility = Visibility.Collapsed;
