@@ -36,6 +36,7 @@ public sealed partial class AssistantMaxChatPage : Page
             return XamlRoot;
         });
         VM.RelativeProgress = rbar;
+        VM.WindowAccessor.ColorChanged += WindowAccessor_ColorChanged;
         KeyDown += AssistantMaxChatPage_KeyDown;
 
         if (!AppGlobalSettings.IsIOSApp)

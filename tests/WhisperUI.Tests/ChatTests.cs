@@ -223,4 +223,19 @@ public class ChatTests : IDisposable
         Assert.Equal(Path.Combine(downloads, "photo (1).png"), vm.Download(downloads));
         Assert.Equal([1, 2, 3], File.ReadAllBytes(Path.Combine(downloads, "photo (1).png")));
     }
+
+    [Fact]
+    public async Task AssistantShowsEachMessageOnceComplete()
+    {
+        var vm = IOC.Container.GetInstance<AssistantMaxPageViewModel>();
+        await vm.LoadAsync();
+        var scrolled = 0;
+        vm.ScrollToBottomCallback = () => scrolled++;
+        vm.CurrentMessage = "Hi";
+        await vm.SendAsync();
+        Assert.Equal([("user", "Hi"), ("assistant", "[test-model] Hi")], vm.ChatMessages.Select(m => (m.Role, m.Content)));
+        Assert.Equal(2, scrolled);
+        vm.ClearChatCommand.Execute(null);
+        Assert.Empty(vm.ChatMessages);
+    }
 }

@@ -52,6 +52,7 @@ public class GPTShellPageViewModel : ViewModelBase
         {
             pages.Add(("Chat_Menu_Chat", typeof(Llama2ChatPage)));
             pages.Add(("Chat_Menu_Gemma", typeof(GemmaAIChatPage)));
+            pages.Add(("Chat_Menu_Assistant", typeof(AssistantMaxChatPage)));
             pages.Add(("Chat_Menu_QuickChat", typeof(ChatPage)));
         }
         return pages.Select(p => new MenuItem
