@@ -192,7 +192,7 @@ public class ChatTests : IDisposable
         try
         {
             var menu = GPTShellPageViewModel.CreateMenuItems();
-            Assert.Equal([typeof(TranslateGPTPage), typeof(TranslateProPage)], menu.Select(m => m.PageType));
+            Assert.Equal([typeof(TranslateGPTPage), typeof(TranslateProPage), typeof(AIQuickTranslatorPage)], menu.Select(m => m.PageType));
             Assert.Equal("Translate", menu[0].Title);
         }
         finally
@@ -237,5 +237,30 @@ public class ChatTests : IDisposable
         Assert.Equal(2, scrolled);
         vm.ClearChatCommand.Execute(null);
         Assert.Empty(vm.ChatMessages);
+    }
+
+    [Fact]
+    public async Task QuickTranslatorTranslatesIntoTheChosenLanguageAndSwaps()
+    {
+        var vm = IOC.Container.GetInstance<AIQuickTranslatorViewModel>();
+        await vm.LoadAsync();
+        Assert.Equal(Microsoft.UI.Xaml.Visibility.Collapsed, vm.LoadingOverlayVisibility);
+        await vm.TranslateAsync();
+        Assert.Null(vm.TranslatedText);
+
+        vm.SourceText = "Bonjour";
+        vm.TargetLanguageIndex = vm.TargetLanguages.IndexOf("German");
+        await vm.TranslateAsync();
+        Assert.Equal("Translate the user's text into German. Reply with the translation only.", (string)SentMessages[0]["content"]);
+        Assert.Equal("[test-model] Bonjour", vm.TranslatedText);
+        Assert.Equal(Microsoft.UI.Xaml.Visibility.Collapsed, vm.StopButtonVisibility);
+
+        vm.SwapCommand.Execute(null);
+        Assert.Equal(("[test-model] Bonjour", "Bonjour"), (vm.SourceText, vm.TranslatedText));
+        Assert.Equal(0, vm.SourceLanguageIndex);
+
+        vm.SourceLanguageIndex = vm.SourceLanguages.IndexOf("French");
+        vm.SwapCommand.Execute(null);
+        Assert.Equal(("German", "French"), (vm.SourceLanguages[vm.SourceLanguageIndex], vm.TargetLanguages[vm.TargetLanguageIndex]));
     }
 }

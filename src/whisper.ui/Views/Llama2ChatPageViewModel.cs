@@ -140,6 +140,10 @@ public class Llama2ChatPageViewModel : ViewModelBase
         return Task.CompletedTask;
     }
 
+    /// <summary>The instruction that makes the LLM a translator.</summary>
+    public static string TranslationInstruction(string from, string to) =>
+        $"Translate the user's text{(from.IsNotEmptyItems() ? $" from {from}" : "")} into {to}. Reply with the translation only.";
+
     /// <summary>What the LLM is sent: the instructions, then the conversation (for a translation, the last message only).</summary>
     public List<ChatTurn> BuildTurns()
     {
@@ -148,8 +152,7 @@ public class Llama2ChatPageViewModel : ViewModelBase
         var history = Messages.Where(m => m.Message.IsNotEmptyItems()).ToList();
         if (target.IsNotEmptyItems())
         {
-            var from = SourceLanguage.IsNotEmptyItems() ? $" from {SourceLanguage}" : "";
-            turns.Add(new ChatTurn("system", $"Translate the user's text{from} into {target}. Reply with the translation only."));
+            turns.Add(new ChatTurn("system", TranslationInstruction(SourceLanguage, target)));
             history = history.Where(m => !m.IsSystemMessage).TakeLast(1).ToList();
         }
         var documents = (SelectedFiles.Count > 0 ? SelectedFiles : Files).Where(f => f.Text.IsNotEmptyItems()).ToList();
