@@ -133,3 +133,26 @@ public partial class ChatBubbleControl : UserControl
     void Message_PropertyChanged(object sender, PropertyChangedEventArgs e) =>
         IOC.RunAtUI(() => _text.Text = Message?.Message ?? "");
 }
+
+/// <summary>A clickable tile (the translation page's part: its command).</summary>
+public partial class HeaderTile : UserControl
+{
+    public static readonly DependencyProperty ClickCommandProperty = DependencyProperty.Register(nameof(ClickCommand),
+        typeof(System.Windows.Input.ICommand), typeof(HeaderTile), new PropertyMetadata(null));
+
+    public System.Windows.Input.ICommand ClickCommand
+    {
+        get => (System.Windows.Input.ICommand)GetValue(ClickCommandProperty);
+        set => SetValue(ClickCommandProperty, value);
+    }
+}
+
+/// <summary>The app's logo at the top left (the translation page's part).</summary>
+public sealed partial class LogoLeftTopControl : UserControl { }
+
+/// <summary>A finished transcription handed to another page: its JSON and the name to show.</summary>
+public partial class TranscribeResult
+{
+    public string JSON { get; set; }
+    public string DisplayName { get; set; }
+}

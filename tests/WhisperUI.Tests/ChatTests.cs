@@ -192,7 +192,7 @@ public class ChatTests : IDisposable
         try
         {
             var menu = GPTShellPageViewModel.CreateMenuItems();
-            Assert.Equal([typeof(TranslateGPTPage), typeof(TranslateProPage), typeof(AIQuickTranslatorPage)], menu.Select(m => m.PageType));
+            Assert.Equal([typeof(TranslateGPTPage), typeof(TranslateProPage), typeof(AIQuickTranslatorPage), typeof(TranslatePage)], menu.Select(m => m.PageType));
             Assert.Equal("Translate", menu[0].Title);
         }
         finally
@@ -262,5 +262,43 @@ public class ChatTests : IDisposable
         vm.SourceLanguageIndex = vm.SourceLanguages.IndexOf("French");
         vm.SwapCommand.Execute(null);
         Assert.Equal(("German", "French"), (vm.SourceLanguages[vm.SourceLanguageIndex], vm.TargetLanguages[vm.TargetLanguageIndex]));
+    }
+
+    [Fact]
+    public async Task SubtitleIsTranslatedLineByLineKeepingItsCuesAndConverts()
+    {
+        var vm = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.TranslatePageViewModel>();
+        vm.TargetLanguage = "French";
+        var srt = Path.Combine(_folder, "talk.srt");
+        File.WriteAllText(srt, "1\n00:00:01,000 --> 00:00:02,500\nHello\n\n2\n00:00:03,000 --> 00:00:04,000\nGoodbye\n");
+        await vm.LoadFileAsync(srt);
+        Assert.Equal(["Hello", "Goodbye"], vm.Items);
+        Assert.False(vm.CanDrop);
+
+        await vm.TranslateAsync();
+        Assert.Equal(Path.Combine(_folder, "talk.French.srt"), vm.TranslatedPath);
+        Assert.Equal("1\n00:00:01,000 --> 00:00:02,500\n[test-model] Hello\n\n2\n00:00:03,000 --> 00:00:04,000\n[test-model] Goodbye\n",
+            File.ReadAllText(vm.TranslatedPath).Replace("\r\n", "\n"));
+        Assert.Contains("into French", (string)SentMessages[0]["content"]);
+
+        var vtt = vm.ConvertSubtitle();
+        Assert.Equal(Path.Combine(_folder, "talk.French.vtt"), vtt);
+        Assert.Equal("WEBVTT\n\n00:00:01.000 --> 00:00:02.500\n[test-model] Hello\n\n00:00:03.000 --> 00:00:04.000\n[test-model] Goodbye\n",
+            File.ReadAllText(vtt).Replace("\r\n", "\n"));
+    }
+
+    [Fact]
+    public async Task TranscriptJsonHasItsTextsTranslated()
+    {
+        var vm = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.TranslatePageViewModel>();
+        vm.TargetLanguage = "Spanish";
+        vm.SuggestFile = Path.Combine(_folder, "meeting.json");
+        vm.TextContent = "{\"segments\":[{\"start\":0,\"text\":\"Hi all\"},{\"start\":2,\"text\":\"Let's start\"}]}";
+        Assert.Equal(["Hi all", "Let's start"], vm.Items);
+        await vm.TranslateAsync();
+        var saved = JObject.Parse(File.ReadAllText(Path.Combine(_folder, "meeting.Spanish.json")));
+        Assert.Equal(["[test-model] Hi all", "[test-model] Let's start"], saved["segments"].Select(t => (string)t["text"]));
+        Assert.Equal(2, (int)saved["segments"][1]["start"]);
+        Assert.Null(vm.ConvertSubtitle());
     }
 }

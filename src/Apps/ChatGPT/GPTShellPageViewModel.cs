@@ -48,6 +48,7 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_Translate", typeof(TranslateGPTPage)));
             pages.Add(("Chat_Menu_TranslatePro", typeof(TranslateProPage)));
             pages.Add(("Chat_Menu_QuickTranslator", typeof(AIQuickTranslatorPage)));
+            pages.Add(("Chat_Menu_Subtitles", typeof(TranslatePage)));
         }
         else
         {

@@ -70,6 +70,11 @@ public sealed partial class TranslatePage : Page
         }
     }
 
+    private async void EditorPage_Loaded(object sender, RoutedEventArgs e)
+    {
+        await VM.LoadAsync();
+    }
+
     private void Grid_DragOver(object sender, DragEventArgs e)
     {
         e.AcceptedOperation = Windows.ApplicationModel.DataTransfer.DataPackageOperation.Link;
