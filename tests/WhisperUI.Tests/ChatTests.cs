@@ -1,6 +1,8 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
+using P = DocumentFormat.OpenXml.Presentation;
+using D = DocumentFormat.OpenXml.Drawing;
 using Newtonsoft.Json.Linq;
 using UglyToad.PdfPig.Writer;
 using WhisperUI.Stubs;
@@ -182,7 +184,7 @@ public class ChatTests : IDisposable
         try
         {
             Assert.Equal(typeof(GPTShellPage), AppGlobalSettings.RootPageType);
-            Assert.Equal([typeof(ChatPDFPage)], GPTShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
+            Assert.Equal([typeof(ChatPDFPage), typeof(AIPPTXQnAPage), typeof(AIDOCXQnAPage), typeof(AIXLSXQnAPage)], GPTShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
         }
         finally
         {
@@ -300,5 +302,119 @@ public class ChatTests : IDisposable
         Assert.Equal(["[test-model] Hi all", "[test-model] Let's start"], saved["segments"].Select(t => (string)t["text"]));
         Assert.Equal(2, (int)saved["segments"][1]["start"]);
         Assert.Null(vm.ConvertSubtitle());
+    }
+
+    string WriteDocx(string name, string text)
+    {
+        var path = Path.Combine(_folder, name);
+        using var word = WordprocessingDocument.Create(path, WordprocessingDocumentType.Document);
+        word.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text(text)))));
+        return path;
+    }
+
+    [Fact]
+    public async Task WordQnAAnswersFromTheDocumentAndExportsTheChat()
+    {
+        var vm = IOC.Container.GetInstance<AIDOCXQnAPageViewModel>();
+        await vm.OpenAsync(WriteFile("old.doc", [1]));
+        Assert.False(vm.IsDOCXLoaded);
+        Assert.Contains(".docx", vm.StatusMessage);
+
+        await vm.OpenAsync(WriteDocx("contract.docx", "The rent is 900 euros."));
+        Assert.True(vm.IsDOCXLoaded);
+        Assert.False(vm.CanAskQuestion);
+        vm.CurrentQuestion = "How much is the rent?";
+        await vm.AskQuestionAsync();
+        Assert.Contains("The rent is 900 euros.", (string)SentMessages[0]["content"]);
+        Assert.Equal(["user", "assistant"], vm.ChatMessages.Select(m => m.Role));
+        Assert.Equal("[test-model] How much is the rent?", vm.ChatMessages[1].Content);
+        Assert.Equal("", vm.CurrentQuestion);
+        Assert.Contains("contract.docx", vm.ExportText());
+        Assert.Contains("[test-model] How much is the rent?", vm.ExportText());
+
+        vm.CurrentQuestion = "And the deposit?";
+        await vm.AskQuestionAsync();
+        Assert.Equal(["system", "user", "assistant", "user"], SentMessages.Select(m => (string)m["role"]));
+
+        vm.DOCXFiles[0].RemoveCommand.Execute(null);
+        Assert.False(vm.IsDOCXLoaded);
+        Assert.False(vm.CanAskQuestion);
+    }
+
+    [Fact]
+    public async Task PowerPointQnAReadsTheSlidesInOrder()
+    {
+        var path = Path.Combine(_folder, "deck.pptx");
+        using (var deck = PresentationDocument.Create(path, PresentationDocumentType.Presentation))
+        {
+            var presentation = deck.AddPresentationPart();
+            presentation.Presentation = new P.Presentation(new P.SlideIdList());
+            uint id = 256;
+            foreach (var text in new[] { "Q3 revenue grew 12%", "Next: hire two engineers" })
+            {
+                var slide = presentation.AddNewPart<SlidePart>();
+                slide.Slide = new P.Slide(new P.CommonSlideData(new P.ShapeTree(new P.Shape(new P.TextBody(new D.Paragraph(new D.Run(new D.Text(text))))))));
+                presentation.Presentation.SlideIdList.Append(new P.SlideId { Id = id++, RelationshipId = presentation.GetIdOfPart(slide) });
+            }
+        }
+        var vm = IOC.Container.GetInstance<AIPPTXQnAPageViewModel>();
+        await vm.OpenAsync(path);
+        Assert.Equal("Q3 revenue grew 12%\nNext: hire two engineers", vm.PPTXFiles[0].Text);
+        vm.CurrentQuestion = "What grew?";
+        await vm.AskQuestionAsync();
+        Assert.Contains("Q3 revenue grew 12%", (string)SentMessages[0]["content"]);
+    }
+
+    [Fact]
+    public async Task ExcelQnAGivesEachSheetAsRowsAndReportsAnUnreachableServer()
+    {
+        var path = Path.Combine(_folder, "sales.xlsx");
+        using (var workbook = new ClosedXML.Excel.XLWorkbook())
+        {
+            var sheet = workbook.AddWorksheet("Sales");
+            sheet.Cell(1, 1).Value = "Month";
+            sheet.Cell(1, 2).Value = "Total";
+            sheet.Cell(2, 1).Value = "May";
+            sheet.Cell(2, 2).Value = 1200;
+            workbook.SaveAs(path);
+        }
+        var vm = IOC.Container.GetInstance<AIXLSXQnAPageViewModel>();
+        await vm.OpenAsync(path);
+        Assert.Equal("## Sales\nMonth\tTotal\nMay\t1200\n", vm.XLSXFiles[0].Text.Replace("\r\n", "\n"));
+
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        settings.LLMEndpoint = "http://localhost:1/v1";
+        try
+        {
+            vm.CurrentQuestion = "Total in May?";
+            await vm.AskQuestionAsync();
+            Assert.Equal(["user", "tool"], vm.ChatMessages.Select(m => m.Role));
+            Assert.False(vm.IsBusy);
+        }
+        finally
+        {
+            settings.LLMEndpoint = Server.Url;
+        }
+    }
+
+    [Fact]
+    public async Task AskTubeAnswersFromTheVideosCaptions()
+    {
+        var vm = IOC.Container.GetInstance<AIAskTubePageViewModel>();
+        vm.YouTubeUrl = "not a video";
+        Assert.False(vm.CanLoadVideo);
+        vm.YouTubeUrl = "https://www.youtube.com/watch?v=dQw4w9WgXcQ";
+        Assert.True(vm.CanLoadVideo);
+
+        vm.SetVideo(vm.YouTubeUrl, "Baking bread", "Chef · 00:10:00", "A recipe", "[00:00:05] Use 500 grams of flour");
+        Assert.True(vm.IsVideoLoaded);
+        vm.CurrentQuestion = "How much flour?";
+        await vm.AskQuestionAsync();
+        Assert.Contains("[00:00:05] Use 500 grams of flour", (string)SentMessages[0]["content"]);
+        Assert.True(vm.ChatMessages[0].IsUserMessage);
+
+        vm.SetVideo(vm.YouTubeUrl, "Silent film", "", "", "");
+        Assert.Empty(vm.ChatMessages);
+        Assert.Equal("This video has no captions: answers come from its title and description.", vm.StatusMessage);
     }
 }

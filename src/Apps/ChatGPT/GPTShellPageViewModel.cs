@@ -40,7 +40,12 @@ public class GPTShellPageViewModel : ViewModelBase
     {
         var pages = new List<(string, Type)>();
         if (AppGlobalSettings.IsChatPDFApp)
+        {
             pages.Add(("Chat_Menu_ChatPDF", typeof(ChatPDFPage)));
+            pages.Add(("Chat_Menu_PPTX", typeof(AIPPTXQnAPage)));
+            pages.Add(("Chat_Menu_DOCX", typeof(AIDOCXQnAPage)));
+            pages.Add(("Chat_Menu_XLSX", typeof(AIXLSXQnAPage)));
+        }
         else if (AppGlobalSettings.IsLLaVAApp)
             pages.Add(("Chat_Menu_LLaVA", typeof(LLaVAChatPage)));
         else if (AppGlobalSettings.IsSubtitleTranslatorApp)
@@ -49,6 +54,12 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_TranslatePro", typeof(TranslateProPage)));
             pages.Add(("Chat_Menu_QuickTranslator", typeof(AIQuickTranslatorPage)));
             pages.Add(("Chat_Menu_Subtitles", typeof(TranslatePage)));
+        }
+        else if (AppGlobalSettings.IsIntelliAIChatApp)
+        {
+            pages.Add(("Chat_Menu_Chat", typeof(Llama2ChatPage)));
+            pages.Add(("Chat_Menu_Assistant", typeof(AssistantMaxChatPage)));
+            pages.Add(("Chat_Menu_AskTube", typeof(AIAskTubePage)));
         }
         else
         {
