@@ -417,4 +417,24 @@ public class ChatTests : IDisposable
         Assert.Empty(vm.ChatMessages);
         Assert.Equal("This video has no captions: answers come from its title and description.", vm.StatusMessage);
     }
+
+    [Fact]
+    public async Task ImageQnASendsThePictureWithEachQuestion()
+    {
+        var vm = IOC.Container.GetInstance<AIImageQnAPageViewModel>();
+        vm.Question = "What is it?";
+        Assert.False(vm.CanAskQuestion);
+        vm.SelectedImagePath = WriteFile("dog.jpg", [255, 216, 255]);
+        Assert.False(vm.CanDrop);
+        await vm.AskQuestionAsync();
+        Assert.Equal("[test-model] (1 images) What is it?", vm.Conversation[1].Content);
+        vm.Question = "What colour?";
+        await vm.AskQuestionAsync();
+        Assert.Equal(["user", "assistant", "user"], SentMessages.Select(m => (string)m["role"]));
+        Assert.Equal("data:image/jpeg;base64,/9j/", (string)SentMessages[2]["content"][1]["image_url"]["url"]);
+
+        vm.ClearImageCommand.Execute(null);
+        Assert.Empty(vm.Conversation);
+        Assert.True(vm.CanDrop);
+    }
 }

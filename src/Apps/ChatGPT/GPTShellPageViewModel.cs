@@ -47,7 +47,10 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_XLSX", typeof(AIXLSXQnAPage)));
         }
         else if (AppGlobalSettings.IsLLaVAApp)
+        {
             pages.Add(("Chat_Menu_LLaVA", typeof(LLaVAChatPage)));
+            pages.Add(("Chat_Menu_ImageQnA", typeof(AIImageQnAPage)));
+        }
         else if (AppGlobalSettings.IsSubtitleTranslatorApp)
         {
             pages.Add(("Chat_Menu_Translate", typeof(TranslateGPTPage)));
