@@ -437,4 +437,26 @@ public class ChatTests : IDisposable
         Assert.Empty(vm.Conversation);
         Assert.True(vm.CanDrop);
     }
+
+    [Fact]
+    public async Task SpreadsheetGeneratorWritesTheTableTheAIReturns()
+    {
+        var vm = IOC.Container.GetInstance<AIXLSXGeneratorPageViewModel>();
+        await vm.AddPathsAsync([WriteFile("notes.txt", "Costs: rent 900, food 300"u8.ToArray()), WriteFile("tool.exe", [1])]);
+        Assert.Single(vm.InputFiles);
+        Assert.False(vm.CanGenerate);
+
+        vm.GenerationInstructions = "Tabulate the costs";
+        await vm.GenerateAsync();
+        Assert.False(vm.HasGeneratedXlsx);
+        Assert.Equal("The AI's answer holds no table.", vm.StatusMessage);
+
+        await vm.AddPathsAsync([WriteFile("table.json", System.Text.Encoding.UTF8.GetBytes(
+            "{\"sheets\":[{\"name\":\"Costs\",\"columns\":[\"Item\",\"Euros\"],\"rows\":[[\"rent\",900],[\"food\",300]]}]}"))]);
+        await vm.GenerateAsync();
+        Assert.True(vm.CanSave);
+        Assert.Contains("Costs: rent 900, food 300", TextOf(SentMessages[1]));
+        Assert.Equal("## Costs\nItem\tEuros\nrent\t900\nfood\t300\n", SpreadsheetText.Read(vm.GeneratedXlsxPath).Replace("\r\n", "\n"));
+        File.Delete(vm.GeneratedXlsxPath);
+    }
 }

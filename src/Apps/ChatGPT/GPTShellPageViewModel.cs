@@ -63,6 +63,7 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_Chat", typeof(Llama2ChatPage)));
             pages.Add(("Chat_Menu_Assistant", typeof(AssistantMaxChatPage)));
             pages.Add(("Chat_Menu_AskTube", typeof(AIAskTubePage)));
+            pages.Add(("Chat_Menu_XLSXGenerator", typeof(AIXLSXGeneratorPage)));
         }
         else
         {
