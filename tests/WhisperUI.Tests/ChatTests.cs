@@ -459,4 +459,39 @@ public class ChatTests : IDisposable
         Assert.Equal("## Costs\nItem\tEuros\nrent\t900\nfood\t300\n", SpreadsheetText.Read(vm.GeneratedXlsxPath).Replace("\r\n", "\n"));
         File.Delete(vm.GeneratedXlsxPath);
     }
+
+    [Fact]
+    public async Task OrganizerMovesTheChosenFilesAsPlannedAndUndoes()
+    {
+        var desk = Directory.CreateDirectory(Path.Combine(_folder, "Desk")).FullName;
+        File.WriteAllText(Path.Combine(desk, "cat.png"), "c");
+        File.WriteAllText(Path.Combine(desk, "report.pdf"), "r");
+        File.WriteAllText(Path.Combine(desk, "song.mp3"), "s");
+        Directory.CreateDirectory(Path.Combine(desk, "Pictures"));
+        File.WriteAllText(Path.Combine(desk, "Pictures", "cat.png"), "older");
+        var vm = IOC.Container.GetInstance<AIDesktopOrganizerPageViewModel>();
+        vm.SelectedFolderPath = desk;
+        await vm.ScanAsync();
+        Assert.Equal([("cat.png", "Images"), ("report.pdf", "Documents"), ("song.mp3", "Music")], vm.ScannedFiles.Select(f => (f.FileName, f.Category)));
+
+        // The stand-in LLM answers with the user's words, so the plan is written in the instruction.
+        vm.UserInstruction = "{\"summary\":\"Tidy\",\"operations\":[{\"file\":\"cat.png\",\"destination\":\"Pictures\",\"reason\":\"photo\"},"
+            + "{\"file\":\"report.pdf\",\"destination\":\"Work/2026\"},{\"file\":\"song.mp3\",\"destination\":\"../Outside\"},{\"file\":\"ghost.txt\",\"destination\":\"X\"}]}";
+        await vm.GeneratePlanAsync();
+        Assert.Contains("cat.png, Images", TextOf(SentMessages[1]));
+        Assert.Equal(["cat.png", "report.pdf"], vm.PlannedOperations.Select(o => o.FileName));
+        Assert.Equal("Tidy", vm.PlanSummary);
+
+        vm.PlannedOperations[1].IsSelected = false;
+        vm.ExecutePlan();
+        Assert.Equal("done", vm.PlannedOperations[0].Status);
+        Assert.Equal("c", File.ReadAllText(Path.Combine(desk, "Pictures", "cat (1).png")));
+        Assert.True(File.Exists(Path.Combine(desk, "report.pdf")));
+        Assert.True(vm.CanUndo);
+
+        vm.UndoLast();
+        Assert.Equal("c", File.ReadAllText(Path.Combine(desk, "cat.png")));
+        Assert.Equal("older", File.ReadAllText(Path.Combine(desk, "Pictures", "cat.png")));
+        Assert.False(vm.CanUndo);
+    }
 }

@@ -64,6 +64,7 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_Assistant", typeof(AssistantMaxChatPage)));
             pages.Add(("Chat_Menu_AskTube", typeof(AIAskTubePage)));
             pages.Add(("Chat_Menu_XLSXGenerator", typeof(AIXLSXGeneratorPage)));
+            pages.Add(("Chat_Menu_Organizer", typeof(AIDesktopOrganizerPage)));
         }
         else
         {
