@@ -54,6 +54,8 @@ namespace WhisperUI
             
             VM.ChatMessages.CollectionChanged += ChatMessages_CollectionChanged;
             VM.PropertyChanged += VM_PropertyChanged;
+            VM.RelativeProgress = rbar;
+            VM.FlipCardCallback = FlipCard;
         }
         
         protected override async void OnNavigatedTo(NavigationEventArgs e)

@@ -494,4 +494,34 @@ public class ChatTests : IDisposable
         Assert.Equal("older", File.ReadAllText(Path.Combine(desk, "Pictures", "cat.png")));
         Assert.False(vm.CanUndo);
     }
+
+    [Fact]
+    public async Task CocktailsAreSearchedBrowsedAndDiscussed()
+    {
+        var vm = IOC.Container.GetInstance<AICocktailsEssentialsPageViewModel>();
+        await vm.LoadAsync();
+        Assert.Equal(8, vm.FilteredCocktails.Count);
+        Assert.Equal("Mojito", vm.SelectedCocktail.Title);
+
+        vm.SearchText = "ginger";
+        Assert.Equal(["Moscow Mule"], vm.FilteredCocktails.Select(c => c.Title));
+        Assert.Equal("Moscow Mule", vm.SelectedCocktail.Title);
+        vm.SearchText = "lime";
+        Assert.Equal("4 of 4", vm.CocktailCountText);
+        vm.NextCocktailCommand.Execute(null);
+        Assert.Equal("Mojito", vm.SelectedCocktail.Title);
+        vm.PreviousCocktailCommand.Execute(null);
+        vm.PreviousCocktailCommand.Execute(null);
+        Assert.Equal("Daiquiri", vm.SelectedCocktail.Title);
+        vm.NextCocktailCommand.Execute(null);
+        vm.NextCocktailCommand.Execute(null);
+
+        vm.FlipCardCommand.Execute(null);
+        Assert.True(vm.SelectedCocktail.IsFlipped);
+        vm.UserMessage = "Can I use brown sugar?";
+        await vm.SendMessageAsync();
+        Assert.Contains("looking at the Mojito", (string)SentMessages[0]["content"]);
+        Assert.Equal("[test-model] Can I use brown sugar?", vm.ChatMessages[1].Content);
+        Assert.False(vm.IsAIThinking);
+    }
 }

@@ -65,6 +65,7 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_AskTube", typeof(AIAskTubePage)));
             pages.Add(("Chat_Menu_XLSXGenerator", typeof(AIXLSXGeneratorPage)));
             pages.Add(("Chat_Menu_Organizer", typeof(AIDesktopOrganizerPage)));
+            pages.Add(("Chat_Menu_Cocktails", typeof(AICocktailsEssentialsPage)));
         }
         else
         {
