@@ -524,4 +524,55 @@ public class ChatTests : IDisposable
         Assert.Equal("[test-model] Can I use brown sugar?", vm.ChatMessages[1].Content);
         Assert.False(vm.IsAIThinking);
     }
+
+    /// <summary>Serves one fixed JSON body on this machine (the exchange-rate source of the currency test).</summary>
+    static string ServeJson(string body)
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        var listener = new System.Net.HttpListener();
+        listener.Prefixes.Add($"http://localhost:{port}/");
+        listener.Start();
+        _ = Task.Run(async () =>
+        {
+            var context = await listener.GetContextAsync();
+            var bytes = System.Text.Encoding.UTF8.GetBytes(body);
+            await context.Response.OutputStream.WriteAsync(bytes);
+            context.Response.Close();
+            listener.Close();
+        });
+        return $"http://localhost:{port}/latest/USD";
+    }
+
+    [Fact]
+    public async Task CurrencyConverterConvertsTheTypedArithmeticAtTheSourcesRates()
+    {
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        settings.CurrencyRatesUrl = ServeJson("{\"base_code\":\"USD\",\"time_last_update_utc\":\"Thu, 10 Dec 2026\",\"rates\":{\"EUR\":0.5,\"GBP\":0.25,\"JPY\":100,\"CNY\":5,\"BTC\":0.00001}}");
+        settings.CurrencyRatesCache = null;
+        settings.DisplayedCurrencyCodes = ["EUR", "USD", "JPY", "BTC"];
+        var vm = IOC.Container.GetInstance<AICurrencyPageViewModel>();
+        await vm.LoadAsync();
+        Assert.Equal(["EUR", "USD", "JPY", "BTC"], vm.DisplayedCurrencies.Select(c => c.Code));
+        Assert.Equal("Thu, 10 Dec 2026", vm.LastUpdateText);
+        Assert.Equal("localhost", vm.DataSourceText);
+
+        var eur = vm.DisplayedCurrencies[0];
+        eur.IsSelected = true;
+        eur.Amount = "10+2*5-";
+        Assert.Equal(["10+2*5-", "40", "4000", "0.0004"], vm.DisplayedCurrencies.Select(c => c.Amount));
+        eur.Amount = "1/0";
+        Assert.Equal("", vm.DisplayedCurrencies[1].Amount);
+
+        vm.RemoveCurrencyCommand.Execute(vm.DisplayedCurrencies[3]);
+        Assert.Equal(["EUR", "USD", "JPY"], settings.DisplayedCurrencyCodes);
+        Assert.Contains("\"EUR\":0.5", settings.CurrencyRatesCache);
+
+        vm.UserMessage = "Is the euro strong?";
+        await vm.SendMessageAsync();
+        Assert.Contains("1 USD = 0.5 EUR, 1 USD = 1 USD, 1 USD = 100 JPY", (string)SentMessages[0]["content"]);
+        Assert.Equal("[test-model] Is the euro strong?", vm.ChatMessages[1].Content);
+    }
 }

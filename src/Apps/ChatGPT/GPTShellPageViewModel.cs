@@ -66,6 +66,7 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_XLSXGenerator", typeof(AIXLSXGeneratorPage)));
             pages.Add(("Chat_Menu_Organizer", typeof(AIDesktopOrganizerPage)));
             pages.Add(("Chat_Menu_Cocktails", typeof(AICocktailsEssentialsPage)));
+            pages.Add(("Chat_Menu_Currency", typeof(AICurrencyPage)));
         }
         else
         {

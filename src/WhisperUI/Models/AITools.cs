@@ -37,3 +37,32 @@ public class CocktailChatMessage
     public bool IsFromUser { get; set; }
     public string Content { get; set; }
 }
+
+/// <summary>A currency of the converter: its code, name, country and symbol, and the amount typed or converted.</summary>
+public class CurrencyRowItem : ViewModelBase
+{
+    bool _isSelected;
+    string _amount = "";
+
+    public string Code { get; set; }
+    public string Name { get; set; }
+    public string Country { get; set; }
+    public string Symbol { get; set; }
+    public string FlagPath { get; set; }
+    public bool IsCrypto { get; set; }
+
+    public bool HasFlag => FlagPath.IsNotEmptyItems();
+    public bool ShowSymbolFallback => !HasFlag;
+
+    public bool IsSelected { get => _isSelected; set => Set(ref _isSelected, value); }
+
+    /// <summary>A number or an expression such as "12+3*2".</summary>
+    public string Amount { get => _amount; set => Set(ref _amount, value ?? ""); }
+}
+
+public class CurrencyChatMessage
+{
+    public bool IsFromUser { get; set; }
+    public string SenderName { get; set; }
+    public string Content { get; set; }
+}

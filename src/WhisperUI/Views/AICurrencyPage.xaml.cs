@@ -11,6 +11,7 @@ using Microsoft.UI.Xaml.Navigation;
 using Windows.System;
 using Windows.UI.Core;
 using WhisperUI.Models;
+using DispatcherQueuePriority = Microsoft.UI.Dispatching.DispatcherQueuePriority;
 
 namespace WhisperUI
 {
@@ -171,7 +172,7 @@ namespace WhisperUI
 
         private void Page_KeyDown(object sender, KeyRoutedEventArgs e)
         {
-            if (_selectedCurrency == null)
+            if (_selectedCurrency == null || e.OriginalSource is TextBox)
             {
                 return;
             }

@@ -28,24 +28,24 @@ namespace WhisperUI
             get => _searchText;
             set
             {
-                SetProperty(ref _searchText, value);
+                Set(ref _searchText, value);
                 FilterCurrencies();
             }
         }
         public ObservableCollection<CurrencyRowItem> FrequentlyUsedCurrencies
         {
             get => _frequentlyUsedCurrencies;
-            set => SetProperty(ref _frequentlyUsedCurrencies, value);
+            set => Set(ref _frequentlyUsedCurrencies, value);
         }
         public ObservableCollection<CurrencyRowItem> FiatCurrencies
         {
             get => _fiatCurrencies;
-            set => SetProperty(ref _fiatCurrencies, value);
+            set => Set(ref _fiatCurrencies, value);
         }
         public ObservableCollection<CurrencyRowItem> CryptoCurrencies
         {
             get => _cryptoCurrencies;
-            set => SetProperty(ref _cryptoCurrencies, value);
+            set => Set(ref _cryptoCurrencies, value);
         }
         public List<string> DisplayedCurrencyCodes { get; set; } = new List<string>();
         public List<string> FrequentlyUsedCodes { get; set; } = new List<string>();
