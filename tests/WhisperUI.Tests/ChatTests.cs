@@ -575,4 +575,48 @@ public class ChatTests : IDisposable
         Assert.Contains("1 USD = 0.5 EUR, 1 USD = 1 USD, 1 USD = 100 JPY", (string)SentMessages[0]["content"]);
         Assert.Equal("[test-model] Is the euro strong?", vm.ChatMessages[1].Content);
     }
+
+    [Fact]
+    public async Task SqlBuilderGeneratesFromTheSchemaRunsAndExports()
+    {
+        var db = Path.Combine(_folder, "shop.db");
+        using (var setup = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={db};Pooling=False"))
+        {
+            setup.Open();
+            using var command = setup.CreateCommand();
+            command.CommandText = "CREATE TABLE people (name TEXT, age INTEGER); INSERT INTO people VALUES ('Ann', 41), ('Bo', 29), ('Cy, Jr', NULL);";
+            command.ExecuteNonQuery();
+        }
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        settings.SqlProvider = "SQLite";
+        settings.SqlConnectionString = $"Data Source={db};Pooling=False";
+        var vm = IOC.Container.GetInstance<AISQLQueryBuilderPageViewModel>();
+        Assert.Equal("SQLite: shop.db", vm.ConnectionDisplayText);
+        vm.SetQueryTypeCommand.Execute("SELECT");
+        vm.NaturalLanguageQuery = "```sql\nSELECT name, age FROM people ORDER BY age\n```";
+        await vm.GenerateSQLAsync();
+        Assert.True(vm.IsConnectionSuccessful);
+        Assert.Contains("people: CREATE TABLE people (name TEXT, age INTEGER)", (string)SentMessages[0]["content"]);
+        Assert.Equal("SELECT name, age FROM people ORDER BY age", vm.GeneratedSQL);
+        Assert.Equal(1, vm.ChatHistoryCount);
+
+        await vm.ExecuteSQLAsync();
+        Assert.Equal("3 rows", vm.ResultsStatus);
+        Assert.Equal("name   | age\n-------+-----\nCy, Jr | NULL\nBo     | 29\nAnn    | 41\n", vm.QueryResultsText.Replace("\r\n", "\n"));
+        vm.ExportCsv(Path.Combine(_folder, "r.csv"));
+        Assert.Equal(["name,age", "\"Cy, Jr\",", "Bo,29", "Ann,41"], File.ReadAllLines(Path.Combine(_folder, "r.csv")));
+        vm.ExportJson(Path.Combine(_folder, "r.json"));
+        Assert.Equal(41, (int)JArray.Parse(File.ReadAllText(Path.Combine(_folder, "r.json")))[2]["age"]);
+        vm.ExportExcel(Path.Combine(_folder, "r.xlsx"));
+        Assert.StartsWith("## Results\nname\tage\nCy, Jr\nBo\t29", SpreadsheetText.Read(Path.Combine(_folder, "r.xlsx")).Replace("\r\n", "\n"));
+
+        vm.GeneratedSQL = "UPDATE people SET age = age + 1 WHERE age IS NOT NULL";
+        await vm.ExecuteSQLAsync();
+        Assert.Equal("2 rows changed", vm.ResultsStatus);
+        Assert.False(vm.HasQueryResults);
+        vm.GeneratedSQL = "SELECT x FROM nowhere";
+        await vm.ExecuteSQLAsync();
+        Assert.Equal("The query failed", vm.ResultsStatus);
+        Assert.Contains("nowhere", vm.QueryResultsText);
+    }
 }

@@ -67,6 +67,7 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_Organizer", typeof(AIDesktopOrganizerPage)));
             pages.Add(("Chat_Menu_Cocktails", typeof(AICocktailsEssentialsPage)));
             pages.Add(("Chat_Menu_Currency", typeof(AICurrencyPage)));
+            pages.Add(("Chat_Menu_SQL", typeof(AISQLQueryBuilderPage)));
         }
         else
         {

@@ -66,3 +66,17 @@ public partial class LLMChatClient(IAppSettings settings) : ILLMChatClient
         _ => "image/jpeg",
     };
 }
+
+/// <summary>Pieces of LLM replies.</summary>
+public static class LLMText
+{
+    /// <summary>The content of the reply's first ``` code block (without its language tag), else the whole reply.</summary>
+    public static string ExtractCode(string reply)
+    {
+        var start = reply.IndexOf("```", StringComparison.Ordinal);
+        if (start < 0) return reply.Trim();
+        var body = reply.IndexOf('\n', start);
+        var end = body < 0 ? -1 : reply.IndexOf("```", body, StringComparison.Ordinal);
+        return body < 0 ? reply.Trim() : (end < 0 ? reply[(body + 1)..] : reply[(body + 1)..end]).Trim();
+    }
+}
