@@ -619,4 +619,23 @@ public class ChatTests : IDisposable
         Assert.Equal("The query failed", vm.ResultsStatus);
         Assert.Contains("nowhere", vm.QueryResultsText);
     }
+
+    [Fact]
+    public async Task PowerShellAssistantRunsTheProposedCommand()
+    {
+        var vm = IOC.Container.GetInstance<AIPowerShellPageViewModel>();
+        // The stand-in LLM answers with the user's words: the task carries the command in a code block.
+        vm.UserInput = "Multiply\n```powershell\nWrite-Output (6*7); Write-Error 'careful'\n```";
+        await vm.GenerateCommandAsync();
+        Assert.Contains("PowerShell 7", (string)SentMessages[0]["content"]);
+        Assert.Equal("Write-Output (6*7); Write-Error 'careful'", vm.GeneratedCommand);
+        Assert.True(vm.ShowCommandPreview);
+
+        await vm.ExecuteCommandAsync();
+        Assert.False(vm.ShowCommandPreview);
+        Assert.Equal(["user", "assistant", "tool"], vm.ChatMessages.Select(m => m.Role));
+        Assert.StartsWith("42", vm.ChatMessages[2].Content);
+        Assert.Contains("careful", vm.ChatMessages[2].Content);
+        Assert.True(vm.IsNotBusy);
+    }
 }

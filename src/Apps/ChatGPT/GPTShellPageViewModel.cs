@@ -68,6 +68,8 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_Cocktails", typeof(AICocktailsEssentialsPage)));
             pages.Add(("Chat_Menu_Currency", typeof(AICurrencyPage)));
             pages.Add(("Chat_Menu_SQL", typeof(AISQLQueryBuilderPage)));
+            pages.Add(("Chat_Menu_PowerShell", typeof(AIPowerShellPage)));
+            pages.Add(("Chat_Menu_SSH", typeof(AISSHPage)));
         }
         else
         {

@@ -5,7 +5,6 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
-using SCORPIOXINC.Toolkit.Std;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Concurrent;
@@ -20,7 +19,6 @@ using Windows.Foundation.Collections;
 using Windows.System;
 using Windows.UI.Core;
 using Microsoft.UI.Dispatching;
-using static WhisperUI.Utils;
 
 // To learn more about WinUI, the WinUI project structure,
 // and more about our project templates, see: http://aka.ms/winui-project-info.
