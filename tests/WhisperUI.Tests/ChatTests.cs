@@ -638,4 +638,69 @@ public class ChatTests : IDisposable
         Assert.Contains("careful", vm.ChatMessages[2].Content);
         Assert.True(vm.IsNotBusy);
     }
+
+    static void Run(string program, params string[] arguments)
+    {
+        using var process = System.Diagnostics.Process.Start(program, arguments);
+        process.WaitForExit();
+        Assert.Equal(0, process.ExitCode);
+    }
+
+    static int FreePort()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
+
+    [Fact]
+    public async Task SshAssistantRunsTheProposedCommandOnTheHost()
+    {
+        // Debian's openssh-server on this machine, with its own host key, and a user with a new password (CI runs as root).
+        const string user = "chatsshtest";
+        var password = Guid.NewGuid().ToString("N");
+        Run("/bin/sh", "-c", $"id {user} >/dev/null 2>&1 || useradd -M -d /tmp -s /bin/sh {user}; echo '{user}:{password}' | chpasswd");
+        var key = Path.Combine(_folder, "host_key");
+        Run("ssh-keygen", "-q", "-t", "ed25519", "-N", "", "-f", key);
+        var port = FreePort();
+        var config = Path.Combine(_folder, "sshd_config");
+        File.WriteAllLines(config, [$"Port {port}", "ListenAddress 127.0.0.1", $"HostKey {key}", "PasswordAuthentication yes",
+            "KbdInteractiveAuthentication no", "UsePAM no", "StrictModes no", $"PidFile {_folder}/sshd.pid", $"AllowUsers {user}"]);
+        Directory.CreateDirectory("/run/sshd");
+        using var sshd = System.Diagnostics.Process.Start("/usr/sbin/sshd", ["-D", "-e", "-f", config]);
+        try
+        {
+            var vm = IOC.Container.GetInstance<AISSHPageViewModel>();
+            vm.UserInput = "who am I";
+            await vm.GenerateCommandAsync();
+            Assert.Equal("Connect to a host first.", vm.ChatMessages.Single().Content);
+
+            (vm.SSHHost, vm.SSHPort, vm.SSHUsername, vm.SSHPassword) = ("127.0.0.1", port, user, "wrong");
+            for (var i = 0; i < 50 && !vm.ChatMessages.Last().Content.Contains("denied"); i++)
+            {
+                await vm.ConnectAsync();
+                await Task.Delay(100);
+            }
+            Assert.False(vm.IsConnected);
+            vm.SSHPassword = password;
+            await vm.ConnectAsync();
+            Assert.True(vm.IsConnected);
+            Assert.Equal("Disconnect", vm.ConnectButtonText);
+
+            vm.UserInput = "Greet\n```sh\necho hi from $(whoami); ls /nowhere\n```";
+            await vm.GenerateCommandAsync();
+            Assert.Contains("Linux server reached over SSH", (string)SentMessages[0]["content"]);
+            await vm.ExecuteCommandAsync();
+            Assert.StartsWith("hi from chatsshtest", vm.ChatMessages.Last().Content);
+            Assert.Contains("/nowhere", vm.ChatMessages.Last().Content);
+            vm.Disconnect();
+            Assert.True(vm.IsNotConnected);
+        }
+        finally
+        {
+            sshd.Kill();
+        }
+    }
 }
