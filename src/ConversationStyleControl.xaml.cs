@@ -11,6 +11,7 @@ namespace WhisperUI;
 public sealed partial class ConversationStyleControl : UserControl, IComponentConnector
 {
     ConversationStyleControlViewModel VM = IOC.Container.GetInstance<ConversationStyleControlViewModel>();
+    readonly IWindowAccessor windowAccessor = IOC.Container.GetInstance<IWindowAccessor>();
     private readonly SimpleCommand RevealExplorerCommand;
 
     private ParallaxGallery ParallaxGalleryInstance;
@@ -31,6 +32,8 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
 
     private async void BSPage_Loaded(object sender, RoutedEventArgs e)
     {
+        VM.MenuItemSelected += (s, item) => ChangeColorProfile(item.ColorProfile);
+        await VM.LoadAsync();
         var cache = SettingsToolkit.ReadSetting(SettingKeys.RespectThemeInApp);
         if (cache == null || (cache != null && (bool)cache == true))
         {

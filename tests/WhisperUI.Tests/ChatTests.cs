@@ -703,4 +703,36 @@ public class ChatTests : IDisposable
             sshd.Kill();
         }
     }
+
+    [Fact]
+    public async Task StylesChooseTheWhisperModelAndTheChatsTemperature()
+    {
+        var profiles = IOC.Container.GetInstance<ModelStyleControlViewModel>();
+        await profiles.LoadAsync();
+        ConversationStyleMenuItem chosen = null;
+        profiles.MenuItemSelected += (s, item) => chosen = item;
+        profiles.MenuItems[2].Selected = true;
+        Assert.Equal(("medium", 2), (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID));
+        Assert.Equal([false, false, true], profiles.MenuItems.Select(m => m.Selected));
+        Assert.Same(profiles.MenuItems[2], chosen);
+        Assert.Equal("Precise", profiles.MenuItems[2].Translate());
+
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        try
+        {
+            var styles = IOC.Container.GetInstance<ConversationStyleControlViewModel>();
+            await styles.LoadAsync();
+            styles.MenuItems[0].Selected = true;
+            Assert.Equal(1.0f, settings.LLMTemperature);
+            await SendAsync(NewChat(), "Write a poem");
+            Assert.Equal(1.0, (double)Server.LastRequest["temperature"]);
+            styles.DisplayConfigCommand.Execute(null);
+            Assert.Equal([true, false, false], styles.MenuItems.Select(m => m.IsOpen));
+        }
+        finally
+        {
+            settings.LLMTemperature = null;
+            (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID) = ("small", 1);
+        }
+    }
 }

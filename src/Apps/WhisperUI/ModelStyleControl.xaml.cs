@@ -33,7 +33,8 @@ public sealed partial class ModelStyleControl : UserControl
 
     private async void BSPage_Loaded(object sender, RoutedEventArgs e)
     {
-        
+        VM.MenuItemSelected += ColorsItemsBoard_Click;
+        await VM.LoadAsync();
     }
 
     /// <summary>

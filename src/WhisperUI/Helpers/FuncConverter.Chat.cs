@@ -11,5 +11,6 @@ public partial class FuncConverter
         Add("ChatBackgroundConverter", (v, a) => new BoolToBrushConverter().Convert((v is true) == (a == "r"), typeof(Brush), null, null)) +
         Add("SelectionBorderColorConverter", (v, a) => (v is true) != (a == "r") ? (Windows.UI.Color)Application.Current.Resources["SystemAccentColor"] : Microsoft.UI.Colors.Transparent) +
         Add("ExpandCollapseGlyphConverter", (v, a) => v is true ? "\uE70E" : "\uE70D") +
+        Add("tojson", (v, a) => v?.ToJSONString()) +
         Add("ImageSourceConverter", (v, a) => v is string path && path.Length > 0 ? new BitmapImage(new Uri(path)) : null);
 }

@@ -29,9 +29,12 @@ public partial class LLMChatClient(IAppSettings settings) : ILLMChatClient
             new OpenAIClientOptions { Endpoint = new Uri(endpoint) });
     }
 
+    /// <summary>The temperature of the conversation style chosen, if any.</summary>
+    ChatCompletionOptions Options() => new() { Temperature = settings.LLMTemperature };
+
     public async IAsyncEnumerable<string> StreamAsync(IReadOnlyList<ChatTurn> turns, [EnumeratorCancellation] CancellationToken cancellation = default)
     {
-        var updates = CreateClient().CompleteChatStreamingAsync(turns.Select(ToMessage), cancellationToken: cancellation);
+        var updates = CreateClient().CompleteChatStreamingAsync(turns.Select(ToMessage), Options(), cancellation);
         await foreach (var update in updates)
             foreach (var part in update.ContentUpdate)
                 if (part.Text.IsNotEmptyItems()) yield return part.Text;
@@ -39,7 +42,7 @@ public partial class LLMChatClient(IAppSettings settings) : ILLMChatClient
 
     public async Task<string> AskAsync(IReadOnlyList<ChatTurn> turns, CancellationToken cancellation = default)
     {
-        ChatCompletion completion = await CreateClient().CompleteChatAsync(turns.Select(ToMessage), cancellationToken: cancellation);
+        ChatCompletion completion = await CreateClient().CompleteChatAsync(turns.Select(ToMessage), Options(), cancellation);
         return string.Concat(completion.Content.Select(c => c.Text));
     }
 
