@@ -36,7 +36,7 @@ public sealed partial class ChatImageBubble2Control : UserControl
     }
 
     public static readonly DependencyProperty MessageProperty =
-        DependencyProperty.Register(nameof(Message), typeof(MessageItem), typeof(ChatBubbleControl), new PropertyMetadata(null));
+        DependencyProperty.Register(nameof(Message), typeof(MessageItem), typeof(ChatImageBubble2Control), new PropertyMetadata(null));
 
     public MessageItem Message
     {
