@@ -14,6 +14,19 @@ namespace WhisperUI
             VM.RelativeProgress.MinDuration = TimeSpan.FromSeconds(30);
             Loaded += Page_Loaded;
         }
+        private void Grid_DragOver(object sender, DragEventArgs e)
+        {
+            e.AcceptedOperation = Windows.ApplicationModel.DataTransfer.DataPackageOperation.Copy;
+        }
+
+        private async void Grid_Drop(object sender, DragEventArgs e)
+        {
+            if (!e.DataView.Contains(Windows.ApplicationModel.DataTransfer.StandardDataFormats.StorageItems)) return;
+            var file = (await e.DataView.GetStorageItemsAsync()).OfType<Windows.Storage.StorageFile>()
+                .FirstOrDefault(f => Llama2ChatPageViewModel.PhotoExtensions.Contains(f.FileType.ToLowerInvariant()));
+            if (file != null) VM.SelectedImagePath = file.Path;
+        }
+
         private async void Page_Loaded(object sender, RoutedEventArgs e)
         {
             await VM.LoadAIModelsAsync();
