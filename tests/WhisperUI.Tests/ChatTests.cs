@@ -701,6 +701,7 @@ public class ChatTests : IDisposable
         finally
         {
             sshd.Kill();
+            sshd.WaitForExit();
         }
     }
 
