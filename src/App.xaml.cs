@@ -42,6 +42,7 @@ public partial class App : Application
             c.Register<IHttpStartServer, HttpStartServer>(Lifestyle.Singleton);
             c.Register<IMediaPlayerInstance, MediaPlayerInstance>(Lifestyle.Singleton);
             c.Register<IWindowAccessor, WindowAccessor>(Lifestyle.Singleton);
+            c.Register<ILLMChatClient, LLMChatClient>(Lifestyle.Singleton);
             _registered = true;
         }
     }

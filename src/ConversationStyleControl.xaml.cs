@@ -1,10 +1,7 @@
-using BrowserControl;
-using CommunityToolkit.WinUI.UI.Controls;
 using Microsoft.UI.Composition;
 using Microsoft.UI.Xaml.Markup;
 using Microsoft.UI.Xaml.Media.Animation;
 using ParallaxGalleryControl;
-using SCORPIOXINC.Toolkit.Std.Extensions;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.UI.ViewManagement;
 using static Helpers.UserThemeHelpers;
@@ -14,6 +11,7 @@ namespace WhisperUI;
 public sealed partial class ConversationStyleControl : UserControl, IComponentConnector
 {
     ConversationStyleControlViewModel VM = IOC.Container.GetInstance<ConversationStyleControlViewModel>();
+    readonly IWindowAccessor windowAccessor = IOC.Container.GetInstance<IWindowAccessor>();
     private readonly SimpleCommand RevealExplorerCommand;
 
     private ParallaxGallery ParallaxGalleryInstance;
@@ -34,6 +32,8 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
 
     private async void BSPage_Loaded(object sender, RoutedEventArgs e)
     {
+        VM.MenuItemSelected += (s, item) => ChangeColorProfile(item.ColorProfile);
+        await VM.LoadAsync();
         var cache = SettingsToolkit.ReadSetting(SettingKeys.RespectThemeInApp);
         if (cache == null || (cache != null && (bool)cache == true))
         {

@@ -1,6 +1,9 @@
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+// The tests share the app's static state (settings, flavour flags, the container): they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WhisperUI.Tests;
 
 /// <summary>Runs once before any test: the settings of the test run are kept in a temp folder, not the user's;

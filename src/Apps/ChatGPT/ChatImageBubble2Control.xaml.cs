@@ -1,7 +1,4 @@
 using dalnefen.Toolkit14;
-using CommunityToolkit.WinUI.Animations.Expressions;
-using CommunityToolkit.WinUI.UI.Animations.Expressions;
-using ScorpioPlayer.Common;
 using System;
 using System.CodeDom.Compiler;
 using System.Collections.Concurrent;
@@ -39,7 +36,7 @@ public sealed partial class ChatImageBubble2Control : UserControl
     }
 
     public static readonly DependencyProperty MessageProperty =
-        DependencyProperty.Register(nameof(Message), typeof(MessageItem), typeof(ChatBubbleControl), new PropertyMetadata(null));
+        DependencyProperty.Register(nameof(Message), typeof(MessageItem), typeof(ChatImageBubble2Control), new PropertyMetadata(null));
 
     public MessageItem Message
     {

@@ -2,12 +2,10 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using Newtonsoft.Json;
-using SixLabors.ImageSharp.Memory;
 using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Windows.Input;
 using Windows.ApplicationModel.DataTransfer;
-using WinUIEx;
 
 namespace WhisperUI;
 
@@ -59,7 +57,7 @@ public sealed partial class ChatPage : Page
                 ClearMessageInput();
                 Messages.Add(new MessageItem() { Message = message });
 
-                string url = "https://chat-service.example/api/chatgpt/asks";
+                string url = IOC.Container.GetInstance<IAppSettings>().ChatServiceUrl;
                 var httpClient = new HttpClient();
                 var response = await httpClient.PostAsync(url, new StringContent(JsonConvert.SerializeObject(Messages.ToArray())));
                 var r = await response.Content.ReadAsStringAsync();

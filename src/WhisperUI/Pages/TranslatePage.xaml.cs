@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using Windows.Media.Core;
 using Windows.Storage;
 using WhisperUI.Apps.WhisperUI;
-using CommunityToolkit.WinUI.UI.Controls;
 
 namespace WhisperUI;
 
@@ -69,6 +68,11 @@ public sealed partial class TranslatePage : Page
             VM.SuggestFile = tr.DisplayName;
             VM.TextContent = tr.JSON;
         }
+    }
+
+    private async void EditorPage_Loaded(object sender, RoutedEventArgs e)
+    {
+        await VM.LoadAsync();
     }
 
     private void Grid_DragOver(object sender, DragEventArgs e)

@@ -11,7 +11,6 @@ using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Markup;
 using Microsoft.UI.Xaml.Media;
 using Windows.System;
-using SCORPIOXINC.Toolkit.Std;
 using ParallaxGalleryControl;
 using Windows.ApplicationModel.DataTransfer;
 using System.Diagnostics;
@@ -39,6 +38,7 @@ namespace WhisperUI
                });
            };
             this.KeyDown += Llama2ChatPage_KeyDown;
+            presets.PresetSelected = (prompt) => { VM.InputMessage = prompt; VM.SendCommand.Execute(null); };
             if (AppGlobalSettings.IsChatPDFApp || AppGlobalSettings.IsChatGPTApp)
             {
                 toplogo.Visibility = Visibility.Collapsed;
