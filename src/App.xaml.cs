@@ -21,6 +21,8 @@ public partial class App : Application
         c.Register<ICustomEvent, CustomEvent>(Lifestyle.Singleton);
         c.Register<INavigation, Navigation>(Lifestyle.Singleton);
         c.Register<IAppSettings, AppSettings>(Lifestyle.Singleton);
+        c.Register<IWindowAccessor, WindowAccessor>(Lifestyle.Singleton);
+        c.Register<IMediaPlayerInstance, MediaPlayerInstance>(Lifestyle.Singleton);
     }
 
     protected override void OnLaunched(LaunchActivatedEventArgs args)

@@ -12,10 +12,10 @@ namespace WhisperUI;
 public sealed partial class SoftDeckIconPickerControl : UserControl, INotifyPropertyChanged
 {
     public static readonly DependencyProperty TitleProperty =
-        DependencyProperty.Register("Title", typeof(string), typeof(SoftDeckPluginOpenControl), new PropertyMetadata(null));
+        DependencyProperty.Register("Title", typeof(string), typeof(SoftDeckIconPickerControl), new PropertyMetadata(null));
 
     public static readonly DependencyProperty SourceProperty =
-        DependencyProperty.Register("Source", typeof(object), typeof(SoftDeckPluginOpenControl), new PropertyMetadata(null));
+        DependencyProperty.Register("Source", typeof(object), typeof(SoftDeckIconPickerControl), new PropertyMetadata(null));
 
     public SimpleCommand PickImageFileButtonCommand;
 

@@ -102,6 +102,14 @@ public class SoftDeckPageViewModel : ViewModelBase
 
     private string _item;
 
+    bool _deleted;
+    /// <summary>Raised when a button's file was deleted: the page then lays out the grid anew.</summary>
+    public bool Deleted
+    {
+        get => _deleted;
+        set => Set(nameof(Deleted), ref _deleted, value);
+    }
+
     public string CurrentPageIndex { get; set; }
     public string Profile { get; set; }
 

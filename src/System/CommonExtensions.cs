@@ -7,7 +7,7 @@ namespace System;
 public interface INotifyPropertyChangedSystem { }
 
 /// <summary>Helpers the whole suite calls as extension methods.</summary>
-public static class CommonExtensions
+public static partial class CommonExtensions
 {
     public static bool IsNotEmptyItems(this string value) => !string.IsNullOrEmpty(value);
 

@@ -1,11 +1,4 @@
-using dalnefen.LocalStorage;
-using dalnefen.ScorpioPlayer.Core;
-using dalnefen.Toolkit;
 using dalnefen.Toolkit14;
-using dalnefen.Toolkit14.Converters;
-using BUT.Core.Plugins.SoftDeck;
-using BUT.Core.Plugins.SoftDeck.Pro;
-using Medallion.Collections;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
@@ -40,6 +33,7 @@ public sealed partial class SoftDeckPage : Page
     {
       
         InitializeComponent();
+        cvs.Source = CreateItems();
 
         ReloadPopulateGridWithButtons();
         this.Loaded += ChatLLMPage_Loaded;

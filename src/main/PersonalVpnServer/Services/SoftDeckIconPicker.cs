@@ -1,9 +1,7 @@
 using System.IO;
-using dalnefen.ScorpioPlayer;
 using CliWrap;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Newtonsoft.Json.Linq;
-using SoftDeck.Plugins.Models;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 using WinRT.Interop;

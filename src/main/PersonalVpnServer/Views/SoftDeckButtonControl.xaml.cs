@@ -1,16 +1,8 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using dalnefen.ScorpioPlayer.Infrastructure.Models;
-using dalnefen.ScorpioPlayer.Models.DbModels;
-using dalnefen.ScorpioPlayer.Services;
-using dalnefen.ScorpioPlayer.ViewModels;
-using iTunesSearch.Library;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media.Imaging;
-using SoftDeck.Pages;
-using SoftDeck.Plugins.Models;
-using SoftDeck.Views;
 using Windows.Foundation;
 using Windows.Media.Playback;
 using Windows.Storage;
@@ -25,7 +17,7 @@ namespace WhisperUI;
 public sealed partial class SoftDeckButtonControl : UserControl
 {
     public static readonly DependencyProperty TitleProperty =
-        DependencyProperty.Register("Title", typeof(string), typeof(SoftDeckPluginOpenControl), new PropertyMetadata(null));
+        DependencyProperty.Register("Title", typeof(string), typeof(SoftDeckButtonControl), new PropertyMetadata(null));
 
     public string Title
     {
@@ -34,7 +26,7 @@ public sealed partial class SoftDeckButtonControl : UserControl
     }
 
     public static readonly DependencyProperty SourceProperty =
-        DependencyProperty.Register("Source", typeof(object), typeof(SoftDeckPluginOpenControl), new PropertyMetadata(null));
+        DependencyProperty.Register("Source", typeof(object), typeof(SoftDeckButtonControl), new PropertyMetadata(null));
 
     public object? Source
     {
@@ -48,7 +40,7 @@ public sealed partial class SoftDeckButtonControl : UserControl
 
         this.ClickedButtonCommand = new SimpleCommand(async storageFile =>
         {
-            PropertyChanged?.Invoke(this, new("Clicked"));
+            PropertyChanged?.Invoke(this, new(Clicked));
         });
 
         RegisterPropertyChangedCallback(TitleProperty, (a, b) =>
@@ -59,10 +51,13 @@ public sealed partial class SoftDeckButtonControl : UserControl
 
     public SimpleCommand ClickedButtonCommand;
 
+    /// <summary>The names PropertyChanged is raised with when the button is clicked or deleted.</summary>
+    public const string Clicked = "Clicked", Deleted = "Deleted";
+
     public event PropertyChangedEventHandler? PropertyChanged;
 
     private void OnDeleteClick(object sender, RoutedEventArgs e)
     {
-        PropertyChanged?.Invoke(this, new("Deleted"));
+        PropertyChanged?.Invoke(this, new(Deleted));
     }
 }

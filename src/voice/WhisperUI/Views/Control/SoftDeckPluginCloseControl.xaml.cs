@@ -203,8 +203,9 @@ namespace WhisperUI
                 Id,
                 Title,
                 Link,
+                ForceQuit,
                 Location = location,
-                PluginItem = plugin
+                Plugin = plugin
 
             }.ToJSONString(true, true);
         }
@@ -225,6 +226,7 @@ namespace WhisperUI
                 handler.SetupTextCallback?.Invoke(title);
 
                 Link = link;
+                ForceQuit = json.GetValue(nameof(ForceQuit))?.ToObject<bool>() ?? false;
                 Id = id;
             }
         }

@@ -1,0 +1,16 @@
+namespace WhisperUI;
+
+public static partial class AppGlobalSettings
+{
+    static readonly int ToolsRootPages =
+        AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage));
+
+    static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
+
+    /// <summary>SoftDeck's grid: columns, rows and the size of a button, kept in the settings.</summary>
+    public static int ColumnsCount { get => ToolsStore.Get("SoftDeckColumnsCount", 5); set => ToolsStore.Set("SoftDeckColumnsCount", value); }
+
+    public static int RowsCount { get => ToolsStore.Get("SoftDeckRowsCount", 3); set => ToolsStore.Set("SoftDeckRowsCount", value); }
+
+    public static int ButtonSize { get => ToolsStore.Get("SoftDeckButtonSize", 100); set => ToolsStore.Set("SoftDeckButtonSize", value); }
+}
