@@ -3,7 +3,8 @@ namespace WhisperUI;
 public static partial class AppGlobalSettings
 {
     static readonly int ToolsRootPages =
-        AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage));
+        AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
+        AddRootPage(() => IsConvertCaseApp, typeof(ConvertCasePage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

@@ -44,3 +44,46 @@ public class SoftDeckTests
         Assert.Null("not json".TryFromJObject());
     }
 }
+
+public class ConvertCaseTests
+{
+    static string Run(ConvertCasePageViewModel vm, SimpleCommand command, string text)
+    {
+        vm.InputText = text;
+        command.Execute(null);
+        return vm.InputText;
+    }
+
+    [Fact]
+    public void EachCaseButtonConvertsTheText()
+    {
+        var vm = new ConvertCasePageViewModel();
+        const string text = "the QUICK fox. is it OF the woods? yes";
+        Assert.Equal("The quick fox. Is it of the woods? Yes", Run(vm, vm.SentenceCaseCommand, text));
+        Assert.Equal("the quick fox. is it of the woods? yes", Run(vm, vm.LowerCaseCommand, text));
+        Assert.Equal("THE QUICK FOX. IS IT OF THE WOODS? YES", Run(vm, vm.UpperCaseCommand, text));
+        Assert.Equal("The Quick Fox. Is It Of The Woods? Yes", Run(vm, vm.CapitalizedCaseCommand, text));
+        Assert.Equal("The Quick Fox. Is It of the Woods? Yes", Run(vm, vm.TitleCaseCommand, text));
+        Assert.Equal("aBc. DeF", Run(vm, vm.AlternatingCaseCommand, "abc. def"));
+        Assert.Equal("THE quick", Run(vm, vm.InverseCaseCommand, "the QUICK"));
+        Assert.True(vm.CanCopyToClipboard);
+        vm.ClearTextCommand.Execute(null);
+        Assert.False(vm.CanCopyToClipboard);
+    }
+
+    [Fact]
+    public void ReplaceTakesTheRegexThenClustersAndSingleWhitespace()
+    {
+        var vm = new ConvertCasePageViewModel { CustomReplaceText = @"^#\s*", CustomReplacementText = "" };
+        Assert.Equal("a\nb  c\t\td", Run(vm, vm.ReplaceCharactersCommand, "# a\n#b  c\t\td"));
+
+        vm = new ConvertCasePageViewModel { ReplaceNewlineClusters = true, ReplaceNewlines = true, NewlineReplacement = " | " };
+        Assert.Equal("a | b | c", Run(vm, vm.ReplaceCharactersCommand, "a\r\n\r\nb\nc"));
+
+        vm = new ConvertCasePageViewModel { ReplaceTabs = true, TabReplacement = "-", ReplaceSpaceClusters = true };
+        Assert.Equal("a--b c", Run(vm, vm.ReplaceCharactersCommand, "a\t\tb    c"));
+
+        vm = new ConvertCasePageViewModel { CustomReplaceText = "(", ReplaceSpaces = true, SpaceReplacement = "_" };
+        Assert.Equal("x_(", Run(vm, vm.ReplaceCharactersCommand, "x ("));
+    }
+}
