@@ -2,9 +2,12 @@ namespace WhisperUI;
 
 public static partial class AppGlobalSettings
 {
+    public static bool IsUTCNowApp { get; set; }
+
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
-        AddRootPage(() => IsConvertCaseApp, typeof(ConvertCasePage));
+        AddRootPage(() => IsConvertCaseApp, typeof(ConvertCasePage)) +
+        AddRootPage(() => IsUTCNowApp, typeof(UTCNowPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

@@ -87,3 +87,39 @@ public class ConvertCaseTests
         Assert.Equal("x_(", Run(vm, vm.ReplaceCharactersCommand, "x ("));
     }
 }
+
+public class UTCNowTests
+{
+    [Fact]
+    public async Task ClockShowsTheUtcTimeInEveryFormat()
+    {
+        var vm = IOC.Container.GetInstance<UTCNowPageViewModel>();
+        await vm.LoadAsync();
+        vm.StopTimer();
+        Assert.False(string.IsNullOrEmpty(vm.DisplayTime));
+
+        vm.Update(new DateTime(2024, 3, 5, 14, 7, 9, DateTimeKind.Utc));
+        Assert.Equal("14:07:09", vm.DisplayTime);
+        Assert.Equal("Tuesday, March 5, 2024", vm.DisplayDate);
+        vm.Is24HourFormat = false;
+        Assert.Equal("02:07:09 PM", vm.DisplayTime);
+        var formats = vm.TimeFormats.ToDictionary(f => f.FormatName, f => f.FormatValue);
+        Assert.Equal("2024-03-05T14:07:09Z", formats["ISO 8601"]);
+        Assert.Equal("1709647629", formats["Unix timestamp"]);
+        Assert.Equal("2024-W10", formats["ISO week"]);
+        Assert.Contains("Unix timestamp: 1709647629", vm.AllFormatsText.Split(Environment.NewLine));
+    }
+}
+
+public class ToolsConverterTests
+{
+    [Fact]
+    public void BoolConvertersPickTheTrueOrFalseValueOfTheirArgument()
+    {
+        var converter = new WhisperUI.Helpers.FuncConverter();
+        Assert.Equal(1.0, converter.Convert(true, typeof(double), "BoolToDoubleConverter_1.0-0.7", ""));
+        Assert.Equal(0.7, converter.Convert(false, typeof(double), "BoolToDoubleConverter_1.0-0.7", ""));
+        Assert.Equal("\uE840", converter.Convert(true, typeof(string), "BoolToStringConverter_\uE840-\uE77A", ""));
+        Assert.Equal("\uE77A", converter.Convert(null, typeof(string), "BoolToStringConverter_\uE840-\uE77A", ""));
+    }
+}

@@ -27,3 +27,13 @@ public partial class WindowAccessor : IWindowAccessor { }
 public partial interface IMediaPlayerInstance { }
 
 public partial class MediaPlayerInstance : IMediaPlayerInstance { }
+
+public static partial class GlobalApp
+{
+    /// <summary>Keeps the main window above the others, or lets it go.</summary>
+    public static void SetAlwaysOnTop(bool onTop)
+    {
+        if (Window?.AppWindow.Presenter is Microsoft.UI.Windowing.OverlappedPresenter presenter)
+            presenter.IsAlwaysOnTop = onTop;
+    }
+}
