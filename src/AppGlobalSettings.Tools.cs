@@ -3,11 +3,13 @@ namespace WhisperUI;
 public static partial class AppGlobalSettings
 {
     public static bool IsUTCNowApp { get; set; }
+    public static bool IsFastDiskAnalyzerApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
         AddRootPage(() => IsConvertCaseApp, typeof(ConvertCasePage)) +
-        AddRootPage(() => IsUTCNowApp, typeof(UTCNowPage));
+        AddRootPage(() => IsUTCNowApp, typeof(UTCNowPage)) +
+        AddRootPage(() => IsFastDiskAnalyzerApp, typeof(FastDiskAnalyzerPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

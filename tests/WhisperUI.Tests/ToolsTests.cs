@@ -123,3 +123,100 @@ public class ToolsConverterTests
         Assert.Equal("\uE77A", converter.Convert(null, typeof(string), "BoolToStringConverter_\uE840-\uE77A", ""));
     }
 }
+
+/// <summary>A folder made for one test, deleted after it.</summary>
+public sealed class TempFolder : IDisposable
+{
+    public string Path { get; } = Directory.CreateTempSubdirectory("whisperui-tools-").FullName;
+
+    public string File(string relative, int bytes)
+    {
+        var path = System.IO.Path.Combine(Path, relative);
+        Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+        System.IO.File.WriteAllBytes(path, new byte[bytes]);
+        return path;
+    }
+
+    public void Dispose() => Directory.Delete(Path, true);
+}
+
+public class FastDiskAnalyzerTests : IDisposable
+{
+    [Fact]
+    public async Task ScanListsFolderSizesLargestFilesAndTypesAndFollowsADelete()
+    {
+        using var temp = new TempFolder();
+        temp.File("movies/a.mp4", 5000);
+        var song = temp.File("music/b.mp3", 3000);
+        temp.File("music/c.mp3", 1000);
+        temp.File("notes.txt", 500);
+        var vm = IOC.Container.GetInstance<FastDiskAnalyzerPageViewModel>();
+
+        await vm.ScanAsync(temp.Path);
+        Assert.Equal(new[] { "movies", "music", "notes.txt" }, vm.FolderItems.Select(i => i.Name));
+        Assert.Equal(4000, vm.FolderItems[1].Size);
+        Assert.Equal(new[] { "a.mp4", "b.mp3", "c.mp3", "notes.txt" }, vm.TopFiles.Select(f => f.FileName));
+        Assert.Equal(new[] { ("Video", 5000L), ("Audio", 4000L), ("Documents", 500L) }, vm.FileTypeStats.Select(s => (s.Category, s.Size)));
+        Assert.StartsWith("4 files", vm.TotalFilesDisplay);
+
+        vm.SelectedFolderItem = vm.FolderItems[1];
+        vm.OnItemDoubleTapped();
+        Assert.Equal(new[] { "b.mp3", "c.mp3" }, vm.FolderItems.Select(i => i.Name));
+        vm.SortBySizeCommand.Execute(null);
+        Assert.Equal(new[] { "c.mp3", "b.mp3" }, vm.FolderItems.Select(i => i.Name));
+        vm.NavigateUpCommand.Execute(null);
+        Assert.Equal(temp.Path, vm.CurrentPathDisplay);
+
+        vm.SearchText = "3";
+        vm.OnSearchSubmitted();
+        Assert.Equal(new[] { "c.mp3", "b.mp3" }, vm.FolderItems.Select(i => i.Name));
+        vm.SearchText = "";
+        vm.OnSearchSubmitted();
+
+        File.Delete(song);
+        vm.RefreshAfterDelete(song);
+        Assert.Equal(6500, vm.CurrentFolder.Size);
+        Assert.DoesNotContain(vm.TopFiles, f => f.FileName == "b.mp3");
+        Assert.Contains("Audio", vm.BuildReport());
+    }
+
+    [Fact]
+    public void SizesAreShownInTheirUnitAndTheTreemapFillsItsAreaInProportion()
+    {
+        Assert.Equal("512 B", DiskFolderItem.FormatBytes(512));
+        Assert.Equal("1.5 KB", DiskFolderItem.FormatBytes(1536));
+        Assert.Equal("3 GB", DiskFolderItem.FormatBytes(3L << 30));
+        Assert.Equal(("Other", "#95A5A6"), FileTypeStat.CategoryOf("x.unknown"));
+
+        var rects = TreemapControl.Squarify(new double[] { 6, 6, 4, 3, 2, 2, 1 }, new Windows.Foundation.Rect(0, 0, 600, 400));
+        Assert.Equal(7, rects.Count);
+        Assert.Equal(6.0 / 24 * 240000, rects[0].Width * rects[0].Height, 3);
+        Assert.Equal(240000, rects.Sum(r => r.Width * r.Height), 3);
+        Assert.All(rects, r => Assert.True(r.X >= 0 && r.Y >= 0 && r.X + r.Width <= 600.001 && r.Y + r.Height <= 400.001));
+        Assert.All(TreemapControl.Squarify(new double[] { 0, 0 }, new Windows.Foundation.Rect(0, 0, 10, 10)), r => Assert.Equal(0, r.Width));
+    }
+
+    [Fact]
+    public async Task DebugServerScansAPathSentOnLoopbackAndAnswers()
+    {
+        using var temp = new TempFolder();
+        temp.File("a.bin", 10);
+        var vm = IOC.Container.GetInstance<FastDiskAnalyzerPageViewModel>();
+        vm.StartTcpDebugServer();
+        using var client = new System.Net.Sockets.TcpClient();
+        await client.ConnectAsync(System.Net.IPAddress.Loopback, DebugTcpServer.Instance.Port);
+        var stream = client.GetStream();
+        var writer = new StreamWriter(stream) { AutoFlush = true };
+        var reader = new StreamReader(stream);
+        await Task.Delay(100);
+        await writer.WriteLineAsync(temp.Path);
+        using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+        string line;
+        do line = await reader.ReadLineAsync(timeout.Token);
+        while (!line.Contains(temp.Path.Replace("\\", "\\\\")));
+        Assert.Contains("\"type\":\"done\"", line);
+        Assert.Contains("\"files\":1", line);
+    }
+
+    public void Dispose() => DebugTcpServer.StopGlobal();
+}

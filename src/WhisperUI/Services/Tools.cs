@@ -1,4 +1,6 @@
 using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
 using SimpleInjector;
 
 namespace WhisperUI;
@@ -35,5 +37,107 @@ public static partial class GlobalApp
     {
         if (Window?.AppWindow.Presenter is Microsoft.UI.Windowing.OverlappedPresenter presenter)
             presenter.IsAlwaysOnTop = onTop;
+    }
+}
+
+public partial interface IAppSettings
+{
+    /// <summary>The address and port the debug server listens on (port 0: any free port, see DebugTcpServer.Port).</summary>
+    string DebugServerAddress { get; set; }
+
+    int DebugServerPort { get; set; }
+}
+
+public partial class AppSettings
+{
+    public string DebugServerAddress { get => _store.Get(nameof(DebugServerAddress), "127.0.0.1"); set => _store.Set(nameof(DebugServerAddress), value); }
+
+    public int DebugServerPort { get => _store.Get(nameof(DebugServerPort), 0); set => _store.Set(nameof(DebugServerPort), value); }
+}
+
+/// <summary>The app's debug server: each line a client sends is raised as a message, and events are sent to
+/// every client as lines. It listens on the address the settings name (loopback by default).</summary>
+public partial class DebugTcpServer
+{
+    readonly TcpListener _listener;
+    readonly ConcurrentDictionary<TcpClient, StreamWriter> _clients = new();
+
+    public static DebugTcpServer Instance { get; private set; }
+
+    public static event Action<string> OnMessageReceived;
+
+    public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+
+    DebugTcpServer(IPAddress address, int port)
+    {
+        _listener = new TcpListener(address, port);
+    }
+
+    static readonly object StartLock = new();
+
+    /// <summary>Starts the one server, once.</summary>
+    public static void StartGlobal()
+    {
+        lock (StartLock)
+        {
+            if (Instance != null) return;
+            var settings = IOC.Container.GetInstance<IAppSettings>();
+            var server = new DebugTcpServer(IPAddress.Parse(settings.DebugServerAddress), settings.DebugServerPort);
+            server._listener.Start();
+            Instance = server;
+            XamarinExtension.WriteMessage($"Debug server on {server._listener.LocalEndpoint}");
+            _ = server.AcceptAsync();
+        }
+    }
+
+    /// <summary>Stops the server and lets its clients go.</summary>
+    public static void StopGlobal()
+    {
+        lock (StartLock)
+        {
+            Instance?._listener.Stop();
+            foreach (var client in Instance?._clients.Keys ?? Enumerable.Empty<TcpClient>()) client.Close();
+            Instance = null;
+        }
+    }
+
+    async Task AcceptAsync()
+    {
+        try
+        {
+            while (true)
+                _ = ReadAsync(await _listener.AcceptTcpClientAsync());
+        }
+        catch (Exception e) when (e is SocketException or ObjectDisposedException) { }
+    }
+
+    async Task ReadAsync(TcpClient client)
+    {
+        using (client)
+        {
+            var stream = client.GetStream();
+            _clients[client] = new StreamWriter(stream) { AutoFlush = true };
+            using var reader = new StreamReader(stream);
+            try
+            {
+                while (await reader.ReadLineAsync() is { } line)
+                    OnMessageReceived?.Invoke(line);
+            }
+            catch (Exception e) when (e is IOException or ObjectDisposedException) { }
+            finally { _clients.TryRemove(client, out _); }
+        }
+    }
+
+    /// <summary>Sends the event, one line, to every connected client.</summary>
+    public void BroadcastEvent(string message)
+    {
+        foreach (var (client, writer) in _clients)
+        {
+            try
+            {
+                lock (writer) writer.WriteLine(message);
+            }
+            catch (Exception e) when (e is IOException or ObjectDisposedException) { _clients.TryRemove(client, out _); }
+        }
     }
 }
