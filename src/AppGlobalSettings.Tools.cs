@@ -4,12 +4,14 @@ public static partial class AppGlobalSettings
 {
     public static bool IsUTCNowApp { get; set; }
     public static bool IsFastDiskAnalyzerApp { get; set; }
+    public static bool IsFastDiskBenchmarkApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
         AddRootPage(() => IsConvertCaseApp, typeof(ConvertCasePage)) +
         AddRootPage(() => IsUTCNowApp, typeof(UTCNowPage)) +
-        AddRootPage(() => IsFastDiskAnalyzerApp, typeof(FastDiskAnalyzerPage));
+        AddRootPage(() => IsFastDiskAnalyzerApp, typeof(FastDiskAnalyzerPage)) +
+        AddRootPage(() => IsFastDiskBenchmarkApp, typeof(FastDiskBenchmarkPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

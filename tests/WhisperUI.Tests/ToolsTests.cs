@@ -220,3 +220,30 @@ public class FastDiskAnalyzerTests : IDisposable
 
     public void Dispose() => DebugTcpServer.StopGlobal();
 }
+
+public class FastDiskBenchmarkTests
+{
+    [Fact]
+    public async Task BenchmarkMeasuresEachRowAndLeavesNoFileBehindEvenWhenStopped()
+    {
+        using var temp = new TempFolder();
+        var vm = IOC.Container.GetInstance<FastDiskBenchmarkPageViewModel>();
+        vm.SelectedDrive = temp.Path;
+        vm.SelectedSizeIndex = 0;
+        vm.RandomTestTime = TimeSpan.FromMilliseconds(200);
+
+        await vm.RunAsync();
+        Assert.StartsWith("Done", vm.StatusText);
+        Assert.All(vm.ResultRows, r => Assert.Matches(@"^\d+\.\d MB/s$", r.WriteMbps));
+        Assert.All(vm.ResultRows, r => Assert.Matches(@"^\d+\.\d MB/s$", r.ReadMbps));
+        Assert.Equal(100, vm.ProgressPercent);
+        Assert.True(vm.IsNotRunning);
+        Assert.Empty(Directory.GetFiles(temp.Path));
+
+        var run = vm.RunAsync();
+        vm.StopCommand.Execute(null);
+        await run;
+        Assert.Equal("Stopped", vm.StatusText);
+        Assert.Empty(Directory.GetFiles(temp.Path));
+    }
+}
