@@ -5,13 +5,15 @@ public static partial class AppGlobalSettings
     public static bool IsUTCNowApp { get; set; }
     public static bool IsFastDiskAnalyzerApp { get; set; }
     public static bool IsFastDiskBenchmarkApp { get; set; }
+    public static bool IsHelloWorldApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
         AddRootPage(() => IsConvertCaseApp, typeof(ConvertCasePage)) +
         AddRootPage(() => IsUTCNowApp, typeof(UTCNowPage)) +
         AddRootPage(() => IsFastDiskAnalyzerApp, typeof(FastDiskAnalyzerPage)) +
-        AddRootPage(() => IsFastDiskBenchmarkApp, typeof(FastDiskBenchmarkPage));
+        AddRootPage(() => IsFastDiskBenchmarkApp, typeof(FastDiskBenchmarkPage)) +
+        AddRootPage(() => IsHelloWorldApp, typeof(HelloWorldPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

@@ -1,6 +1,5 @@
 using System;
 using CliWrap;
-using FFmpegInteropX;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Automation;
 using Microsoft.UI.Xaml.Automation.Peers;
@@ -17,7 +16,6 @@ using Newtonsoft.Json;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using WinRT;
-using static dalnefen.Toolkit14.XamlHelpers;
 
 namespace WhisperUI;
 

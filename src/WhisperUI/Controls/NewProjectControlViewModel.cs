@@ -3,10 +3,7 @@ using System.IO;
 using System.Threading.Tasks;
 using dalnefen.Toolkit14;
 using Microsoft.UI.Xaml.Data;
-using Whisper.net;
-using Whisper.net.Ggml;
 using Windows.Storage.Streams;
-using dalnefen.ScorpioPlayer.Core;
 
 namespace WhisperUI;
 

@@ -141,3 +141,16 @@ public partial class DebugTcpServer
         }
     }
 }
+
+/// <summary>The app's package identity (an unpackaged start has none).</summary>
+public static partial class AppInfo
+{
+    public static string PackageFamilyName
+    {
+        get
+        {
+            try { return Windows.ApplicationModel.Package.Current.Id.FamilyName; }
+            catch (Exception e) when (e is InvalidOperationException or System.Runtime.InteropServices.COMException) { return "(unpackaged)"; }
+        }
+    }
+}
