@@ -6,6 +6,7 @@ public static partial class AppGlobalSettings
     public static bool IsFastDiskAnalyzerApp { get; set; }
     public static bool IsFastDiskBenchmarkApp { get; set; }
     public static bool IsHelloWorldApp { get; set; }
+    public static bool IsDesktopOTPAuthenticatorApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
@@ -13,7 +14,8 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsUTCNowApp, typeof(UTCNowPage)) +
         AddRootPage(() => IsFastDiskAnalyzerApp, typeof(FastDiskAnalyzerPage)) +
         AddRootPage(() => IsFastDiskBenchmarkApp, typeof(FastDiskBenchmarkPage)) +
-        AddRootPage(() => IsHelloWorldApp, typeof(HelloWorldPage));
+        AddRootPage(() => IsHelloWorldApp, typeof(HelloWorldPage)) +
+        AddRootPage(() => IsDesktopOTPAuthenticatorApp, typeof(DesktopOTPAuthenticatorPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

@@ -247,3 +247,60 @@ public class FastDiskBenchmarkTests
         Assert.Empty(Directory.GetFiles(temp.Path));
     }
 }
+
+public class OTPAuthenticatorTests
+{
+    // RFC 6238 appendix B: the SHA1 key "12345678901234567890" in Base32.
+    const string RfcSecret = "GEZDGNBVGY3TQOJQGEZDGNBVGY3TQOJQ";
+
+    [Fact]
+    public void AddedAccountShowsItsCodeAndIsKeptSearchedEditedAndDeleted()
+    {
+        using var temp = new TempFolder();
+        var vm = IOC.Container.GetInstance<DesktopOTPAuthenticatorPageViewModel>();
+        vm.AccountsFile = Path.Combine(temp.Path, "accounts.json");
+        vm.AddAccount("Example", "me@example.com", "gezd gnbv gy3t qojq gezd gnbv gy3t qojq", 8, 30, "SHA1");
+        var item = Assert.Single(vm.Accounts);
+        item.Update(DateTimeOffset.FromUnixTimeSeconds(59).UtcDateTime);
+        Assert.Equal("9428 7082", item.FormattedCode);
+        Assert.Equal("1s", item.CountdownText);
+        Assert.Equal("E", item.Initial);
+
+        vm.AddAccount("Other", "x", RfcSecret, 6, 30, "SHA256");
+        vm.SearchText = "exam";
+        Assert.Equal(new[] { "Example" }, vm.Accounts.Select(a => a.Issuer));
+        vm.SearchText = "";
+
+        item.Issuer = "Renamed";
+        vm.SaveAfterEdit();
+        vm.AccountsFile = vm.AccountsFile;
+        Assert.Equal(new[] { "Renamed", "Other" }, vm.Accounts.Select(a => a.Issuer));
+
+        vm.Accounts[1].DeleteCommand.Execute(null);
+        vm.AccountsFile = vm.AccountsFile;
+        Assert.Equal(new[] { "Renamed" }, vm.Accounts.Select(a => a.Issuer));
+        Assert.True(vm.HasAccounts);
+    }
+
+    [Fact]
+    public void ImportAndExportUseOtpauthLinksAndBadSecretsShowAnError()
+    {
+        using var temp = new TempFolder();
+        var vm = IOC.Container.GetInstance<DesktopOTPAuthenticatorPageViewModel>();
+        vm.AccountsFile = Path.Combine(temp.Path, "accounts.json");
+        var text = $"otpauth://totp/ACME%20Co:john@example.com?secret={RfcSecret}&issuer=ACME%20Co&algorithm=SHA512&digits=8&period=60\nnot a link\notpauth://hotp/x?secret=AAAA";
+        Assert.Equal(1, vm.Import(text));
+        Assert.Equal(0, vm.Import(text));
+        var item = Assert.Single(vm.Accounts);
+        Assert.Equal(("ACME Co", "john@example.com", "SHA512", 8, 60), (item.Issuer, item.AccountName, item.Algorithm, item.Digits, item.Period));
+        item.Update(DateTimeOffset.FromUnixTimeSeconds(59).UtcDateTime);
+        Assert.Equal("0412 5165", item.FormattedCode); // HMAC-SHA512 of counter 0 (59 s / 60 s)
+
+        var again = OTPAccountItem.FromUri(vm.Export());
+        Assert.Equal((item.Issuer, item.AccountName, item.Secret, item.Period), (again.Issuer, again.AccountName, again.Secret, again.Period));
+
+        vm.AddAccount("Bad", "b", "not base32 !", 6, 30, "SHA1");
+        Assert.Equal("The secret is not valid Base32", vm.StatusText);
+        Assert.Equal("Invalid secret", vm.Accounts.Last().FormattedCode);
+    }
+}
