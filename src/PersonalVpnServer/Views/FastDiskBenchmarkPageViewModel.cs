@@ -143,7 +143,7 @@ public class FastDiskBenchmarkPageViewModel : ViewModelBase
         long done = 0;
         var watch = Stopwatch.StartNew();
         var blocks = size / row.BlockSize;
-        Parallel.For(0, row.Threads, new ParallelOptions { MaxDegreeOfParallelism = row.Threads }, thread =>
+        Parallel.For(0, row.Threads, new ParallelOptions { MaxDegreeOfParallelism = row.Threads, CancellationToken = token }, thread =>
         {
             // Unbuffered I/O wants a buffer aligned to the sector: a pinned array, used from an aligned offset.
             var array = GC.AllocateArray<byte>(row.BlockSize + 4096, pinned: true);
