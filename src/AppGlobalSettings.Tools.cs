@@ -7,6 +7,7 @@ public static partial class AppGlobalSettings
     public static bool IsFastDiskBenchmarkApp { get; set; }
     public static bool IsHelloWorldApp { get; set; }
     public static bool IsDesktopOTPAuthenticatorApp { get; set; }
+    public static bool IsSQLDatabaseExporterApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
@@ -15,7 +16,8 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsFastDiskAnalyzerApp, typeof(FastDiskAnalyzerPage)) +
         AddRootPage(() => IsFastDiskBenchmarkApp, typeof(FastDiskBenchmarkPage)) +
         AddRootPage(() => IsHelloWorldApp, typeof(HelloWorldPage)) +
-        AddRootPage(() => IsDesktopOTPAuthenticatorApp, typeof(DesktopOTPAuthenticatorPage));
+        AddRootPage(() => IsDesktopOTPAuthenticatorApp, typeof(DesktopOTPAuthenticatorPage)) +
+        AddRootPage(() => IsSQLDatabaseExporterApp, typeof(SQLDatabaseExporterPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

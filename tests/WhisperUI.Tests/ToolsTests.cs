@@ -304,3 +304,77 @@ public class OTPAuthenticatorTests
         Assert.Equal("Invalid secret", vm.Accounts.Last().FormattedCode);
     }
 }
+
+public class SQLDatabaseExporterTests
+{
+    static string MakeDatabase(TempFolder temp)
+    {
+        var path = Path.Combine(temp.Path, "shop.db");
+        using var connection = new Microsoft.Data.Sqlite.SqliteConnection($"Data Source={path};Pooling=False");
+        connection.Open();
+        using var command = connection.CreateCommand();
+        command.CommandText = """"
+            CREATE TABLE people (id INTEGER, name TEXT, note TEXT);
+            INSERT INTO people VALUES (1, 'Ann', 'says "hi", then leaves'), (2, 'Bob', NULL), (3, 'Cy', 'x');
+            CREATE TABLE "odd ""name""" (v INTEGER);
+            """";
+        command.ExecuteNonQuery();
+        return path;
+    }
+
+    [Fact]
+    public async Task ConnectsListsTablesAndExportsCsvJsonAndCustomQueries()
+    {
+        using var temp = new TempFolder();
+        var vm = IOC.Container.GetInstance<SQLDatabaseExporterPageViewModel>();
+        (vm.EngineIndex, vm.Database) = (0, MakeDatabase(temp));
+        Assert.True(await vm.ConnectAsync());
+        Assert.Equal(new[] { "odd \"name\"", "people" }, vm.AvailableTables);
+
+        vm.TableName = "people";
+        vm.ExportFormatIndex = 0;
+        vm.DelimiterIndex = 0;
+        vm.IncludeHeaders = true;
+        Assert.Equal("id,name,note\r\n1,Ann,\"says \"\"hi\"\", then leaves\"\r\n2,Bob,\r\n3,Cy,x\r\n", await vm.ExportAsync(null));
+        Assert.Equal("3 rows", vm.RowCountText);
+
+        vm.UseCustomQuery = true;
+        vm.CustomQuery = "SELECT name, id * 10 AS tens FROM people WHERE note IS NOT NULL ORDER BY id";
+        vm.ExportFormatIndex = 1;
+        vm.PrettyPrintJSON = false;
+        Assert.Equal("[{\"name\":\"Ann\",\"tens\":10},{\"name\":\"Cy\",\"tens\":30}]", await vm.ExportAsync(null));
+        Assert.Equal("First 1 rows", (await vm.ExportAsync(1), vm.RowCountText).Item2);
+
+        vm.UseCustomQuery = false;
+        vm.TableName = "odd \"name\"";
+        Assert.Equal("[]", await vm.ExportAsync(null));
+        vm.UseCustomQuery = true;
+    }
+
+    [Fact]
+    public async Task ErrorsBecomeTheStatusAndProfilesAreKept()
+    {
+        using var temp = new TempFolder();
+        var vm = IOC.Container.GetInstance<SQLDatabaseExporterPageViewModel>();
+        vm.ProfilesFile = Path.Combine(temp.Path, "profiles.json");
+        (vm.EngineIndex, vm.Database) = (0, Path.Combine(temp.Path, "missing.db"));
+        Assert.False(await vm.ConnectAsync());
+        Assert.StartsWith("No such database file", vm.ConnectionStatus);
+
+        (vm.EngineIndex, vm.Database, vm.UseCustomQuery, vm.CustomQuery) = (0, MakeDatabase(temp), true, "SELECT nope FROM people");
+        Assert.True(await vm.ConnectAsync());
+        await vm.PreviewAsync();
+        Assert.Contains("no such column", vm.ConnectionStatus);
+        Assert.False(vm.IsBusy);
+
+        vm.ProfileName = "local";
+        vm.SaveProfileCommand.Execute(null);
+        vm.ProfilesFile = vm.ProfilesFile;
+        vm.Database = null;
+        vm.SelectedProfile = Assert.Single(vm.Profiles);
+        Assert.EndsWith("shop.db", vm.Database);
+        vm.DeleteProfileCommand.Execute(null);
+        vm.ProfilesFile = vm.ProfilesFile;
+        Assert.Empty(vm.Profiles);
+    }
+}
