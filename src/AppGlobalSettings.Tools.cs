@@ -8,6 +8,7 @@ public static partial class AppGlobalSettings
     public static bool IsHelloWorldApp { get; set; }
     public static bool IsDesktopOTPAuthenticatorApp { get; set; }
     public static bool IsSQLDatabaseExporterApp { get; set; }
+    public static bool IsPersonalWebServerApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
@@ -17,7 +18,8 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsFastDiskBenchmarkApp, typeof(FastDiskBenchmarkPage)) +
         AddRootPage(() => IsHelloWorldApp, typeof(HelloWorldPage)) +
         AddRootPage(() => IsDesktopOTPAuthenticatorApp, typeof(DesktopOTPAuthenticatorPage)) +
-        AddRootPage(() => IsSQLDatabaseExporterApp, typeof(SQLDatabaseExporterPage));
+        AddRootPage(() => IsSQLDatabaseExporterApp, typeof(SQLDatabaseExporterPage)) +
+        AddRootPage(() => IsPersonalWebServerApp, typeof(PersonalWebServerPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

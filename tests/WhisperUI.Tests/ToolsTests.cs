@@ -378,3 +378,55 @@ public class SQLDatabaseExporterTests
         Assert.Empty(vm.Profiles);
     }
 }
+
+/// <summary>Sets app settings for one test and puts the old values back after it.</summary>
+public sealed class SettingsScope : IDisposable
+{
+    readonly List<Action> _restore = new();
+    readonly IAppSettings _settings = IOC.Container.GetInstance<IAppSettings>();
+
+    public SettingsScope Set<T>(System.Linq.Expressions.Expression<Func<IAppSettings, T>> property, T value)
+    {
+        var info = (System.Reflection.PropertyInfo)((System.Linq.Expressions.MemberExpression)property.Body).Member;
+        var old = info.GetValue(_settings);
+        _restore.Add(() => info.SetValue(_settings, old));
+        info.SetValue(_settings, value);
+        return this;
+    }
+
+    public void Dispose() => _restore.ForEach(r => r());
+}
+
+public class PersonalWebServerTests
+{
+    [Fact]
+    public async Task ServesTheSampleSiteAndRunsItsServerScriptOnLoopback()
+    {
+        using var temp = new TempFolder();
+        using var settings = new SettingsScope()
+            .Set(s => s.PersonalWebServerRoot, temp.Path).Set(s => s.PersonalWebServerAddress, "127.0.0.1").Set(s => s.PersonalWebServerPort, "0");
+        var vm = IOC.Container.GetInstance<PersonalWebServerPageViewModel>();
+        vm.CreateSample();
+        Assert.Equal("1 server scripts", vm.ScriptCount);
+        vm.StartServerCommand.Execute(null);
+        try
+        {
+            Assert.True(vm.StopButtonVisible);
+            using var http = new HttpClient { BaseAddress = new Uri(vm.ServerUrl), Timeout = TimeSpan.FromSeconds(10) };
+            Assert.Contains("It works", await http.GetStringAsync("/"));
+            var json = Newtonsoft.Json.Linq.JObject.Parse(await http.GetStringAsync("/api/time?name=ann"));
+            Assert.Equal(("ann", "GET"), ((string)json["name"], (string)json["method"]));
+            Assert.Equal("text/css", (await http.GetAsync("/style.css")).Content.Headers.ContentType.MediaType);
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, (await http.GetAsync("/nope.html")).StatusCode);
+            File.WriteAllText(Path.Combine(temp.Path, "bad.server.js"), "throw new Error('broken script')");
+            var bad = await http.GetAsync("/bad");
+            Assert.Equal(500, (int)bad.StatusCode);
+            Assert.Contains("broken script", await bad.Content.ReadAsStringAsync());
+        }
+        finally
+        {
+            vm.Stop();
+        }
+        Assert.True(vm.StartButtonVisible);
+    }
+}

@@ -154,3 +154,22 @@ public static partial class AppInfo
         }
     }
 }
+
+public partial interface IAppSettings
+{
+    /// <summary>The personal web server's folder, address and port.</summary>
+    string PersonalWebServerRoot { get; set; }
+
+    string PersonalWebServerAddress { get; set; }
+
+    string PersonalWebServerPort { get; set; }
+}
+
+public partial class AppSettings
+{
+    public string PersonalWebServerRoot { get => _store.Get<string>(nameof(PersonalWebServerRoot)); set => _store.Set(nameof(PersonalWebServerRoot), value); }
+
+    public string PersonalWebServerAddress { get => _store.Get(nameof(PersonalWebServerAddress), "127.0.0.1"); set => _store.Set(nameof(PersonalWebServerAddress), value); }
+
+    public string PersonalWebServerPort { get => _store.Get(nameof(PersonalWebServerPort), "8080"); set => _store.Set(nameof(PersonalWebServerPort), value); }
+}
