@@ -9,6 +9,7 @@ public static partial class AppGlobalSettings
     public static bool IsDesktopOTPAuthenticatorApp { get; set; }
     public static bool IsSQLDatabaseExporterApp { get; set; }
     public static bool IsPersonalWebServerApp { get; set; }
+    public static bool IsPersonalDNSServerApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
@@ -19,7 +20,8 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsHelloWorldApp, typeof(HelloWorldPage)) +
         AddRootPage(() => IsDesktopOTPAuthenticatorApp, typeof(DesktopOTPAuthenticatorPage)) +
         AddRootPage(() => IsSQLDatabaseExporterApp, typeof(SQLDatabaseExporterPage)) +
-        AddRootPage(() => IsPersonalWebServerApp, typeof(PersonalWebServerPage));
+        AddRootPage(() => IsPersonalWebServerApp, typeof(PersonalWebServerPage)) +
+        AddRootPage(() => IsPersonalDNSServerApp, typeof(PersonalDNSServerPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

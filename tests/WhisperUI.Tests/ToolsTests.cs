@@ -121,6 +121,8 @@ public class ToolsConverterTests
         Assert.Equal(0.7, converter.Convert(false, typeof(double), "BoolToDoubleConverter_1.0-0.7", ""));
         Assert.Equal("\uE840", converter.Convert(true, typeof(string), "BoolToStringConverter_\uE840-\uE77A", ""));
         Assert.Equal("\uE77A", converter.Convert(null, typeof(string), "BoolToStringConverter_\uE840-\uE77A", ""));
+        Assert.Equal(Microsoft.UI.Xaml.Visibility.Collapsed, converter.Convert("", typeof(Microsoft.UI.Xaml.Visibility), "strvis_", ""));
+        Assert.Equal(Microsoft.UI.Xaml.Visibility.Collapsed, converter.Convert("x", typeof(Microsoft.UI.Xaml.Visibility), "strvis_r", ""));
     }
 }
 
@@ -428,5 +430,65 @@ public class PersonalWebServerTests
             vm.Stop();
         }
         Assert.True(vm.StartButtonVisible);
+    }
+}
+
+public class PersonalDNSServerTests
+{
+    /// <summary>A DNS query for an A record, as a client sends it over UDP.</summary>
+    static byte[] Query(string name) =>
+        new byte[] { 0x12, 0x34, 1, 0, 0, 1, 0, 0, 0, 0, 0, 0 }
+            .Concat(name.Split('.').SelectMany(l => new[] { (byte)l.Length }.Concat(System.Text.Encoding.ASCII.GetBytes(l))))
+            .Concat(new byte[] { 0, 0, 1, 0, 1 }).ToArray();
+
+    [Fact]
+    public async Task AnswersLocalZonesOverUdpOnLoopbackAndLogsAndCountsQueries()
+    {
+        using var temp = new TempFolder();
+        int port;
+        using (var probe = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0)))
+            port = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
+        using var settings = new SettingsScope()
+            .Set(s => s.PersonalDNSServerAddress, "127.0.0.1").Set(s => s.PersonalDNSServerPort, port.ToString()).Set(s => s.PersonalDNSServerUpstream, "127.0.0.1");
+        var vm = IOC.Container.GetInstance<PersonalDNSServerPageViewModel>();
+        vm.ZonesFile = Path.Combine(temp.Path, "zones.json");
+        (vm.NewZoneName, vm.NewZoneIp) = ("Printer.Home.", "192.0.2.7");
+        vm.AddZoneCommand.Execute(null);
+        (vm.NewZoneName, vm.NewZoneIp) = ("bad", "not an ip");
+        vm.AddZoneCommand.Execute(null);
+        vm.ZonesFile = vm.ZonesFile;
+        Assert.Equal("printer.home", Assert.Single(vm.Zones).Name);
+
+        vm.LookupName = "printer.home";
+        await vm.LookupAsync();
+        Assert.Equal("Local: 192.0.2.7", vm.LookupResult);
+
+        vm.Start();
+        try
+        {
+            Assert.True(vm.IsRunning);
+            using var client = new System.Net.Sockets.UdpClient();
+            client.Connect(System.Net.IPAddress.Loopback, port);
+            await client.SendAsync(Query("printer.home"));
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            var answer = (await client.ReceiveAsync(timeout.Token)).Buffer;
+            Assert.Equal((0x12, 0x34), (answer[0], answer[1]));
+            Assert.Equal(1, answer[7]);
+            Assert.Equal(new byte[] { 192, 0, 2, 7 }, answer[^4..]);
+
+            await client.SendAsync(Query("nothing.invalid"));
+            answer = (await client.ReceiveAsync(timeout.Token)).Buffer;
+            Assert.Equal(0, answer[7]);
+            await Task.Delay(100);
+            vm.Refresh();
+            Assert.Equal(("Total 3", "Local 2", "NXDOMAIN 1"), (vm.StatTotal, vm.StatLocal, vm.StatNxdomain));
+            Assert.Equal(new[] { "nothing.invalid", "printer.home", "printer.home" }, vm.QueryLog.Select(l => l.Name));
+        }
+        finally
+        {
+            vm.Stop();
+        }
+        vm.RemoveZoneCommand.Execute(vm.Zones[0]);
+        Assert.Empty(vm.Zones);
     }
 }

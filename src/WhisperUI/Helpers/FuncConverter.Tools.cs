@@ -13,5 +13,6 @@ public partial class FuncConverter
 
     static readonly int ToolsConverters =
         Add("BoolToStringConverter", (v, a) => Pick(v, a)) +
-        Add("BoolToDoubleConverter", (v, a) => double.Parse(Pick(v, a), CultureInfo.InvariantCulture));
+        Add("BoolToDoubleConverter", (v, a) => double.Parse(Pick(v, a), CultureInfo.InvariantCulture)) +
+        Add("strvis", (v, a) => Show(!string.IsNullOrEmpty(v?.ToString()), a));
 }

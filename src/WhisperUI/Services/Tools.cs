@@ -173,3 +173,22 @@ public partial class AppSettings
 
     public string PersonalWebServerPort { get => _store.Get(nameof(PersonalWebServerPort), "8080"); set => _store.Set(nameof(PersonalWebServerPort), value); }
 }
+
+public partial interface IAppSettings
+{
+    /// <summary>The DNS server's address and port, and its upstream servers (empty: the system's).</summary>
+    string PersonalDNSServerAddress { get; set; }
+
+    string PersonalDNSServerPort { get; set; }
+
+    string PersonalDNSServerUpstream { get; set; }
+}
+
+public partial class AppSettings
+{
+    public string PersonalDNSServerAddress { get => _store.Get(nameof(PersonalDNSServerAddress), "0.0.0.0"); set => _store.Set(nameof(PersonalDNSServerAddress), value); }
+
+    public string PersonalDNSServerPort { get => _store.Get(nameof(PersonalDNSServerPort), "5353"); set => _store.Set(nameof(PersonalDNSServerPort), value); }
+
+    public string PersonalDNSServerUpstream { get => _store.Get<string>(nameof(PersonalDNSServerUpstream)); set => _store.Set(nameof(PersonalDNSServerUpstream), value); }
+}
