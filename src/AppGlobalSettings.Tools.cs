@@ -10,6 +10,7 @@ public static partial class AppGlobalSettings
     public static bool IsSQLDatabaseExporterApp { get; set; }
     public static bool IsPersonalWebServerApp { get; set; }
     public static bool IsPersonalDNSServerApp { get; set; }
+    public static bool IsEmailExporterApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
@@ -21,7 +22,8 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsDesktopOTPAuthenticatorApp, typeof(DesktopOTPAuthenticatorPage)) +
         AddRootPage(() => IsSQLDatabaseExporterApp, typeof(SQLDatabaseExporterPage)) +
         AddRootPage(() => IsPersonalWebServerApp, typeof(PersonalWebServerPage)) +
-        AddRootPage(() => IsPersonalDNSServerApp, typeof(PersonalDNSServerPage));
+        AddRootPage(() => IsPersonalDNSServerApp, typeof(PersonalDNSServerPage)) +
+        AddRootPage(() => IsEmailExporterApp, typeof(EmailExporterPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

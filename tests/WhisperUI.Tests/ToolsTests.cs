@@ -492,3 +492,162 @@ public class PersonalDNSServerTests
         Assert.Empty(vm.Zones);
     }
 }
+
+/// <summary>Debian's dovecot serving one IMAP account (ann/secret) on 127.0.0.1, for one test.</summary>
+public sealed class DovecotServer : IDisposable
+{
+    readonly TempFolder _temp = new();
+    readonly System.Diagnostics.Process _process;
+
+    public int Port { get; }
+
+    public DovecotServer(params string[] messages)
+    {
+        using (var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0))
+        {
+            probe.Start();
+            Port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        }
+        var t = _temp.Path;
+        for (int i = 0; i < messages.Length; i++) _temp.File($"home/ann/Maildir/cur/{i + 1}.msg:2,S", 0);
+        for (int i = 0; i < messages.Length; i++) File.WriteAllText(Path.Combine(t, $"home/ann/Maildir/cur/{i + 1}.msg:2,S"), messages[i].ReplaceLineEndings("\r\n"));
+        Directory.CreateDirectory(Path.Combine(t, "home/ann/Maildir/new"));
+        Directory.CreateDirectory(Path.Combine(t, "home/ann/Maildir/tmp"));
+        File.WriteAllText(Path.Combine(t, "passwd"), "ann:{PLAIN}secret::::::\n");
+        File.WriteAllText(Path.Combine(t, "dovecot.conf"), $$"""
+            base_dir = {{t}}/run
+            state_dir = {{t}}/state
+            log_path = {{t}}/dovecot.log
+            protocols = imap
+            listen = 127.0.0.1
+            ssl = no
+            disable_plaintext_auth = no
+            auth_mechanisms = plain login
+            auth_failure_delay = 0
+            default_internal_user = nobody
+            default_login_user = nobody
+            service imap-login {
+              inet_listener imap {
+                address = 127.0.0.1
+                port = {{Port}}
+              }
+              inet_listener imaps {
+                port = 0
+              }
+            }
+            passdb {
+              driver = passwd-file
+              args = {{t}}/passwd
+            }
+            userdb {
+              driver = static
+              args = uid=nobody gid=nogroup home={{t}}/home/%u mail=maildir:{{t}}/home/%u/Maildir
+            }
+            """);
+        System.Diagnostics.Process.Start("chown", new[] { "-R", "nobody:nogroup", Path.Combine(t, "home") })!.WaitForExit();
+        System.Diagnostics.Process.Start("chmod", new[] { "755", t })!.WaitForExit();
+        _process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dovecot", new[] { "-F", "-c", Path.Combine(t, "dovecot.conf") }) { RedirectStandardError = true });
+        for (var started = DateTime.UtcNow; DateTime.UtcNow - started < TimeSpan.FromSeconds(10); Thread.Sleep(100))
+        {
+            try
+            {
+                using var client = new System.Net.Sockets.TcpClient("127.0.0.1", Port);
+                return;
+            }
+            catch (System.Net.Sockets.SocketException) { }
+        }
+        throw new InvalidOperationException("dovecot did not start: " + File.ReadAllText(Path.Combine(t, "dovecot.log")));
+    }
+
+    public void Dispose()
+    {
+        _process.Kill(entireProcessTree: true);
+        _process.WaitForExit(5000);
+        for (int i = 0; ; i++)
+        {
+            try { _temp.Dispose(); return; }
+            catch (IOException) when (i < 20) { Thread.Sleep(100); }
+        }
+    }
+}
+
+public class EmailExporterTests
+{
+    const string Report = """
+        From: Bob <bob@example.com>
+        To: ann@example.com
+        Subject: Quarterly report
+        Date: Tue, 05 Mar 2024 10:00:00 +0000
+        MIME-Version: 1.0
+        Content-Type: multipart/mixed; boundary="b1"
+
+        --b1
+        Content-Type: text/plain; charset=utf-8
+
+        Numbers are up.
+        --b1
+        Content-Type: text/csv; name="q1.csv"
+        Content-Disposition: attachment; filename="q1.csv"
+
+        a,b
+        1,2
+        --b1--
+        """;
+
+    const string Lunch = """
+        From: Cy <cy@example.com>
+        To: ann@example.com
+        Subject: Lunch?
+        Date: Wed, 06 Mar 2024 12:00:00 +0000
+        Content-Type: text/html; charset=utf-8
+
+        <p>Noon at <b>the usual place</b></p>
+        """;
+
+    [Fact]
+    public async Task ConnectsToImapListsSearchesAndExportsWithAttachments()
+    {
+        using var dovecot = new DovecotServer(Report, Lunch);
+        using var output = new TempFolder();
+        var vm = IOC.Container.GetInstance<EmailExporterPageViewModel>();
+        int closedPort;
+        using (var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0))
+        {
+            probe.Start();
+            closedPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        }
+        (vm.Host, vm.Port, vm.UseSsl, vm.Username, vm.Password) = ("127.0.0.1", closedPort, false, "ann", "secret");
+        Assert.False(await vm.ConnectAsync());
+        Assert.Contains("refused", vm.StatusMessage, StringComparison.OrdinalIgnoreCase);
+        vm.Port = dovecot.Port;
+
+        Assert.True(await vm.ConnectAsync());
+        Assert.Contains("INBOX", vm.Folders);
+        vm.SelectedFolder = "INBOX";
+        vm.SearchEmailsCommand.Execute(null);
+        for (int i = 0; i < 50 && vm.Emails.Count < 2; i++) await Task.Delay(100);
+        Assert.Equal(new[] { "Lunch?", "Quarterly report" }, vm.Emails.Select(e => e.Subject));
+
+        vm.SearchText = "report";
+        vm.SearchEmailsCommand.Execute(null);
+        for (int i = 0; i < 50 && vm.Emails.Count != 1; i++) await Task.Delay(100);
+        var report = Assert.Single(vm.Emails);
+        vm.SelectedEmail = report;
+        for (int i = 0; i < 50 && vm.PreviewText == null; i++) await Task.Delay(100);
+        Assert.Contains("Numbers are up.", vm.PreviewText);
+
+        (vm.OutputFolder, vm.FormatIndex, vm.IncludeAttachments) = (output.Path, 1, true);
+        var files = await vm.ExportAsync(new[] { report });
+        Assert.Equal(2, files.Count);
+        Assert.Contains("Subject: Quarterly report", File.ReadAllText(files[0]));
+        Assert.Equal("a,b\r\n1,2", File.ReadAllText(files[1]).Trim());
+
+        vm.SearchText = null;
+        (vm.UseDateRange, vm.StartDate, vm.EndDate, vm.FormatIndex) = (true, new DateTimeOffset(2024, 3, 6, 0, 0, 0, TimeSpan.Zero), null, 0);
+        vm.StatusMessage = null;
+        vm.ExportAllCommand.Execute(null);
+        for (int i = 0; i < 50 && vm.StatusMessage?.StartsWith("Exported 1 messages") != true; i++) await Task.Delay(100);
+        Assert.StartsWith("Exported 1 messages", vm.StatusMessage);
+        Assert.Contains("<b>the usual place</b>", File.ReadAllText(Directory.GetFiles(output.Path, "*.html").Single()));
+    }
+}
