@@ -11,6 +11,7 @@ public static partial class AppGlobalSettings
     public static bool IsPersonalWebServerApp { get; set; }
     public static bool IsPersonalDNSServerApp { get; set; }
     public static bool IsEmailExporterApp { get; set; }
+    public static bool IsPDFToolsApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
@@ -23,7 +24,8 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsSQLDatabaseExporterApp, typeof(SQLDatabaseExporterPage)) +
         AddRootPage(() => IsPersonalWebServerApp, typeof(PersonalWebServerPage)) +
         AddRootPage(() => IsPersonalDNSServerApp, typeof(PersonalDNSServerPage)) +
-        AddRootPage(() => IsEmailExporterApp, typeof(EmailExporterPage));
+        AddRootPage(() => IsEmailExporterApp, typeof(EmailExporterPage)) +
+        AddRootPage(() => IsPDFToolsApp, typeof(PDFHomePage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

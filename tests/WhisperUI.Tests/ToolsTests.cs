@@ -651,3 +651,49 @@ public class EmailExporterTests
         Assert.Contains("<b>the usual place</b>", File.ReadAllText(Directory.GetFiles(output.Path, "*.html").Single()));
     }
 }
+
+public class PDFToolsTests
+{
+    static string MakePdf(TempFolder temp, string name, params string[] pages)
+    {
+        var builder = new UglyToad.PdfPig.Writer.PdfDocumentBuilder();
+        var font = builder.AddStandard14Font(UglyToad.PdfPig.Fonts.Standard14Fonts.Standard14Font.Helvetica);
+        foreach (var text in pages)
+            builder.AddPage(UglyToad.PdfPig.Content.PageSize.A4).AddText(text, 12, new UglyToad.PdfPig.Core.PdfPoint(50, 700), font);
+        var path = Path.Combine(temp.Path, name);
+        File.WriteAllBytes(path, builder.Build());
+        return path;
+    }
+
+    static List<string> PageTexts(string file)
+    {
+        using var document = UglyToad.PdfPig.PdfDocument.Open(file);
+        return document.GetPages().Select(p => p.Text).ToList();
+    }
+
+    [Fact]
+    public void TilesListTheToolsAndTheyCombineSplitAndExtractText()
+    {
+        var vm = IOC.Container.GetInstance<PDFHomePageViewModel>();
+        Assert.Equal(new[] { "PDF_Combine", "PDF_Split", "PDF_ExtractText" }, vm.ToolsOf(null).Select(t => t.ID));
+        Assert.Equal(new[] { "PDF_ExtractText" }, vm.ToolsOf("Convert").Select(t => t.ID));
+        Assert.True(vm.Tools[0].CombineFiles);
+        Assert.Equal("Combine PDFs", new WhisperUI.Helpers.FuncConverter().Convert(vm.Tools[0].DisplayName, typeof(string), "ITranslateConverter_", ""));
+
+        using var temp = new TempFolder();
+        var a = MakePdf(temp, "a.pdf", "Alpha");
+        var b = MakePdf(temp, "b.pdf", "Beta", "Gamma");
+        var combined = PDFHomePageViewModel.Combine(new[] { a, b }, Path.Combine(temp.Path, "combined.pdf"));
+        Assert.Equal(new[] { "Alpha", "Beta", "Gamma" }, PageTexts(combined));
+
+        var pages = PDFHomePageViewModel.Split(combined, temp.Path);
+        Assert.Equal(new[] { "combined-1.pdf", "combined-2.pdf", "combined-3.pdf" }, pages.Select(Path.GetFileName));
+        Assert.Equal(new[] { "Gamma" }, PageTexts(pages[2]));
+
+        var text = File.ReadAllText(PDFHomePageViewModel.ExtractText(b, temp.Path));
+        Assert.Contains("Beta", text);
+        Assert.Contains("Gamma", text);
+        File.WriteAllText(Path.Combine(temp.Path, "broken.pdf"), "not a pdf");
+        Assert.Throws<UglyToad.PdfPig.Core.PdfDocumentFormatException>(() => PDFHomePageViewModel.Split(Path.Combine(temp.Path, "broken.pdf"), temp.Path));
+    }
+}

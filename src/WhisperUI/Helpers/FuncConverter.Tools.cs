@@ -14,5 +14,15 @@ public partial class FuncConverter
     static readonly int ToolsConverters =
         Add("BoolToStringConverter", (v, a) => Pick(v, a)) +
         Add("BoolToDoubleConverter", (v, a) => double.Parse(Pick(v, a), CultureInfo.InvariantCulture)) +
-        Add("strvis", (v, a) => Show(!string.IsNullOrEmpty(v?.ToString()), a));
+        Add("strvis", (v, a) => Show(!string.IsNullOrEmpty(v?.ToString()), a)) +
+        Add("AssetIconToImageConverter", (v, a) => IconOf(v?.ToString()));
+
+    /// <summary>An icon named by a font glyph (one character), or an image of the app's Assets folder (or a URI).</summary>
+    static object IconOf(string icon)
+    {
+        if (string.IsNullOrEmpty(icon)) return null;
+        if (icon.Length <= 2) return new FontIcon { Glyph = icon, FontSize = 28 };
+        var uri = Uri.TryCreate(icon, UriKind.Absolute, out var absolute) ? absolute : new Uri("ms-appx:///Assets/" + icon.TrimStart('/'));
+        return new Image { Source = new Microsoft.UI.Xaml.Media.Imaging.BitmapImage(uri), Width = 32, Height = 32 };
+    }
 }

@@ -33,6 +33,7 @@ private string _group;
 
     private async void PDFHomePage_Loaded(object sender, RoutedEventArgs e)
     {
+        gv.ItemsSource = VM.ToolsOf(_group);
     }
     protected override void OnNavigatedTo(NavigationEventArgs e)
     {
