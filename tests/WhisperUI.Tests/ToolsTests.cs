@@ -697,3 +697,30 @@ public class PDFToolsTests
         Assert.Throws<UglyToad.PdfPig.Core.PdfDocumentFormatException>(() => PDFHomePageViewModel.Split(Path.Combine(temp.Path, "broken.pdf"), temp.Path));
     }
 }
+
+public class IxrevikSettingsTests
+{
+    [Fact]
+    public void SettingsAreKeptInTheUserProfileAndReadBackWithTheProjectFile()
+    {
+        using var temp = new TempFolder();
+        IxrevikInterop.DataFolder = temp.Path;
+        File.WriteAllText(Path.Combine(temp.Path, "user.conf"), "# mine\nmodel=old\ncustom=kept\n");
+        var vm = new IxrevikCodeSettingsV2DialogViewModel();
+        Assert.Equal(("old", true, 0), (vm.Model, vm.ShowOpenAISettings, vm.SelectedRuntimeIndex));
+
+        vm.SelectedProviderIndex = 3;
+        (vm.Model, vm.ModelFilePath, vm.GpuLayers, vm.SafeMode, vm.StartupDirectory, vm.SelectedRuntimeIndex) = ("qwen", "/models/q.gguf", "20", false, temp.Path, 2);
+        vm.SaveProviderToProfile();
+        File.WriteAllText(vm.ProjectFilePath, "model=project-model\n");
+
+        var again = new IxrevikCodeSettingsV2DialogViewModel();
+        Assert.True(again.ShowLocalLLMSettings);
+        Assert.Equal(("project-model", "/models/q.gguf", "20", false, "Vulkan"), (again.Model, again.ModelFilePath, again.GpuLayers, again.SafeMode, again.RuntimeOptions[again.SelectedRuntimeIndex]));
+        var profile = File.ReadAllLines(vm.UserFilePath);
+        Assert.Equal("# mine", profile[0]);
+        Assert.Contains("custom=kept", profile);
+        Assert.Single(profile, l => l.StartsWith("model="));
+        Assert.Equal(Microsoft.UI.Xaml.Visibility.Visible, again.ClaudeDisconnectedVisibility);
+    }
+}

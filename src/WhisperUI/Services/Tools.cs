@@ -192,3 +192,27 @@ public partial class AppSettings
 
     public string PersonalDNSServerUpstream { get => _store.Get<string>(nameof(PersonalDNSServerUpstream)); set => _store.Set(nameof(PersonalDNSServerUpstream), value); }
 }
+
+/// <summary>The agent's debug log: tagged lines to the trace log.</summary>
+public static partial class SxDebugLog
+{
+    public static void Log(string tag, string message) => XamarinExtension.WriteMessage($"[{tag}] {message}");
+}
+
+/// <summary>A saved agent session, as ResumeSessionDialog lists it.</summary>
+public class SessionPreviewItem
+{
+    public string Id { get; set; }
+    public string DisplayName { get; set; }
+    public string FirstMessage { get; set; }
+    public string TimestampText { get; set; }
+    public string MessageCountText { get; set; }
+    public string Model { get; set; }
+    public long Timestamp { get; set; }
+}
+
+public partial class App
+{
+    /// <summary>The main window (pickers need its handle).</summary>
+    public static Window MainWindow => GlobalApp.Window;
+}

@@ -30,7 +30,7 @@ namespace WhisperUI
                     ShowEmpty();
                     return;
                 }
-                string json = Marshal.PtrToStringAnsi(ptr);
+                string json = Marshal.PtrToStringUTF8(ptr);
                 IxrevikInterop.sx_free(ptr);
 
                 if (string.IsNullOrEmpty(json) || json == "[]")
