@@ -23,6 +23,7 @@ public partial class App : Application
         c.Register<IAppSettings, AppSettings>(Lifestyle.Singleton);
         c.Register<IWindowAccessor, WindowAccessor>(Lifestyle.Singleton);
         c.Register<IMediaPlayerInstance, MediaPlayerInstance>(Lifestyle.Singleton);
+        c.Register<IWebView2Hub, WebView2Hub>(Lifestyle.Singleton);
     }
 
     protected override void OnLaunched(LaunchActivatedEventArgs args)

@@ -25,7 +25,8 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsPersonalWebServerApp, typeof(PersonalWebServerPage)) +
         AddRootPage(() => IsPersonalDNSServerApp, typeof(PersonalDNSServerPage)) +
         AddRootPage(() => IsEmailExporterApp, typeof(EmailExporterPage)) +
-        AddRootPage(() => IsPDFToolsApp, typeof(PDFHomePage));
+        AddRootPage(() => IsPDFToolsApp, typeof(PDFHomePage)) +
+        AddRootPage(() => IsJustNotepadApp, typeof(NotepadPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

@@ -724,3 +724,42 @@ public class IxrevikSettingsTests
         Assert.Equal(Microsoft.UI.Xaml.Visibility.Visible, again.ClaudeDisconnectedVisibility);
     }
 }
+
+public class NotepadTests
+{
+    [Fact]
+    public async Task EditorTextIsKeptInTheWorkspaceAndTheStatusBarDrivesTheEditor()
+    {
+        using var temp = new TempFolder();
+        using var settings = new SettingsScope().Set(s => s.NotepadWordWrap, true).Set(s => s.NotepadWorkspaceFolder, temp.Path);
+        var notepad = IOC.Container.GetInstance<NotepadPageViewModel>();
+        var sent = new List<Newtonsoft.Json.Linq.JObject>();
+        notepad.PostJson = json => sent.Add(Newtonsoft.Json.Linq.JObject.Parse(json));
+        var bar = IOC.Container.GetInstance<NPStatusBarControlViewModel>();
+
+        var group = await SettingsService.LocalSettings.GetFoldGroupAsync();
+        await bar.LoadWorkspace(group.Folders.OfType<SingleFolder>().Single(f => f.IsDefault));
+        Assert.Equal(("setText", ""), ((string)sent[^1]["type"], (string)sent[^1]["text"]));
+
+        notepad.OnEditorMessage("""{"type":"changed","text":"first line\nsecond"}""");
+        Assert.Equal("first line\nsecond", File.ReadAllText(Path.Combine(temp.Path, "notepad.txt")));
+        notepad.OnEditorMessage("""{"type":"ready"}""");
+        Assert.Equal(new[] { "wordWrap", "setText" }, sent.TakeLast(2).Select(m => (string)m["type"]));
+        Assert.Equal("first line\nsecond", (string)sent[^1]["text"]);
+
+        notepad.OnEditorMessage("""{"type":"status","language":"csharp","line":2,"column":7,"length":17}""");
+        Assert.Equal(("csharp", "Ln 2, Col 7   17 characters"), (bar.CurrentLanguage, bar.Message));
+        Assert.Equal("C#", new WhisperUI.Helpers.FuncConverter().Convert(bar.CurrentLanguage, typeof(string), "MonacoLangugeConverter_", ""));
+
+        bar.WordWrapCommand.Execute(null);
+        Assert.False(bar.NotepadWordWrap);
+        Assert.False((bool)sent[^1]["on"]);
+        bar.SelectLanguage("json");
+        Assert.Equal(("language", "json"), ((string)sent[^1]["type"], (string)sent[^1]["language"]));
+
+        notepad.WebView2Hub.PostMessageCallback("dropped file text");
+        Assert.Equal("dropped file text", (string)sent[^1]["text"]);
+        Assert.Equal("dropped file text", File.ReadAllText(Path.Combine(temp.Path, "notepad.txt")));
+        notepad.OnEditorMessage("not json");
+    }
+}

@@ -1,4 +1,3 @@
-using dalnefen.Framework.Toolkit82;
 using dalnefen.Toolkit14;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Input;
@@ -8,8 +7,6 @@ using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ScorpioPlayer.Toolkit49;
-using SharedLibrary;
 using System;
 using System.Linq;
 

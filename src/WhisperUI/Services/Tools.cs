@@ -216,3 +216,62 @@ public partial class App
     /// <summary>The main window (pickers need its handle).</summary>
     public static Window MainWindow => GlobalApp.Window;
 }
+
+/// <summary>The app-wide channel to the WebView2 page on show: PostMessageCallback sends it a message.</summary>
+public partial interface IWebView2Hub
+{
+    Action<string> PostMessageCallback { get; set; }
+}
+
+public partial class WebView2Hub : IWebView2Hub
+{
+    public Action<string> PostMessageCallback { get; set; }
+}
+
+/// <summary>A folder of the user's workspace group; the default one is opened first.</summary>
+public class SingleFolder
+{
+    public string Path { get; set; }
+
+    public bool IsDefault { get; set; }
+}
+
+/// <summary>The user's folder groups, kept in the settings.</summary>
+public class FoldGroup
+{
+    public List<object> Folders { get; } = new();
+}
+
+/// <summary>The settings that live on this machine.</summary>
+public static class SettingsService
+{
+    public static LocalSettingsStore LocalSettings { get; } = new();
+
+    public class LocalSettingsStore
+    {
+        /// <summary>The workspace folders: the notepad's folder (the setting, else Documents\Notepad) is the default.</summary>
+        public Task<FoldGroup> GetFoldGroupAsync()
+        {
+            var path = IOC.Container.GetInstance<IAppSettings>().NotepadWorkspaceFolder
+                .IfEmptyUse(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Notepad"));
+            var group = new FoldGroup();
+            group.Folders.Add(new SingleFolder { Path = path, IsDefault = true });
+            return Task.FromResult(group);
+        }
+    }
+}
+
+public partial interface IAppSettings
+{
+    /// <summary>The notepad's workspace folder and word wrap.</summary>
+    string NotepadWorkspaceFolder { get; set; }
+
+    bool NotepadWordWrap { get; set; }
+}
+
+public partial class AppSettings
+{
+    public string NotepadWorkspaceFolder { get => _store.Get<string>(nameof(NotepadWorkspaceFolder)); set => _store.Set(nameof(NotepadWorkspaceFolder), value); }
+
+    public bool NotepadWordWrap { get => _store.Get(nameof(NotepadWordWrap), true); set => _store.Set(nameof(NotepadWordWrap), value); }
+}

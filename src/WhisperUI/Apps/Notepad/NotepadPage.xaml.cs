@@ -4,8 +4,6 @@ using Microsoft.UI.Xaml.Navigation;
 using System;
 using System.Linq;
 using System.Text.Json;
-using WhisperUI.Common.Extensions;
-using WhisperUI.Core;
 using WinRT;
 
 namespace WhisperUI;
