@@ -763,3 +763,46 @@ public class NotepadTests
         notepad.OnEditorMessage("not json");
     }
 }
+
+public class LanShareTests
+{
+    [Fact]
+    public async Task SharesTheFolderAndTheExtraFoldersOverHttpOnLoopback()
+    {
+        using var temp = new TempFolder();
+        temp.File("shared/readme.txt", 0);
+        File.WriteAllText(Path.Combine(temp.Path, "shared", "readme.txt"), "hello lan");
+        temp.File("extra/photos/a.jpg", 3);
+        var store = IOC.Container.GetInstance<SettingsStore>();
+        var old = (BasePath: store.Get<string>("HTTPShareBasePath"), ListenIP: store.Get<string>("HTTPShareListenIP"), Port: store.Get("HTTPSharePort", 8090), Paths: IPersistSettings.Paths);
+        var vm = IOC.Container.GetInstance<HTTPControlViewModel>();
+        try
+        {
+            (vm.BasePath, vm.ListenIP, vm.Port) = (Path.Combine(temp.Path, "shared"), "127.0.0.1", 0);
+            IPersistSettings.AddPath("extra", Path.Combine(temp.Path, "extra"));
+            Assert.True(vm.HasBasePath);
+            Assert.NotEqual(vm.BasePath, IOC.Container.GetInstance<TCPIPControlViewModel>().BasePath);
+            vm.StartCommand.Execute(null);
+            Assert.True(vm.IsRunnning);
+            using var http = new HttpClient { BaseAddress = new Uri(vm.Url), Timeout = TimeSpan.FromSeconds(10) };
+            var top = await http.GetStringAsync("/");
+            Assert.Contains("readme.txt", top);
+            Assert.Contains("href=\"/extra/\"", top);
+            Assert.Equal("hello lan", await http.GetStringAsync("/readme.txt"));
+            Assert.Contains("a.jpg", await http.GetStringAsync("/extra/photos/"));
+            Assert.Equal(3, (await http.GetByteArrayAsync("/extra/photos/a.jpg")).Length);
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, (await http.GetAsync("/nope")).StatusCode);
+            Assert.Equal(System.Net.HttpStatusCode.MethodNotAllowed, (await http.PostAsync("/", new StringContent("x"))).StatusCode);
+
+            IPersistSettings.RemovePath(Path.Combine(temp.Path, "extra"));
+            Assert.DoesNotContain("extra", await http.GetStringAsync("/"));
+        }
+        finally
+        {
+            vm.Stop();
+            (vm.BasePath, vm.ListenIP, vm.Port) = (old.BasePath, old.ListenIP, old.Port);
+            store.Set("HTTPPaths", old.Paths);
+        }
+        Assert.False(vm.IsRunnning);
+    }
+}
