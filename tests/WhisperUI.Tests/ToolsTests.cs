@@ -4,9 +4,15 @@ namespace WhisperUI.Tests;
 
 static class ToolsTestsStart
 {
-    /// <summary>Registers the services before any test resolves one (a resolve locks the container).</summary>
+    /// <summary>Keeps the app's data folder (settings, stores) in a temp folder rather than the user's, and registers
+    /// the services before any test resolves one (a resolve locks the container).</summary>
     [ModuleInitializer]
-    internal static void Register() => App.RegisterServices();
+    internal static void Register()
+    {
+        if (!OperatingSystem.IsWindows() && Environment.GetEnvironmentVariable("XDG_DATA_HOME")?.Contains("whisperui-tests-") != true)
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("whisperui-tests-").FullName);
+        App.RegisterServices();
+    }
 }
 
 public class SoftDeckTests
