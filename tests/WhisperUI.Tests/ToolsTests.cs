@@ -313,6 +313,42 @@ public class OTPAuthenticatorTests
     }
 }
 
+/// <summary>Debian's PostgreSQL: a cluster made in a temp folder, serving 127.0.0.1 for one test.</summary>
+public sealed class PostgresServer : IDisposable
+{
+    readonly TempFolder _temp = new();
+    readonly string _bin = Directory.GetDirectories("/usr/lib/postgresql").Order().Last() + "/bin";
+
+    public int Port { get; }
+
+    static void Run(string command)
+    {
+        using var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("su", new[] { "postgres", "-s", "/bin/sh", "-c", command }) { RedirectStandardOutput = true, RedirectStandardError = true })!;
+        var error = process.StandardError.ReadToEndAsync();
+        process.StandardOutput.ReadToEnd();
+        if (!process.WaitForExit(60000) || process.ExitCode != 0) throw new InvalidOperationException(command + ": " + error.Result);
+    }
+
+    public PostgresServer()
+    {
+        using (var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0))
+        {
+            probe.Start();
+            Port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        }
+        System.Diagnostics.Process.Start("chown", new[] { "postgres", _temp.Path })!.WaitForExit();
+        var data = Path.Combine(_temp.Path, "data");
+        Run($"{_bin}/initdb -A trust -U postgres -D {data}");
+        Run($"{_bin}/pg_ctl -D {data} -w -l {_temp.Path}/log -o \"-p {Port} -k {_temp.Path} -c listen_addresses=127.0.0.1\" start");
+    }
+
+    public void Dispose()
+    {
+        Run($"{_bin}/pg_ctl -D {Path.Combine(_temp.Path, "data")} -w -m fast stop");
+        _temp.Dispose();
+    }
+}
+
 public class SQLDatabaseExporterTests
 {
     static string MakeDatabase(TempFolder temp)
@@ -339,7 +375,7 @@ public class SQLDatabaseExporterTests
         Assert.True(await vm.ConnectAsync());
         Assert.Equal(new[] { "odd \"name\"", "people" }, vm.AvailableTables);
 
-        vm.TableName = "people";
+        (vm.TableName, vm.UseCustomQuery) = ("people", false);
         vm.ExportFormatIndex = 0;
         vm.DelimiterIndex = 0;
         vm.IncludeHeaders = true;
@@ -357,6 +393,26 @@ public class SQLDatabaseExporterTests
         vm.TableName = "odd \"name\"";
         Assert.Equal("[]", await vm.ExportAsync(null));
         vm.UseCustomQuery = true;
+    }
+
+    [Fact]
+    public async Task ExportsFromPostgreSqlOnLoopback()
+    {
+        using var postgres = new PostgresServer();
+        await using (var connection = new Npgsql.NpgsqlConnection($"Host=127.0.0.1;Port={postgres.Port};Username=postgres;Database=postgres"))
+        {
+            await connection.OpenAsync();
+            using var command = connection.CreateCommand();
+            command.CommandText = "CREATE TABLE \"Order Lines\" (id int, item text, price numeric(6,2)); INSERT INTO \"Order Lines\" VALUES (1, 'tea; green', 3.50), (2, NULL, 10)";
+            await command.ExecuteNonQueryAsync();
+        }
+        var vm = IOC.Container.GetInstance<SQLDatabaseExporterPageViewModel>();
+        (vm.EngineIndex, vm.Host, vm.Port, vm.Database, vm.Username, vm.Password) = (2, "127.0.0.1", postgres.Port.ToString(), "postgres", "postgres", "");
+        Assert.True(await vm.ConnectAsync());
+        Assert.Equal("Order Lines", Assert.Single(vm.AvailableTables));
+        (vm.UseCustomQuery, vm.TableName, vm.ExportFormatIndex, vm.DelimiterIndex, vm.IncludeHeaders) = (false, "Order Lines", 0, 1, true);
+        Assert.Equal("id;item;price\r\n1;\"tea; green\";3.50\r\n2;;10.00\r\n", await vm.ExportAsync(null));
+        Assert.Equal("PostgreSQL: postgres@127.0.0.1:" + postgres.Port + "/postgres", vm.ConnectionDisplayText);
     }
 
     [Fact]
