@@ -174,9 +174,9 @@ public class HTTPControlViewModel : ViewModelBase
         if (request.Method is not ("GET" or "HEAD")) return MiniHttpResponse.Text("Method Not Allowed", status: 405);
         var parts = request.Path.Trim('/').Split('/', 2, StringSplitOptions.RemoveEmptyEntries);
         var (root, rest) = parts.Length > 0 && Roots.TryGetValue(parts[0], out var extra) ? (extra, parts.ElementAtOrDefault(1) ?? "") : (BasePath, request.Path.Trim('/'));
-        var rootFull = Path.GetFullPath(root);
+        var rootFull = Path.TrimEndingDirectorySeparator(Path.GetFullPath(root)) + Path.DirectorySeparatorChar;
         var full = Path.GetFullPath(Path.Combine(rootFull, rest));
-        if (!full.StartsWith(rootFull, StringComparison.OrdinalIgnoreCase)) return MiniHttpResponse.Text("Forbidden", status: 403);
+        if (!(full + Path.DirectorySeparatorChar).StartsWith(rootFull, StringComparison.OrdinalIgnoreCase)) return MiniHttpResponse.Text("Forbidden", status: 403);
         if (File.Exists(full)) return MiniHttpResponse.File(full);
         if (!Directory.Exists(full)) return MiniHttpResponse.NotFound();
         return MiniHttpResponse.Text(Listing(request.Path, new DirectoryInfo(full), request.Path.Trim('/').Length == 0));

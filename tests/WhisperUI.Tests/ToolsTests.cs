@@ -463,6 +463,17 @@ public sealed class SettingsScope : IDisposable
 
 public class PersonalWebServerTests
 {
+    /// <summary>The status line's code of a GET sent as it is written (an HttpClient would tidy "..").</summary>
+    public static async Task<int> RawGetStatus(int port, string target)
+    {
+        using var client = new System.Net.Sockets.TcpClient();
+        await client.ConnectAsync(System.Net.IPAddress.Loopback, port);
+        var stream = client.GetStream();
+        await stream.WriteAsync(System.Text.Encoding.ASCII.GetBytes($"GET {target} HTTP/1.1\r\nHost: x\r\n\r\n"));
+        var line = await new StreamReader(stream).ReadLineAsync();
+        return int.Parse(line.Split(' ')[1]);
+    }
+
     [Fact]
     public async Task ServesTheSampleSiteAndRunsItsServerScriptOnLoopback()
     {
@@ -483,6 +494,8 @@ public class PersonalWebServerTests
             Assert.Equal("text/css", (await http.GetAsync("/style.css")).Content.Headers.ContentType.MediaType);
             Assert.Equal(System.Net.HttpStatusCode.NotFound, (await http.GetAsync("/nope.html")).StatusCode);
             File.WriteAllText(Path.Combine(temp.Path, "bad.server.js"), "throw new Error('broken script')");
+            var port = new Uri(vm.ServerUrl).Port;
+            Assert.Equal((403, 403, 200), (await RawGetStatus(port, "/../outside.txt"), await RawGetStatus(port, "/api/%2e%2e/%2e%2e/x"), await RawGetStatus(port, "/style.css")));
             var bad = await http.GetAsync("/bad");
             Assert.Equal(500, (int)bad.StatusCode);
             Assert.Contains("broken script", await bad.Content.ReadAsStringAsync());
@@ -835,6 +848,7 @@ public class LanShareTests
         temp.File("shared/readme.txt", 0);
         File.WriteAllText(Path.Combine(temp.Path, "shared", "readme.txt"), "hello lan");
         temp.File("extra/photos/a.jpg", 3);
+        temp.File("shared-secret/key.txt", 1);
         var store = IOC.Container.GetInstance<SettingsStore>();
         var old = (BasePath: store.Get<string>("HTTPShareBasePath"), ListenIP: store.Get<string>("HTTPShareListenIP"), Port: store.Get("HTTPSharePort", 8090), Paths: IPersistSettings.Paths);
         var vm = IOC.Container.GetInstance<HTTPControlViewModel>();
@@ -855,6 +869,8 @@ public class LanShareTests
             Assert.Equal(3, (await http.GetByteArrayAsync("/extra/photos/a.jpg")).Length);
             Assert.Equal(System.Net.HttpStatusCode.NotFound, (await http.GetAsync("/nope")).StatusCode);
             Assert.Equal(System.Net.HttpStatusCode.MethodNotAllowed, (await http.PostAsync("/", new StringContent("x"))).StatusCode);
+            Assert.Equal(403, await PersonalWebServerTests.RawGetStatus(vm.Port, "/extra/../../outside"));
+            Assert.Equal(403, await PersonalWebServerTests.RawGetStatus(vm.Port, "/../shared-secret/key.txt"));
 
             IPersistSettings.RemovePath(Path.Combine(temp.Path, "extra"));
             Assert.DoesNotContain("extra", await http.GetStringAsync("/"));

@@ -124,9 +124,9 @@ public class PersonalWebServerPageViewModel : ViewModelBase
 
     Task<MiniHttpResponse> HandleAsync(MiniHttpRequest request)
     {
-        var root = Path.GetFullPath(RootFolder);
+        var root = Path.TrimEndingDirectorySeparator(Path.GetFullPath(RootFolder)) + Path.DirectorySeparatorChar;
         var path = Path.GetFullPath(Path.Combine(root, request.Path.TrimStart('/')));
-        if (!path.StartsWith(root, StringComparison.OrdinalIgnoreCase)) return Task.FromResult(MiniHttpResponse.Text("Forbidden", status: 403));
+        if (!(path + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.OrdinalIgnoreCase)) return Task.FromResult(MiniHttpResponse.Text("Forbidden", status: 403));
         if (Directory.Exists(path)) path = Path.Combine(path, "index.html");
         var script = path.EndsWith(ScriptSuffix, StringComparison.OrdinalIgnoreCase) ? path : path + ScriptSuffix;
         if (File.Exists(script)) return Task.FromResult(RunScript(script, request));
