@@ -275,3 +275,14 @@ public partial class AppSettings
 
     public bool NotepadWordWrap { get => _store.Get(nameof(NotepadWordWrap), true); set => _store.Set(nameof(NotepadWordWrap), value); }
 }
+
+public partial interface IAppSettings
+{
+    /// <summary>The PowerShell that SoftDeck's Powershell buttons run (Windows PowerShell on Windows, else pwsh).</summary>
+    string PowerShellPath { get; set; }
+}
+
+public partial class AppSettings
+{
+    public string PowerShellPath { get => _store.Get(nameof(PowerShellPath), OperatingSystem.IsWindows() ? "powershell" : "pwsh"); set => _store.Set(nameof(PowerShellPath), value); }
+}

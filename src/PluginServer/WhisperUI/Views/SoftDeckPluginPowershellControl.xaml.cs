@@ -59,7 +59,7 @@ namespace WhisperUI
                 StringBuilder stdErrBuffer = new StringBuilder();
                 try
                 {
-                    await Cli.Wrap("powershell")
+                    await Cli.Wrap(IOC.Container.GetInstance<IAppSettings>().PowerShellPath)
                         .WithArguments(new[] { "-Command", PressedScript })
                         .WithStandardOutputPipe(CliWrap.PipeTarget.ToStringBuilder(stdOutBuffer, Encoding.UTF8 ?? Console.OutputEncoding))
                         .WithStandardErrorPipe(CliWrap.PipeTarget.ToStringBuilder(stdErrBuffer, Encoding.UTF8 ?? Console.OutputEncoding))
