@@ -16,9 +16,6 @@ public partial interface IAppSettings
     /// <summary>The port of the local streaming-Whisper server; 0 picks a free one.</summary>
     int StreamWhisperPort { get; set; }
 
-    /// <summary>The port of the debug TCP server (transcription requests by path).</summary>
-    int DebugTcpPort { get; set; }
-
     /// <summary>Where the Whisper models are downloaded from.</summary>
     string WhisperModelsUrl { get; set; }
 
@@ -52,7 +49,6 @@ public partial class AppSettings
     public string YtDlpPath { get => _store.Get<string>(nameof(YtDlpPath)); set => _store.Set(nameof(YtDlpPath), value); }
     public string NssmPath { get => _store.Get<string>(nameof(NssmPath)); set => _store.Set(nameof(NssmPath), value); }
     public string WhisperModelsUrl { get => _store.Get(nameof(WhisperModelsUrl), "https://huggingface.co/ggerganov/whisper.cpp/resolve/main/"); set => _store.Set(nameof(WhisperModelsUrl), value); }
-    public int DebugTcpPort { get => _store.Get(nameof(DebugTcpPort), 39127); set => _store.Set(nameof(DebugTcpPort), value); }
     public int StreamWhisperPort { get => _store.Get(nameof(StreamWhisperPort), 0); set => _store.Set(nameof(StreamWhisperPort), value); }
 }
 

@@ -3,17 +3,6 @@ using dalnefen.Toolkit14;
 
 namespace WhisperUI;
 
-/// <summary>The PowerShell assistant's shell: the path of pwsh (PowerShell 7) or powershell.exe.</summary>
-public partial interface IAppSettings
-{
-    string PowerShellPath { get; set; }
-}
-
-public partial class AppSettings
-{
-    public string PowerShellPath { get => _store.Get(nameof(PowerShellPath), "pwsh"); set => _store.Set(nameof(PowerShellPath), value); }
-}
-
 /// <summary>Describe a task, get a PowerShell command, run it (as administrator when asked, on Windows).</summary>
 public class AIPowerShellPageViewModel(ILLMChatClient chatClient, ICustomEvent customEvent, IAppSettings appSettings)
     : CommandAssistantViewModel<PowerShellChatMessage>(chatClient, customEvent)
