@@ -92,7 +92,7 @@ namespace WhisperUI
         }
         private async void Page_Loaded(object sender, RoutedEventArgs e)
         {
-           
+            await VM.LoadAsync();
         }
         private async Task NavigateToMenuItem(MenuItem menu)
         {

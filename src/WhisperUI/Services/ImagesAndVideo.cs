@@ -1,0 +1,116 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.Text;
+using Microsoft.UI.Xaml.Media;
+using Newtonsoft.Json.Linq;
+
+namespace WhisperUI;
+
+public partial interface IAppSettings
+{
+    /// <summary>The ffmpeg program (a path, or a name found on PATH).</summary>
+    string FFmpegPath { get; set; }
+
+    /// <summary>The ffprobe program (a path, or a name found on PATH).</summary>
+    string FFprobePath { get; set; }
+}
+
+public partial class AppSettings
+{
+    public string FFmpegPath { get => _store.Get(nameof(FFmpegPath), "ffmpeg"); set => _store.Set(nameof(FFmpegPath), value); }
+
+    public string FFprobePath { get => _store.Get(nameof(FFprobePath), "ffprobe"); set => _store.Set(nameof(FFprobePath), value); }
+}
+
+/// <summary>The outside command-line tools: ffmpeg and ffprobe, found through the settings.</summary>
+public static partial class CLIToolBox
+{
+    static IAppSettings Settings => IOC.Container.GetInstance<IAppSettings>();
+
+    /// <summary>ffprobe's description of a media file (format and streams), or null when it cannot be read.</summary>
+    public static async Task<MediaInfoFile> OpenMediaInfoFileAsync(string path, CancellationToken token = default)
+    {
+        var (code, output, _) = await RunAsync(Settings.FFprobePath,
+            ["-v", "error", "-print_format", "json", "-show_format", "-show_streams", path], token);
+        return code == 0 ? new MediaInfoFile(path, JObject.Parse(output)) : null;
+    }
+
+    /// <summary>Writes the video's frame at the position to an image file; the file's path, or null.</summary>
+    public static async Task<string> ExtractVideoFrameAsync(string videoPath, string imagePath, TimeSpan position)
+    {
+        var (code, _, _) = await RunAsync(Settings.FFmpegPath,
+            ["-y", "-v", "error", "-ss", position.TotalSeconds.ToString("0.###", CultureInfo.InvariantCulture),
+             "-i", videoPath, "-frames:v", "1", imagePath], default);
+        return code == 0 && File.Exists(imagePath) ? imagePath : null;
+    }
+
+    /// <summary>Runs ffmpeg with the arguments; reports the progress (0-100) of a media of the given duration.
+    /// Returns ffmpeg's log; throws when ffmpeg fails.</summary>
+    public static async Task<string> RunFFmpegAsync(IEnumerable<string> arguments, TimeSpan duration, Action<double> progress, CancellationToken token)
+    {
+        var (code, _, log) = await RunAsync(Settings.FFmpegPath, ["-y", "-hide_banner", .. arguments], token, line =>
+        {
+            var i = line.IndexOf("time=", StringComparison.Ordinal);
+            if (i >= 0 && duration > TimeSpan.Zero && TimeSpan.TryParse(line.Substring(i + 5).Split(' ')[0], CultureInfo.InvariantCulture, out var time))
+                progress?.Invoke(Math.Clamp(time / duration * 100, 0, 100));
+        });
+        if (code != 0) throw new InvalidOperationException(log);
+        return log;
+    }
+
+    /// <summary>Runs a program; its exit code, output and error output. Cancelling the token kills it.</summary>
+    public static async Task<(int ExitCode, string Output, string Error)> RunAsync(string program, IEnumerable<string> arguments,
+        CancellationToken token, Action<string> onErrorLine = null)
+    {
+        var info = new ProcessStartInfo(program) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, CreateNoWindow = true };
+        foreach (var argument in arguments) info.ArgumentList.Add(argument);
+        using var process = Process.Start(info);
+        var error = new StringBuilder();
+        process.ErrorDataReceived += (_, e) =>
+        {
+            if (e.Data == null) return;
+            lock (error) error.AppendLine(e.Data);
+            onErrorLine?.Invoke(e.Data);
+        };
+        process.BeginErrorReadLine();
+        var output = process.StandardOutput.ReadToEndAsync(CancellationToken.None);
+        try
+        {
+            await process.WaitForExitAsync(token);
+        }
+        catch (OperationCanceledException)
+        {
+            process.Kill(true);
+            throw;
+        }
+        process.WaitForExit();
+        var text = await output;
+        lock (error) return (process.ExitCode, text, error.ToString());
+    }
+}
+
+/// <summary>A media file as ffprobe describes it.</summary>
+public class MediaInfoFile(string path, JObject json)
+{
+    public string Path { get; } = path;
+
+    public JObject Json { get; } = json;
+
+    public TimeSpan GetDuration() =>
+        double.TryParse((string)Json["format"]?["duration"], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) ? TimeSpan.FromSeconds(seconds) : TimeSpan.Zero;
+}
+
+public static partial class ViewManagementService
+{
+    /// <summary>The first descendant of the type in the visual tree, or null.</summary>
+    public static T FindVisualChild<T>(DependencyObject parent) where T : DependencyObject
+    {
+        for (var i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+        {
+            var child = VisualTreeHelper.GetChild(parent, i);
+            if (child is T found) return found;
+            if (FindVisualChild<T>(child) is T deeper) return deeper;
+        }
+        return null;
+    }
+}

@@ -1,0 +1,80 @@
+using System.Collections.ObjectModel;
+using dalnefen.Toolkit14;
+
+namespace WhisperUI;
+
+/// <summary>The Studio flavours' shell: the menu of the flavour's pages, a frame per entry, and going back.</summary>
+[Singleton]
+public class HeicShellPageViewModel : ViewModelBase
+{
+    readonly ICustomEvent customEvent;
+
+    public INavigation Navigation { get; }
+
+    public Action<UIElement> AddNewCallback { get; set; }
+
+    public Grid AddNewGrid { get; set; }
+
+    public ObservableCollection<MenuItem> MenuItems { get; } = new();
+
+    public Dictionary<string, Frame> Frames { get; } = new();
+
+    public HeicShellPageViewModel(INavigation navigation, ICustomEvent customEvent)
+    {
+        UseLocalDispather = true;
+        Navigation = navigation;
+        this.customEvent = customEvent;
+    }
+
+    Frame _frame;
+    public Frame Frame
+    {
+        get => _frame;
+        set => Set(ref _frame, value);
+    }
+
+    public bool CanGoBack => Frame != null && Frame.CanGoBack;
+
+    /// <summary>The pages of the running Studio flavour.</summary>
+    public static List<MenuItem> CreateMenuItems()
+    {
+        var items = new List<MenuItem>();
+        if (AppGlobalSettings.IsHeicStudioApp || AppGlobalSettings.IsAacStudioApp || AppGlobalSettings.IsHevcStudioApp
+            || AppGlobalSettings.IsImageConversionStudioApp)
+        {
+            items.Add(Item("HeicStudio_Convert", typeof(HeicConversionPage)));
+        }
+        return items;
+    }
+
+    static MenuItem Item(string key, Type page) => new()
+    {
+        ID = Guid.NewGuid().ToString(),
+        Key = Extension.Translate(key),
+        Title = Extension.Translate(key),
+        PageType = page,
+    };
+
+    public override async Task LoadAsync()
+    {
+        if (MenuItems.Count > 0) return;
+        using var _ = MakeBusy();
+        using var op = customEvent.StartOp("HeicShellPageViewModel_LoadAsync");
+
+        foreach (var item in CreateMenuItems())
+        {
+            MenuItems.Add(item);
+            var frame = new Frame();
+            frame.Navigated += (a, b) => RaisePropertyChanged(nameof(CanGoBack));
+            Frames[item.Title] = frame;
+        }
+        Frame = Frames[MenuItems.First().Title];
+        Navigation.AppFrame = Frame;
+    }
+
+    public void BackRequested(object sender, object args)
+    {
+        Navigation.TryGoBack();
+        RaisePropertyChanged(nameof(CanGoBack));
+    }
+}

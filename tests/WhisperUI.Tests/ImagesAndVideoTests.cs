@@ -1,0 +1,134 @@
+using System.Runtime.CompilerServices;
+using ImageMagick;
+using WhisperUI.Apps.WhisperUI;
+
+namespace WhisperUI.Tests;
+
+public class ImagesAndVideoTests : IDisposable
+{
+    readonly string _folder = Directory.CreateTempSubdirectory("images-tests").FullName;
+
+    // The container locks at its first resolve (StartTests resolves without registering): register before any test.
+    [ModuleInitializer]
+    internal static void RegisterServicesFirst() => App.RegisterServices();
+
+    public void Dispose() => Directory.Delete(_folder, true);
+
+    string MakeImage(string name, MagickFormat format)
+    {
+        var path = Path.Combine(_folder, name);
+        using var image = new MagickImage(MagickColors.OrangeRed, 64, 48);
+        image.Write(path, format);
+        return path;
+    }
+
+    /// <summary>A HEIF photo (AV1-coded: ffmpeg writes that HEIF brand, and no HEVC encoder for stills is at hand).</summary>
+    string MakeHeif(string name)
+    {
+        var path = Path.Combine(_folder, name);
+        CLIToolBox.RunFFmpegAsync(["-f", "lavfi", "-i", "color=c=red:s=64x48", "-frames:v", "1", "-c:v", "libaom-av1", "-still-picture", "1", "-f", "avif", path],
+            TimeSpan.Zero, null, default).Wait();
+        return path;
+    }
+
+    string MakeAudio(string name)
+    {
+        var path = Path.Combine(_folder, name);
+        CLIToolBox.RunFFmpegAsync(["-f", "lavfi", "-i", "sine=frequency=440:duration=1", path], TimeSpan.Zero, null, default).Wait();
+        return path;
+    }
+
+    [Fact]
+    public async Task HeicStudioConvertsDroppedPhotosToJpeg()
+    {
+        var vm = IOC.Container.GetInstance<HeicConversionPageViewModel>();
+        vm.IsHeicStudioApp = true;
+        vm.SelectedItem.Add(new HeicFileItem { Path = MakeHeif("photo.heif") });
+        Assert.False(vm.CanDrop);
+
+        await vm.GenerateNowAsync();
+
+        var item = vm.SelectedItem[0];
+        Assert.Equal(Path.Combine(_folder, "photo.jpg"), item.NewPath);
+        Assert.Equal(("HEIF", "JPG", 100.0), (item.FromFormat, item.ToFormat, item.ProgressValue));
+        using var converted = new MagickImage(item.NewPath);
+        Assert.Equal((MagickFormat.Jpeg, 64u, 48u), (converted.Format, converted.Width, converted.Height));
+    }
+
+    [Fact]
+    public async Task AacStudioConvertsWithFFmpegBesideTheSourceWithoutOverwriting()
+    {
+        var vm = IOC.Container.GetInstance<HeicConversionPageViewModel>();
+        vm.IsHeicStudioApp = false;
+        vm.IsAacStudioApp = true;
+        var source = MakeAudio("voice.wav");
+        File.WriteAllText(Path.Combine(_folder, "voice.m4a"), "an older file");
+        vm.SelectedItem.Add(new HeicFileItem { Path = source });
+
+        await vm.GenerateNowAsync();
+
+        var item = vm.SelectedItem[0];
+        Assert.Equal(Path.Combine(_folder, "voice (1).m4a"), item.NewPath);
+        var info = await CLIToolBox.OpenMediaInfoFileAsync(item.NewPath);
+        Assert.Equal("aac", (string)info.Json["streams"][0]["codec_name"]);
+        Assert.InRange(info.GetDuration().TotalSeconds, 0.9, 1.2);
+        Assert.Contains("time=", item.Log);
+
+        item.Delete();
+        Assert.False(File.Exists(Path.Combine(_folder, "voice (1).m4a")));
+        Assert.Null(item.NewPath);
+    }
+
+    [Fact]
+    public async Task AFileThatCannotBeConvertedKeepsItsReasonAndLeavesNoOutput()
+    {
+        var text = Path.Combine(_folder, "notes.heic");
+        File.WriteAllText(text, "not an image");
+        var item = new HeicFileItem { Path = text };
+
+        await item.ConvertAsync(StudioConversion.Jpeg, null);
+        await new HeicFileItem { Path = text }.ConvertAsync(StudioConversion.Hevc, null);
+
+        Assert.Null(item.NewPath);
+        Assert.False(string.IsNullOrEmpty(item.Log));
+        Assert.Equal(["notes.heic"], Directory.GetFiles(_folder).Select(Path.GetFileName));
+    }
+
+    [Fact]
+    public async Task CancelledFilesAreNotConverted()
+    {
+        var vm = IOC.Container.GetInstance<HeicConversionPageViewModel>();
+        vm.IsHeicStudioApp = true;
+        var cts = new CancellationTokenSource();
+        var item = new HeicFileItem { Path = MakeImage("a.png", MagickFormat.Png), CancellationToken = cts };
+        vm.SelectedItem.Add(item);
+        item.CancelCommand.Execute(null);
+
+        await vm.GenerateNowAsync();
+        Assert.Null(item.NewPath);
+
+        vm.CloseCommand.Execute(null);
+        Assert.True(vm.CanDrop);
+    }
+}
+
+// Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the
+// two never run at the same time.
+[Collection("Test collection for WhisperUI.Tests.StartTests")]
+public class ImagesAndVideoFlavourTests
+{
+    [Fact]
+    public void StudioFlavoursOpenHeicShellWithTheConversionPage()
+    {
+        AppGlobalSettings.IsAacStudioApp = true;
+        try
+        {
+            Assert.Equal(typeof(HeicShellPage), AppGlobalSettings.RootPageType);
+            Assert.Equal(typeof(HeicConversionPage), Assert.Single(HeicShellPageViewModel.CreateMenuItems()).PageType);
+        }
+        finally
+        {
+            AppGlobalSettings.IsAacStudioApp = false;
+        }
+    }
+}
