@@ -110,6 +110,28 @@ public class ImagesAndVideoTests : IDisposable
         vm.CloseCommand.Execute(null);
         Assert.True(vm.CanDrop);
     }
+
+    [Fact]
+    public async Task MegaZoomUpscalesDroppedPhotosFourTimesIntoTheOutputFolder()
+    {
+        var vm = IOC.Container.GetInstance<MegaZoomPageViewModel>();
+        var output = Directory.CreateDirectory(Path.Combine(_folder, "out")).FullName;
+        var photo = MakeImage("cat.jpg", MagickFormat.Jpeg);
+        File.WriteAllText(Path.Combine(_folder, "readme.txt"), "not a photo");
+
+        vm.OutputFolderPath = null;
+        await vm.UpscaleAsync([photo]);
+        Assert.Empty(vm.Photos);
+
+        vm.OutputFolderPath = output;
+        vm.ScaleTimesCommand.Execute(null);
+        await vm.UpscaleAsync(Directory.GetFiles(_folder));
+
+        var upscaled = Assert.Single(vm.Photos);
+        Assert.Equal((Path.Combine(output, "cat_4x.png"), 0.0), (vm.SelectedItem, vm.ProgressValue));
+        using var image = new MagickImage(upscaled);
+        Assert.Equal((256u, 192u), (image.Width, image.Height));
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

@@ -1,7 +1,13 @@
+using Microsoft.UI.Xaml.Media.Imaging;
+
 namespace WhisperUI.Helpers;
 
 public partial class FuncConverter
 {
     static readonly int ImagesAndVideoConverters =
-        Add("ProgressValueVisibilityConverter", (v, a) => Show(v is double p && p > 0 && p < 100, a));
+        Add("ProgressValueVisibilityConverter", (v, a) => Show(v is double p && p > 0 && p < 100, a)) +
+        Add("BoolToThickness3Converter", (v, a) => new Thickness((v is true) != (a == "r") ? 3 : 0)) +
+        Add("OutputFolderPathConverter", (v, a) => (v as string).IfEmptyUse(Extension.Translate("MegaZoom_OutputFolderPathNotSet"))) +
+        Add("ImageFileSizeConverter", (v, a) => v is string path && File.Exists(path) ? new FileInfo(path).Length.ToFileSizeText() : null) +
+        Add("ImageSourceConverter", (v, a) => v is string path && File.Exists(path) ? new BitmapImage(new Uri(path)) : v as ImageSource);
 }

@@ -13,6 +13,9 @@ public partial interface IAppSettings
 
     /// <summary>The ffprobe program (a path, or a name found on PATH).</summary>
     string FFprobePath { get; set; }
+
+    /// <summary>The folder MegaZoom writes the upscaled photos to.</summary>
+    string MegaZoomOutputFolderPath { get; set; }
 }
 
 public partial class AppSettings
@@ -20,6 +23,8 @@ public partial class AppSettings
     public string FFmpegPath { get => _store.Get(nameof(FFmpegPath), "ffmpeg"); set => _store.Set(nameof(FFmpegPath), value); }
 
     public string FFprobePath { get => _store.Get(nameof(FFprobePath), "ffprobe"); set => _store.Set(nameof(FFprobePath), value); }
+
+    public string MegaZoomOutputFolderPath { get => _store.Get<string>(nameof(MegaZoomOutputFolderPath)); set => _store.Set(nameof(MegaZoomOutputFolderPath), value); }
 }
 
 /// <summary>The outside command-line tools: ffmpeg and ffprobe, found through the settings.</summary>

@@ -5,3 +5,34 @@ namespace WhisperUI;
 public sealed partial class DLStatusBarControl : UserControl
 {
 }
+
+// Partial piece (brief rule 2) of the chat area's LogoControl, the app's logo that heads a dialog.
+public partial class LogoControl : UserControl
+{
+}
+
+public static partial class WinUI3Helper
+{
+    /// <summary>A button of a dialog and what it does.</summary>
+    public partial record DialogButtonAction(string Text, Func<Task> Action);
+
+    /// <summary>Shows a dialog with the title (a text or an element), the content and the buttons (null ones are
+    /// skipped) and a Close button; runs the action of the button pressed.</summary>
+    public static async Task DisplayDialogAsync(XamlRoot xamlRoot, object title, object content, params DialogButtonAction[] buttons)
+    {
+        var actions = (buttons ?? []).Where(b => b != null).ToList();
+        var dialog = new ContentDialog
+        {
+            XamlRoot = xamlRoot,
+            Title = title,
+            Content = content,
+            CloseButtonText = Extension.Translate("Close"),
+            PrimaryButtonText = actions.ElementAtOrDefault(0)?.Text ?? "",
+            SecondaryButtonText = actions.ElementAtOrDefault(1)?.Text ?? "",
+        };
+        var result = await dialog.ShowAsync();
+        var pressed = result == ContentDialogResult.Primary ? actions.ElementAtOrDefault(0)
+            : result == ContentDialogResult.Secondary ? actions.ElementAtOrDefault(1) : null;
+        if (pressed?.Action != null) await pressed.Action();
+    }
+}
