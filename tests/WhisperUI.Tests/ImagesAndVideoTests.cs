@@ -132,6 +132,54 @@ public class ImagesAndVideoTests : IDisposable
         using var image = new MagickImage(upscaled);
         Assert.Equal((256u, 192u), (image.Width, image.Height));
     }
+
+    string MakeVideo(string name)
+    {
+        var path = Path.Combine(_folder, name);
+        CLIToolBox.RunFFmpegAsync(["-f", "lavfi", "-i", "testsrc=duration=3:size=160x120:rate=10", "-c:v", "libx264", "-g", "10", path],
+            TimeSpan.Zero, null, default).Wait();
+        return path;
+    }
+
+    [Fact]
+    public async Task FastVideoCutCopiesTheRangeFromItsKeyframeWithoutReencoding()
+    {
+        var vm = IOC.Container.GetInstance<FastVideoCutPageViewModel>();
+        string previewed = null;
+        vm.VideoSourceChanged += p => previewed = p;
+        Assert.True(await vm.LoadFileAsync(MakeVideo("clip.mp4")));
+        Assert.Equal((3000.0, 3000.0, Path.Combine(_folder, "clip.mp4")), (vm.DurationMsDouble, vm.OutMs, previewed));
+        Assert.StartsWith("160x120 · h264", vm.MediaInfoText);
+
+        vm.CurrentPreviewMs = 1500;
+        vm.SetInCommand.Execute(null);
+        Assert.Equal("Starts at the keyframe 00:01.000", vm.SnapText);
+        vm.InMs = 1000;
+        vm.OutMs = 2000;
+        await vm.CutAsync();
+
+        Assert.Equal(Path.Combine(_folder, "clip_00.01.000-00.02.000.mp4"), vm.OutputPath);
+        var cut = await CLIToolBox.OpenMediaInfoFileAsync(vm.OutputPath);
+        Assert.Equal("h264", (string)cut.Json["streams"][0]["codec_name"]);
+        Assert.InRange((double)cut.Json["streams"][0]["duration"], 0.9, 1.3);
+    }
+
+    [Fact]
+    public async Task FastVideoCutRefusesAnEmptyRangeAndAFileThatIsNoVideo()
+    {
+        var vm = IOC.Container.GetInstance<FastVideoCutPageViewModel>();
+        var text = Path.Combine(_folder, "notes.mp4");
+        File.WriteAllText(text, "not a video");
+        Assert.False(await vm.LoadFileAsync(text));
+        Assert.False(vm.HasFile);
+
+        await vm.LoadFileAsync(MakeVideo("clip.mp4"));
+        vm.InMs = 2000;
+        vm.OutMs = 1000;
+        await vm.CutAsync();
+        Assert.Null(vm.OutputPath);
+        Assert.Equal("The end must come after the start", vm.StatusText);
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the
