@@ -180,6 +180,49 @@ public class ImagesAndVideoTests : IDisposable
         Assert.Null(vm.OutputPath);
         Assert.Equal("The end must come after the start", vm.StatusText);
     }
+
+    [Fact]
+    public async Task BatchResizerWritesTheDroppedImagesToTheirLongestSide()
+    {
+        var vm = IOC.Container.GetInstance<AIBatchImageResizerPageViewModel>();
+        var output = Path.Combine(_folder, "out");
+        MakeImage("wide.png", MagickFormat.Png);
+        File.WriteAllText(Path.Combine(_folder, "readme.txt"), "not an image");
+        vm.AddFiles([_folder]);
+        Assert.Equal("64 × 48", Assert.Single(vm.ImageItems).DimensionsText);
+
+        vm.IsPercentageMode = false;
+        vm.IsMaxDimensionMode = true;
+        vm.MaxDimension = 32;
+        vm.SelectedFormatIndex = 1;
+        vm.OutputFolder = output;
+        Assert.Equal("32 × 24", vm.ImageItems[0].NewDimensionsText);
+        await vm.ResizeAllAsync();
+
+        using var image = new MagickImage(Path.Combine(output, "wide.jpg"));
+        Assert.Equal((MagickFormat.Jpeg, 32u, 24u), (image.Format, image.Width, image.Height));
+        Assert.Equal("1 of 1 resized", vm.StatusText);
+    }
+
+    [Fact]
+    public void BatchResizerSizeFollowsTheChosenMode()
+    {
+        var vm = IOC.Container.GetInstance<AIBatchImageResizerPageViewModel>();
+        vm.ScalePercentage = 25;
+        Assert.Equal((100u, 50u), vm.NewSize(400, 200));
+
+        vm.IsPercentageMode = false;
+        vm.IsPixelMode = true;
+        (vm.TargetWidth, vm.TargetHeight) = (300, 300);
+        Assert.Equal((300u, 150u), vm.NewSize(400, 200));
+        vm.MaintainAspectRatio = false;
+        Assert.Equal((300u, 300u), vm.NewSize(400, 200));
+
+        vm.IsPixelMode = false;
+        vm.IsMaxDimensionMode = true;
+        vm.MaxDimension = 1000;
+        Assert.Equal((400u, 200u), vm.NewSize(400, 200));
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

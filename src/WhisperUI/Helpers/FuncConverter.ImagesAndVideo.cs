@@ -1,3 +1,4 @@
+using Microsoft.UI.Xaml.Data;
 using Microsoft.UI.Xaml.Media.Imaging;
 
 namespace WhisperUI.Helpers;
@@ -10,4 +11,12 @@ public partial class FuncConverter
         Add("OutputFolderPathConverter", (v, a) => (v as string).IfEmptyUse(Extension.Translate("MegaZoom_OutputFolderPathNotSet"))) +
         Add("ImageFileSizeConverter", (v, a) => v is string path && File.Exists(path) ? new FileInfo(path).Length.ToFileSizeText() : null) +
         Add("ImageSourceConverter", (v, a) => v is string path && File.Exists(path) ? new BitmapImage(new Uri(path)) : v as ImageSource);
+}
+
+/// <summary>The App resource "BoolToVisibility": true shows.</summary>
+public class BoolToVisibilityConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, string language) => FuncConverter.Show(value is true, null);
+
+    public object ConvertBack(object value, Type targetType, object parameter, string language) => value is Visibility.Visible;
 }

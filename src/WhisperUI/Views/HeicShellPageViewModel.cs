@@ -44,6 +44,10 @@ public class HeicShellPageViewModel : ViewModelBase
         {
             items.Add(Item("HeicStudio_Convert", typeof(HeicConversionPage)));
         }
+        if (AppGlobalSettings.IsImageConversionStudioApp)
+        {
+            items.Add(Item("ImageConversion_BatchResize", typeof(AIBatchImageResizerPage)));
+        }
         if (AppGlobalSettings.IsAIFFmpegApp)
         {
             items.Add(Item("AIFFmpeg_FastVideoCut", typeof(FastVideoCutPage)));

@@ -1,0 +1,37 @@
+using dalnefen.Toolkit14;
+using Microsoft.UI.Xaml.Media.Imaging;
+
+namespace WhisperUI;
+
+/// <summary>An image of the batch resizer: its size now, its size to be, and the result.</summary>
+public class BatchImageItem(string filePath, uint width, uint height) : ViewModelBase
+{
+    public string FilePath { get; } = filePath;
+    public uint Width { get; } = width;
+    public uint Height { get; } = height;
+
+    public string FileName => Path.GetFileName(FilePath);
+    public string FileSizeText => new FileInfo(FilePath).Length.ToFileSizeText();
+    public string DimensionsText => $"{Width} × {Height}";
+
+    ImageSource _thumbnail;
+    public ImageSource Thumbnail => _thumbnail ??= new BitmapImage(new Uri(FilePath)) { DecodePixelWidth = 200 };
+
+    string _newDimensionsText;
+    public string NewDimensionsText { get => _newDimensionsText; set => Set(ref _newDimensionsText, value); }
+
+    string _outputPath, _error;
+    public string OutputPath { get => _outputPath; set { Set(ref _outputPath, value); RaiseStatus(); } }
+    public string Error { get => _error; set { Set(ref _error, value); RaiseStatus(); } }
+
+    /// <summary>Done (a check), failed (a warning) or waiting (nothing).</summary>
+    public string StatusIcon => OutputPath != null ? "\uE73E" : Error != null ? "\uE7BA" : "";
+
+    public Brush StatusColor => new SolidColorBrush(OutputPath != null ? Microsoft.UI.Colors.SeaGreen : Microsoft.UI.Colors.OrangeRed);
+
+    void RaiseStatus()
+    {
+        RaisePropertyChanged(nameof(StatusIcon));
+        RaisePropertyChanged(nameof(StatusColor));
+    }
+}
