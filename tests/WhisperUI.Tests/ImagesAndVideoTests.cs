@@ -223,6 +223,19 @@ public class ImagesAndVideoTests : IDisposable
         vm.MaxDimension = 1000;
         Assert.Equal((400u, 200u), vm.NewSize(400, 200));
     }
+
+    [Fact]
+    public async Task VideoUpscalerDoublesADroppedVideoWithFFmpeg()
+    {
+        var vm = IOC.Container.GetInstance<MegaZoomPageViewModel>();
+        vm.OutputFolderPath = Directory.CreateDirectory(Path.Combine(_folder, "out")).FullName;
+
+        await vm.UpscaleAsync([MakeVideo("clip.mp4")]);
+
+        Assert.Equal(Path.Combine(_folder, "out", "clip_2x.mp4"), Assert.Single(vm.Photos));
+        var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.SelectedItem)).Json["streams"][0];
+        Assert.Equal((320, 240), ((int)video["width"], (int)video["height"]));
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

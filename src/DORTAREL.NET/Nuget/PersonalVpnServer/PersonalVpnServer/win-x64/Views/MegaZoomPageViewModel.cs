@@ -7,10 +7,14 @@ using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
-/// <summary>The Photo upscaler: each dropped or picked photo enlarged 2x or 4x into the output folder.</summary>
+/// <summary>The Photo and Video upscaler: each dropped or picked photo (Magick.NET) or video (ffmpeg) enlarged 2x or 4x
+/// with the Lanczos filter into the output folder.</summary>
 public class MegaZoomPageViewModel : ViewModelBase
 {
     static readonly string[] ImageExtensions = [".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tif", ".tiff", ".webp", ".heic", ".heif", ".avif"];
+    static readonly string[] VideoExtensions = [".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm"];
+
+    static bool IsVideo(string path) => VideoExtensions.Contains(Path.GetExtension(path).ToLowerInvariant());
 
     readonly IAppSettings appSettings;
     readonly ICustomEvent customEvent;
@@ -65,7 +69,7 @@ public class MegaZoomPageViewModel : ViewModelBase
 
     public async Task UpscaleAsync(IReadOnlyList<string> paths)
     {
-        var photos = paths.Where(p => ImageExtensions.Contains(Path.GetExtension(p).ToLowerInvariant())).ToList();
+        var photos = paths.Where(p => ImageExtensions.Contains(Path.GetExtension(p).ToLowerInvariant()) || IsVideo(p)).ToList();
         if (photos.Count == 0 || OutputFolderPath.IsEmptyItems()) return;
         using var _ = MakeBusy();
         using var op = customEvent.StartOp("MegaZoomPageViewModel_Upscale");
@@ -76,15 +80,31 @@ public class MegaZoomPageViewModel : ViewModelBase
             ProgressValue = 0.1;
             for (var i = 0; i < photos.Count; i++)
             {
-                var target = Path.Combine(OutputFolderPath, $"{Path.GetFileNameWithoutExtension(photos[i])}_{times}x.png");
-                await Task.Run(() =>
+                var target = Path.Combine(OutputFolderPath, $"{Path.GetFileNameWithoutExtension(photos[i])}_{times}x{(IsVideo(photos[i]) ? ".mp4" : ".png")}");
+                try
                 {
-                    using var image = new MagickImage(photos[i]);
-                    image.AutoOrient();
-                    image.FilterType = FilterType.Lanczos;
-                    image.Resize(image.Width * (uint)times, image.Height * (uint)times);
-                    image.Write(target, MagickFormat.Png);
-                });
+                    if (IsVideo(photos[i]))
+                    {
+                        var info = await CLIToolBox.OpenMediaInfoFileAsync(photos[i]);
+                        var done = i;
+                        await CLIToolBox.RunFFmpegAsync(["-i", photos[i], "-vf", $"scale=iw*{times}:ih*{times}:flags=lanczos", "-c:v", "libx264", "-crf", "18",
+                            "-pix_fmt", "yuv420p", "-c:a", "copy", target], info?.GetDuration() ?? TimeSpan.Zero,
+                            p => ProgressValue = Math.Max(0.1, (done + p / 100) * 100 / photos.Count), default);
+                    }
+                    else await Task.Run(() =>
+                    {
+                        using var image = new MagickImage(photos[i]);
+                        image.AutoOrient();
+                        image.FilterType = FilterType.Lanczos;
+                        image.Resize(image.Width * (uint)times, image.Height * (uint)times);
+                        image.Write(target, MagickFormat.Png);
+                    });
+                }
+                catch (Exception e)
+                {
+                    e.TrackError();
+                    continue;
+                }
                 Photos.Add(target);
                 SelectedItem = target;
                 ProgressValue = Math.Min(99.9, (i + 1) * 100.0 / photos.Count);
@@ -115,7 +135,8 @@ public class MegaZoomPageViewModel : ViewModelBase
         }
         var picker = new FileOpenPicker();
         GlobalApp.Initialize(picker);
-        foreach (var extension in ImageExtensions) picker.FileTypeFilter.Add(extension);
+        foreach (var extension in AppGlobalSettings.RuntimeIsAIPhotoVideoUpscalerApp == true ? VideoExtensions : ImageExtensions)
+            picker.FileTypeFilter.Add(extension);
         var files = await picker.PickMultipleFilesAsync();
         await UpscaleAsync(files.Select(f => f.Path).ToList());
     }
