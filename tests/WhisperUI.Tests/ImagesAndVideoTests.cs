@@ -236,6 +236,20 @@ public class ImagesAndVideoTests : IDisposable
         var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.SelectedItem)).Json["streams"][0];
         Assert.Equal((320, 240), ((int)video["width"], (int)video["height"]));
     }
+
+    [Fact]
+    public async Task FrameRateEnhancerInterpolatesTheVideoToTheChosenRate()
+    {
+        var vm = IOC.Container.GetInstance<AIVideoFrameRateEnhancherPageViewModel>();
+        vm.SetVideo(MakeVideo("clip.mp4"));
+        (vm.SelectedQualityIndex, vm.SelectedFPSIndex) = (0, 0);
+
+        await vm.EnhanceAsync();
+
+        var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.EnhancedVideoPath)).Json["streams"][0];
+        Assert.Equal(("30/1", "30 fps"), ((string)video["r_frame_rate"], vm.StatusText));
+        File.Delete(vm.EnhancedVideoPath);
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

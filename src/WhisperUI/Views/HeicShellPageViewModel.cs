@@ -51,6 +51,7 @@ public class HeicShellPageViewModel : ViewModelBase
         if (AppGlobalSettings.IsAIFFmpegApp)
         {
             items.Add(Item("AIFFmpeg_FastVideoCut", typeof(FastVideoCutPage)));
+            items.Add(Item("AIFFmpeg_FrameRate", typeof(AIVideoFrameRateEnhancherPage)));
         }
         return items;
     }

@@ -36,3 +36,9 @@ public static partial class WinUI3Helper
         if (pressed?.Action != null) await pressed.Action();
     }
 }
+
+// Partial piece (brief rule 2) of the downloader's ReportAIControl (MyDlBackgroundPage/.../ReportAIControl.*): the
+// images area's pages only place it; the owner's file brings its members.
+public sealed partial class ReportAIControl : UserControl
+{
+}
