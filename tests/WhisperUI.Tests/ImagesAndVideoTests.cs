@@ -1,5 +1,8 @@
 using System.Runtime.CompilerServices;
+using System.Net;
+using System.Net.Sockets;
 using ImageMagick;
+using StableDiffusionStandIn;
 using WhisperUI.Apps.WhisperUI;
 
 namespace WhisperUI.Tests;
@@ -250,6 +253,53 @@ public class ImagesAndVideoTests : IDisposable
         Assert.Equal(("30/1", "30 fps"), ((string)video["r_frame_rate"], vm.StatusText));
         File.Delete(vm.EnhancedVideoPath);
     }
+
+    /// <summary>Runs the action with the Stable Diffusion stand-in at the server setting's address.</summary>
+    static async Task WithServerAsync(Func<Task> action)
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+        listener.Stop();
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        var old = settings.StableDiffusionServerUrl;
+        using var server = new StableDiffusionServer(url);
+        settings.StableDiffusionServerUrl = url;
+        try { await action(); }
+        finally { settings.StableDiffusionServerUrl = old; }
+    }
+
+    [Fact]
+    public Task FaceBlendSwapsTheSourceFaceIntoThePhoto() => WithServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<AIFaceBlendPageViewModel>();
+        var face = Path.Combine(_folder, "face.png");
+        using (var image = new MagickImage(MagickColors.Blue, 30, 30)) image.Write(face);
+        vm.SetSourceFile(face);
+        await vm.SetTargetFileAsync(MakeImage("group.png", MagickFormat.Png));
+        Assert.True(vm.CanProcess);
+
+        await vm.ProcessAsync();
+
+        using var result = new MagickImage(vm.OutputFilePath);
+        var pixels = result.GetPixels();
+        Assert.Equal((MagickColors.Blue, MagickColors.OrangeRed), (pixels.GetPixel(32, 24).ToColor(), pixels.GetPixel(2, 2).ToColor()));
+    });
+
+    [Fact]
+    public Task FaceBlendUpscalesAVideoFrameByFrame() => WithServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<AIFaceBlendPageViewModel>();
+        vm.SelectedModeIndex = 3;
+        await vm.SetTargetFileAsync(MakeVideo("clip.mp4"));
+        Assert.NotNull(vm.TargetThumbnailPath);
+
+        await vm.ProcessAsync();
+
+        var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.OutputFilePath)).Json["streams"][0];
+        Assert.Equal((320, 240, "30"), ((int)video["width"], (int)video["height"], (string)video["nb_frames"]));
+        Assert.Equal(100, vm.VideoProgress);
+    });
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

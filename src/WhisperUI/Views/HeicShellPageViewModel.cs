@@ -48,6 +48,10 @@ public class HeicShellPageViewModel : ViewModelBase
         {
             items.Add(Item("ImageConversion_BatchResize", typeof(AIBatchImageResizerPage)));
         }
+        if (AppGlobalSettings.IsStableDiffusionApp)
+        {
+            items.Add(Item("StableDiffusion_FaceBlend", typeof(AIFaceBlendPage)));
+        }
         if (AppGlobalSettings.IsAIFFmpegApp)
         {
             items.Add(Item("AIFFmpeg_FastVideoCut", typeof(FastVideoCutPage)));
