@@ -1,4 +1,3 @@
-using System.Globalization;
 using dalnefen.Toolkit14;
 using ImageMagick;
 using Windows.Storage.Pickers;
@@ -188,7 +187,9 @@ public class AIFaceBlendPageViewModel : ViewModelBase
             else
             {
                 var output = Path.Combine(OutputFolder, name + ".mp4");
-                await ProcessVideoAsync(source, output, _cts.Token);
+                var token = _cts.Token;
+                await CLIToolBox.ProcessVideoFramesAsync(TargetPath, output, frame => ProcessImageAsync(source, frame, token), null, null,
+                    p => VideoProgress = p, token);
                 OutputThumbnailPath = await CLIToolBox.ExtractVideoFrameAsync(output, "png".GetTmpFileWithExtension(), TimeSpan.Zero);
                 OutputFilePath = output;
             }
@@ -197,29 +198,6 @@ public class AIFaceBlendPageViewModel : ViewModelBase
         catch (Exception e)
         {
             StatusText = e is OperationCanceledException ? "Cancelled" : e.Message;
-        }
-    }
-
-    async Task ProcessVideoAsync(byte[] source, string output, CancellationToken token)
-    {
-        var frames = Directory.CreateTempSubdirectory("faceblend").FullName;
-        try
-        {
-            var info = await CLIToolBox.OpenMediaInfoFileAsync(TargetPath, token) ?? throw new InvalidDataException($"Cannot read {TargetFileName}");
-            var rate = (string)info.Json["streams"].First(s => (string)s["codec_type"] == "video")["r_frame_rate"];
-            await CLIToolBox.RunFFmpegAsync(["-i", TargetPath, "-vsync", "0", Path.Combine(frames, "%06d.png")], TimeSpan.Zero, null, token);
-            var files = Directory.GetFiles(frames, "*.png").Order().ToList();
-            for (var i = 0; i < files.Count; i++)
-            {
-                await File.WriteAllBytesAsync(files[i], await ProcessImageAsync(source, await File.ReadAllBytesAsync(files[i], token), token), token);
-                VideoProgress = (i + 1) * 100.0 / files.Count;
-            }
-            await CLIToolBox.RunFFmpegAsync(["-framerate", rate, "-i", Path.Combine(frames, "%06d.png"), "-i", TargetPath, "-map", "0:v", "-map", "1:a?",
-                "-c:v", "libx264", "-pix_fmt", "yuv420p", "-vf", "pad=ceil(iw/2)*2:ceil(ih/2)*2", "-c:a", "copy", "-shortest", output], TimeSpan.Zero, null, token);
-        }
-        finally
-        {
-            Directory.Delete(frames, true);
         }
     }
 

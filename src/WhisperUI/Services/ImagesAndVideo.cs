@@ -63,6 +63,35 @@ public static partial class CLIToolBox
         return log;
     }
 
+    /// <summary>Rebuilds a video (or its part from start to end) with each frame passed through the function as PNG bytes,
+    /// keeping its frame rate and sound; reports the share of frames done (0-100).</summary>
+    public static async Task ProcessVideoFramesAsync(string input, string output, Func<byte[], Task<byte[]>> frame, TimeSpan? start, TimeSpan? end,
+        Action<double> progress, CancellationToken token)
+    {
+        var frames = Directory.CreateTempSubdirectory("frames").FullName;
+        try
+        {
+            var info = await OpenMediaInfoFileAsync(input, token) ?? throw new InvalidDataException($"Cannot read {System.IO.Path.GetFileName(input)}");
+            var rate = (string)info.Json["streams"].First(s => (string)s["codec_type"] == "video")["r_frame_rate"];
+            string[] range = [.. start is { } s ? ["-ss", Seconds(s)] : Array.Empty<string>(), .. end is { } e ? ["-to", Seconds(e)] : Array.Empty<string>()];
+            await RunFFmpegAsync([.. range, "-i", input, "-vsync", "0", System.IO.Path.Combine(frames, "%06d.png")], TimeSpan.Zero, null, token);
+            var files = Directory.GetFiles(frames, "*.png").Order().ToList();
+            for (var i = 0; i < files.Count; i++)
+            {
+                await File.WriteAllBytesAsync(files[i], await frame(await File.ReadAllBytesAsync(files[i], token)), token);
+                progress?.Invoke((i + 1) * 100.0 / files.Count);
+            }
+            await RunFFmpegAsync(["-framerate", rate, "-i", System.IO.Path.Combine(frames, "%06d.png"), .. range, "-i", input, "-map", "0:v", "-map", "1:a?",
+                "-c:v", "libx264", "-pix_fmt", "yuv420p", "-vf", "pad=ceil(iw/2)*2:ceil(ih/2)*2", "-c:a", "aac", "-shortest", output], TimeSpan.Zero, null, token);
+        }
+        finally
+        {
+            Directory.Delete(frames, true);
+        }
+    }
+
+    static string Seconds(TimeSpan time) => time.TotalSeconds.ToString("0.###", CultureInfo.InvariantCulture);
+
     /// <summary>Runs a program; its exit code, output and error output. Cancelling the token kills it.</summary>
     public static async Task<(int ExitCode, string Output, string Error)> RunAsync(string program, IEnumerable<string> arguments,
         CancellationToken token, Action<string> onErrorLine = null)
