@@ -300,6 +300,44 @@ public class ImagesAndVideoTests : IDisposable
         Assert.Equal((320, 240, "30"), ((int)video["width"], (int)video["height"], (string)video["nb_frames"]));
         Assert.Equal(100, vm.VideoProgress);
     });
+
+    [Fact]
+    public Task FaceClonePutsTheFaceOnTheTrimmedPartOfTheVideo() => WithServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+        vm.RestoresFaces = false;
+        await vm.SetTargetAsync(MakeVideo("clip.mp4"));
+        Assert.Equal(("160x120", TimeSpan.FromSeconds(3)), (vm.VideoSize, vm.EndTimeTS));
+        await vm.SendAsync();
+        Assert.Equal("Add a photo of the face first", vm.Logs.Last());
+
+        vm.AddPhoto(MakeImage("face.png", MagickFormat.Png));
+        vm.CutTimeCommand.Execute(null);
+        (vm.StartTimeTS, vm.EndTimeTS) = (TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2));
+        await vm.SendAsync();
+
+        var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.UpscaledVideoPath)).Json["streams"][0];
+        Assert.Equal((160, "10"), ((int)video["width"], (string)video["nb_frames"]));
+        var frame = await CLIToolBox.ExtractVideoFrameAsync(vm.UpscaledVideoPath, "png".GetTmpFileWithExtension(), TimeSpan.FromSeconds(0.5));
+        using var image = new MagickImage(frame);
+        Assert.True(image.GetPixels().GetPixel(80, 60).ToColor().R > 200);
+    });
+
+    [Fact]
+    public Task BatchPhotoFacePutsTheFaceOnTheTargetPhoto() => WithServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+        vm.RestoresFaces = false;
+        var face = Path.Combine(_folder, "face.png");
+        using (var image = new MagickImage(MagickColors.Blue, 30, 30)) image.Write(face);
+        vm.AddPhoto(face);
+        await vm.SetTargetAsync(MakeImage("target.png", MagickFormat.Png));
+
+        await vm.SendAsync();
+
+        using var result = new MagickImage(vm.UpscaledVideoPath);
+        Assert.Equal(MagickColors.Blue, result.GetPixels().GetPixel(32, 24).ToColor());
+    });
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

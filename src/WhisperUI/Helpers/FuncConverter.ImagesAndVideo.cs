@@ -10,6 +10,10 @@ public partial class FuncConverter
         Add("BoolToThickness3Converter", (v, a) => new Thickness((v is true) != (a == "r") ? 3 : 0)) +
         Add("OutputFolderPathConverter", (v, a) => (v as string).IfEmptyUse(Extension.Translate("MegaZoom_OutputFolderPathNotSet"))) +
         Add("ImageFileSizeConverter", (v, a) => v is string path && File.Exists(path) ? new FileInfo(path).Length.ToFileSizeText() : null) +
+        Add("FileNameConverter", (v, a) => Path.GetFileName(v as string)) +
+        Add("FileImageSourceConverter", (v, a) => v is not string path || !File.Exists(path) ? null
+            : new[] { ".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm" }.Contains(Path.GetExtension(path).ToLowerInvariant())
+                ? Windows.Media.Core.MediaSource.CreateFromUri(new Uri(path)) : new BitmapImage(new Uri(path))) +
         Add("ImageSourceConverter", (v, a) => v is string path && File.Exists(path) ? new BitmapImage(new Uri(path)) : v as ImageSource);
 }
 
@@ -19,4 +23,12 @@ public class BoolToVisibilityConverter : IValueConverter
     public object Convert(object value, Type targetType, object parameter, string language) => FuncConverter.Show(value is true, null);
 
     public object ConvertBack(object value, Type targetType, object parameter, string language) => value is Visibility.Visible;
+}
+
+/// <summary>The App resource "expandCollapseGlyphConverter": true (expanded, busy) the chevron up, false the chevron down.</summary>
+public class ExpandCollapseGlyphConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, string language) => value is true ? "\uE70E" : "\uE70D";
+
+    public object ConvertBack(object value, Type targetType, object parameter, string language) => throw new NotSupportedException();
 }

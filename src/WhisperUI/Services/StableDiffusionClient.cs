@@ -47,6 +47,16 @@ public class StableDiffusionClient(IAppSettings appSettings)
         return answer["images"].Select(i => Convert.FromBase64String((string)i)).ToList();
     }
 
+    /// <summary>Images from the prompt, starting from the image.</summary>
+    public async Task<List<byte[]>> Image2ImageAsync(byte[] image, string prompt, string negativePrompt, CancellationToken token = default)
+    {
+        var answer = await PostAsync("/sdapi/v1/img2img", new JObject
+        {
+            ["init_images"] = new JArray(Base64(image)), ["prompt"] = prompt, ["negative_prompt"] = negativePrompt ?? "", ["denoising_strength"] = 0.6,
+        }, token);
+        return answer["images"].Select(i => Convert.FromBase64String((string)i)).ToList();
+    }
+
     /// <summary>The target image with the face of the source image.</summary>
     public async Task<byte[]> SwapFaceAsync(byte[] source, byte[] target, CancellationToken token = default)
     {

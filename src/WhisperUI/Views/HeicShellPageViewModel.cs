@@ -51,6 +51,11 @@ public class HeicShellPageViewModel : ViewModelBase
         if (AppGlobalSettings.IsStableDiffusionApp)
         {
             items.Add(Item("StableDiffusion_FaceBlend", typeof(AIFaceBlendPage)));
+            items.Add(Item("StableDiffusion_FaceClone", typeof(FaceClonePage)));
+        }
+        if (AppGlobalSettings.IsBatchPhotoFaceChangerApp)
+        {
+            items.Add(Item("StableDiffusion_BatchPhotoFace", typeof(BatchPhotoFacePage)));
         }
         if (AppGlobalSettings.IsAIFFmpegApp)
         {

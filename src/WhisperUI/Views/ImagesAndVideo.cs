@@ -42,3 +42,14 @@ public static partial class WinUI3Helper
 public sealed partial class ReportAIControl : UserControl
 {
 }
+
+// Partial piece (brief rule 2) of the chat area's MessageItem, the chat model, with the members the Stable Diffusion
+// pages set: the text and the images of a message.
+public partial class MessageItem
+{
+    public string Message { get; set; }
+
+    public bool IsSystemMessage { get; set; }
+
+    public string[] ImagePath { get; set; }
+}

@@ -1,11 +1,7 @@
-using ComputeSharp;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
-using OpenAI.Chat;
 using ParallaxGalleryControl;
-using ScorpioFrameworkPlugin;
 using System;
-using System.Runtime.Intrinsics;
 using System.Threading.Tasks;
 using Windows.ApplicationModel.DataTransfer;
 namespace WhisperUI
