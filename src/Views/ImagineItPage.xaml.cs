@@ -1,12 +1,9 @@
-using CommunityToolkit.Common.Collections;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Documents;
 using System;
-using OpenAI.Chat;
 using System.Threading.Tasks;
 using System.Text.Json;
-using WinUIEx;
 
 namespace WhisperUI;
 

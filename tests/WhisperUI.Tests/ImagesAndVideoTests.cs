@@ -338,6 +338,59 @@ public class ImagesAndVideoTests : IDisposable
         using var result = new MagickImage(vm.UpscaledVideoPath);
         Assert.Equal(MagickColors.Blue, result.GetPixels().GetPixel(32, 24).ToColor());
     });
+
+    [Fact]
+    public Task StableDiffusionGeneratesImagesFromThePromptOrFromTheDroppedPhoto() => WithServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+        vm.UseTestPromptCommand.Execute(null);
+        vm.GenerationModeIndex = 1;
+        await vm.SendAsync();
+
+        Assert.Equal(("", 4), (vm.InputMessage, vm.Message.ImagePath.Length));
+        using (var generated = new MagickImage(vm.Message.ImagePath[0])) Assert.Equal((512u, 512u), (generated.Width, generated.Height));
+
+        vm.AddPhoto(MakeImage("start.png", MagickFormat.Png));
+        vm.InputMessage = "the same, in blue";
+        await vm.SendAsync();
+
+        Assert.Equal(2, vm.Messages.Count);
+        using var edited = new MagickImage(Assert.Single(vm.Message.ImagePath));
+        Assert.Equal((64u, 48u), (edited.Width, edited.Height));
+    });
+
+    [Fact]
+    public Task ImageUpscalerDoublesTheDroppedPhotos() => WithServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+        vm.AddPhoto(MakeImage("small.png", MagickFormat.Png));
+        await vm.SendAsync();
+
+        using var upscaled = new MagickImage(Assert.Single(Assert.Single(vm.Messages).ImagePath));
+        Assert.Equal((128u, 96u), (upscaled.Width, upscaled.Height));
+        Assert.True(vm.CanDrop);
+    });
+
+    [Fact]
+    public async Task StableDiffusionReportsAServerThatDoesNotAnswer()
+    {
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        var old = settings.StableDiffusionServerUrl;
+        settings.StableDiffusionServerUrl = "http://127.0.0.1:9";
+        try
+        {
+            var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+            vm.InputMessage = "a cat";
+            await vm.SendAsync();
+            Assert.Empty(vm.Messages);
+            Assert.Single(vm.Logs);
+            Assert.True(vm.IsReady);
+        }
+        finally
+        {
+            settings.StableDiffusionServerUrl = old;
+        }
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

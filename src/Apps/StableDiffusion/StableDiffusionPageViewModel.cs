@@ -107,6 +107,8 @@ public class StableDiffusionPageViewModel : ViewModelBase
     public double ProgressValue { get => _progressValue; set => Set(ref _progressValue, value); }
     public double GlobalProgressValue { get => _globalProgressValue; set => Set(ref _globalProgressValue, value); }
 
+    public string[] GenerationModes { get; } = ["One image", "Four images"];
+
     /// <summary>0 one image, 1 four images (ImagineIt).</summary>
     int _generationModeIndex;
     public int GenerationModeIndex { get => _generationModeIndex; set => Set(ref _generationModeIndex, value); }
@@ -138,7 +140,15 @@ public class StableDiffusionPageViewModel : ViewModelBase
         displayTransport?.Invoke();
     }
 
-    public Task TryAddStorageItem(IStorageItem item) => SetTargetAsync(item.Path);
+    /// <summary>The Batch Photo Face Changer app takes a dropped photo as the target; the other pages as an input photo.</summary>
+    public bool PhotoIsTarget { get; set; } = AppGlobalSettings.IsBatchPhotoFaceChangerApp;
+
+    /// <summary>The page's main drop: a video (or, see PhotoIsTarget, a photo) to work on, else an input photo.</summary>
+    public async Task TryAddStorageItem(IStorageItem item)
+    {
+        if (IsVideo(item.Path) || PhotoIsTarget) await SetTargetAsync(item.Path);
+        else AddPhoto(item.Path);
+    }
 
     public Task TryAddPhotoStorageItem(IStorageItem item)
     {

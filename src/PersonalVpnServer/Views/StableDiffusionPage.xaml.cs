@@ -1,5 +1,3 @@
-using ChatGPT;
-using CommunityToolkit.WinUI.Animations;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
@@ -7,7 +5,6 @@ using Microsoft.UI.Xaml.Media.Animation;
 using WinRT.Interop;
 using System.Numerics;
 using Windows.Storage;
-using WhisperUISettings;
 
 namespace WhisperUI;
 

@@ -50,6 +50,9 @@ public class HeicShellPageViewModel : ViewModelBase
         }
         if (AppGlobalSettings.IsStableDiffusionApp)
         {
+            items.Add(Item("StableDiffusion_Generate", typeof(StableDiffusionPage)));
+            items.Add(Item("StableDiffusion_ImagineIt", typeof(ImagineItPage)));
+            items.Add(Item("StableDiffusion_Upscale", typeof(ImageUpscalerPage)));
             items.Add(Item("StableDiffusion_FaceBlend", typeof(AIFaceBlendPage)));
             items.Add(Item("StableDiffusion_FaceClone", typeof(FaceClonePage)));
         }

@@ -53,3 +53,13 @@ public partial class MessageItem
 
     public string[] ImagePath { get; set; }
 }
+
+// Partial pieces (brief rule 2) of the chat area's bubbles (ChatBubbleControl; ChatImageBubbleControl in
+// repos/PersonalVpnServer/WhisperUI/Views/ChatImageBubbleControl.*): the Stable Diffusion pages only place them.
+public partial class ChatBubbleControl : UserControl
+{
+}
+
+public sealed partial class ChatImageBubbleControl : UserControl
+{
+}
