@@ -37,7 +37,7 @@ public class FaceFusionWebPageViewModel : ViewModelBase
             using (MakeBusy())
             {
                 await WebView2.EnsureCoreWebView2Async();
-                string url = "http://127.0.0.1:7860";
+                string url = IOC.Container.GetInstance<IAppSettings>().StableDiffusionServerUrl;
                 WebView2.Source = new Uri(url);
             }
         }

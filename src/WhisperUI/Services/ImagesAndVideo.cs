@@ -27,6 +27,12 @@ public partial class AppSettings
     public string MegaZoomOutputFolderPath { get => _store.Get<string>(nameof(MegaZoomOutputFolderPath)); set => _store.Set(nameof(MegaZoomOutputFolderPath), value); }
 }
 
+/// <summary>Starts the app's local server (the core's service).</summary>
+public partial interface IHttpStartServer
+{
+    Task StartServerAsync();
+}
+
 /// <summary>The outside command-line tools: ffmpeg and ffprobe, found through the settings.</summary>
 public static partial class CLIToolBox
 {
