@@ -1,5 +1,20 @@
 namespace WhisperUI;
 
+/// <summary>What the flavours share.</summary>
+public static partial class ApplicationShared
+{
+    /// <summary>The running app's name: the text of "AppName_{flavour}", else the flavour's name.</summary>
+    public static string UpdateAppName()
+    {
+        var flavour = typeof(AppGlobalSettings).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+            .FirstOrDefault(p => p.PropertyType == typeof(bool) && p.Name.StartsWith("Is") && p.Name.EndsWith("App") && (bool)p.GetValue(null))
+            ?.Name[2..^3] ?? "WhisperUI";
+        var key = $"AppName_{flavour}";
+        var name = Extension.Translate(key);
+        return name == key ? flavour : name;
+    }
+}
+
 public static partial class AppGlobalSettings
 {
     /// <summary>The folder the user picked for the results (the status bar's save location); null: beside the source.</summary>

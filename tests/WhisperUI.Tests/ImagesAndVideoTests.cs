@@ -412,4 +412,19 @@ public class ImagesAndVideoFlavourTests
             AppGlobalSettings.IsAacStudioApp = false;
         }
     }
+
+    [Fact]
+    public void StableDiffusionAppOpensHeicShellWithItsPages()
+    {
+        AppGlobalSettings.IsStableDiffusionApp = true;
+        try
+        {
+            Assert.Equal(typeof(HeicShellPage), AppGlobalSettings.RootPageType);
+            Assert.Contains(typeof(PhotoMakerPage), HeicShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
+        }
+        finally
+        {
+            AppGlobalSettings.IsStableDiffusionApp = false;
+        }
+    }
 }

@@ -52,6 +52,7 @@ public class HeicShellPageViewModel : ViewModelBase
         {
             items.Add(Item("StableDiffusion_Generate", typeof(StableDiffusionPage)));
             items.Add(Item("StableDiffusion_ImagineIt", typeof(ImagineItPage)));
+            items.Add(Item("StableDiffusion_PhotoMaker", typeof(PhotoMakerPage)));
             items.Add(Item("StableDiffusion_Upscale", typeof(ImageUpscalerPage)));
             items.Add(Item("StableDiffusion_FaceBlend", typeof(AIFaceBlendPage)));
             items.Add(Item("StableDiffusion_FaceClone", typeof(FaceClonePage)));
