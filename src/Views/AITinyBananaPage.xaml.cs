@@ -1,13 +1,7 @@
-using CommunityToolkit.WinUI;
-using IxreVik.Services.Ad;
 using System;
 using System.Threading.Tasks;
-using SixLabors.ImageSharp.Processing;
-using SixLabors.ImageSharp.Formats.Png;
 using Windows.Graphics.Imaging;
-using IxreVik.ContentDialogControls;
 using OpenAI;
-using SixLabors.ImageSharp;
 using Windows.Storage.Pickers;
 using Windows.UI.Popups;
 using WinRT.Interop;

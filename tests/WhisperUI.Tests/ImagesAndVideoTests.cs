@@ -2,6 +2,7 @@ using System.Runtime.CompilerServices;
 using System.Net;
 using System.Net.Sockets;
 using ImageMagick;
+using OpenAIImagesStandIn;
 using StableDiffusionStandIn;
 using WhisperUI.Apps.WhisperUI;
 
@@ -254,13 +255,31 @@ public class ImagesAndVideoTests : IDisposable
         File.Delete(vm.EnhancedVideoPath);
     }
 
-    /// <summary>Runs the action with the Stable Diffusion stand-in at the server setting's address.</summary>
-    static async Task WithServerAsync(Func<Task> action)
+    static string FreeUrl()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
         listener.Stop();
+        return url;
+    }
+
+    /// <summary>Runs the action with the image generation stand-in at the server setting's address.</summary>
+    static async Task WithImagesServerAsync(Func<Task> action)
+    {
+        var url = FreeUrl() + "/v1";
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        var old = settings.ImageGenerationServerUrl;
+        using var server = new OpenAIImagesServer(url);
+        settings.ImageGenerationServerUrl = url;
+        try { await action(); }
+        finally { settings.ImageGenerationServerUrl = old; }
+    }
+
+    /// <summary>Runs the action with the Stable Diffusion stand-in at the server setting's address.</summary>
+    static async Task WithServerAsync(Func<Task> action)
+    {
+        var url = FreeUrl();
         var settings = IOC.Container.GetInstance<IAppSettings>();
         var old = settings.StableDiffusionServerUrl;
         using var server = new StableDiffusionServer(url);
@@ -391,6 +410,24 @@ public class ImagesAndVideoTests : IDisposable
             settings.StableDiffusionServerUrl = old;
         }
     }
+
+    [Fact]
+    public Task TinyBananaGeneratesFromThePromptOrEditsTheInputImage() => WithImagesServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<AITinyBananaPageViewModel>();
+        vm.GenerateCommand.Execute("");
+        Assert.False(vm.HasGeneratedImage);
+
+        await vm.GenerateAsync("a banana on the moon");
+        using (var generated = new MagickImage(vm.GeneratedImagePath)) Assert.Equal((1024u, 1024u), (generated.Width, generated.Height));
+
+        vm.InputImagePath = MakeImage("photo.png", MagickFormat.Png);
+        await vm.GenerateAsync("make it blue");
+        Assert.Equal("", vm.StatusText);
+        using var edited = new MagickImage(vm.GeneratedImagePath);
+        Assert.Equal((64u, 48u), (edited.Width, edited.Height));
+        Assert.NotEqual(MagickColors.OrangeRed, edited.GetPixels().GetPixel(0, 0).ToColor());
+    });
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the
