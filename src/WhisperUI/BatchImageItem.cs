@@ -35,3 +35,14 @@ public class BatchImageItem(string filePath, uint width, uint height) : ViewMode
         RaisePropertyChanged(nameof(StatusColor));
     }
 }
+
+/// <summary>An input photo of the photo operations page.</summary>
+public class InputImageItem(string filePath)
+{
+    public string FilePath { get; } = filePath;
+
+    public string FileName => Path.GetFileName(FilePath);
+
+    ImageSource _thumbnail;
+    public ImageSource Thumbnail => _thumbnail ??= new BitmapImage(new Uri(FilePath)) { DecodePixelWidth = 200 };
+}

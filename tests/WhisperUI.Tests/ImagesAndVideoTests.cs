@@ -428,6 +428,22 @@ public class ImagesAndVideoTests : IDisposable
         Assert.Equal((64u, 48u), (edited.Width, edited.Height));
         Assert.NotEqual(MagickColors.OrangeRed, edited.GetPixels().GetPixel(0, 0).ToColor());
     });
+
+    [Fact]
+    public Task PhotoOpsEditsEachPhotoByThePromptAndBrowsesTheResults() => WithImagesServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<AIPhotoOpsPageViewModel>();
+        vm.AddImages([MakeImage("a.png", MagickFormat.Png), MakeImage("b.jpg", MagickFormat.Jpeg), Path.Combine(_folder, "notes.txt")]);
+        vm.UserPrompt = "warmer light";
+
+        await vm.ProcessAsync();
+
+        Assert.Equal((2, "1 / 2", true, false), (vm.Outputs.Count, vm.OutputIndexDisplay, vm.CanGoNext, vm.CanGoPrevious));
+        vm.NextOutputCommand.Execute(null);
+        Assert.Equal((vm.Outputs[1], false), (vm.CurrentOutputPath, vm.CanGoNext));
+        using var image = new MagickImage(vm.CurrentOutputPath);
+        Assert.Equal((64u, 48u), (image.Width, image.Height));
+    });
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

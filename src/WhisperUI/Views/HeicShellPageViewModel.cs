@@ -56,6 +56,7 @@ public class HeicShellPageViewModel : ViewModelBase
             items.Add(Item("StableDiffusion_Upscale", typeof(ImageUpscalerPage)));
             items.Add(Item("StableDiffusion_FaceBlend", typeof(AIFaceBlendPage)));
             items.Add(Item("StableDiffusion_TinyBanana", typeof(AITinyBananaPage)));
+            items.Add(Item("StableDiffusion_PhotoOps", typeof(AIPhotoOpsPage)));
             items.Add(Item("StableDiffusion_FaceClone", typeof(FaceClonePage)));
             items.Add(Item("StableDiffusion_FaceFusionWeb", typeof(FaceFusionWebPage)));
         }

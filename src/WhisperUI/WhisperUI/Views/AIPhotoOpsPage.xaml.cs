@@ -1,7 +1,6 @@
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Data;
-using Scorpio.Commands;
 using System.Threading.Tasks;
 using Windows.ApplicationModel.DataTransfer;
 
