@@ -1,5 +1,3 @@
-using FFmpegInteropX;
-using dalnefen.Toolkit10;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Microsoft.UI.Xaml;
