@@ -3,8 +3,14 @@ namespace System;
 public static partial class SystemExtension
 {
     /// <summary>A new file path in the temp folder with the extension (e.g. "png").</summary>
-    public static string GetTmpFileWithExtension(this string extension) =>
+    public static string GetTmpFileWithExtension(string extension) =>
         IO.Path.Combine(IO.Path.GetTempPath(), $"{Guid.NewGuid():N}.{extension.TrimStart('.')}");
+}
+
+public static class TmpFileExtensions
+{
+    /// <summary>"png".GetTmpFileWithExtension(): see SystemExtension.GetTmpFileWithExtension.</summary>
+    public static string GetTmpFileWithExtension(this string extension) => SystemExtension.GetTmpFileWithExtension(extension);
 
     /// <summary>A byte count as "12.3 MB".</summary>
     public static string ToFileSizeText(this long bytes)

@@ -444,6 +444,32 @@ public class ImagesAndVideoTests : IDisposable
         using var image = new MagickImage(vm.CurrentOutputPath);
         Assert.Equal((64u, 48u), (image.Width, image.Height));
     });
+
+    [Fact]
+    public async Task MediaPlayerFFControlShowsTheFrameAtTheSliderPosition()
+    {
+        var vm = IOC.Container.GetInstance<MediaPlayerFFControlViewModel>();
+        async Task<string> NextImageAsync(string raise)
+        {
+            var shown = new TaskCompletionSource<string>();
+            System.ComponentModel.PropertyChangedEventHandler handler = (a, b) => { if (b.PropertyName == "ImagePath") shown.TrySetResult(vm.ImagePath); };
+            vm.PropertyChanged += handler;
+            vm.RaisePropertyChanged(raise);
+            var image = await shown.Task.WaitAsync(TimeSpan.FromSeconds(30));
+            vm.PropertyChanged -= handler;
+            return image;
+        }
+        vm.VideoPath = MakeVideo("clip.mp4");
+
+        var first = await NextImageAsync("VideoPath");
+        Assert.Equal((3000.0, true), (vm.VideoDuration, vm.HasImage));
+        vm.VideoPosition.Push(2500);
+        var later = await NextImageAsync("VideoPosition");
+
+        Assert.False(File.Exists(first));
+        using var frame = new MagickImage(later);
+        Assert.Equal((160u, 120u), (frame.Width, frame.Height));
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

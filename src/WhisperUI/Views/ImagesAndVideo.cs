@@ -63,3 +63,9 @@ public partial class ChatBubbleControl : UserControl
 public sealed partial class ChatImageBubbleControl : UserControl
 {
 }
+
+// Partial piece (brief rule 2) of the chat area's ChatImageBubbleControlViewModel: MediaPlayerFFControlViewModel only
+// names it in its telemetry.
+public partial class ChatImageBubbleControlViewModel
+{
+}
