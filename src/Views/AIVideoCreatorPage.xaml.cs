@@ -1,11 +1,8 @@
 using System.Threading.Tasks;
 using Microsoft.UI.Xaml;
-using Microsoft.UI.Xaml.Animation;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;
-using ScorpioPlayer.Core;
-using SCORPIOXINC.Toolkit.IO;
 using Windows.UI;
 
 namespace WhisperUI;

@@ -1,7 +1,8 @@
-// Stand-in for an OpenAI-compatible image generation service (images/generations and images/edits), which cannot be
-// had here. It answers with images computed from the request with Magick.NET: a generation is a gradient of the asked
-// size whose colours come from the prompt; an edit is the sent image tinted by the prompt. Start it on the address of
-// the ImageGenerationServerUrl setting.
+// Stand-in for an OpenAI-compatible image and video generation service (images/generations, images/edits, videos),
+// which cannot be had here. It answers with media computed from the request: a generated image is a gradient of the
+// asked size whose colours come from the prompt (Magick.NET); an edit is the sent image tinted by the prompt; a video
+// is a clip of the asked size and length (ffmpeg), of the prompt's colour or of the sent image, done at once. Start it
+// on the address of the ImageGenerationServerUrl setting.
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -14,6 +15,7 @@ namespace OpenAIImagesStandIn;
 public sealed class OpenAIImagesServer : IDisposable
 {
     readonly HttpListener _listener = new();
+    readonly Dictionary<string, byte[]> _videos = new();
 
     /// <summary>Listens on the address, e.g. "http://127.0.0.1:8080/v1/".</summary>
     public OpenAIImagesServer(string url)
@@ -57,6 +59,11 @@ public sealed class OpenAIImagesServer : IDisposable
                 edited.Colorize(new MagickColor(Colour(Encoding.UTF8.GetString(parts.First(p => p.Name == "prompt").Data), 0)), new Percentage(40));
                 image = Convert.ToBase64String(edited.ToByteArray(MagickFormat.Png));
             }
+            else if (context.Request.Url.AbsolutePath.Contains("/videos"))
+            {
+                Video(context, body.ToArray());
+                return;
+            }
             else
             {
                 response.StatusCode = 404;
@@ -71,6 +78,58 @@ public sealed class OpenAIImagesServer : IDisposable
             response.StatusCode = 400;
             response.OutputStream.Write(Encoding.UTF8.GetBytes(new JObject { ["error"] = new JObject { ["message"] = e.Message } }.ToString()));
         }
+    }
+
+    /// <summary>POST videos makes the clip; GET videos/{id} tells it is done; GET videos/{id}/content gives it.</summary>
+    void Video(HttpListenerContext context, byte[] body)
+    {
+        var response = context.Response;
+        var segments = context.Request.Url.AbsolutePath.Split("/videos")[1].Trim('/').Split('/');
+        if (context.Request.HttpMethod == "POST")
+        {
+            var parts = Multipart(body, context.Request.ContentType).ToDictionary(p => p.Name, p => p.Data);
+            string Text(string name) => parts.TryGetValue(name, out var data) ? Encoding.UTF8.GetString(data) : null;
+            var size = (Text("size") ?? "1280x720").Split('x');
+            var folder = Directory.CreateTempSubdirectory("video").FullName;
+            var output = Path.Combine(folder, "video.mp4");
+            string[] input = parts.TryGetValue("input_reference", out var picture)
+                ? ["-loop", "1", "-i", Save(Path.Combine(folder, "input.png"), picture)]
+                : ["-f", "lavfi", "-i", $"color=c=0x{Colour(Text("prompt"), 0)[1..]}:s={size[0]}x{size[1]}"];
+            var info = new System.Diagnostics.ProcessStartInfo("ffmpeg") { RedirectStandardError = true };
+            string[] arguments = ["-y", .. input, "-t", Text("seconds") ?? "4", "-r", "8", "-vf", $"scale={size[0]}:{size[1]}", "-pix_fmt", "yuv420p", output];
+            foreach (var argument in arguments) info.ArgumentList.Add(argument);
+            using (var ffmpeg = System.Diagnostics.Process.Start(info))
+            {
+                ffmpeg.StandardError.ReadToEnd();
+                ffmpeg.WaitForExit();
+            }
+            var id = "video_" + Guid.NewGuid().ToString("N");
+            lock (_videos) _videos[id] = File.ReadAllBytes(output);
+            Directory.Delete(folder, true);
+            Json(response, new JObject { ["id"] = id, ["object"] = "video", ["status"] = "queued", ["progress"] = 0 });
+            return;
+        }
+        byte[] video;
+        lock (_videos) _videos.TryGetValue(segments[0], out video);
+        if (video == null) response.StatusCode = 404;
+        else if (segments.Length > 1 && segments[1] == "content")
+        {
+            response.ContentType = "video/mp4";
+            response.OutputStream.Write(video);
+        }
+        else Json(response, new JObject { ["id"] = segments[0], ["object"] = "video", ["status"] = "completed", ["progress"] = 100 });
+    }
+
+    static string Save(string path, byte[] data)
+    {
+        File.WriteAllBytes(path, data);
+        return path;
+    }
+
+    static void Json(HttpListenerResponse response, JObject json)
+    {
+        response.ContentType = "application/json";
+        response.OutputStream.Write(Encoding.UTF8.GetBytes(json.ToString()));
     }
 
     static string Colour(string text, int from) => "#" + Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text ?? "")), from, 3);

@@ -470,6 +470,23 @@ public class ImagesAndVideoTests : IDisposable
         using var frame = new MagickImage(later);
         Assert.Equal((160u, 120u), (frame.Width, frame.Height));
     }
+
+    [Fact]
+    public Task VideoCreatorMakesAVideoFromThePromptStartingFromTheImage() => WithImagesServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<AIVideoCreatorPageViewModel>();
+        Assert.False(vm.CanGenerate);
+        vm.PromptText = "waves on a beach";
+        vm.InputImagePath = MakeImage("beach.png", MagickFormat.Png);
+
+        await vm.GenerateAsync();
+
+        var info = await CLIToolBox.OpenMediaInfoFileAsync(vm.VideoPath);
+        Assert.Equal((1280, 720), ((int)info.Json["streams"][0]["width"], (int)info.Json["streams"][0]["height"]));
+        Assert.InRange(info.GetDuration().TotalSeconds, 3.9, 4.1);
+        using var frame = new MagickImage(await CLIToolBox.ExtractVideoFrameAsync(vm.VideoPath, "png".GetTmpFileWithExtension(), TimeSpan.FromSeconds(1)));
+        Assert.True(frame.GetPixels().GetPixel(640, 360).ToColor().R > 200);
+    });
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

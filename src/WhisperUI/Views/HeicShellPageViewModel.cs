@@ -57,6 +57,7 @@ public class HeicShellPageViewModel : ViewModelBase
             items.Add(Item("StableDiffusion_FaceBlend", typeof(AIFaceBlendPage)));
             items.Add(Item("StableDiffusion_TinyBanana", typeof(AITinyBananaPage)));
             items.Add(Item("StableDiffusion_PhotoOps", typeof(AIPhotoOpsPage)));
+            items.Add(Item("StableDiffusion_VideoCreator", typeof(AIVideoCreatorPage)));
             items.Add(Item("StableDiffusion_FaceClone", typeof(FaceClonePage)));
             items.Add(Item("StableDiffusion_FaceFusionWeb", typeof(FaceFusionWebPage)));
         }

@@ -1,0 +1,124 @@
+using dalnefen.Toolkit14;
+using Microsoft.UI.Xaml.Media.Imaging;
+using ParallaxGalleryControl;
+using Windows.ApplicationModel.DataTransfer;
+using Windows.Media.Core;
+using Windows.Media.Playback;
+using Windows.Storage;
+using Windows.Storage.Pickers;
+
+namespace WhisperUI;
+
+/// <summary>A short video from a prompt (starting from the input image, when there is one) through the video service.</summary>
+public class AIVideoCreatorPageViewModel : ViewModelBase
+{
+    readonly VideoGenerationClient client;
+    readonly ICustomEvent customEvent;
+    CancellationTokenSource _cts;
+
+    public AIVideoCreatorPageViewModel(VideoGenerationClient client, ICustomEvent customEvent)
+    {
+        this.client = client;
+        this.customEvent = customEvent;
+        PropertyChanged += (a, b) =>
+        {
+            if (b.PropertyName is nameof(IsBusy) or nameof(PromptText)) RaisePropertyChanged(nameof(CanGenerate));
+        };
+        GenerateCommand = new SimpleCommand(async _ => await GenerateAsync());
+        CancelCommand = new SimpleCommand(_ => _cts?.Cancel());
+        BrowseInputImageCommand = new SimpleCommand(async _ => await BrowseInputImageAsync());
+        ClearInputImageCommand = new SimpleCommand(_ => InputImagePath = null);
+        SaveVideoCommand = new SimpleCommand(async _ => await SaveVideoAsync());
+        CopyVideoCommand = new SimpleCommand(async _ => await CopyVideoAsync());
+        ResetCommand = new SimpleCommand(_ => { _cts?.Cancel(); InputImagePath = VideoPath = null; PromptText = ""; });
+    }
+
+    public Func<XamlRoot> GetXamlRootCallback { get; set; }
+
+    public IRelativeProgressBar RelativeProgress { get; set; }
+
+    /// <summary>Hands the player of the generated video to the page.</summary>
+    public Action<MediaPlayer> SetMediaPlayerCallback { get; set; }
+
+    public SimpleCommand GenerateCommand { get; }
+    public SimpleCommand CancelCommand { get; }
+    public SimpleCommand BrowseInputImageCommand { get; }
+    public SimpleCommand ClearInputImageCommand { get; }
+    public SimpleCommand SaveVideoCommand { get; }
+    public SimpleCommand CopyVideoCommand { get; }
+    public SimpleCommand ResetCommand { get; }
+
+    string _promptText = "", _inputImagePath, _videoPath, _statusText;
+    public string PromptText { get => _promptText; set => Set(ref _promptText, value); }
+    public string StatusText { get => _statusText; set => Set(ref _statusText, value); }
+
+    public string InputImagePath
+    {
+        get => _inputImagePath;
+        set
+        {
+            Set(ref _inputImagePath, value);
+            foreach (var name in new[] { nameof(InputImageSource), nameof(HasInputImage), nameof(InputImageDisplayName) }) RaisePropertyChanged(name);
+        }
+    }
+
+    public string VideoPath { get => _videoPath; set { Set(ref _videoPath, value); RaisePropertyChanged(nameof(HasVideo)); } }
+
+    public ImageSource InputImageSource => InputImagePath == null ? null : new BitmapImage(new Uri(InputImagePath));
+    public bool HasInputImage => InputImagePath != null;
+    public string InputImageDisplayName => Path.GetFileName(InputImagePath);
+    public bool HasVideo => VideoPath != null;
+    public bool CanGenerate => !IsBusy && PromptText.IsNotEmptyItems();
+
+    public async Task GenerateAsync()
+    {
+        if (!CanGenerate) return;
+        using var _ = MakeBusy();
+        using var op = customEvent.StartOp("AIVideoCreatorPageViewModel_Generate");
+        _cts = new CancellationTokenSource();
+        RelativeProgress?.Start();
+        try
+        {
+            var image = HasInputImage ? await File.ReadAllBytesAsync(InputImagePath) : null;
+            var video = await client.GenerateAsync(PromptText, image, "1280x720", 4, p => StatusText = $"{p:0}%", _cts.Token);
+            var path = "mp4".GetTmpFileWithExtension();
+            await File.WriteAllBytesAsync(path, video);
+            VideoPath = path;
+            StatusText = "";
+            SetMediaPlayerCallback?.Invoke(new MediaPlayer { Source = MediaSource.CreateFromUri(new Uri(path)), AutoPlay = true, IsLoopingEnabled = true });
+        }
+        catch (Exception e)
+        {
+            StatusText = e is OperationCanceledException ? "Cancelled" : e.Message;
+        }
+        finally
+        {
+            RelativeProgress?.Stop();
+        }
+    }
+
+    async Task BrowseInputImageAsync()
+    {
+        var picker = new FileOpenPicker();
+        GlobalApp.Initialize(picker);
+        foreach (var extension in new[] { ".png", ".jpg", ".jpeg", ".webp" }) picker.FileTypeFilter.Add(extension);
+        if (await picker.PickSingleFileAsync() is { } file) InputImagePath = file.Path;
+    }
+
+    async Task SaveVideoAsync()
+    {
+        if (!HasVideo) return;
+        var picker = new FileSavePicker { SuggestedFileName = "video" };
+        GlobalApp.Initialize(picker);
+        picker.FileTypeChoices.Add("MP4", [".mp4"]);
+        if (await picker.PickSaveFileAsync() is { } file) File.Copy(VideoPath, file.Path, true);
+    }
+
+    async Task CopyVideoAsync()
+    {
+        if (!HasVideo) return;
+        var package = new DataPackage();
+        package.SetStorageItems([await StorageFile.GetFileFromPathAsync(VideoPath)]);
+        Clipboard.SetContent(package);
+    }
+}
