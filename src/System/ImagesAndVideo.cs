@@ -2,15 +2,9 @@ namespace System;
 
 public static partial class SystemExtension
 {
-    /// <summary>A new file path in the temp folder with the extension (e.g. "png").</summary>
-    public static string GetTmpFileWithExtension(string extension) =>
-        IO.Path.Combine(IO.Path.GetTempPath(), $"{Guid.NewGuid():N}.{extension.TrimStart('.')}");
-}
-
-public static class TmpFileExtensions
-{
-    /// <summary>"png".GetTmpFileWithExtension(): see SystemExtension.GetTmpFileWithExtension.</summary>
-    public static string GetTmpFileWithExtension(this string extension) => SystemExtension.GetTmpFileWithExtension(extension);
+    /// <summary>A new file name in the temp folder with the given extension ("wav" or ".wav").</summary>
+    public static string GetTmpFileWithExtension(this string extension) =>
+        IO.Path.Combine(IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + "." + extension.TrimStart('.'));
 
     /// <summary>A byte count as "12.3 MB".</summary>
     public static string ToFileSizeText(this long bytes)

@@ -80,7 +80,7 @@ public class HeicFileItem : ViewModelBase
             }
             else
             {
-                var info = await CLIToolBox.OpenMediaInfoFileAsync(Path, token)
+                var info = await CLIToolBox.OpenMediaInfoFileAsync(Path)
                     ?? throw new InvalidDataException($"{Path}: not a media file");
                 string[] codec = conversion == StudioConversion.Aac
                     ? ["-vn", "-c:a", "aac", "-b:a", "192k"]

@@ -8,11 +8,7 @@ namespace WhisperUI;
 
 public partial interface IAppSettings
 {
-    /// <summary>The ffmpeg program (a path, or a name found on PATH).</summary>
     string FFmpegPath { get; set; }
-
-    /// <summary>The ffprobe program (a path, or a name found on PATH).</summary>
-    string FFprobePath { get; set; }
 
     /// <summary>The folder MegaZoom writes the upscaled photos to.</summary>
     string MegaZoomOutputFolderPath { get; set; }
@@ -20,11 +16,18 @@ public partial interface IAppSettings
 
 public partial class AppSettings
 {
-    public string FFmpegPath { get => _store.Get(nameof(FFmpegPath), "ffmpeg"); set => _store.Set(nameof(FFmpegPath), value); }
-
-    public string FFprobePath { get => _store.Get(nameof(FFprobePath), "ffprobe"); set => _store.Set(nameof(FFprobePath), value); }
+    public string FFmpegPath { get => _store.Get<string>(nameof(FFmpegPath)); set => _store.Set(nameof(FFmpegPath), value); }
 
     public string MegaZoomOutputFolderPath { get => _store.Get<string>(nameof(MegaZoomOutputFolderPath)); set => _store.Set(nameof(MegaZoomOutputFolderPath), value); }
+}
+
+/// <summary>The outside programs, found through the settings (the FFmpegPath setting; empty: ffmpeg on PATH).</summary>
+public static partial class NativeResource
+{
+    public static string FFmpegExecutable => IOC.Container.GetInstance<IAppSettings>().FFmpegPath.IfEmptyUse("ffmpeg");
+
+    /// <summary>ffprobe, beside the ffmpeg of the settings.</summary>
+    public static string FFprobeExecutable => Path.Combine(Path.GetDirectoryName(FFmpegExecutable) ?? "", "ffprobe" + Path.GetExtension(FFmpegExecutable));
 }
 
 /// <summary>Starts the app's local server (the core's service).</summary>
@@ -33,25 +36,22 @@ public partial interface IHttpStartServer
     Task StartServerAsync();
 }
 
-/// <summary>The outside command-line tools: ffmpeg and ffprobe, found through the settings.</summary>
+/// <summary>Runs the command-line media tools.</summary>
 public static partial class CLIToolBox
 {
-    static IAppSettings Settings => IOC.Container.GetInstance<IAppSettings>();
-
-    /// <summary>ffprobe's description of a media file (format and streams), or null when it cannot be read.</summary>
-    public static async Task<MediaInfoFile> OpenMediaInfoFileAsync(string path, CancellationToken token = default)
+    /// <summary>The ffprobe report (format and streams) of a media file or URL; null when ffprobe cannot read it.</summary>
+    public static async Task<MediaInfoFile> OpenMediaInfoFileAsync(string path)
     {
-        var (code, output, _) = await RunAsync(Settings.FFprobePath,
-            ["-v", "error", "-print_format", "json", "-show_format", "-show_streams", path], token);
-        return code == 0 ? new MediaInfoFile(path, JObject.Parse(output)) : null;
+        var (code, json) = await RunAsync(NativeResource.FFprobeExecutable,
+            new[] { "-v", "error", "-print_format", "json", "-show_format", "-show_streams", path });
+        return code == 0 ? new MediaInfoFile(path, json) : null;
     }
 
     /// <summary>Writes the video's frame at the position to an image file; the file's path, or null.</summary>
     public static async Task<string> ExtractVideoFrameAsync(string videoPath, string imagePath, TimeSpan position)
     {
-        var (code, _, _) = await RunAsync(Settings.FFmpegPath,
-            ["-y", "-v", "error", "-ss", position.TotalSeconds.ToString("0.###", CultureInfo.InvariantCulture),
-             "-i", videoPath, "-frames:v", "1", imagePath], default);
+        var (code, _) = await RunAsync(NativeResource.FFmpegExecutable,
+            ["-y", "-v", "error", "-ss", Seconds(position), "-i", videoPath, "-frames:v", "1", imagePath]);
         return code == 0 && File.Exists(imagePath) ? imagePath : null;
     }
 
@@ -59,14 +59,19 @@ public static partial class CLIToolBox
     /// Returns ffmpeg's log; throws when ffmpeg fails.</summary>
     public static async Task<string> RunFFmpegAsync(IEnumerable<string> arguments, TimeSpan duration, Action<double> progress, CancellationToken token)
     {
-        var (code, _, log) = await RunAsync(Settings.FFmpegPath, ["-y", "-hide_banner", .. arguments], token, line =>
+        var log = new StringBuilder();
+        var (code, _) = await RunAsync(NativeResource.FFmpegExecutable, ["-y", "-hide_banner", .. arguments], line =>
         {
+            lock (log) log.AppendLine(line);
             var i = line.IndexOf("time=", StringComparison.Ordinal);
             if (i >= 0 && duration > TimeSpan.Zero && TimeSpan.TryParse(line.Substring(i + 5).Split(' ')[0], CultureInfo.InvariantCulture, out var time))
                 progress?.Invoke(Math.Clamp(time / duration * 100, 0, 100));
-        });
-        if (code != 0) throw new InvalidOperationException(log);
-        return log;
+        }, token);
+        lock (log)
+        {
+            if (code != 0) throw new InvalidOperationException(log.ToString());
+            return log.ToString();
+        }
     }
 
     /// <summary>Rebuilds a video (or its part from start to end) with each frame passed through the function as PNG bytes,
@@ -77,7 +82,7 @@ public static partial class CLIToolBox
         var frames = Directory.CreateTempSubdirectory("frames").FullName;
         try
         {
-            var info = await OpenMediaInfoFileAsync(input, token) ?? throw new InvalidDataException($"Cannot read {System.IO.Path.GetFileName(input)}");
+            var info = await OpenMediaInfoFileAsync(input) ?? throw new InvalidDataException($"Cannot read {System.IO.Path.GetFileName(input)}");
             var rate = (string)info.Json["streams"].First(s => (string)s["codec_type"] == "video")["r_frame_rate"];
             string[] range = [.. start is { } s ? ["-ss", Seconds(s)] : Array.Empty<string>(), .. end is { } e ? ["-to", Seconds(e)] : Array.Empty<string>()];
             await RunFFmpegAsync([.. range, "-i", input, "-vsync", "0", System.IO.Path.Combine(frames, "%06d.png")], TimeSpan.Zero, null, token);
@@ -98,46 +103,47 @@ public static partial class CLIToolBox
 
     static string Seconds(TimeSpan time) => time.TotalSeconds.ToString("0.###", CultureInfo.InvariantCulture);
 
-    /// <summary>Runs a program; its exit code, output and error output. Cancelling the token kills it.</summary>
-    public static async Task<(int ExitCode, string Output, string Error)> RunAsync(string program, IEnumerable<string> arguments,
-        CancellationToken token, Action<string> onErrorLine = null)
+    /// <summary>Runs a program to its end; returns its exit code and its standard output (-1 when it cannot be started).</summary>
+    public static async Task<(int ExitCode, string Output)> RunAsync(string exe, IEnumerable<string> args, Action<string> log = null, CancellationToken token = default)
     {
-        var info = new ProcessStartInfo(program) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, CreateNoWindow = true };
-        foreach (var argument in arguments) info.ArgumentList.Add(argument);
-        using var process = Process.Start(info);
-        var error = new StringBuilder();
-        process.ErrorDataReceived += (_, e) =>
-        {
-            if (e.Data == null) return;
-            lock (error) error.AppendLine(e.Data);
-            onErrorLine?.Invoke(e.Data);
-        };
-        process.BeginErrorReadLine();
-        var output = process.StandardOutput.ReadToEndAsync(CancellationToken.None);
+        var info = new ProcessStartInfo(exe) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false, CreateNoWindow = true };
+        foreach (var a in args) info.ArgumentList.Add(a);
+        using var process = new Process { StartInfo = info };
+        process.ErrorDataReceived += (s, e) => { if (e.Data != null) log?.Invoke(e.Data); };
         try
         {
-            await process.WaitForExitAsync(token);
+            process.Start();
         }
-        catch (OperationCanceledException)
+        catch (System.ComponentModel.Win32Exception e)
         {
-            process.Kill(true);
-            throw;
+            log?.Invoke(e.Message);
+            return (-1, "");
         }
-        process.WaitForExit();
-        var text = await output;
-        lock (error) return (process.ExitCode, text, error.ToString());
+        process.BeginErrorReadLine();
+        using var kill = token.Register(() => { try { process.Kill(true); } catch (InvalidOperationException) { } });
+        var output = await process.StandardOutput.ReadToEndAsync();
+        await process.WaitForExitAsync();
+        token.ThrowIfCancellationRequested();
+        return (process.ExitCode, output);
     }
 }
 
-/// <summary>A media file as ffprobe describes it.</summary>
-public class MediaInfoFile(string path, JObject json)
+/// <summary>A media file as ffprobe reports it (-show_format -show_streams, JSON).</summary>
+public class MediaInfoFile
 {
-    public string Path { get; } = path;
+    public MediaInfoFile(string path, string json)
+    {
+        Path = path;
+        Json = JObject.Parse(json);
+    }
 
-    public JObject Json { get; } = json;
+    public string Path { get; }
+
+    public JObject Json { get; }
 
     public TimeSpan GetDuration() =>
-        double.TryParse((string)Json["format"]?["duration"], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) ? TimeSpan.FromSeconds(seconds) : TimeSpan.Zero;
+        double.TryParse(Json["format"]?.Value<string>("duration"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s)
+            ? TimeSpan.FromSeconds(s) : TimeSpan.Zero;
 }
 
 public static partial class ViewManagementService

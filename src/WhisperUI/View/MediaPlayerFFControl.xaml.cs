@@ -192,7 +192,7 @@ public class MediaPlayerFFControlViewModel : ViewModelBase, IDisposable
     {
         if (VideoPath.IsNotEmptyItems())
         {
-            var ff = GetTmpFileWithExtension("png");
+            var ff = "png".GetTmpFileWithExtension();
 
             if (VideoPosition.TryPeek(out var dd))
             {

@@ -120,8 +120,8 @@ public class FastVideoCutPageViewModel : ViewModelBase
         var video = info.Json["streams"]?.FirstOrDefault(s => (string)s["codec_type"] == "video");
         MediaInfoText = string.Join(" · ", new[] { video == null ? null : $"{video["width"]}x{video["height"]}", (string)video?["codec_name"],
             Format(info.GetDuration().TotalMilliseconds) }.Where(t => t != null));
-        var (_, frames, _) = await CLIToolBox.RunAsync(IOC.Container.GetInstance<IAppSettings>().FFprobePath,
-            ["-v", "error", "-select_streams", "v:0", "-skip_frame", "nokey", "-show_entries", "frame=pts_time", "-of", "csv=p=0", path], default);
+        var (_, frames) = await CLIToolBox.RunAsync(NativeResource.FFprobeExecutable,
+            ["-v", "error", "-select_streams", "v:0", "-skip_frame", "nokey", "-show_entries", "frame=pts_time", "-of", "csv=p=0", path]);
         _keyframes = frames.Split('\n').Select(l => double.TryParse(l.Trim().TrimEnd(','), NumberStyles.Float, CultureInfo.InvariantCulture, out var s) ? s * 1000 : double.NaN)
             .Where(k => !double.IsNaN(k)).Order().ToArray();
         InputPath = path;
