@@ -21,6 +21,7 @@ public partial class App : Application
         c.Register<ICustomEvent, CustomEvent>(Lifestyle.Singleton);
         c.Register<INavigation, Navigation>(Lifestyle.Singleton);
         c.Register<IAppSettings, AppSettings>(Lifestyle.Singleton);
+        c.Register<ILLMChatClient, LLMChatClient>(Lifestyle.Singleton);
     }
 
     protected override void OnLaunched(LaunchActivatedEventArgs args)

@@ -17,6 +17,9 @@ public static partial class ApplicationShared
 
 public static partial class AppGlobalSettings
 {
+    /// <summary>The chat pages talk to a llama.cpp server (AppSettings.LlamaCppServerUrl) instead of the LLM endpoint.</summary>
+    public static bool UseLlamaCppServer { get; set; }
+
     /// <summary>The folder the user picked for the results (the status bar's save location); null: beside the source.</summary>
     public static string SaveLocationPath { get; set; }
 

@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using ImageMagick;
 using OpenAIImagesStandIn;
 using StableDiffusionStandIn;
+using WhisperUI.Stubs;
 using WhisperUI.Apps.WhisperUI;
 
 namespace WhisperUI.Tests;
@@ -487,6 +488,46 @@ public class ImagesAndVideoTests : IDisposable
         using var frame = new MagickImage(await CLIToolBox.ExtractVideoFrameAsync(vm.VideoPath, "png".GetTmpFileWithExtension(), TimeSpan.FromSeconds(1)));
         Assert.True(frame.GetPixels().GetPixel(640, 360).ToColor().R > 200);
     });
+
+    /// <summary>Runs the action with the LLM stand-in (it answers with the user's message) at the LLM endpoint setting.</summary>
+    static async Task WithLLMAsync(Func<Task> action)
+    {
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        var old = settings.LLMEndpoint;
+        using var llm = new LLMServiceStandIn();
+        settings.LLMEndpoint = llm.Url;
+        try { await action(); }
+        finally { settings.LLMEndpoint = old; }
+    }
+
+    [Fact]
+    public Task FFmpegAssistantRunsTheCommandTheLLMWrites() => WithLLMAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<AIFFmpegPageViewModel>();
+        await vm.SetFileAsync(MakeAudio("voice.wav"));
+        Assert.Equal("audio", (string)vm.SelectedItem.Json["streams"][0]["codec_type"]);
+        vm.UserPrompt = $"to mp3, please:\n```bash\nffmpeg -i \"{vm.ReferenceAudioPath}\" -c:a libmp3lame \"voice small.mp3\"\n```";
+
+        await vm.GenerateCommandAsync();
+        await vm.ExecuteCommandAsync();
+
+        Assert.Equal((Path.Combine(_folder, "voice small.mp3"), "Done"), (vm.OutputFilePath, vm.ConversionStatus));
+        Assert.Equal("mp3", (string)(await CLIToolBox.OpenMediaInfoFileAsync(vm.OutputFilePath)).Json["streams"][0]["codec_name"]);
+    });
+
+    [Fact]
+    public async Task FFmpegAssistantRunsOnlyFFmpegCommands()
+    {
+        var vm = IOC.Container.GetInstance<AIFFmpegPageViewModel>();
+        await vm.SetFileAsync(MakeAudio("voice.wav"));
+        vm.GeneratedCommand = $"rm -rf \"{_folder}\"";
+
+        await vm.ExecuteCommandAsync();
+
+        Assert.Equal("Only an ffmpeg command runs here", vm.ConversionStatus);
+        Assert.True(Directory.Exists(_folder));
+        Assert.Equal(["ffmpeg", "-i", "a b.wav", "c"], AIFFmpegPageViewModel.SplitCommandLine("ffmpeg -i 'a b.wav' \"c\""));
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

@@ -269,7 +269,7 @@ public class StableDiffusionPageViewModel : ViewModelBase
 
     void AddMessage(string text, string[] images)
     {
-        Message = new MessageItem { Message = text, ImagePath = images };
+        Message = new MessageItem { Message = text, ImagePath = images, IsSystemMessage = true };
         Messages.Add(Message);
     }
 

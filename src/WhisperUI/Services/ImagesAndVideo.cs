@@ -22,6 +22,23 @@ public partial class AppSettings
 }
 
 /// <summary>The outside programs, found through the settings (the FFmpegPath setting; empty: ffmpeg on PATH).</summary>
+// Partial pieces (brief rule 2) of the chat area's LLM settings, written as there (its LLMChatClient reads them).
+public partial interface IAppSettings
+{
+    string LLMEndpoint { get; set; }
+    string LLMApiKey { get; set; }
+    string LLMModel { get; set; }
+    string LlamaCppServerUrl { get; set; }
+}
+
+public partial class AppSettings
+{
+    public string LLMEndpoint { get => _store.Get(nameof(LLMEndpoint), "http://localhost:8080/v1"); set => _store.Set(nameof(LLMEndpoint), value); }
+    public string LLMApiKey { get => _store.Get(nameof(LLMApiKey), ""); set => _store.Set(nameof(LLMApiKey), value); }
+    public string LLMModel { get => _store.Get(nameof(LLMModel), "gpt-4o-mini"); set => _store.Set(nameof(LLMModel), value); }
+    public string LlamaCppServerUrl { get => _store.Get(nameof(LlamaCppServerUrl), "http://localhost:8080/v1"); set => _store.Set(nameof(LlamaCppServerUrl), value); }
+}
+
 public static partial class NativeResource
 {
     public static string FFmpegExecutable => IOC.Container.GetInstance<IAppSettings>().FFmpegPath.IfEmptyUse("ffmpeg");
@@ -126,24 +143,6 @@ public static partial class CLIToolBox
         token.ThrowIfCancellationRequested();
         return (process.ExitCode, output);
     }
-}
-
-/// <summary>A media file as ffprobe reports it (-show_format -show_streams, JSON).</summary>
-public class MediaInfoFile
-{
-    public MediaInfoFile(string path, string json)
-    {
-        Path = path;
-        Json = JObject.Parse(json);
-    }
-
-    public string Path { get; }
-
-    public JObject Json { get; }
-
-    public TimeSpan GetDuration() =>
-        double.TryParse(Json["format"]?.Value<string>("duration"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var s)
-            ? TimeSpan.FromSeconds(s) : TimeSpan.Zero;
 }
 
 public static partial class ViewManagementService

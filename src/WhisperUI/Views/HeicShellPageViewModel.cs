@@ -67,6 +67,7 @@ public class HeicShellPageViewModel : ViewModelBase
         }
         if (AppGlobalSettings.IsAIFFmpegApp)
         {
+            items.Add(Item("AIFFmpeg_Assistant", typeof(AIFFmpegPage)));
             items.Add(Item("AIFFmpeg_FastVideoCut", typeof(FastVideoCutPage)));
             items.Add(Item("AIFFmpeg_FrameRate", typeof(AIVideoFrameRateEnhancherPage)));
         }
