@@ -528,6 +528,22 @@ public class ImagesAndVideoTests : IDisposable
         Assert.True(Directory.Exists(_folder));
         Assert.Equal(["ffmpeg", "-i", "a b.wav", "c"], AIFFmpegPageViewModel.SplitCommandLine("ffmpeg -i 'a b.wav' \"c\""));
     }
+
+    [Fact]
+    public Task MediaToolkitConversesAboutTheVideoAndRunsTheCommand() => WithLLMAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<WhisperUI.ViewModels.AIMediaToolkitPageViewModel>();
+        await vm.SetFileAsync(MakeVideo("clip.mp4"));
+        Assert.Equal((true, "160x120", "10 fps", "h264"), (vm.IsVideoFile, vm.VideoResolution, vm.VideoFramerate, vm.VideoCodec));
+
+        vm.UserPrompt = $"```\nffmpeg -i \"{vm.ReferenceAudioPath}\" -t 1 -an short.mp4\n```";
+        await vm.GenerateCommandAsync();
+        await vm.ExecuteCommandAsync();
+
+        Assert.Equal(["Media", "You", "ffmpeg", "Media"], vm.ChatMessages.Select(m => m.Header));
+        Assert.Equal("ffmpeg -i \"" + vm.ReferenceAudioPath + "\" -t 1 -an short.mp4", vm.ChatMessages[2].Content);
+        Assert.InRange((await CLIToolBox.OpenMediaInfoFileAsync(Path.Combine(_folder, "short.mp4"))).GetDuration().TotalSeconds, 0.9, 1.1);
+    });
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

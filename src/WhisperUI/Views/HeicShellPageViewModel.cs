@@ -68,6 +68,7 @@ public class HeicShellPageViewModel : ViewModelBase
         if (AppGlobalSettings.IsAIFFmpegApp)
         {
             items.Add(Item("AIFFmpeg_Assistant", typeof(AIFFmpegPage)));
+            items.Add(Item("AIFFmpeg_MediaToolkit", typeof(AIMediaToolkitPage)));
             items.Add(Item("AIFFmpeg_FastVideoCut", typeof(FastVideoCutPage)));
             items.Add(Item("AIFFmpeg_FrameRate", typeof(AIVideoFrameRateEnhancherPage)));
         }

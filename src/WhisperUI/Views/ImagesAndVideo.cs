@@ -69,3 +69,13 @@ public sealed partial class ChatImageBubbleControl : UserControl
 public partial class ChatImageBubbleControlViewModel
 {
 }
+
+public static partial class ImagesAndVideoPageExtensions
+{
+    /// <summary>Runs the action on the UI thread after the delay (ms), once the page has settled.</summary>
+    public static async void SafeExecuteAfterSuspendTimer(this Page page, int milliseconds, Action action)
+    {
+        await Task.Delay(milliseconds);
+        await IOC.RunAtUI(action);
+    }
+}

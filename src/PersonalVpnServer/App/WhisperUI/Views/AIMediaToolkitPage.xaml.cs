@@ -1,4 +1,3 @@
-using CommunityToolkit.WinUI.UI;
 using System;
 using System.Linq;
 using Microsoft.UI.Xaml;

@@ -64,7 +64,7 @@ public class AIFFmpegPageViewModel : ViewModelBase
     MediaInfoFile _selectedItem;
     public MediaInfoFile SelectedItem { get => _selectedItem; set => Set(ref _selectedItem, value); }
 
-    public async Task SetFileAsync(string path)
+    public virtual async Task SetFileAsync(string path)
     {
         _referenceAudioPath = path;
         RaisePropertyChanged(nameof(ReferenceAudioPath));
@@ -79,7 +79,7 @@ public class AIFFmpegPageViewModel : ViewModelBase
     }
 
     /// <summary>Asks the LLM for one ffmpeg command doing the task on the file.</summary>
-    public async Task GenerateCommandAsync()
+    public virtual async Task GenerateCommandAsync()
     {
         if (IsBusy || ReferenceAudioPath.IsEmptyItems() || UserPrompt.IsEmptyItems()) return;
         using var _ = MakeBusy();
@@ -113,7 +113,7 @@ public class AIFFmpegPageViewModel : ViewModelBase
             .Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Success ? m.Groups[2].Value : m.Groups[3].Value).ToList();
 
     /// <summary>Runs the generated command; only an ffmpeg command runs, with the ffmpeg of the settings.</summary>
-    public async Task ExecuteCommandAsync()
+    public virtual async Task ExecuteCommandAsync()
     {
         if (IsBusy || !IsCommandGenerated) return;
         var words = SplitCommandLine(GeneratedCommand);
@@ -144,7 +144,7 @@ public class AIFFmpegPageViewModel : ViewModelBase
         }
     }
 
-    void Close()
+    protected virtual void Close()
     {
         _cts?.Cancel();
         _referenceAudioPath = null;
