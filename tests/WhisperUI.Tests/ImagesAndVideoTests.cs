@@ -315,6 +315,7 @@ public class ImagesAndVideoTests : IDisposable
         Assert.NotNull(vm.TargetThumbnailPath);
 
         await vm.ProcessAsync();
+        Assert.True(vm.OutputFilePath != null, vm.StatusText);
 
         var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.OutputFilePath)).Json["streams"][0];
         Assert.Equal((320, 240, "30"), ((int)video["width"], (int)video["height"], (string)video["nb_frames"]));
@@ -335,6 +336,7 @@ public class ImagesAndVideoTests : IDisposable
         vm.CutTimeCommand.Execute(null);
         (vm.StartTimeTS, vm.EndTimeTS) = (TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2));
         await vm.SendAsync();
+        Assert.True(vm.UpscaledVideoPath != null, string.Join("\n", vm.Logs));
 
         var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.UpscaledVideoPath)).Json["streams"][0];
         Assert.Equal((160, "10"), ((int)video["width"], (string)video["nb_frames"]));

@@ -59,7 +59,16 @@ public class HeicShellPageViewModel : ViewModelBase
             items.Add(Item("StableDiffusion_PhotoOps", typeof(AIPhotoOpsPage)));
             items.Add(Item("StableDiffusion_VideoCreator", typeof(AIVideoCreatorPage)));
             items.Add(Item("StableDiffusion_FaceClone", typeof(FaceClonePage)));
+            items.Add(Item("StableDiffusion_FaceFusion", typeof(FaceFusionPage)));
             items.Add(Item("StableDiffusion_FaceFusionWeb", typeof(FaceFusionWebPage)));
+        }
+        if (AppGlobalSettings.IsPhotoVideoColorizerApp || AppGlobalSettings.IsAIPhotoVideoEnhancerApp)
+        {
+            items.Add(Item("StableDiffusion_FaceFusion", typeof(FaceFusionPage)));
+        }
+        if (AppGlobalSettings.IsMediaInfoProbeApp)
+        {
+            items.Add(Item("MediaInfoProbe_MediaInfo", typeof(MediaInfoPagePage)));
         }
         if (AppGlobalSettings.IsBatchPhotoFaceChangerApp)
         {

@@ -1,3 +1,5 @@
+using CommunityToolkit.WinUI.UI.Controls;
+
 namespace WhisperUI;
 
 // Partial piece (brief rule 2) of the downloader's DLStatusBarControl (Ui/Control/DLStatusBarControl.*): HeicShellPage
@@ -78,4 +80,53 @@ public static partial class ImagesAndVideoPageExtensions
         await Task.Delay(milliseconds);
         await IOC.RunAtUI(action);
     }
+}
+
+// Partial piece (brief rule 2) of the speech area's WinUIControlsExtension (WhisperScorpioPlayer/WhisperSubPlayerExtensions.cs),
+// written as there, for FaceFusionPage's trim range while that file is out of this branch's build.
+public static partial class WinUIControlsExtension
+{
+    public static RangeSelector GetRangeSelector(this dalnefen.Toolkit14.ViewModelBase VM, Microsoft.UI.Xaml.ResourceDictionary Resources)
+    {
+        var converter = (Microsoft.UI.Xaml.Data.IValueConverter?)(Resources.TryGetValue("TimeSpanTimeSpanDoubleValueConverter", out var c) ? c : Microsoft.UI.Xaml.Application.Current.Resources["TimeSpanTimeSpanDoubleValueConverter"]);
+        var r = new RangeSelector
+        {
+
+            Maximum = 1000,
+            Minimum = 0,
+            StepFrequency = 1
+        };
+
+        r.SetBinding(RangeSelector.IsEnabledProperty, new Binding
+        {
+            Source = VM,
+            Path = new Microsoft.UI.Xaml.PropertyPath("CutVideo"),
+            Mode = BindingMode.OneWay,
+        });
+
+        r.SetBinding(RangeSelector.RangeStartProperty, new Binding
+        {
+            Source = VM,
+            Path = new Microsoft.UI.Xaml.PropertyPath("StartTimeTS"),
+            Mode = BindingMode.TwoWay,
+            Converter = converter,
+            ConverterParameter = "Start"
+        });
+
+        r.SetBinding(RangeSelector.RangeEndProperty, new Binding
+        {
+            Source = VM,
+            Path = new Microsoft.UI.Xaml.PropertyPath("EndTimeTS"),
+            Mode = BindingMode.TwoWay,
+            Converter = converter,
+            ConverterParameter = "End"
+        });
+
+        return r;
+    }
+}
+
+// The speech area's media info page, which the Media Info Probe app's shell (HeicShellPage) opens.
+public sealed partial class MediaInfoPagePage : Page
+{
 }
