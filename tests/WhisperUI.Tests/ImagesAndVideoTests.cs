@@ -546,6 +546,20 @@ public class ImagesAndVideoTests : IDisposable
         Assert.Equal("ffmpeg -i \"" + vm.ReferenceAudioPath + "\" -t 1 -an short.mp4", vm.ChatMessages[2].Content);
         Assert.InRange((await CLIToolBox.OpenMediaInfoFileAsync(Path.Combine(_folder, "short.mp4"))).GetDuration().TotalSeconds, 0.9, 1.1);
     });
+
+    [Fact]
+    public Task FaceFusionInTheEnhancerAppsRestoresTheFacesWithoutAFacePhoto() => WithServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+        vm.RestoresFaces = true;
+        await vm.SetTargetAsync(MakeImage("old.png", MagickFormat.Png));
+
+        await vm.SendAsync();
+
+        using var restored = new MagickImage(vm.UpscaledVideoPath);
+        Assert.Equal((64u, 48u), (restored.Width, restored.Height));
+        Assert.Contains("restoring faces", vm.Logs[0]);
+    });
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the
