@@ -46,3 +46,25 @@ public class InputImageItem(string filePath)
     ImageSource _thumbnail;
     public ImageSource Thumbnail => _thumbnail ??= new BitmapImage(new Uri(FilePath)) { DecodePixelWidth = 200 };
 }
+
+/// <summary>A style of the photo generator.</summary>
+public class StylePresetItem(string key, string displayName, string glyph) : ViewModelBase
+{
+    public string Key { get; } = key;
+    public string DisplayName { get; } = displayName;
+    public string Glyph { get; } = glyph;
+
+    bool _isSelected;
+    public bool IsSelected { get => _isSelected; set => Set(ref _isSelected, value); }
+}
+
+/// <summary>An image of the photo generator's history.</summary>
+public class ImageHistoryItem(string path)
+{
+    public string Path { get; } = path;
+
+    public int Index { get; set; }
+
+    ImageSource _thumbnail;
+    public ImageSource Thumbnail => _thumbnail ??= new BitmapImage(new Uri(Path)) { DecodePixelWidth = 120 };
+}

@@ -560,6 +560,38 @@ public class ImagesAndVideoTests : IDisposable
         Assert.Equal((64u, 48u), (restored.Width, restored.Height));
         Assert.Contains("restoring faces", vm.Logs[0]);
     });
+
+    [Fact]
+    public Task PhotoGeneratorMakesAnImageOfTheChosenShapeAndKeepsItsHistory() => WithImagesServerAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<AIPhotoGeneratorPageViewModel>();
+        vm.PromptText = "a fox in the snow";
+        vm.IsAspectRatio16x9 = true;
+        vm.SelectStylePreset("anime");
+        Assert.Equal((false, "a fox in the snow, in the style of anime"), (vm.IsAspectRatio1x1, vm.FullPrompt));
+
+        await vm.GenerateAsync();
+        vm.IsAspectRatio9x16 = true;
+        await vm.GenerateAsync();
+
+        Assert.Equal([0, 1], vm.ImageHistory.Select(h => h.Index));
+        vm.SelectHistoryItemCommand.Execute(1);
+        using var first = new MagickImage(vm.GeneratedImagePath);
+        Assert.Equal((1536u, 1024u), (first.Width, first.Height));
+    });
+
+    [Fact]
+    public Task PhotoGeneratorHasTheLLMRewriteThePromptAndStylesToggle() => WithLLMAsync(async () =>
+    {
+        var vm = IOC.Container.GetInstance<AIPhotoGeneratorPageViewModel>();
+        vm.PromptText = "a fox";
+        await vm.EnhancePromptAsync();
+        Assert.Equal($"[{IOC.Container.GetInstance<IAppSettings>().LLMModel}] a fox", vm.PromptText);
+
+        vm.SelectStylePreset("oil");
+        vm.SelectStylePreset("oil");
+        Assert.Null(vm.SelectedStyle);
+    });
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

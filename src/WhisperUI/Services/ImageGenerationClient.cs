@@ -36,11 +36,14 @@ public class ImageGenerationClient(IAppSettings appSettings)
     static async Task<byte[]> BytesAsync(GeneratedImage image, CancellationToken token) =>
         image.ImageBytes?.ToArray() ?? await Http.GetByteArrayAsync(image.ImageUri, token);
 
-    /// <summary>An image of the size ("1024x1024", "1536x1024", "1024x1536") from the prompt.</summary>
-    public async Task<byte[]> GenerateAsync(string prompt, string size, CancellationToken token = default)
+    /// <summary>An image of the size ("1024x1024", "1536x1024", "1024x1536") from the prompt, at a quality ("low",
+    /// "medium", "high"; null: the service's choice).</summary>
+    public async Task<byte[]> GenerateAsync(string prompt, string size, CancellationToken token = default, string quality = null)
     {
         var dimensions = size.Split('x').Select(int.Parse).ToArray();
-        var result = await Client.GenerateImageAsync(prompt, new ImageGenerationOptions { Size = new GeneratedImageSize(dimensions[0], dimensions[1]) }, token);
+        var options = new ImageGenerationOptions { Size = new GeneratedImageSize(dimensions[0], dimensions[1]) };
+        if (quality != null) options.Quality = new GeneratedImageQuality(quality);
+        var result = await Client.GenerateImageAsync(prompt, options, token);
         return await BytesAsync(result.Value, token);
     }
 

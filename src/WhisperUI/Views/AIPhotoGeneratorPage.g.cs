@@ -54,6 +54,12 @@ namespace WhisperUI
             SetupShaderPanel();
         }
 
+        private async void AIPhotoGeneratorPage_Loaded(object sender, RoutedEventArgs e)
+        {
+            ShaderContainer.SizeChanged += ShaderContainer_SizeChanged;
+            await LoadViewModelDelayedAsync();
+        }
+
         private void SetupShaderPanel()
         {
             try

@@ -55,6 +55,7 @@ public class HeicShellPageViewModel : ViewModelBase
             items.Add(Item("StableDiffusion_PhotoMaker", typeof(PhotoMakerPage)));
             items.Add(Item("StableDiffusion_Upscale", typeof(ImageUpscalerPage)));
             items.Add(Item("StableDiffusion_FaceBlend", typeof(AIFaceBlendPage)));
+            items.Add(Item("StableDiffusion_PhotoGenerator", typeof(AIPhotoGeneratorPage)));
             items.Add(Item("StableDiffusion_TinyBanana", typeof(AITinyBananaPage)));
             items.Add(Item("StableDiffusion_PhotoOps", typeof(AIPhotoOpsPage)));
             items.Add(Item("StableDiffusion_VideoCreator", typeof(AIVideoCreatorPage)));
