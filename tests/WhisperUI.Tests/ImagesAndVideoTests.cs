@@ -13,9 +13,14 @@ public class ImagesAndVideoTests : IDisposable
 {
     readonly string _folder = Directory.CreateTempSubdirectory("images-tests").FullName;
 
-    // The container locks at its first resolve (StartTests resolves without registering): register before any test.
+    /// <summary>The container locks at its first resolve (StartTests resolves without registering): register before any
+    /// test; the settings file of the test run is kept in a temp folder, not the user's.</summary>
     [ModuleInitializer]
-    internal static void RegisterServicesFirst() => App.RegisterServices();
+    internal static void RegisterServicesFirst()
+    {
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("images-tests-data").FullName);
+        App.RegisterServices();
+    }
 
     public void Dispose() => Directory.Delete(_folder, true);
 

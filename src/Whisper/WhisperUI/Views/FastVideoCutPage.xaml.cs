@@ -49,6 +49,16 @@ namespace WhisperUI
                 catch { }
             };
             _posTimer.Start();
+
+            // The placeholder asks for a dropped video file.
+            AllowDrop = true;
+            DragOver += (s, e) => e.AcceptedOperation = Windows.ApplicationModel.DataTransfer.DataPackageOperation.Link;
+            Drop += async (s, e) =>
+            {
+                if (!e.DataView.Contains(Windows.ApplicationModel.DataTransfer.StandardDataFormats.StorageItems)) return;
+                var file = (await e.DataView.GetStorageItemsAsync()).OfType<Windows.Storage.StorageFile>().FirstOrDefault();
+                if (file != null && VM.IsNotRunning) await VM.LoadFileAsync(file.Path);
+            };
         }
     }
 }
