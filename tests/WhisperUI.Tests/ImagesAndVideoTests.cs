@@ -338,7 +338,7 @@ public class ImagesAndVideoTests : IDisposable
         Assert.Equal("Add a photo of the face first", vm.Logs.Last());
 
         vm.AddPhoto(MakeImage("face.png", MagickFormat.Png));
-        vm.CutTimeCommand.Execute(null);
+        vm.CutVideo = true;
         (vm.StartTimeTS, vm.EndTimeTS) = (TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(2));
         await vm.SendAsync();
         Assert.True(vm.UpscaledVideoPath != null, string.Join("\n", vm.Logs));
@@ -597,6 +597,24 @@ public class ImagesAndVideoTests : IDisposable
         vm.SelectStylePreset("oil");
         Assert.Null(vm.SelectedStyle);
     });
+
+    [Fact]
+    public async Task FaceFusionCutsTheRangeAndRestoresTheWholeVideo()
+    {
+        var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+        var clip = MakeVideo("clip.mp4");
+        await vm.SetTargetAsync(clip);
+        vm.SetTime(TimeSpan.FromSeconds(1));
+        vm.SetTime(TimeSpan.FromSeconds(2.2));
+        Assert.Equal((1.0, 2.2), (vm.StartTimeTS.TotalSeconds, vm.EndTimeTS.TotalSeconds));
+
+        await vm.CutTimeAsync();
+        Assert.NotEqual(clip, vm.VideoPath);
+        Assert.InRange(vm.EndTimeTS.TotalSeconds, 1.1, 2.0);
+
+        await vm.RestoreTimeAsync();
+        Assert.Equal((clip, 3.0), (vm.VideoPath, vm.EndTimeTS.TotalSeconds));
+    }
 }
 
 // Flavour flags are process-wide: this class joins StartTests' collection (xunit's default name for it), so that the

@@ -41,14 +41,9 @@ public class StableDiffusionPageViewModel : ViewModelBase
         PickPhotosCommand = new SimpleCommand(async _ => await PickAsync(true));
         ResetCommand = new SimpleCommand(_ => { Messages.Clear(); Message = null; InputMessage = InputMessageNegative = ""; });
         UseTestPromptCommand = new SimpleCommand(_ => InputMessage = TestPrompt);
-        CutTimeCommand = new SimpleCommand(_ => CutVideo = true);
-        RestoreTimeCommand = new SimpleCommand(_ => { CutVideo = false; StartTimeTS = TimeSpan.Zero; EndTimeTS = Duration; });
-        SetTimeCommand = new SimpleCommand(p =>
-        {
-            var position = VideoPlayer?.PlaybackSession?.Position ?? TimeSpan.Zero;
-            if (p as string == "End") EndTimeTS = position;
-            else StartTimeTS = position;
-        });
+        CutTimeCommand = new SimpleCommand(async _ => await CutTimeAsync());
+        RestoreTimeCommand = new SimpleCommand(async _ => await RestoreTimeAsync());
+        SetTimeCommand = new SimpleCommand(_ => SetTime(VideoPlayer?.PlaybackSession?.Position ?? TimeSpan.Zero));
     }
 
     public MediaPlayer VideoPlayer { get; set; }
@@ -150,6 +145,42 @@ public class StableDiffusionPageViewModel : ViewModelBase
         else AddPhoto(item.Path);
     }
 
+    string _originalVideoPath;
+
+    /// <summary>The nearer end of the range moves to the position.</summary>
+    public void SetTime(TimeSpan position)
+    {
+        if ((position - StartTimeTS).Duration() <= (EndTimeTS - position).Duration()) StartTimeTS = position;
+        else EndTimeTS = position;
+    }
+
+    /// <summary>The range of the video, cut losslessly, becomes the video to work on; RestoreTime brings the whole back.</summary>
+    public async Task CutTimeAsync()
+    {
+        if (IsBusy || VideoPath == null || !IsVideo(VideoPath) || EndTimeTS <= StartTimeTS) return;
+        using var _ = MakeBusy();
+        var original = _originalVideoPath ?? VideoPath;
+        var cut = Path.Combine(Path.GetTempPath(), $"{Path.GetFileNameWithoutExtension(original)}_cut_{Guid.NewGuid():N}{Path.GetExtension(original)}");
+        try
+        {
+            await CLIToolBox.RunFFmpegAsync(["-ss", StartTimeTS.TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                "-to", EndTimeTS.TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture), "-i", VideoPath, "-map", "0", "-c", "copy",
+                "-avoid_negative_ts", "make_zero", cut], EndTimeTS - StartTimeTS, p => ProgressValue = p, default);
+            await SetTargetAsync(cut);
+            _originalVideoPath = original;
+            CutVideo = true;
+        }
+        catch (Exception e)
+        {
+            Logs.Add(e.Message.Trim().Split('\n').Last());
+        }
+    }
+
+    public async Task RestoreTimeAsync()
+    {
+        if (_originalVideoPath != null) await SetTargetAsync(_originalVideoPath);
+    }
+
     public Task TryAddPhotoStorageItem(IStorageItem item)
     {
         AddPhoto(item.Path);
@@ -169,7 +200,7 @@ public class StableDiffusionPageViewModel : ViewModelBase
         var video = info?.Json["streams"]?.FirstOrDefault(s => (string)s["codec_type"] == "video");
         VideoSize = video == null ? null : $"{video["width"]}x{video["height"]}";
         Duration = IsVideo(path) ? info?.GetDuration() ?? TimeSpan.Zero : TimeSpan.Zero;
-        (StartTimeTS, EndTimeTS, CutVideo) = (TimeSpan.Zero, Duration, false);
+        (StartTimeTS, EndTimeTS, CutVideo, _originalVideoPath) = (TimeSpan.Zero, Duration, false, null);
         UpscaledVideoPath = null;
         VideoPath = path;
         Play(VideoPlayer, path, DisplayVideoTransportCallback);

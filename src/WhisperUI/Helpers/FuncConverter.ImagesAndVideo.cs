@@ -11,6 +11,7 @@ public partial class FuncConverter
         Add("OutputFolderPathConverter", (v, a) => (v as string).IfEmptyUse(Extension.Translate("MegaZoom_OutputFolderPathNotSet"))) +
         Add("ImageFileSizeConverter", (v, a) => v is string path && File.Exists(path) ? new FileInfo(path).Length.ToFileSizeText() : null) +
         Add("MediaFileItemVisibility", (v, a) => Show(v is MediaInfoFile, a)) +
+        Add("TSfffConverter", (v, a) => v is TimeSpan t ? t.ToString(t.TotalHours >= 1 ? @"h\:mm\:ss\.fff" : @"mm\:ss\.fff") : null) +
         Add("FileNameConverter", (v, a) => Path.GetFileName(v as string)) +
         Add("FileImageSourceConverter", (v, a) => v is not string path || !File.Exists(path) ? null
             : new[] { ".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm" }.Contains(Path.GetExtension(path).ToLowerInvariant())
