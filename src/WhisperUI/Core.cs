@@ -23,10 +23,6 @@ public static partial class AppGlobalSettings
     public static bool SMF_MovieDetailPage_FrameBlur { get; set; }
 }
 
-// Pages of other areas that the core's shells and AppSelectionPage open.
-public sealed partial class MegaZoomPage : Page { }
-public sealed partial class VideoUpscalerPage : Page { }
-
 public static partial class ApplicationShared
 {
     /// <summary>The user's settings page: one item per settings group the app knows, each opening its group.</summary>

@@ -86,8 +86,8 @@ public class GalleryTests
         Assert.Equal("cell of Language", Convert(item, "SettingsCellConverter_"));
 
         var queue = new Queue<Item>([item]);
-        Assert.Same(item, System.SystemExtension.QueueExtensions.DequeueOrDefaultEX(queue));
-        Assert.Null(System.SystemExtension.QueueExtensions.DequeueOrDefaultEX(queue));
+        Assert.Same(item, queue.DequeueOrDefaultEX());
+        Assert.Null(queue.DequeueOrDefaultEX());
     }
 
     [Fact]
