@@ -732,4 +732,45 @@ public class ChatTests : IDisposable
             (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID) = ("small", 1);
         }
     }
+
+    [Fact]
+    public async Task TheChosenTranscriptionProfileIsTheModelFasterWhisperRuns()
+    {
+        var profiles = IOC.Container.GetInstance<ModelStyleControlViewModel>();
+        await profiles.LoadAsync();
+        var page = IOC.Container.GetInstance<FasterWhisperPageViewModel>();
+        try
+        {
+            profiles.MenuItems[0].Selected = true;
+            page.InputFiles.Clear();
+            page.Commands.Clear();
+            page.InputFiles.Add(WriteFile("notes.wav", [1, 2, 3]));
+            await page.GenerateAsync();
+            Assert.Contains("--model tiny", page.Commands.Single());
+        }
+        finally
+        {
+            page.InputFiles.Clear();
+            page.Commands.Clear();
+            page.Messages.Clear();
+            (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID) = ("small", 1);
+        }
+    }
+
+    [Fact]
+    public async Task DictationOnTheChatWritesTheLinesHeardIntoTheMessage()
+    {
+        var dictation = IOC.Container.GetInstance<DictationPageViewModel>();
+        dictation.ResetCommand.Execute(null);
+        var wav = Path.Combine(_folder, "spoken.wav");
+        System.Diagnostics.Process.Start("espeak-ng", new[] { "-w", wav, "Good morning everybody." }).WaitForExit();
+        dictation.SelectedItem = new AudioDevice { Id = wav, IsFile = true };
+        var vm = IOC.Container.GetInstance<Llama2ChatPageViewModel>();
+        vm.InputMessage = "Note:";
+        await vm.RecordAsync();
+        Assert.True(vm.HasDictationPageViewModel);
+        Assert.NotEmpty(dictation.Texts);
+        Assert.Equal("Note: " + string.Join(" ", dictation.Texts), vm.InputMessage);
+        Assert.False(vm.IsRecording);
+    }
 }

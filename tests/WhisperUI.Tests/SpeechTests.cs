@@ -447,4 +447,19 @@ public class SpeechTests : IDisposable
         await vm.ToggleInstallAsync();
         Assert.False(vm.Installed);
     }
+
+    [Fact]
+    public void ModelsAndMediaTrackPagesAreInTheirFlavoursShellMenus()
+    {
+        Assert.Contains(typeof(GPTModelsPage), GPTShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
+        AppGlobalSettings.IsMediaInfoProbeApp = true;
+        try
+        {
+            Assert.Equal([typeof(MediaInfoPagePage), typeof(MediaInfoSrtPage)], HeicShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
+        }
+        finally
+        {
+            AppGlobalSettings.IsMediaInfoProbeApp = false;
+        }
+    }
 }

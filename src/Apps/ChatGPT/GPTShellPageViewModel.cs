@@ -77,6 +77,7 @@ public class GPTShellPageViewModel : ViewModelBase
             pages.Add(("Chat_Menu_Gemma", typeof(GemmaAIChatPage)));
             pages.Add(("Chat_Menu_Assistant", typeof(AssistantMaxChatPage)));
             pages.Add(("Chat_Menu_QuickChat", typeof(ChatPage)));
+            pages.Add(("Chat_Menu_Models", typeof(GPTModelsPage)));
         }
         return pages.Select(p => new MenuItem
         {

@@ -70,6 +70,7 @@ public class HeicShellPageViewModel : ViewModelBase
         if (AppGlobalSettings.IsMediaInfoProbeApp)
         {
             items.Add(Item("MediaInfoProbe_MediaInfo", typeof(MediaInfoPagePage)));
+            items.Add(Item("Core_Menu_MediaTracks", typeof(MediaInfoSrtPage)));
         }
         if (AppGlobalSettings.IsBatchPhotoFaceChangerApp)
         {

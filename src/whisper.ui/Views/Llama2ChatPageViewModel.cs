@@ -62,7 +62,7 @@ public class Llama2ChatPageViewModel : ViewModelBase
         SendCommand = new SimpleCommand(async _ => await SendAsync());
         ResetCommand = new SimpleCommand(_ => Reset());
         StopRespondingCommand = new SimpleCommand(_ => Stop());
-        RecordCommand = new SimpleCommand(_ => { IsRecording = !IsRecording; });
+        RecordCommand = new SimpleCommand(async _ => await RecordAsync());
         AddAttachmentCommand = new SimpleCommand(async _ => await AddAttachmentAsync());
         PickFileCommand = new SimpleCommand(async _ => await PickFilesAsync());
         OpenSelectedCommand = new SimpleCommand(async _ =>
@@ -119,6 +119,29 @@ public class Llama2ChatPageViewModel : ViewModelBase
     }
 
     public bool IsNotRecording => !IsRecording;
+
+    /// <summary>Dictation: records through the dictation page's view model (its chosen source, else the default
+    /// device) and adds each line heard to the message being written; pressed again while recording, it stops.</summary>
+    public async Task RecordAsync()
+    {
+        if (IsRecording) { DictationPageViewModel?.StopCommand.Execute(null); return; }
+        if (DictationPageViewModel == null)
+        {
+            DictationPageViewModel = IOC.Container.GetInstance<DictationPageViewModel>();
+            DictationPageViewModel.Texts.CollectionChanged += (s, e) =>
+            {
+                foreach (string line in e.NewItems ?? Array.Empty<string>())
+                    if (IsRecording) InputMessage = $"{InputMessage} {line}".Trim();
+            };
+            RaisePropertyChanged(nameof(DictationPageViewModel));
+            RaisePropertyChanged(nameof(HasDictationPageViewModel));
+        }
+        await DictationPageViewModel.LoadAsync();
+        DictationPageViewModel.SelectedItem ??= DictationPageViewModel.Devices.FirstOrDefault(d => d.IsWorkingDevice == true);
+        IsRecording = true;
+        try { await DictationPageViewModel.RecordAsync(); }
+        finally { IsRecording = false; }
+    }
 
     public bool IsIndexing { get => _isIndexing; set => Set(ref _isIndexing, value); }
     public string IndexingStatus { get => _indexingStatus; set => Set(ref _indexingStatus, value); }
