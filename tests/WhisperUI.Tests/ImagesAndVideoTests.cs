@@ -638,6 +638,8 @@ public class ImagesAndVideoFlavourTests
         {
             Assert.Equal(typeof(HeicShellPage), AppGlobalSettings.RootPageType);
             Assert.Contains(typeof(PhotoMakerPage), HeicShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
+            Assert.Contains(typeof(FaceFusionWebPage), HeicShellPageViewModel.CreateMenuItems().Select(m => m.PageType));
+            Assert.Same(IOC.Container.GetInstance<FaceFusionWebPageViewModel>(), IOC.Container.GetInstance<FaceFusionWebPageViewModel>());
         }
         finally
         {
