@@ -732,4 +732,14 @@ public class ChatTests : IDisposable
             (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID) = ("small", 1);
         }
     }
+
+    [Fact]
+    public async Task ChatStatusBarShowsTheModelInUseAndTheAppsLastMessage()
+    {
+        var bar = IOC.Container.GetInstance<WhisperU.GPTStatusBarControlViewModel>();
+        await bar.LoadAsync();
+        Assert.Equal("test-model", bar.ConnectionDownload);
+        IOC.Container.GetInstance<IMessageHub>().Publish("Model ready");
+        Assert.Equal("Model ready", bar.Message);
+    }
 }

@@ -29,4 +29,18 @@ public class StartTests
         AppGlobalSettings.IsYtDlpApp = AppGlobalSettings.IsWhisperUIApp = false;
         Assert.Equal(typeof(RootPage), AppGlobalSettings.RootPageType);
     }
+
+    [Fact]
+    public void CommandCanExecuteWhileCanBeExecuteHoldsAndSettingItTellsTheControls()
+    {
+        var command = new SimpleCommand(_ => { });
+        var told = 0;
+        command.CanExecuteChanged += (s, e) => told++;
+        Assert.True(command.CanExecute(null));
+        command.CanBeExecute = false;
+        Assert.False(command.CanExecute(null));
+        command.CanBeExecute = true;
+        Assert.True(command.CanExecute(null));
+        Assert.Equal(2, told);
+    }
 }
