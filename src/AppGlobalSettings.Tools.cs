@@ -12,6 +12,9 @@ public static partial class AppGlobalSettings
     public static bool IsPersonalDNSServerApp { get; set; }
     public static bool IsEmailExporterApp { get; set; }
     public static bool IsPDFToolsApp { get; set; }
+    /// <summary>The LAN share flavours: a folder shared over HTTP (TCPIPPage; HTTPPage adds more folders).</summary>
+    public static bool IsLocalLanShareApp { get; set; }
+    public static bool IsHTTPShareApp { get; set; }
 
     static readonly int ToolsRootPages =
         AddRootPage(() => IsSoftDeckApp, typeof(SoftDeckPage)) +
@@ -26,7 +29,9 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsPersonalDNSServerApp, typeof(PersonalDNSServerPage)) +
         AddRootPage(() => IsEmailExporterApp, typeof(EmailExporterPage)) +
         AddRootPage(() => IsPDFToolsApp, typeof(PDFHomePage)) +
-        AddRootPage(() => IsJustNotepadApp, typeof(NotepadPage));
+        AddRootPage(() => IsJustNotepadApp, typeof(NotepadPage)) +
+        AddRootPage(() => IsLocalLanShareApp, typeof(TCPIPPage)) +
+        AddRootPage(() => IsHTTPShareApp, typeof(HTTPPage));
 
     static SettingsStore ToolsStore => IOC.Container.GetInstance<SettingsStore>();
 

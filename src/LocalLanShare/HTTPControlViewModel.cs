@@ -38,12 +38,14 @@ public class HTTPControlViewModel : ViewModelBase
 {
     readonly ICustomEvent _customEvent;
     readonly SettingsStore _store;
+    readonly IMessageHub _messageHub;
     MiniHttpServer _server;
 
-    public HTTPControlViewModel(ICustomEvent customEvent, SettingsStore store)
+    public HTTPControlViewModel(ICustomEvent customEvent, SettingsStore store, IMessageHub messageHub)
     {
         _customEvent = customEvent;
         _store = store;
+        _messageHub = messageHub;
         UseLocalDispather = true;
         PickFolderCommand = new SimpleCommand(async _ =>
         {
@@ -52,8 +54,7 @@ public class HTTPControlViewModel : ViewModelBase
         });
         MorePathsCommand = new SimpleCommand(async _ =>
         {
-            var folder = await PickFolderAsync();
-            if (folder != null) IPersistSettings.AddPath(new DirectoryInfo(folder).Name, folder);
+            await new ContentDialog { Content = new PathsControl(), CloseButtonText = "OK", XamlRoot = GetXamlRootCallback?.Invoke() }.ShowAsync();
         });
         StartCommand = new SimpleCommand(_ => Start());
         StopCommand = new SimpleCommand(_ => Stop());
@@ -151,16 +152,19 @@ public class HTTPControlViewModel : ViewModelBase
             server.Start();
             _server = server;
             _customEvent.TrackEvent(SettingsPrefix + "_Start");
+            _messageHub.Publish($"{BasePath} -> {Url}");
         }
         catch (Exception e) when (e is FormatException or SocketException)
         {
             XamarinExtension.WriteMessage(e.Message);
+            _messageHub.Publish(e.Message);
         }
         RaiseState();
     }
 
     public void Stop()
     {
+        if (_server != null) _messageHub.Publish($"{Url} stopped");
         _server?.Dispose();
         _server = null;
         RaiseState();
@@ -171,6 +175,7 @@ public class HTTPControlViewModel : ViewModelBase
 
     MiniHttpResponse Handle(MiniHttpRequest request)
     {
+        _messageHub.Publish($"{request.Method} {request.Path}");
         if (request.Method is not ("GET" or "HEAD")) return MiniHttpResponse.Text("Method Not Allowed", status: 405);
         var parts = request.Path.Trim('/').Split('/', 2, StringSplitOptions.RemoveEmptyEntries);
         var (root, rest) = parts.Length > 0 && Roots.TryGetValue(parts[0], out var extra) ? (extra, parts.ElementAtOrDefault(1) ?? "") : (BasePath, request.Path.Trim('/'));
@@ -202,7 +207,7 @@ public class HTTPControlViewModel : ViewModelBase
 [Singleton]
 public class TCPIPControlViewModel : HTTPControlViewModel
 {
-    public TCPIPControlViewModel(ICustomEvent customEvent, SettingsStore store) : base(customEvent, store) { }
+    public TCPIPControlViewModel(ICustomEvent customEvent, SettingsStore store, IMessageHub messageHub) : base(customEvent, store, messageHub) { }
 
     protected override string SettingsPrefix => "TCPIPShare";
 

@@ -837,6 +837,7 @@ public class LanShareTests
         var store = IOC.Container.GetInstance<SettingsStore>();
         var old = (BasePath: store.Get<string>("HTTPShareBasePath"), ListenIP: store.Get<string>("HTTPShareListenIP"), Port: store.Get("HTTPSharePort", 8090), Paths: IPersistSettings.Paths);
         var vm = IOC.Container.GetInstance<HTTPControlViewModel>();
+        var bar = IOC.Container.GetInstance<MessageBarControlViewModel>();
         try
         {
             (vm.BasePath, vm.ListenIP, vm.Port) = (Path.Combine(temp.Path, "shared"), "127.0.0.1", 0);
@@ -850,6 +851,7 @@ public class LanShareTests
             Assert.Contains("readme.txt", top);
             Assert.Contains("href=\"/extra/\"", top);
             Assert.Equal("hello lan", await http.GetStringAsync("/readme.txt"));
+            Assert.EndsWith("GET /readme.txt", bar.Message);
             Assert.Contains("a.jpg", await http.GetStringAsync("/extra/photos/"));
             Assert.Equal(3, (await http.GetByteArrayAsync("/extra/photos/a.jpg")).Length);
             Assert.Equal(System.Net.HttpStatusCode.NotFound, (await http.GetAsync("/nope")).StatusCode);
@@ -867,5 +869,30 @@ public class LanShareTests
             store.Set("HTTPPaths", old.Paths);
         }
         Assert.False(vm.IsRunnning);
+    }
+
+    [Fact]
+    public async Task MorePathsListsTheExtraFoldersThatExistAndRemovesOne()
+    {
+        using var temp = new TempFolder();
+        temp.File("music/a.mp3", 1);
+        temp.File("docs/b.txt", 1);
+        var old = IPersistSettings.Paths;
+        try
+        {
+            foreach (var name in new[] { "music", "docs", "gone" })
+                IPersistSettings.AddPath(name, Path.Combine(temp.Path, name));
+            var vm = IOC.Container.GetInstance<PathsControlViewModel>();
+            await vm.LoadAsync();
+            Assert.Equal([Path.Combine(temp.Path, "music"), Path.Combine(temp.Path, "docs")], vm.Items.Where(p => p.StartsWith(temp.Path)));
+            vm.RemovePath(Path.Combine(temp.Path, "music"));
+            Assert.DoesNotContain(Path.Combine(temp.Path, "music"), vm.Items);
+            Assert.DoesNotContain(Path.Combine(temp.Path, "music"), IPersistSettings.Paths.Values);
+            Assert.Contains(Path.Combine(temp.Path, "docs"), IOC.Container.GetInstance<ISMSAppSettings>().HTTPPaths.Values);
+        }
+        finally
+        {
+            IOC.Container.GetInstance<SettingsStore>().Set("HTTPPaths", old);
+        }
     }
 }

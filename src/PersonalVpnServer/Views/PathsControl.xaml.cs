@@ -13,6 +13,7 @@ using System.Linq;
 using dalnefen.Toolkit14;
 using MediaPlayerElement = Microsoft.UI.Xaml.Controls.MediaPlayerElement;
 using System.Threading.Tasks;
+using FileMonitor = System.IO.FileSystemWatcher;
 
 namespace WhisperUI
 {

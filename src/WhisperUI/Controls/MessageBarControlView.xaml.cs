@@ -29,7 +29,7 @@ public class MessageBarControlViewModel : ViewModelBase
         {
             queue.Enqueue(e.Message);
             int lines =  MaxLines == 0 ? 10 : MaxLines;
-            if (queue.Count > lines) queue.TryDequeue(out _);
+            while (queue.Count > lines) queue.TryDequeue(out _);
             Message = string.Join(Environment.NewLine, queue);
         };
         IsRunnning = true;

@@ -16,6 +16,7 @@ public partial class FuncConverter
         Add("BoolToDoubleConverter", (v, a) => double.Parse(Pick(v, a), CultureInfo.InvariantCulture)) +
         Add("strvis", (v, a) => Show(!string.IsNullOrEmpty(v?.ToString()), a)) +
         Add("AssetIconToImageConverter", (v, a) => IconOf(v?.ToString())) +
+        Add("SelectBrushConverter", (v, a) => Application.Current.Resources[Pick(v, a)]) +
         Add("MonacoLangugeConverter", (v, a) => NPStatusBarControlViewModel.Languages.GetValueOrDefault(v?.ToString() ?? "", v?.ToString()));
 
     /// <summary>An icon named by a font glyph (one character), or an image of the app's Assets folder (or a URI).</summary>
