@@ -11,7 +11,11 @@ public static partial class AppGlobalSettings
         AddRootPage(() => IsAIPhotoVideoUpscalerAppForced, typeof(AppSelectionPage)) +
         AddRootPage(() => IsWhisperUIApp, typeof(ShellPage)) +
         AddRootPage(() => IsTranscribeProApp, typeof(ShellMainPage)) +
-        AddRootPage(() => IsFastTranscribeApp, typeof(ShellIWPage));
+        AddRootPage(() => IsFastTranscribeApp, typeof(ShellIWPage)) +
+        AddRootPage(() => IsTranscriptionApp, typeof(ShellPSPage));
+
+    /// <summary>The Transcription app: a file, dictation, the editor and the models (ShellPSPage).</summary>
+    public static bool IsTranscriptionApp { get; set; }
 
     /// <summary>The launch argument "AIPhotoVideoUpscaler" starts the Photo/Video upscaler app.</summary>
     public static bool IsAIPhotoVideoUpscalerApp { get => IsAIPhotoVideoUpscalerAppForced; set => IsAIPhotoVideoUpscalerAppForced = value; }

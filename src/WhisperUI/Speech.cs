@@ -4,8 +4,3 @@ namespace WhisperUI;
 public sealed partial class LiveHomePage : Page
 {
 }
-
-/// <summary>The downloader area's transcription editor (the transcribe hub opens it with a TranscribeResult).</summary>
-public sealed partial class EditorPage : Page
-{
-}

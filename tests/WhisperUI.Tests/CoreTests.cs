@@ -68,6 +68,23 @@ public class CoreTests
     }
 
     [Fact]
+    public void TranscriptionAppOpensItsShellWhoseMenuFollowsItsNavigationItems()
+    {
+        try
+        {
+            AppGlobalSettings.SetFlavour("Transcription");
+            Assert.Equal(typeof(ShellPSPage), AppGlobalSettings.RootPageType);
+            // ShellPSPage picks its items by position: Pick File, Dictation, Editor, Models.
+            Assert.Equal([typeof(TranscribePage), typeof(DictationPage), typeof(EditorPage), typeof(ModelsPage)],
+                IOC.Container.GetInstance<ShellPageViewModel>().CreateMenuItems().Select(m => m.PageType));
+        }
+        finally
+        {
+            AppGlobalSettings.IsTranscriptionApp = false;
+        }
+    }
+
+    [Fact]
     public async Task SubscriptionOffersThePaypalLinkToASignedInUserTheBillingServiceFindsUnpaid()
     {
         App.RegisterServices();

@@ -1,4 +1,3 @@
-using Microsoft.ApplicationInsights.DataContracts;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;

@@ -89,11 +89,18 @@ public abstract class ShellViewModelBase : ViewModelBase
 }
 
 /// <summary>The WhisperUI app's shell: transcription (its hub opens dictation, recording, the editor and the
-/// models), the subscription and the settings.</summary>
+/// models), the subscription and the settings. The Transcription app's shell (ShellPSPage) lists, in this order,
+/// Pick File (the transcription hub), Dictation, Editor and Models.</summary>
 [Singleton]
 public class ShellPageViewModel(INavigation navigation, ICustomEvent customEvent) : ShellViewModelBase(navigation, customEvent)
 {
-    public override IEnumerable<dalnefen.Toolkit14.MenuItem> CreateMenuItems() =>
+    public override IEnumerable<dalnefen.Toolkit14.MenuItem> CreateMenuItems() => AppGlobalSettings.IsTranscriptionApp ?
+    [
+        Item("Core_Menu_PickFile", typeof(TranscribePage)),
+        Item("Core_Menu_Dictation", typeof(DictationPage)),
+        Item("Core_Menu_Editor", typeof(EditorPage)),
+        Item("Core_Menu_Models", typeof(ModelsPage)),
+    ] :
     [
         Item("Core_Menu_Transcribe", typeof(TranscribePage)),
         Item("Core_Menu_Subscription", typeof(SubscriptionPage)),
