@@ -447,4 +447,31 @@ public class SpeechTests : IDisposable
         await vm.ToggleInstallAsync();
         Assert.False(vm.Installed);
     }
+
+    [Fact]
+    public async Task LiveRecordingShowsTheWordsLiveThenKeepsAndTranscribesTheWav()
+    {
+        var vm = IOC.Container.GetInstance<LiveHomePageViewModel>();
+        await vm.LoadAsync();
+        vm.SelectedSourceLanguage = "en";
+        var samples = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
+        for (int at = 0; at < samples.Length; at += 1600)
+            vm.Heard(samples[at..Math.Min(at + 1600, samples.Length)]);
+        Assert.Equal(2, vm.LiveText.Split(Environment.NewLine).Count(l => l.Length > 0)); // the first phrase finished, the second live
+
+        var result = await vm.FinishRecordingAsync();
+        try
+        {
+            Assert.Equal(Path.Combine(LiveHomePageViewModel.RecordingsFolder, result.DisplayName + ".wav"), vm.OutputReferenceAudioPath);
+            Assert.Equal(samples.Length, (await CLIToolBox.ReadSamplesAsync(vm.OutputReferenceAudioPath)).Length);
+            var json = Newtonsoft.Json.Linq.JObject.Parse(result.JSON);
+            Assert.Equal("en", json["result"]["language"].ToString());
+            Assert.Equal(2, json["transcription"].Count());
+            Assert.Null(await vm.FinishRecordingAsync());
+        }
+        finally
+        {
+            File.Delete(vm.OutputReferenceAudioPath);
+        }
+    }
 }
