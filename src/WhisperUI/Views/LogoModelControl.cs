@@ -37,7 +37,7 @@ public sealed partial class LogoModelControl : UserControl
             }
             else if (AppGlobalSettings.IsStableDiffusionApp)
             {
-                var fp16files = Directory.GetFiles(gptpath, "*fp16.safetensors").FirstOrDefault();
+                var fp16files = Directory.Exists(gptpath) ? Directory.GetFiles(gptpath, "*fp16.safetensors").FirstOrDefault() : null;
                 if (fp16files.IsNotEmptyItems())
                 {
                     gptpath = fp16files;
