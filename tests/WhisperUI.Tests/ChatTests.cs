@@ -773,4 +773,14 @@ public class ChatTests : IDisposable
         Assert.Equal("Note: " + string.Join(" ", dictation.Texts), vm.InputMessage);
         Assert.False(vm.IsRecording);
     }
+
+    [Fact]
+    public async Task ChatStatusBarShowsTheModelInUseAndTheAppsLastMessage()
+    {
+        var bar = IOC.Container.GetInstance<WhisperU.GPTStatusBarControlViewModel>();
+        await bar.LoadAsync();
+        Assert.Equal("test-model", bar.ConnectionDownload);
+        IOC.Container.GetInstance<IMessageHub>().Publish("Model ready");
+        Assert.Equal("Model ready", bar.Message);
+    }
 }
