@@ -109,6 +109,12 @@ public partial interface IHasMoreItems
     void LoadMore();
 }
 
+/// <summary>A list that shows its first page when its items are in.</summary>
+public partial interface IHasMoreItems2
+{
+    void InitLoadMore();
+}
+
 /// <summary>A page shown over a modal layer it can add to.</summary>
 public partial interface HasModalParent
 {

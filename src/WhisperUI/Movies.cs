@@ -82,6 +82,8 @@ namespace WhisperUI
     {
         public static void WriteMessage(this string message, MessageTarget target, LogLevel level) => WriteMessage($"{level}: {message}");
 
+        public static void WriteMessage(this object sender, string message, MessageTarget target, LogLevel level) => message.WriteMessage(target, level);
+
         /// <summary>Gives a message dialog the main window (a desktop app's dialogs need one to show).</summary>
         public static Windows.UI.Popups.MessageDialog ForWindow(this Windows.UI.Popups.MessageDialog dialog)
         {
