@@ -18,4 +18,7 @@ public static partial class MoviesExtensions
     /// <summary>At most the first length characters, "..." marking a cut.</summary>
     public static string TakeStringEX(this string text, int length) =>
         text == null || text.Length <= length ? text : text[..length] + "...";
+
+    /// <summary>The text's UTF-8 bytes as base64.</summary>
+    public static string ToBase64(this string text) => Convert.ToBase64String(Text.Encoding.UTF8.GetBytes(text ?? ""));
 }

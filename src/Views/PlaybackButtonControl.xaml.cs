@@ -9,14 +9,9 @@ using Microsoft.UI.Input;
 using System.CodeDom.Compiler;
 using Windows.Graphics.Printing;
 using System.Diagnostics.CodeAnalysis;
-using ScorpioPlayer.Core.Controls;
 
-using Kapsules;
 using System.Web;
-using headbangerslockedinside;
 
-using Ij14;
-using Reusaless;
 using Microsoft.UI.Xaml.Documents;
 using Microsoft.UI.Text;
 
@@ -24,13 +19,11 @@ using Microsoft.UI.Text;
 
 using Windows.Storage;
 using Windows.Storage.Pickers;
-using isLogic.Toolkit17;
 using dalnefen.Toolkit14;
 
 namespace WhisperUI;
 using System;
 using dalnefen.ScorpioPlayer.Core;
-using DortaRel.Toolkit.Std;
 using Microsoft.UI;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;

@@ -22,6 +22,9 @@ namespace WhisperUI
 
         public static bool CastToDevice { get => Settings.CastToDevice; set => Settings.CastToDevice = value; }
 
+        /// <summary>The signed-in user (empty: nobody signed in, no watchlist).</summary>
+        public static string UserID { get => Settings.UserID; set => Settings.UserID = value; }
+
         /// <summary>A haptic tick on phones; a desktop has no vibration motor.</summary>
         public static void TryVibration() { }
     }
@@ -140,7 +143,56 @@ namespace WhisperUI
                 };
                 menu.Children.Add(button);
             }
-            presenter.Present(menu);
+            if (presenter != null)
+            {
+                presenter.Present(menu);
+                return;
+            }
+            // Without a presenter the menu opens as a flyout at the element it belongs to.
+            var flyout = new Flyout { Content = menu };
+            if (dismissOnSelect) foreach (var button in menu.Children.OfType<Button>()) button.Click += (s, e) => flyout.Hide();
+            flyout.ShowAt(selected as FrameworkElement);
+        }
+
+        /// <summary>The menu laid over the modal parent's page.</summary>
+        public static void BuildMenu<T>(IEnumerable<T> items, Action<T> onSelected, Func<T, string> title, object selected, object icon,
+            string header, string footer, bool multiSelect, UIElementCollection modalParent, object arg10, bool arg11, bool dismissOnSelect,
+            object arg13, object arg14, object arg15, object arg16, IUIElementPresenter presenter) =>
+            BuildMenu(items, onSelected, title, selected, icon, header, footer, multiSelect, modalParent, arg10, arg11, dismissOnSelect, arg13, arg14, arg15, presenter);
+
+        /// <summary>A blurred layer under the grid's content (the named sheet style, for the theme).</summary>
+        public static void AddBlurToGrid(this Grid grid, string name, string theme, object arg3, bool arg4, object arg5, bool arg6) => AddBlurToGrid(grid, name, theme);
+
+        /// <summary>A glyph from its hex code ("E768"); a text that is not one stays as it is.</summary>
+        public static string TryUniCode(this string hex) => int.TryParse(hex, System.Globalization.NumberStyles.HexNumber, null, out _) ? hex.ToUnicode() : hex;
+
+        /// <summary>The app runs as the full player (SPlayer is the phone app that only casts).</summary>
+        public static bool IsSPlayer => false;
+
+        /// <summary>The space (top, bottom) the system keeps for itself at the window's edges; none on the desktop.</summary>
+        public static (double, double) GetSafeArea() => (0, 0);
+
+        /// <summary>Takes the child with the tag out of the panel (to show it elsewhere).</summary>
+        public static UIElement PullOutByTag(Panel panel, string tag)
+        {
+            var child = panel.Children.OfType<FrameworkElement>().FirstOrDefault(c => Equals(c.Tag, tag));
+            if (child != null) panel.Children.Remove(child);
+            return child;
+        }
+
+        /// <summary>Opens a page over the window (modal, with Back and Close) and hands its frame to loaded;
+        /// url is the web page it is to show (WebViewPage.Url).</summary>
+        public static void NavigateModal(Page page, Type pageType, object parameter, string key, Action<UIElement> loaded, bool arg6, bool arg7,
+            object arg8, bool arg9, string url, bool readerMode, object arg12, object arg13, object arg14, object arg15)
+        {
+            WebViewPage.Url = url;
+            if (page.XamlRoot is not { } root) return;
+            var popup = new Microsoft.UI.Xaml.Controls.Primitives.Popup { XamlRoot = root };
+            var frame = new DroidFrameControl(pageType, parameter, key) { Width = root.Size.Width, Height = root.Size.Height };
+            frame.CloseCallback = () => popup.IsOpen = false;
+            popup.Child = frame;
+            popup.IsOpen = true;
+            loaded?.Invoke(frame);
         }
     }
 
@@ -166,8 +218,108 @@ namespace WhisperUI
         void NavigateToPage(Type page, object parameter, object payload);
     }
 
-    /// <summary>The title page (the downloader area's); covers open it with an IMDb id.</summary>
-    public sealed partial class MovieDetailPage : Page { }
+    /// <summary>The root page of the Android app, whose grid holds the modal layers; the desktop app has none
+    /// (Instance stays null) and pages lay modal layers over their own root.</summary>
+    public sealed partial class DroidRootPage : Page
+    {
+        public static DroidRootPage Instance { get; private set; }
+
+        public UIElementCollection TheParent => (Content as Panel)?.Children;
+    }
+
+    /// <summary>The main page of the phone app, whose grid holds the modal layers; the desktop app has none.</summary>
+    public sealed partial class MockMainPage : Page
+    {
+        public static MockMainPage Instance { get; private set; }
+
+        public UIElementCollection TheParent => (Content as Panel)?.Children;
+    }
+
+    /// <summary>Shows the web page of Url.</summary>
+    public sealed partial class WebViewPage : Page
+    {
+        public static string Url { get; set; }
+
+        public WebViewPage()
+        {
+            Content = new WebView2 { Source = Uri.TryCreate(Url, UriKind.Absolute, out var uri) ? uri : null };
+        }
+    }
+
+    /// <summary>An empty page a modal frame starts with.</summary>
+    public sealed partial class BlankPage : Page { }
+
+    /// <summary>An entry of the extended menus (remote configuration "ExtendMenuAdvance"): a web page, opened in
+    /// the browser (UseLanucher), in a WebView, or in a modal page; it may carry the title and the user.</summary>
+    public partial class AdvanceMenu
+    {
+        public string Group { get; set; }
+
+        public int OrderIndex { get; set; }
+
+        public string Key { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public string Url { get; set; }
+
+        public bool AttachItemInfo { get; set; }
+
+        public bool AttachUserInfo { get; set; }
+
+        public bool UseLanucher { get; set; }
+
+        public bool UseWebView { get; set; }
+
+        public bool EnabledReaderMode { get; set; }
+    }
+
+    public static partial class ConstantValues
+    {
+        /// <summary>The extended menus: the setting "ExtendMenuAdvance", a JSON object of key to AdvanceMenu JSON.</summary>
+        public static Dictionary<string, string> ExtendMenuAdvance =>
+            dalnefen.Toolkit.UrlService.Get(nameof(ExtendMenuAdvance), "{}").FromJSONObject<Dictionary<string, string>>();
+    }
+
+    public static partial class UserLanguage
+    {
+        /// <summary>The user's language, e.g. "en-US".</summary>
+        public static string CurrentLanguage() => System.Globalization.CultureInfo.CurrentUICulture.Name;
+    }
+
+    /// <summary>A title the user marked as watched: P1 when, P2 the season, P3 the episode, P4 the IMDb id.</summary>
+    public partial class WatchedRecord
+    {
+        public DateTime P1 { get; set; }
+
+        public int P2 { get; set; }
+
+        public int P3 { get; set; }
+
+        public string P4 { get; set; }
+    }
+
+    public partial class KeyValueFinder
+    {
+        /// <summary>The prefix of the watched marks ("{WatchedKey}{imdbId}_{season}_{episode}", the time as value).</summary>
+        public string WatchedKey => "Watched_";
+
+        public string WatchedKeyFull(string imdbId, int season, int episode) => $"{WatchedKey}{imdbId}_{season}_{episode}";
+
+        public string WatchedKeyDeleteFull(string imdbId, int season, int episode) => WatchedKeyFull(imdbId, season, episode);
+
+        public WatchedRecord[] Watcheds => GetValuesAsync(WatchedKey).Result.Select(p =>
+        {
+            var parts = p.Key[WatchedKey.Length..].Split('_');
+            return new WatchedRecord
+            {
+                P1 = long.TryParse(p.Value, out var time) ? DateTime.FromBinary(time) : default,
+                P4 = string.Join("_", parts[..^2]),
+                P2 = int.Parse(parts[^2]),
+                P3 = int.Parse(parts[^1]),
+            };
+        }).ToArray();
+    }
 }
 
 namespace dalnefen.Toolkit
@@ -176,5 +328,16 @@ namespace dalnefen.Toolkit
     public static partial class UrlService
     {
         public static string Get(string key, string fallback) => WhisperUI.IOC.Container.GetInstance<WhisperUI.SettingsStore>().Get(key, fallback);
+    }
+}
+
+namespace WhisperUI.IMDb
+{
+    /// <summary>A cast or crew member of a title.</summary>
+    public partial class Crew
+    {
+        public string Name { get; set; }
+
+        public string CharacterOrRole { get; set; }
     }
 }

@@ -19,7 +19,15 @@ public partial interface IMovieBasic
     Dictionary<string, string> Ratings { get; }
 }
 
-public partial class MovieBasic : IMovieBasic
+/// <summary>A title's pictures: its poster and its wide picture (backdrop).</summary>
+public partial interface IMovie
+{
+    string PosterUrl { get; }
+
+    string PictureUrl { get; }
+}
+
+public partial class MovieBasic : IMovieBasic, IMovie
 {
     public string IMDbId { get; set; }
 
@@ -40,6 +48,124 @@ public partial class MovieBasic : IMovieBasic
 
     /// <summary>The user's sources that hold the title (ScorpioPlus, Chromecast, HighSpeed).</summary>
     public string[] Sources { get; set; }
+
+    /// <summary>The directors, comma-separated (OMDb's "Director").</summary>
+    public string Director { get; set; }
+
+    [Newtonsoft.Json.JsonIgnore]
+    public string[] Directors => (Director ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+
+    public string Plot { get; set; }
+
+    public string OriginalTitle { get; set; }
+
+    /// <summary>The title's logo picture (PNG), base64.</summary>
+    public string LogoBase64 { get; set; }
+
+    /// <summary>The trailer's URL.</summary>
+    public string Trailer { get; set; }
+
+    /// <summary>The files of a film that can be played (the first is the best).</summary>
+    public TheFile[] Files { get; set; }
+
+    /// <summary>The seasons of a series.</summary>
+    public SeasonItem[] Seasons { get; set; }
+
+    public MoviesFinder.CastItem[] Casts { get; set; }
+
+    /// <summary>Titles like this one.</summary>
+    public string[] RelatedIMDbIds { get; set; }
+
+    /// <summary>The collection the title belongs to.</summary>
+    public CollectionItem Collection { get; set; }
+
+    /// <summary>The services that stream the title.</summary>
+    public string[] WatchProviders { get; set; }
+}
+
+/// <summary>A file of a title or an episode: where it is (a URL or a path), its name and size.</summary>
+public partial class TheFile
+{
+    public string Name { get; set; }
+
+    public string Url { get; set; }
+
+    public long Size { get; set; }
+}
+
+/// <summary>A subtitle track.</summary>
+public partial class TheTrack
+{
+    public string Language { get; set; }
+
+    public string Url { get; set; }
+}
+
+/// <summary>A season of a series and its episodes.</summary>
+public partial class SeasonItem
+{
+    public int Season { get; set; }
+
+    public string PosterUrl { get; set; }
+
+    public EpisodeItem[] Episodes { get; set; } = [];
+}
+
+/// <summary>An episode: Progress is the part watched (0..1); it can be played when it has a file.</summary>
+public partial class EpisodeItem
+{
+    public int Season { get; set; }
+
+    public int EpisodeIndex { get; set; }
+
+    public string Title { get; set; }
+
+    public string Description { get; set; }
+
+    public string AirDate { get; set; }
+
+    public string PictureUrl { get; set; }
+
+    public double Progress { get; set; }
+
+    public bool IsBusy { get; set; }
+
+    public TheFile BestFile { get; set; }
+
+    [Newtonsoft.Json.JsonIgnore]
+    public bool CanPlay => BestFile != null;
+}
+
+/// <summary>A labelled value of a title's details.</summary>
+public partial interface IInfoItem
+{
+    string Key { get; }
+
+    string Value { get; }
+}
+
+public partial class InfoItem : IInfoItem
+{
+    public string Key { get; set; }
+
+    public string Value { get; set; }
+}
+
+/// <summary>A collection of titles (a film series): its name and its titles' IMDb ids.</summary>
+public partial interface ICollectionItem
+{
+    string Name { get; }
+
+    string[] IMDbs { get; }
+}
+
+public partial class CollectionItem : ICollectionItem
+{
+    public string Name { get; set; }
+
+    public string[] IMDbs { get; set; }
+
+    public string Poster { get; set; }
 }
 
 /// <summary>A cache of items fetched by IMDb id; ItemUpdated tells when one arrives.</summary>

@@ -268,4 +268,161 @@ public class MoviesTests
         Assert.Equal([("IMDb", "9.3/10")], MovieBasicToRatingsConverter.Ratings(movie));
         Assert.Equal("1972", Convert(new MovieBasic { Year = "1972" }, "MovieBasicToInfoBarConverter_"));
     }
+
+    /// <summary>A series and a film with all their details, served by a stand-in of their own.</summary>
+    static readonly Lazy<MovieMetadataServer> Catalogue = new(() => new MovieMetadataServer("""
+    {
+      "titles": [
+        { "IMDbId": "tt0903747", "Title": "Breaking Bad", "OriginalTitle": "Breaking Bad", "Director": "Vince Gilligan, Michelle MacLaren",
+          "Actors": "Bryan Cranston", "Plot": "A teacher turns to crime.", "Runtime": "49 min", "Awards": "N/A", "Genre": "Crime",
+          "PosterUrl": "http://localhost/poster.jpg", "PictureUrl": "http://localhost/wide.jpg", "RelatedIMDbIds": [ "tt0068646" ],
+          "Casts": [ { "Name": "Bryan Cranston", "CharacterOrRole": "Walter White", "IdOrName": "nm0186505" } ],
+          "Collection": { "Name": "Breaking Bad universe", "IMDbs": [ "tt0903747", "tt3032476" ] },
+          "Seasons": [
+            { "Season": 1, "PosterUrl": "/s1.jpg", "Episodes": [ { "EpisodeIndex": 1, "Title": "Pilot", "BestFile": { "Name": "s1e1.mkv", "Url": "http://localhost/s1e1.mkv" } } ] },
+            { "Season": 2, "PosterUrl": "/s2.jpg", "Episodes": [ { "EpisodeIndex": 1, "Title": "Seven Thirty-Seven" } ] } ] },
+        { "IMDbId": "tt0068646", "Title": "The Godfather", "TagLine": "An offer you can't refuse.", "Plot": "A crime family.", "Trailer": "http://localhost/trailer.mp4",
+          "Files": [ { "Name": "godfather.mkv", "Url": "http://localhost/godfather.mkv" } ] }
+      ]
+    }
+    """));
+
+    static MoviePageViewModel TitlePage()
+    {
+        IOC.Container.GetInstance<IAppSettings>().MovieMetadataUrl = Catalogue.Value.Url;
+        return IOC.Container.GetInstance<MoviePageViewModel>();
+    }
+
+    [Fact]
+    public async Task TitlePageLoadsTheTitleWithItsSeasonsCastCollectionAndDetails()
+    {
+        var vm = TitlePage();
+        var changed = new List<string>();
+        vm.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+        await vm.LoadAsync("tt0903747");
+        Assert.Equal("Completed", changed.Last());
+        Assert.Equal(["Vince Gilligan", "Michelle MacLaren"], vm.MovieBasic.Directors);
+        Assert.Equal("A teacher turns to crime.", vm.TagLineOrPlot);
+        Assert.Equal("http://localhost/poster.jpg", vm.ThePoster);
+        Assert.Equal(["Runtime", "Genre"], vm.InfoItems.Select(i => i.Key));
+        Assert.Equal("Walter White", vm.PeoplesItems.Single().CharacterOrRole);
+        Assert.Equal(["tt0903747", "tt3032476"], ((ICollectionItem)vm.BelongsToCollection.Payload).IMDbs);
+        Assert.False(vm.CanPlay);
+        Assert.False(vm.HasTrailer);
+
+        Assert.Equal(1, vm.CurrentSeason.Season);
+        Assert.True(vm.CurrentSeason.Episodes[0].CanPlay);
+        vm.ChangeSeasonCommand.Execute(null);
+        Assert.Equal(2, vm.CurrentSeason.Season);
+        Assert.False(vm.CurrentSeason.Episodes[0].CanPlay);
+        vm.ChangeSeasonCommand.Execute(null);
+        Assert.Equal(1, vm.CurrentSeason.Season);
+
+        var film = TitlePage();
+        await film.LoadAsync("tt0068646");
+        Assert.Equal("An offer you can't refuse.", film.TagLineOrPlot);
+        Assert.True(film.CanPlay);
+        Assert.True(film.HasTrailer);
+        Assert.Null(film.CurrentSeason);
+        Assert.Null(film.BelongsToCollection);
+
+        var unknown = TitlePage();
+        await unknown.LoadAsync("tt0000000");
+        Assert.Null(unknown.MovieBasic);
+        Assert.False(unknown.IsBusy);
+    }
+
+    [Fact]
+    public async Task TitleGoesOnAndOffTheWatchlistAndIsMarkedWatchedByItsFinderKey()
+    {
+        var vm = TitlePage();
+        await vm.LoadAsync("tt0068646");
+        var before = vm.IsLiked;
+        await vm.ToggleLiledAsync();
+        Assert.NotEqual(before, vm.IsLiked);
+        var again = TitlePage();
+        await again.LoadAsync("tt0068646");
+        Assert.Equal(vm.IsLiked, again.IsLiked);
+        await again.ToggleLiledAsync();
+        Assert.Equal(before, again.IsLiked);
+
+        var finder = GlobalApp.Finder;
+        var key = finder.WatchedKeyFull("tt0068646", 0, 0);
+        try
+        {
+            var at = new DateTime(2026, 1, 2, 3, 4, 5);
+            await finder.SetValueAsync(key, at.ToBinary().ToString());
+            var mark = finder.Watcheds.Single(w => w.P4 == "tt0068646");
+            Assert.Equal(at, mark.P1);
+            Assert.Equal(1, vm.MovieProgress);
+            await finder.DeleteAsync(finder.WatchedKeyDeleteFull("tt0068646", 0, 0));
+            Assert.Equal(0, vm.MovieProgress);
+        }
+        finally
+        {
+            await finder.DeleteAsync(key);
+        }
+    }
+
+    [Fact]
+    public async Task FileButtonsDownloadTheFileIntoTheDownloadFolderAndPlayOnTheCastDevice()
+    {
+        var settings = IOC.Container.GetInstance<SettingsStore>();
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var movie = Path.Combine(folder, "movie.mkv");
+        File.WriteAllBytes(movie, new byte[200_000]);
+        settings.Set("MovieDownloadFolder", Path.Combine(folder, "downloads"));
+        using var device = new System.Net.HttpListener();
+        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        port.Start();
+        var url = $"http://localhost:{((System.Net.IPEndPoint)port.LocalEndpoint).Port}/";
+        port.Stop();
+        device.Prefixes.Add(url);
+        device.Start();
+        try
+        {
+            var buttons = IOC.Container.GetInstance<PlaybackButtonControlViewModel>();
+            buttons.Item = new TheFile { Name = "Film.mkv", Url = movie };
+            Assert.True(buttons.CanPlay);
+            var saved = await buttons.DownloadAsync();
+            Assert.Equal(Path.Combine(folder, "downloads", "Film.mkv"), saved);
+            Assert.Equal(200_000, new FileInfo(saved).Length);
+
+            buttons.Item = new TheFile { Url = Path.Combine(folder, "none.mkv") };
+            Assert.Null(await buttons.DownloadAsync());
+
+            AppGlobalSettings.CurrentDevice = url;
+            AppGlobalSettings.CastToDevice = true;
+            var playing = IOC.Container.GetInstance<TheFilePlayer>().PlayAsync(new TheFile { Url = "http://localhost/godfather.mkv" });
+            var context = await device.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(10));
+            var command = new StreamReader(context.Request.InputStream).ReadToEnd().FromJSONObject<DeviceCommand>();
+            context.Response.Close();
+            await playing;
+            Assert.Equal("Play", command.Command);
+            Assert.Equal("http://localhost/godfather.mkv", command.Payload);
+        }
+        finally
+        {
+            AppGlobalSettings.CastToDevice = false;
+            AppGlobalSettings.CurrentDevice = null;
+            settings.Set("MovieDownloadFolder", "");
+        }
+    }
+
+    [Fact]
+    public void TitlePageConvertersTellPlayFromResumeAndHideUnknownValues()
+    {
+        var converter = new FuncConverter();
+        object Convert(object value, string parameter) => converter.Convert(value, typeof(object), parameter, "");
+        Assert.Equal("Play", Convert(0d, "DoubleToTextConverter_Play-Resume"));
+        Assert.Equal("Resume", Convert(0.4, "DoubleToTextConverter_Play-Resume"));
+        Assert.Equal("Play", Convert(1d, "DoubleToTextConverter_Play-Resume"));
+        Assert.Equal("\uF78C", Convert(true, "GlyphConverter_F78C-E710"));
+        Assert.Equal("\uE710", Convert(false, "GlyphConverter_F78C-E710"));
+        Assert.Equal("3. Pilot", Convert(new EpisodeItem { EpisodeIndex = 3, Title = "Pilot" }, "EpisodeNumberTitleConverter_"));
+        Assert.Equal("", Convert("N/A", "TaglineConverter_"));
+        Assert.Equal(Visibility.Collapsed, new NAToVisibilityConverter().Convert(new[] { "N/A" }, null, null, ""));
+        Assert.Equal(Visibility.Visible, new NAToVisibilityConverter().Convert(new[] { "Vince Gilligan" }, null, null, ""));
+        Assert.Equal("Director: Vince Gilligan", IMDbMetaStringToTextBlockConverter.Lines(new TitleSpecs { Director = "Vince Gilligan", Actors = "N/A" }));
+    }
 }

@@ -17,7 +17,23 @@ public partial class FuncConverter
         Add("TimeSpanHumanizeConverter", (v, a) => v is TimeSpan t ? string.Format("TimeLeftFormat".Translate(), t.Humanize(2)) : "") +
         Add("StringIsVisibilityConverter", (v, a) => Show(v?.ToString() != a, "")) +
         Add("StorageSizeConverter", (v, a) => $"{$"StorageSize_{a}".Translate()} {System.Convert.ToInt64(v ?? 0L).Bytes().Humanize("0.#")}") +
-        Add("MovieBasicToInfoBarConverter", (v, a) => v is MovieBasic m ? InfoBar(m) : "");
+        Add("MovieBasicToInfoBarConverter", (v, a) => v is MovieBasic m ? InfoBar(m) : "") +
+        Add("ToCommaStringConverter", (v, a) => v is IEnumerable<string> list ? string.Join(", ", list) : v?.ToString()) +
+        Add("WatchProviders2Converter", (v, a) => v is IEnumerable<string> list && list.Any() ? $"{"TT_WatchOn".Translate()} {string.Join(", ", list)}" : "") +
+        Add("DoubleToTextConverter", (v, a) => (a ?? "").Split('-') is var words && IsStarted(v) ? words.Last().Translate() : words[0].Translate()) +
+        Add("DoubleToVisibilityOpacityConverter", (v, a) => IsStarted(v) ? 1d : 0d) +
+        Add("DoubleToVisibilityConverter", (v, a) => Show(System.Convert.ToDouble(v ?? 0) > 0, a)) +
+        Add("ProgressVisibilityConverter", (v, a) => Show(IsStarted(v), a)) +
+        Add("ProgressTextConverter", (v, a) => IsStarted(v) ? $"{System.Convert.ToDouble(v):P0}" : "Play".Translate()) +
+        Add("GlyphConverter", (v, a) => ((a ?? "").Split('-') is var glyphs && v is true ? glyphs[0] : glyphs.Last()).TryUniCode()) +
+        Add("SeasonString2Converter", (v, a) => $"{WhisperUI.Converters.SeasonStringConverter.Format(v)} \uE70D") +
+        Add("EpisodeNumberTitleConverter", (v, a) => v is EpisodeItem e ? $"{e.EpisodeIndex}. {e.Title}" : "") +
+        Add("BestFileConverter", (v, a) => v is TheFile file ? new PlaybackButtonControl(file) : null) +
+        Add("MovieBasicHasRatingsConverter", (v, a) => Show(MovieBasicToRatingsConverter.Ratings(v as IMovieBasic).Any(), a)) +
+        Add("TaglineConverter", (v, a) => v?.ToString() is { } text && text != "N/A" ? text : "");
+
+    /// <summary>A progress (0..1) that is begun and not finished: the title can be resumed.</summary>
+    public static bool IsStarted(object progress) => System.Convert.ToDouble(progress ?? 0) is > 0 and < 1;
 
     /// <summary>A comma-separated list (OMDb style "Drama, Crime") as its trimmed entries.</summary>
     public static string[] SplitList(string list) => (list ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
@@ -59,6 +75,38 @@ public partial class MovieBasicToRatingsConverter : IValueConverter
 public partial class SplitToLinesConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, string language) => string.Join("\n", FuncConverter.SplitList(value?.ToString()));
+
+    public object ConvertBack(object value, Type targetType, object parameter, string language) => throw new NotSupportedException();
+}
+
+/// <summary>The App resource "NAToVisibilityConverter": visible when the value (a text or a list of texts) holds
+/// something other than "N/A".</summary>
+public partial class NAToVisibilityConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, string language) =>
+        FuncConverter.Show((value is IEnumerable<string> list ? list : [value?.ToString()]).Any(s => !string.IsNullOrEmpty(s) && s != "N/A"), parameter as string);
+
+    public object ConvertBack(object value, Type targetType, object parameter, string language) => throw new NotSupportedException();
+}
+
+/// <summary>The App resource "IMDbMetaStringToTextBlockConverter": a title's people (director, writer, actors)
+/// as lines of text, those unknown ("N/A") left out.</summary>
+public partial class IMDbMetaStringToTextBlockConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, string language) =>
+        new TextBlock { Text = Lines(value as TitleSpecs), TextWrapping = TextWrapping.Wrap };
+
+    public static string Lines(TitleSpecs item) => item == null ? "" : string.Join("\n",
+        new[] { ("TT_Director", item.Director), ("TT_Actors", item.Actors) }
+            .Where(l => !string.IsNullOrEmpty(l.Item2) && l.Item2 != "N/A").Select(l => $"{l.Item1.Translate()}: {l.Item2}"));
+
+    public object ConvertBack(object value, Type targetType, object parameter, string language) => throw new NotSupportedException();
+}
+
+/// <summary>The App resource "NullToVisiblityConverter" (sic): visible when there is a value.</summary>
+public partial class NullToVisiblityConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, string language) => FuncConverter.Show(value != null, parameter as string);
 
     public object ConvertBack(object value, Type targetType, object parameter, string language) => throw new NotSupportedException();
 }

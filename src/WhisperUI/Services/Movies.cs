@@ -210,3 +210,52 @@ public partial class UserNotificationCenter : IUserNotificationCenter { }
 public partial interface IWebView2Hub { }
 
 public partial class WebView2Hub : IWebView2Hub { }
+
+/// <summary>Plays a title's file, or downloads it.</summary>
+[Singleton]
+public class TheFilePlayer(IDeviceTunnel tunnel)
+{
+    static readonly HttpClient Http = new();
+
+    /// <summary>Sends the file to the user's device when casting is on, else opens it with the system's player.</summary>
+    public async Task PlayAsync(TheFile file)
+    {
+        if (AppGlobalSettings.CastToDevice && AppGlobalSettings.CurrentDevice.IsNotEmptyItems())
+        {
+            var command = new DeviceCommand { Command = "Play", Payload = file.Url, UserId = AppGlobalSettings.UserID, ProfileID = AppGlobalSettings.ProfileID };
+            await tunnel.SendAsync(AppGlobalSettings.CurrentDevice, command.ToJSONString());
+        }
+        else
+        {
+            await GlobalApp.OpenFileAsync(file.Url);
+        }
+    }
+
+    /// <summary>The folder files are downloaded to: the setting "MovieDownloadFolder", by default Downloads.</summary>
+    public static string DownloadFolder => dalnefen.Toolkit.UrlService.Get("MovieDownloadFolder", "")
+        .IfEmptyUse(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"));
+
+    /// <summary>Copies the file (a URL or a path) into the download folder, reporting 0..1; gives its path.</summary>
+    public async Task<string> DownloadAsync(TheFile file, IProgress<double> progress)
+    {
+        Directory.CreateDirectory(DownloadFolder);
+        var isWeb = Uri.TryCreate(file.Url, UriKind.Absolute, out var uri) && uri.Scheme.StartsWith("http");
+        var target = Path.Combine(DownloadFolder, Path.GetFileName(file.Name.IfEmptyUse(isWeb ? uri.LocalPath : file.Url)));
+        using var response = isWeb ? await Http.GetAsync(uri, HttpCompletionOption.ResponseHeadersRead) : null;
+        response?.EnsureSuccessStatusCode();
+        await using var source = isWeb ? await response.Content.ReadAsStreamAsync() : File.OpenRead(uri?.IsFile == true ? uri.LocalPath : file.Url);
+        var length = isWeb ? response.Content.Headers.ContentLength ?? file.Size : source.Length;
+        await using var output = File.Create(target);
+        var buffer = new byte[81920];
+        long done = 0;
+        int read;
+        while ((read = await source.ReadAsync(buffer)) > 0)
+        {
+            await output.WriteAsync(buffer.AsMemory(0, read));
+            done += read;
+            if (length > 0) progress?.Report((double)done / length);
+        }
+        progress?.Report(1);
+        return target;
+    }
+}

@@ -36,6 +36,9 @@ public sealed partial class WrapHListControl : UserControl, IHasMoreItems
         set { _header.Text = value ?? ""; _header.Visibility = string.IsNullOrEmpty(value) ? Visibility.Collapsed : Visibility.Visible; }
     }
 
+    /// <summary>The room left under the list.</summary>
+    public double BottomMargin { get => Padding.Bottom; set => Padding = new Thickness(Padding.Left, Padding.Top, Padding.Right, value); }
+
     public List<IItem> Items { get; } = new();
 
     public static int PageSize => 24;

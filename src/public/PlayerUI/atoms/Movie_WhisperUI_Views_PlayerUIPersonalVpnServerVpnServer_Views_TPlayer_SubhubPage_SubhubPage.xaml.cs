@@ -25,7 +25,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 {
 	public static double Sec = 1d;
 
-	MoviePageViewModel VM2;
+	MoviePageViewModel VM2 = IOC.Container.GetInstance<MoviePageViewModel>();
 
 	SimpleCommand? MoreCommand;
 
@@ -606,7 +606,30 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 
 	private bool _inited;
 
-	public bool NeedDispather => !Dispatcher.HasThreadAccess;
+	/// <summary>Loads the title of IMDbID once.</summary>
+	private async void MovieDetailPage_Loaded(object sender, RoutedEventArgs e)
+	{
+		if (_inited || IMDbID == null)
+		{
+			return;
+		}
+		_inited = true;
+		VM2.PropertyChanged += (s, a) =>
+		{
+			if (a.PropertyName == nameof(VM2.DownloadProgress))
+			{
+				DownloadProgress = VM2.DownloadProgress;
+				PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DownloadProgress)));
+			}
+		};
+		await VM2.LoadAsync(IMDbID);
+		BestFile = VM2.BestFile;
+		PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(BestFile)));
+		UpdateWatchListFontIcon(VM2.IsLiked);
+		ChangeCastToDevice();
+	}
+
+	public bool NeedDispather => !DispatcherQueue.HasThreadAccess;
 
 	public async Task GenericDispatherActionAsync(Action action, Windows.UI.Core.CoreDispatcherPriority level  = default)
 	{
