@@ -65,7 +65,8 @@ public sealed partial class PlaylistPage : Page
 
 public class PlaylistPageViewModel : ViewModelBase
 {
-    /// <summary>"Movies": every title; "Source": the ids of CurrentPlaylist; "SourceGroup": CurrentPlaylist, one of Playlists.</summary>
+    /// <summary>"Movies": every title; "Series", "Original": the titles of that type; "Source": the ids of CurrentPlaylist;
+    /// "SourceGroup": CurrentPlaylist, one of Playlists.</summary>
     public string PlaylistType { get; set; }
 
     IDGroup _currentPlaylist;
@@ -81,6 +82,8 @@ public class PlaylistPageViewModel : ViewModelBase
         using var _ = MakeBusy();
         if (PlaylistType == "Movies")
             CurrentPlaylist = new IDGroup { Key = "PlaylistPage_AllMovies".Translate(), Value = string.Join(",", await IMDbService.TryScorpioSearchMultipleIdAsync("")) };
+        else if (PlaylistType is "Series" or "Original")
+            CurrentPlaylist = new IDGroup { Key = $"PlaylistPage_{PlaylistType}".Translate(), Value = string.Join(",", await IMDbService.TryScorpioSearchByTypeAsync(PlaylistType)) };
         Items = (CurrentPlaylist?.Value ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
             .Distinct().Select(id => new IMDbItem { IMDbId = id }).ToArray();
     }

@@ -50,14 +50,32 @@ public sealed partial class UserPage : Page
         Instance = this;
         IOC.Container.GetInstance<INavigation>().AppFrame = Frame;
         ConstantValues.UserProfileChanged += UserProfileChanged;
+        _home.Children.Clear();
+        _home.Children.Add(new SkeletonHomeControl());
         await VM.LoadAsync();
         _profiles.Children.Clear();
         foreach (var profile in VM.UserProfiles)
             _profiles.Children.Add(new ProfileControl(profile));
         ShowActiveProfile();
         _home.Children.Clear();
+        if (VM.HeroIMDbId != null)
+            _home.Children.Add(new FlipPictureControl(new IMDbItem { IMDbId = VM.HeroIMDbId }) { Height = 230 });
+        _home.Children.Add(new ExploreByTypeControl());
         _home.Children.Add(Row(VM.Spotlights, () => new SpotlightControl()));
         _home.Children.Add(Row(VM.Genres, () => new GenreControl()));
+        foreach (var spotlight in VM.Spotlights)
+        {
+            var list = new HeaderdHListControl { HeaderText = spotlight.Title };
+            var ids = UserPageViewModel.Ids(spotlight);
+            list.ShowSeeAll = ids.Length > list.PageSize;
+            list.Items.AddRange(ids.Select(id => new IMDbItem { IMDbId = id }));
+            list.InitLoadMore();
+            _home.Children.Add(list);
+        }
+        var collections = new StackPanel { Orientation = Orientation.Horizontal, Spacing = 12 };
+        foreach (var collection in VM.Collections)
+            collections.Children.Add(new CoverCollectionControl(collection));
+        _home.Children.Add(new ScrollViewer { Content = collections, HorizontalScrollBarVisibility = ScrollBarVisibility.Auto, VerticalScrollBarVisibility = ScrollBarVisibility.Disabled, HorizontalScrollMode = ScrollMode.Enabled });
     }
 
     protected override void OnNavigatedFrom(NavigationEventArgs e)
@@ -108,6 +126,7 @@ public class UserPageViewModel(MovieMetadataClient metadata) : ViewModelBase
             var home = await metadata.GetAsync<MovieHome>("home");
             Spotlights = home?.Spotlights ?? [];
             Genres = [new PlaylistSpotlight { Title = "PlaylistPage_AllMovies".Translate() }, .. home?.Genres ?? []];
+            Collections = home?.Collections ?? [];
         }
         catch (Exception e)
         {
@@ -123,8 +142,19 @@ public class UserPageViewModel(MovieMetadataClient metadata) : ViewModelBase
     /// <summary>The genres of the movie home, "All movies" first (a playlist with no items explores every title).</summary>
     public PlaylistSpotlight[] Genres { get => _genres; private set => Set(ref _genres, value); }
 
+    CollectionItem[] _collections = [];
+    /// <summary>The collections (film series) of the titles.</summary>
+    public CollectionItem[] Collections { get => _collections; private set => Set(ref _collections, value); }
+
+    /// <summary>The title of the banner: the first of the first spotlight.</summary>
+    public string HeroIMDbId => Spotlights.Select(s => Ids(s).FirstOrDefault()).FirstOrDefault(id => id != null);
+
+    public static string[] Ids(PlaylistSpotlight playlist) => (playlist.Items ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+
     class MovieHome
     {
+        public CollectionItem[] Collections { get; set; }
+
         public PlaylistSpotlight[] Spotlights { get; set; }
 
         public PlaylistSpotlight[] Genres { get; set; }

@@ -66,6 +66,7 @@ namespace WhisperUI
         public const string PersonPage_LoadAsync = nameof(PersonPage_LoadAsync);
         public const string CoverCastControl_Tapped = nameof(CoverCastControl_Tapped);
         public const string CoverCastControl_Tapped_Ex = nameof(CoverCastControl_Tapped_Ex);
+        public const string OpenPage2 = nameof(OpenPage2);
     }
 
     /// <summary>Feature flags: the comma-separated setting "FeatureFlags".</summary>
@@ -279,6 +280,23 @@ namespace WhisperUI
         /// <summary>The extended menus: the setting "ExtendMenuAdvance", a JSON object of key to AdvanceMenu JSON.</summary>
         public static Dictionary<string, string> ExtendMenuAdvance =>
             dalnefen.Toolkit.UrlService.Get(nameof(ExtendMenuAdvance), "{}").FromJSONObject<Dictionary<string, string>>();
+    }
+
+    public static partial class ConstantValues
+    {
+        /// <summary>A group of settings from a JSON file shipped in Assets (a fresh copy each call); an empty group when there is none.</summary>
+        public static SetttingsGroup GetGroup(string fileName, bool copy)
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, "Assets", fileName);
+            return (File.Exists(path) ? File.ReadAllText(path).FromJSONObject<SetttingsGroup>() : null) ?? new SetttingsGroup();
+        }
+    }
+
+    public static partial class MoviesSettingsExtensions
+    {
+        /// <summary>IMDb ids as the settings of a playlist group: one setting "Items", an item per id.</summary>
+        public static List<SetttingsGroup.Setting> ToExtractRuntimeConfig(this string[] ids) =>
+            [new SetttingsGroup.Setting("Items", ids.Select(id => new SetttingsGroup.Item(id, id)))];
     }
 
     public static partial class UserLanguage

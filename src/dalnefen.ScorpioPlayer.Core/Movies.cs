@@ -18,6 +18,20 @@ namespace dalnefen.ScorpioPlayer.Core.IMDb
                 return [];
             }
         }
+
+        /// <summary>The IMDb ids of the titles of a type (OMDb's "Type": series, or the service's originals); empty on failure.</summary>
+        public static async Task<string[]> TryScorpioSearchByTypeAsync(string type)
+        {
+            try
+            {
+                return await IOC.Container.GetInstance<MovieMetadataClient>().GetAsync<string[]>($"search?query=&type={Uri.EscapeDataString(type)}") ?? [];
+            }
+            catch (Exception e)
+            {
+                XamarinExtension.WriteMessage(e.Message);
+                return [];
+            }
+        }
     }
 }
 

@@ -109,6 +109,9 @@ public partial class SetttingsGroup
     {
         /// <summary>Key of the UI element shown above the group's items.</summary>
         public string HeaderType { get; set; }
+
+        /// <summary>The settings shown in the bar at the top's centre (iOS).</summary>
+        public List<Setting> CenterBarSettings { get; set; }
     }
 }
 

@@ -159,7 +159,7 @@ public partial interface ICollectionItem
     string[] IMDbs { get; }
 }
 
-public partial class CollectionItem : ICollectionItem
+public partial class CollectionItem : ICollectionItem, MoviesFinder.IItem
 {
     public string Name { get; set; }
 
@@ -260,9 +260,18 @@ public partial class bp<T1, T2>
 }
 
 /// <summary>A busy mark a view can show.</summary>
-public partial interface IIndicator { }
+public partial interface IIndicator
+{
+    void Start();
 
-public partial class UIViewLazyerEventArgs : EventArgs { }
+    void Stop();
+}
+
+public partial class UIViewLazyerEventArgs : EventArgs
+{
+    /// <summary>The group of settings (a playlist) the view chose.</summary>
+    public SetttingsGroup Group { get; set; }
+}
 
 /// <summary>A view that is created when it is first shown and tells when it is chosen.</summary>
 public partial interface IUIViewLazyer

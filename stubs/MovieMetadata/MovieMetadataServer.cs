@@ -1,8 +1,8 @@
 // Stand-in for the movie-metadata service (OMDb/TMDb shaped title and person look-ups), which cannot be had
 // here. A small HTTP server on this machine that answers from the data it is given (a JSON object with
 // "titles", "people" and "spotlights"): GET title/{imdbId}, GET person/{IMDb or TMDb id}, GET search?query=text
-// (the ids of the titles whose title or actors hold the text; an empty text gives all), GET home (the spotlights,
-// and a playlist per genre of the titles' "Genre" lists). The app reaches it through the setting
+// (the ids of the titles whose title or actors hold the text; an empty text gives all; &type=X keeps the titles of
+// "Type" X), GET home (the spotlights, a playlist per genre of the titles' "Genre" lists, and the titles' collections). The app reaches it through the setting
 // IAppSettings.MovieMetadataUrl.
 using System.Net;
 using System.Net.Sockets;
@@ -61,8 +61,10 @@ public sealed class MovieMetadataServer : IDisposable
                 return _people.FirstOrDefault(p => (string)p["IMDbId"] == parts[1] || (string)p["ID"] == parts[1]);
             case "search":
                 var query = System.Web.HttpUtility.ParseQueryString(url.Query)["query"] ?? "";
+                var type = System.Web.HttpUtility.ParseQueryString(url.Query)["type"];
                 return new JArray(_titles
                     .Where(t => Holds(t["Title"], query) || Holds(t["Actors"], query))
+                    .Where(t => type == null || string.Equals((string)t["Type"], type, StringComparison.OrdinalIgnoreCase))
                     .Select(t => (string)t["IMDbId"]));
             case "home":
                 var genres = _titles
@@ -71,7 +73,8 @@ public sealed class MovieMetadataServer : IDisposable
                     .GroupBy(g => g.Genre)
                     .OrderBy(g => g.Key)
                     .Select(g => new JObject { ["Title"] = g.Key, ["Items"] = string.Join(",", g.Select(x => x.Id)) });
-                return new JObject { ["Spotlights"] = _spotlights, ["Genres"] = new JArray(genres) };
+                var collections = _titles.Select(t => t["Collection"]).OfType<JObject>().GroupBy(c => (string)c["Name"]).Select(c => c.First());
+                return new JObject { ["Spotlights"] = _spotlights, ["Genres"] = new JArray(genres), ["Collections"] = new JArray(collections) };
             default:
                 return null;
         }

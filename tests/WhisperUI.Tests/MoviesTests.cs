@@ -273,7 +273,7 @@ public class MoviesTests
     static readonly Lazy<MovieMetadataServer> Catalogue = new(() => new MovieMetadataServer("""
     {
       "titles": [
-        { "IMDbId": "tt0903747", "Title": "Breaking Bad", "OriginalTitle": "Breaking Bad", "Director": "Vince Gilligan, Michelle MacLaren",
+        { "IMDbId": "tt0903747", "Title": "Breaking Bad", "Type": "series", "OriginalTitle": "Breaking Bad", "Director": "Vince Gilligan, Michelle MacLaren",
           "Actors": "Bryan Cranston", "Plot": "A teacher turns to crime.", "Runtime": "49 min", "Awards": "N/A", "Genre": "Crime",
           "PosterUrl": "http://localhost/poster.jpg", "PictureUrl": "http://localhost/wide.jpg", "RelatedIMDbIds": [ "tt0068646" ],
           "Casts": [ { "Name": "Bryan Cranston", "CharacterOrRole": "Walter White", "IdOrName": "nm0186505" } ],
@@ -281,9 +281,10 @@ public class MoviesTests
           "Seasons": [
             { "Season": 1, "PosterUrl": "/s1.jpg", "Episodes": [ { "EpisodeIndex": 1, "Title": "Pilot", "BestFile": { "Name": "s1e1.mkv", "Url": "http://localhost/s1e1.mkv" } } ] },
             { "Season": 2, "PosterUrl": "/s2.jpg", "Episodes": [ { "EpisodeIndex": 1, "Title": "Seven Thirty-Seven" } ] } ] },
-        { "IMDbId": "tt0068646", "Title": "The Godfather", "TagLine": "An offer you can't refuse.", "Plot": "A crime family.", "Trailer": "http://localhost/trailer.mp4",
+        { "IMDbId": "tt0068646", "Title": "The Godfather", "Type": "movie", "TagLine": "An offer you can't refuse.", "Plot": "A crime family.", "Trailer": "http://localhost/trailer.mp4",
           "Files": [ { "Name": "godfather.mkv", "Url": "http://localhost/godfather.mkv" } ] }
-      ]
+      ],
+      "spotlights": [ { "Title": "Crime stories", "Items": "tt0903747,tt0068646" } ]
     }
     """));
 
@@ -330,6 +331,26 @@ public class MoviesTests
         await unknown.LoadAsync("tt0000000");
         Assert.Null(unknown.MovieBasic);
         Assert.False(unknown.IsBusy);
+    }
+
+    [Fact]
+    public async Task MovieHomeHasABannerTitleTheCollectionsAndExploresSeriesAndOriginalsByType()
+    {
+        TitlePage();
+        var home = IOC.Container.GetInstance<UserPageViewModel>();
+        await home.LoadAsync();
+        Assert.Equal("tt0903747", home.HeroIMDbId);
+        Assert.Equal(["tt0903747", "tt3032476"], home.Collections.Single().IMDbs);
+
+        var series = IOC.Container.GetInstance<PlaylistPageViewModel>();
+        series.PlaylistType = "Series";
+        await series.LoadAsync();
+        Assert.Equal(["tt0903747"], series.Items.Select(i => i.IMDbId));
+        Assert.Equal("Series", series.CurrentPlaylist.Key);
+        var originals = IOC.Container.GetInstance<PlaylistPageViewModel>();
+        originals.PlaylistType = "Original";
+        await originals.LoadAsync();
+        Assert.Empty(originals.Items);
     }
 
     [Fact]

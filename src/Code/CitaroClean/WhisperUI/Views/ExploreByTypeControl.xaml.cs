@@ -1,15 +1,6 @@
-using dalnefen.DeviceSupport;
-using dalnefen.io4MediaPlayer;
-using dalnefen.MetadataCollector;
 using dalnefen.ScorpioPlayer.Core;
-using dalnefen.ScorpioPlayer.Core.PlayerEngine;
-using dalnefen.ScorpioPlayer.WinUI.Core.PlayerEngine;
 using dalnefen.Toolkit14;
-using CommunityToolkit.WinUI.Animations;
-using DownloadManagement;
-using HtmlAgilityPack;
 using Humanizer;
-using iTunesSearch.Library;
 using Microsoft.UI;
 using Microsoft.UI.Composition;
 using Microsoft.UI.Dispatching;
@@ -23,10 +14,6 @@ using Microsoft.UI.Xaml.Media.Animation;
 using Microsoft.UI.Xaml.Media.Imaging;
 using MonoTorrent;
 using Newtonsoft.Json;
-using PlayingHistory;
-using DORTAREL.Toolkit;
-using DORTAREL.Toolkit.Interface;
-using DORTAREL.Toolkit.Media;
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -37,7 +24,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using WinRT.Interop;
 using WinUIEx;
-using YoutubeMediaExtractor;
 using static dalnefen.Toolkit14.SetttingsGroup;
 using static System.Net.WebRequestMethods;
 using File = System.IO.File;
@@ -73,6 +59,9 @@ public sealed partial class ExploreByTypeControl : UserControl,IUIViewLazyer
         });
 
         this.InitializeComponent();
+        SeriesText.Text = "PlaylistPage_Series".Translate();
+        MoviesText.Text = "PlaylistPage_AllMovies".Translate();
+        OriginalText.Text = "PlaylistPage_Original".Translate();
     }
     public SimpleCommand ExploreCommand { get; set; }
 
