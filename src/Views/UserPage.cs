@@ -25,6 +25,8 @@ public sealed partial class UserPage : Page
         Instance = this;
         var edit = new Button { Content = "EditprofilesText".Translate(), HorizontalAlignment = HorizontalAlignment.Center };
         edit.Click += (s, e) => Frame.Navigate(typeof(EditProfilesPage), VM.UserProfiles.Where(p => !p.IsEmpty).ToArray());
+        var search = new Button { Content = "UserPage_FindTitle".Translate(), HorizontalAlignment = HorizontalAlignment.Center };
+        search.Click += (s, e) => Frame.Navigate(typeof(TPlayer.Views.DLNewPage));
         Content = new ScrollViewer
         {
             Content = new StackPanel
@@ -37,6 +39,7 @@ public sealed partial class UserPage : Page
                     new TextBlock { Text = "UserPage_WhoIsWatching".Translate(), Style = Application.Current.Resources["TitleTextBlockStyle"] as Style, HorizontalAlignment = HorizontalAlignment.Center },
                     _profiles,
                     edit,
+                    search,
                     _home,
                     new PhoneStorageControl(),
                 },

@@ -19,6 +19,14 @@ namespace dalnefen.ScorpioPlayer.Core.IMDb
             }
         }
 
+        /// <summary>The names of the first titles found for a text (title or actor), for a search box; empty on failure.</summary>
+        public static async Task<string[]> TryGetSuggestAsync(string text)
+        {
+            var store = IOC.Container.GetInstance<dalnefen.Toolkit14.IIMDbIItemStore<dalnefen.Toolkit14.IMovieBasic>>();
+            var titles = await Task.WhenAll((await TryScorpioSearchMultipleIdAsync(text)).Take(8).Select(store.RequestItemAsync));
+            return titles.Where(t => t?.Title != null).Select(t => t.Title).Distinct().ToArray();
+        }
+
         /// <summary>The IMDb ids of the titles of a type (OMDb's "Type": series, or the service's originals); empty on failure.</summary>
         public static async Task<string[]> TryScorpioSearchByTypeAsync(string type)
         {

@@ -354,6 +354,16 @@ public class MoviesTests
     }
 
     [Fact]
+    public async Task TitleSearchSuggestsTheNamesOfTheTitlesFoundAndFindsTheirIds()
+    {
+        Assert.Equal(["The Shawshank Redemption"], await IMDbService.TryGetSuggestAsync("robbins"));
+        Assert.Empty(await IMDbService.TryGetSuggestAsync("Nobody Known"));
+        var search = IOC.Container.GetInstance<TPlayer.Views.DLNewPageViewModel>();
+        Assert.Equal(["tt0111161"], await search.FindAsync(" shawshank "));
+        Assert.False(search.IsBusy);
+    }
+
+    [Fact]
     public async Task TitleGoesOnAndOffTheWatchlistAndIsMarkedWatchedByItsFinderKey()
     {
         var vm = TitlePage();
