@@ -422,6 +422,15 @@ public class MoviesTests
             buttons.Item = new TheFile { Url = Path.Combine(folder, "none.mkv") };
             Assert.Null(await buttons.DownloadAsync());
 
+            buttons.Item = new TheFile { Url = url + "films/web.mkv" };
+            var fetching = buttons.DownloadAsync();
+            var request = await device.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(10));
+            request.Response.ContentLength64 = 1000;
+            request.Response.OutputStream.Write(new byte[1000]);
+            request.Response.Close();
+            Assert.Equal(Path.Combine(folder, "downloads", "web.mkv"), await fetching);
+            Assert.Equal(1000, new FileInfo(await fetching).Length);
+
             AppGlobalSettings.CurrentDevice = url;
             AppGlobalSettings.CastToDevice = true;
             var playing = IOC.Container.GetInstance<TheFilePlayer>().PlayAsync(new TheFile { Url = "http://localhost/godfather.mkv" });
