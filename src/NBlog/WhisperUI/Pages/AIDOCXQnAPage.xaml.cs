@@ -6,14 +6,12 @@ using Microsoft.UI.Xaml.Input;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Navigation;
 using Newtonsoft.Json;
-using Productivity.Converters;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Foundation;
 using Windows.Foundation.Collections;
 using Windows.Graphics;
 using dalnefen.Toolkit14;
 using WhisperUI;
-using dalnefen.Toolkit.Core;
 
 namespace WhisperUI;
 
