@@ -203,13 +203,9 @@ public partial interface IUserManagement { }
 
 public partial class UserManagement : IUserManagement { }
 
-public partial interface IUserNotificationCenter { }
 
-public partial class UserNotificationCenter : IUserNotificationCenter { }
 
-public partial interface IWebView2Hub { }
 
-public partial class WebView2Hub : IWebView2Hub { }
 
 /// <summary>Plays a title's file, or downloads it.</summary>
 [Singleton]

@@ -21,14 +21,10 @@ public static class StringLockerContainer
 }
 
 /// <summary>The main window's look, for the view models that follow it.</summary>
-public partial interface IWindowAccessor { }
 
-public partial class WindowAccessor : IWindowAccessor { }
 
 /// <summary>The app's shared media player.</summary>
-public partial interface IMediaPlayerInstance { }
 
-public partial class MediaPlayerInstance : IMediaPlayerInstance { }
 
 public static partial class GlobalApp
 {
