@@ -11,6 +11,8 @@ public sealed partial class MainWindow : Window
     public MainWindow()
     {
         InitializeComponent();
+        // The upscaler app's way back from the photo or the video app to its choice (hidden on the choice itself).
+        if (AppGlobalSettings.IsAIPhotoVideoUpscalerAppForced) logo.Visibility = Visibility.Visible;
         NavigateRootCallback = NavigateRoot;
         NavigateRoot(AppGlobalSettings.RootPageType);
     }

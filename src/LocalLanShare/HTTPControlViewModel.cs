@@ -157,7 +157,6 @@ public class HTTPControlViewModel : ViewModelBase
         catch (Exception e) when (e is FormatException or SocketException)
         {
             XamarinExtension.WriteMessage(e.Message);
-            _messageHub.Publish(e.Message);
         }
         RaiseState();
     }

@@ -140,14 +140,29 @@ public class CoreTests
     }
 
     [Fact]
-    public void MessageBarKeepsOnlyTheLastLinesOfTheLog()
+    public void MessageBarKeepsOnlyTheLastLinesOfTheAppsLog()
     {
         App.RegisterServices();
-        var vm = IOC.Container.GetInstance<MessageBarControlViewModel>();
-        vm.MaxLines = 3;
-        var hub = IOC.Container.GetInstance<IMessageHub>();
+        Assert.Same(IOC.Container.GetInstance<MessageBarControlViewModel>(), IOC.Container.GetInstance<MessageBarControlViewModel>());
+        var hub = new MessageHub();
+        var vm = new MessageBarControlViewModel(null, null, null, IOC.Container.GetInstance<ICustomEvent>(), hub) { MaxLines = 3 };
         foreach (var i in Enumerable.Range(1, 5)) hub.Publish($"line {i}");
         Assert.Equal(string.Join(Environment.NewLine, "line 3", "line 4", "line 5"), vm.Message);
+
+        // What the app writes to its log reaches the message bars.
+        var seen = new List<string>();
+        EventHandler<MessageReceivedEventArgs> handler = (s, e) => seen.Add(e.Message);
+        IOC.Container.GetInstance<IMessageHub>().MessageReceived += handler;
+        try
+        {
+            var line = $"core-tests {Guid.NewGuid():N}";
+            XamarinExtension.WriteMessage(line);
+            Assert.Contains(line, seen);
+        }
+        finally
+        {
+            IOC.Container.GetInstance<IMessageHub>().MessageReceived -= handler;
+        }
     }
 
     [Fact]
