@@ -4,7 +4,7 @@ namespace ParallaxGalleryControl;
 
 /// <summary>
 /// Shows a settings group as a SettingsGridViewController in its own frame; a PageGroup item opens its group
-/// in the same frame, another item runs the app's handler named by its Type.
+/// in the same frame, another item runs its action and the app's handler named by its Type.
 /// </summary>
 public sealed partial class SettingsUINavigationController : UserControl, IReloadData, IHasSetttingsGroup
 {
@@ -56,9 +56,15 @@ public sealed partial class SettingsUINavigationController : UserControl, IReloa
             return;
         }
         if (sender is Control control) GotFocusableControl?.Invoke(control, e.SelectedItem);
-        var item = e.SelectedItem;
+        Pick(sender, e.SelectedItem, CurrentGroup);
+    }
+
+    /// <summary>A picked item runs its own action (with its UI element), then the app's handler named by its Type.</summary>
+    public static void Pick(object uiSource, SetttingsGroup.Item item, SetttingsGroup group)
+    {
+        item?.Action?.Invoke(uiSource, item);
         if (item?.Type is { Length: > 0 } handler)
-            Initializer.CurrentOption?.NativeHandlerExecutor?.Invoke(handler, new SetttingsGroupEventArgs { UISource = sender, SelectedItem = item, Group = CurrentGroup });
+            Initializer.CurrentOption?.NativeHandlerExecutor?.Invoke(handler, new SetttingsGroupEventArgs { UISource = uiSource, SelectedItem = item, Group = group });
     }
 
     public void UpdateGroupData(SetttingsGroup group)

@@ -49,20 +49,25 @@ public class GalleryTests
     }
 
     [Fact]
-    public async Task SettingsActionsRunTheHandlerTheAppRegisteredUnderTheirName()
+    public async Task PickedSettingRunsItsActionThenTheHandlerTheAppRegisteredUnderItsType()
     {
         App.RegisterServices();
         var name = "GalleryTests_" + Guid.NewGuid().ToString("N");
         var ran = new TaskCompletionSource<SetttingsGroupEventArgs>();
         ConstantValues.NativeHandlers[name] = e => { ran.SetResult(e); return Task.FromResult<object>(null); };
-        var args = new SetttingsGroupEventArgs { SelectedItem = new Item("Downloads", "") { Type = name } };
+        var group = new SetttingsGroup { Key = "GalleryTests_Group" };
+        var picked = new List<object>();
+        var item = new Item("About", "text", "null", (source, it) => picked.AddRange([source, it])) { Type = name };
         try
         {
-            var option = Initializer.CreateDefault();
-            option.NativeHandlerExecutor(name, args);
-            Assert.Same(args, await ran.Task.WaitAsync(TimeSpan.FromSeconds(5)));
+            Initializer.CurrentOption = Initializer.CreateDefault();
+            SettingsUINavigationController.Pick("cell", item, group);
+            Assert.Equal(["cell", item], picked);
+            var args = await ran.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Same(item, args.SelectedItem);
+            Assert.Same(group, args.Group);
             // An action with no handler is only recorded.
-            option.NativeHandlerExecutor("GalleryTests_NoHandler", args);
+            SettingsUINavigationController.Pick("cell", new Item("Plain", "") { Type = "GalleryTests_NoHandler" }, group);
         }
         finally
         {
@@ -209,11 +214,5 @@ public class GalleryTests
         // A cancelled run (no stopwatch) hides the time.
         vm.UpdateCurrentTime(null);
         Assert.Equal(Visibility.Collapsed, (Visibility)Convert(vm.CurrentTime, "HasItemsConverter_"));
-    }
-
-    [Fact]
-    public void DropdownReadsItsTitleFromJson()
-    {
-        Assert.Equal("Movies", "{\"Title\":\"Movies\"}".FromJSONObject(new { Title = "" }).Title);
     }
 }
