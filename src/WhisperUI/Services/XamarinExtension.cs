@@ -14,11 +14,12 @@ public static partial class XamarinExtension
     public static bool IsIOS => false;
     public static bool IsM1 => false;
 
-    /// <summary>The app's log: traced, and shown by the message bars (IMessageHub) once the services are registered.</summary>
+    /// <summary>The app's log: traced, and shown by the message bars (IMessageHub) once the services are in use.</summary>
     public static void WriteMessage(string message)
     {
         Trace.WriteLine(message);
-        (IOC.Container.GetRegistration(typeof(IMessageHub))?.GetInstance() as IMessageHub)?.Publish(message);
+        if (IOC.Container.IsLocked)
+            (IOC.Container.GetRegistration(typeof(IMessageHub))?.GetInstance() as IMessageHub)?.Publish(message);
     }
 
     public static void TrackError(this Exception exception)
