@@ -617,6 +617,24 @@ public class ChatTests : IDisposable
     }
 
     [Fact]
+    public async Task SqlBuilderReadsAPostgreSQLSchemaForTheAI()
+    {
+        using var postgres = new PostgresServer();
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        settings.SqlProvider = "PostgreSQL";
+        settings.SqlConnectionString = $"Host=127.0.0.1;Port={postgres.Port};Username=postgres;Database=postgres;Pooling=false";
+        var vm = IOC.Container.GetInstance<AISQLQueryBuilderPageViewModel>();
+        Assert.Equal($"PostgreSQL: postgres@127.0.0.1", vm.ConnectionDisplayText);
+        vm.GeneratedSQL = "CREATE TABLE people (name text, age integer)";
+        await vm.ExecuteSQLAsync();
+        vm.NaturalLanguageQuery = "```sql\nSELECT count(*) AS n FROM people\n```";
+        await vm.GenerateSQLAsync();
+        Assert.Contains("people: name text, age integer", (string)SentMessages[0]["content"]);
+        await vm.ExecuteSQLAsync();
+        Assert.Equal("1 rows", vm.ResultsStatus);
+    }
+
+    [Fact]
     public async Task PowerShellAssistantRunsTheProposedCommand()
     {
         var vm = IOC.Container.GetInstance<AIPowerShellPageViewModel>();
