@@ -422,9 +422,17 @@ public class SpeechTests : IDisposable
         await vm.TranscribeAsync(sound);
         await vm.TranscribeAsync(sound);
         Assert.Equal(2, vm.TranscribedText.Split('\n').Length);
+        using var llm = new WhisperUI.Stubs.LLMServiceStandIn();
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        (settings.LLMEndpoint, settings.LLMModel) = (llm.Url, "corrector");
+        var heard = vm.TranscribedText;
         await vm.CorrectTextAsync();
-        Assert.All(vm.TranscribedText.Split('\n'), line => Assert.EndsWith(".", line));
+        Assert.Equal("[corrector] " + heard, vm.TranscribedText);
+        Assert.Contains(heard, llm.LastRequest["messages"][1]["content"].ToString());
         Assert.False(vm.IsProcessing);
+        settings.LLMEndpoint = "http://localhost:1/v1";
+        await vm.CorrectTextAsync();
+        Assert.Equal("[corrector] " + heard, vm.TranscribedText);
     }
 
     [Fact]
