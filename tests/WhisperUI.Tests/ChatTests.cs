@@ -720,18 +720,8 @@ public class ChatTests : IDisposable
     }
 
     [Fact]
-    public async Task StylesChooseTheWhisperModelAndTheChatsTemperature()
+    public async Task ConversationStyleSetsTheChatsTemperature()
     {
-        var profiles = IOC.Container.GetInstance<ModelStyleControlViewModel>();
-        await profiles.LoadAsync();
-        ConversationStyleMenuItem chosen = null;
-        profiles.MenuItemSelected += (s, item) => chosen = item;
-        profiles.MenuItems[2].Selected = true;
-        Assert.Equal(("medium", 2), (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID));
-        Assert.Equal([false, false, true], profiles.MenuItems.Select(m => m.Selected));
-        Assert.Same(profiles.MenuItems[2], chosen);
-        Assert.Equal("Precise", profiles.MenuItems[2].Translate());
-
         var settings = IOC.Container.GetInstance<IAppSettings>();
         try
         {
@@ -747,7 +737,6 @@ public class ChatTests : IDisposable
         finally
         {
             settings.LLMTemperature = null;
-            (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID) = ("small", 1);
         }
     }
 
@@ -759,7 +748,13 @@ public class ChatTests : IDisposable
         var page = IOC.Container.GetInstance<FasterWhisperPageViewModel>();
         try
         {
+            ConversationStyleMenuItem chosen = null;
+            profiles.MenuItemSelected += (s, item) => chosen = item;
+            profiles.MenuItems[2].Selected = true;
             profiles.MenuItems[0].Selected = true;
+            Assert.Equal([true, false, false], profiles.MenuItems.Select(m => m.Selected));
+            Assert.Same(profiles.MenuItems[0], chosen);
+            Assert.Equal(("tiny", 0), (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID));
             page.InputFiles.Clear();
             page.Commands.Clear();
             page.InputFiles.Add(WriteFile("notes.wav", [1, 2, 3]));
