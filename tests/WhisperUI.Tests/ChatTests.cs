@@ -617,6 +617,24 @@ public class ChatTests : IDisposable
     }
 
     [Fact]
+    public async Task SqlBuilderReadsAPostgreSQLSchemaForTheAI()
+    {
+        using var postgres = new PostgresServer();
+        var settings = IOC.Container.GetInstance<IAppSettings>();
+        settings.SqlProvider = "PostgreSQL";
+        settings.SqlConnectionString = $"Host=127.0.0.1;Port={postgres.Port};Username=postgres;Database=postgres;Pooling=false";
+        var vm = IOC.Container.GetInstance<AISQLQueryBuilderPageViewModel>();
+        Assert.Equal($"PostgreSQL: postgres@127.0.0.1", vm.ConnectionDisplayText);
+        vm.GeneratedSQL = "CREATE TABLE people (name text, age integer)";
+        await vm.ExecuteSQLAsync();
+        vm.NaturalLanguageQuery = "```sql\nSELECT count(*) AS n FROM people\n```";
+        await vm.GenerateSQLAsync();
+        Assert.Contains("people: name text, age integer", (string)SentMessages[0]["content"]);
+        await vm.ExecuteSQLAsync();
+        Assert.Equal("1 rows", vm.ResultsStatus);
+    }
+
+    [Fact]
     public async Task PowerShellAssistantRunsTheProposedCommand()
     {
         var vm = IOC.Container.GetInstance<AIPowerShellPageViewModel>();
@@ -702,18 +720,8 @@ public class ChatTests : IDisposable
     }
 
     [Fact]
-    public async Task StylesChooseTheWhisperModelAndTheChatsTemperature()
+    public async Task ConversationStyleSetsTheChatsTemperature()
     {
-        var profiles = IOC.Container.GetInstance<ModelStyleControlViewModel>();
-        await profiles.LoadAsync();
-        ConversationStyleMenuItem chosen = null;
-        profiles.MenuItemSelected += (s, item) => chosen = item;
-        profiles.MenuItems[2].Selected = true;
-        Assert.Equal(("medium", 2), (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID));
-        Assert.Equal([false, false, true], profiles.MenuItems.Select(m => m.Selected));
-        Assert.Same(profiles.MenuItems[2], chosen);
-        Assert.Equal("Precise", profiles.MenuItems[2].Translate());
-
         var settings = IOC.Container.GetInstance<IAppSettings>();
         try
         {
@@ -729,7 +737,6 @@ public class ChatTests : IDisposable
         finally
         {
             settings.LLMTemperature = null;
-            (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID) = ("small", 1);
         }
     }
 
@@ -741,7 +748,13 @@ public class ChatTests : IDisposable
         var page = IOC.Container.GetInstance<FasterWhisperPageViewModel>();
         try
         {
+            ConversationStyleMenuItem chosen = null;
+            profiles.MenuItemSelected += (s, item) => chosen = item;
+            profiles.MenuItems[2].Selected = true;
             profiles.MenuItems[0].Selected = true;
+            Assert.Equal([true, false, false], profiles.MenuItems.Select(m => m.Selected));
+            Assert.Same(profiles.MenuItems[0], chosen);
+            Assert.Equal(("tiny", 0), (AppGlobalSettings.FasterWhisperModelName, AppGlobalSettings.FasterWhisperProfileID));
             page.InputFiles.Clear();
             page.Commands.Clear();
             page.InputFiles.Add(WriteFile("notes.wav", [1, 2, 3]));
