@@ -14,12 +14,17 @@ public partial interface IAppSettings
     /// <summary>The base URL of the movie-metadata service (titles, people, search).</summary>
     string MovieMetadataUrl { get; set; }
 
+    /// <summary>The base URL of the large season and title images (TMDb's image paths).</summary>
+    string MovieImageUrl { get; set; }
+
     int ProfileID { get; set; }
 }
 
 public partial class AppSettings
 {
     public string MovieMetadataUrl { get => _store.Get<string>(nameof(MovieMetadataUrl)); set => _store.Set(nameof(MovieMetadataUrl), value); }
+
+    public string MovieImageUrl { get => _store.Get(nameof(MovieImageUrl), "https://image.tmdb.org/t/p/original"); set => _store.Set(nameof(MovieImageUrl), value); }
 
     public int ProfileID { get => _store.Get(nameof(ProfileID), 0); set => _store.Set(nameof(ProfileID), value); }
 }

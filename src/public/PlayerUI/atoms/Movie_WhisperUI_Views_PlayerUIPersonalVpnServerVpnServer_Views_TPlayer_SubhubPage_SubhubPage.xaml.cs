@@ -570,7 +570,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			if (!string.IsNullOrEmpty(thumbnail))
 			{
 				// Large image
-				httpPosterUrl = "https://image.tmdb.org/t/p/original" + thumbnail;
+				httpPosterUrl = IOC.Container.GetInstance<IAppSettings>().MovieImageUrl + thumbnail;
 			}
 			else if (!string.IsNullOrEmpty(posterUrl) && posterUrl != "N/A" && httpPosterUrl != posterUrl)
 			{
