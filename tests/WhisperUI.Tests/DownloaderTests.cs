@@ -421,6 +421,12 @@ public class DownloaderTests : IDisposable
         var later = await torrents.AddAsync(TorrentOf("later-a.bin", Audio[..1000]), start: false);
         Assert.Equal(("Downloading", 50.0, "10"), (partial.State, partial.Progress, partial.Bits));
         Assert.Equal(("Stopped", 0.0), (later.State, later.Progress));
+        var row = new TPlayer.Controls.DLItemControlViewModel { SelectedItem = partial };
+        var raised = new List<string>();
+        row.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+        await row.LoadAsync();   // each refresh re-reads the item itself too: its pieces bar and progress bar follow
+        Assert.Equal(("50 %", "19.5 KB", "1 files"), (row.Progress, row.Size, row.Count));
+        Assert.Contains(nameof(row.SelectedItem), raised);
 
         var list = IOC.Container.GetInstance<TPlayer.Views.DLItemsPageViewModel>();
         list.Number = 2;

@@ -23,7 +23,7 @@ public class DLItemDetailPageViewModel : DLItemControlViewModel
     protected override void Refresh()
     {
         base.Refresh();
-        foreach (var name in new[] { nameof(Bits), nameof(DownloadDir), nameof(SizeUpload), nameof(SizeDownload), nameof(SelectedItem) })
+        foreach (var name in new[] { nameof(Bits), nameof(DownloadDir), nameof(SizeUpload), nameof(SizeDownload) })
             RaisePropertyChanged(name);
     }
 }

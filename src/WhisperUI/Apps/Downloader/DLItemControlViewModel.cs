@@ -34,7 +34,7 @@ public class DLItemControlViewModel : ViewModelBase
 
     protected virtual void Refresh()
     {
-        foreach (var name in new[] { nameof(Progress), nameof(Peers), nameof(Speed), nameof(Size), nameof(Count) })
+        foreach (var name in new[] { nameof(Progress), nameof(Peers), nameof(Speed), nameof(Size), nameof(Count), nameof(SelectedItem) })
             RaisePropertyChanged(name);
     }
 
