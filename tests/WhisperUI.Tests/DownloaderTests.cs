@@ -114,20 +114,30 @@ public class DownloaderTests : IDisposable
     }
 
     [Fact]
-    public void SpeedsReadInUnitsAndNothingMovingReadsEmpty()
-    {
-        Assert.Null(0.0.PerSec());
-        Assert.Equal("512 B/s", 512.0.PerSec());
-        Assert.Equal("1.5 KB/s", 1536.0.PerSec());
-        Assert.Equal("2 MB/s", (2.0 * 1024 * 1024).PerSec());
-    }
-
-    [Fact]
-    public void StatusBarShowsTheDownloadManagersMessages()
+    public async Task StatusBarShowsTheYtDlpSpeedsInUnitsAndTheDownloadManagersMessages()
     {
         var vm = IOC.Container.GetInstance<DLStatusBarControlViewModel>();
         ((DownloadManager)IOC.Container.GetInstance<IDownloadManager>()).Report("folder changed");
         Assert.Equal("folder changed", vm.Message);
+
+        var list = IOC.Container.GetInstance<YtDlpPageViewModel>();
+        list.Messages.Add(new YtDlpItemViewModel(list) { BytesPerSeconds = 1024 });
+        list.Messages.Add(new YtDlpItemViewModel(list) { BytesPerSeconds = 512 });
+        AppGlobalSettings.IsYtDlpApp = true;
+        try
+        {
+            vm.StartListen();   // every second: the sum of the yt-dlp list's speeds
+            for (var i = 0; i < 50 && vm.ConnectionDownload == null; i++) await Task.Delay(100);
+            Assert.Equal("1.5 KB/s", vm.ConnectionDownload);
+            Assert.Equal("", vm.ConnectionUpload);   // nothing moving reads empty
+        }
+        finally
+        {
+            vm.StopListen();
+            AppGlobalSettings.IsYtDlpApp = false;
+            list.Messages.Clear();
+        }
+        Assert.Equal(("512 B/s", "2 MB/s"), (512.0.PerSec(), (2.0 * 1024 * 1024).PerSec()));
     }
 
     [Fact]
