@@ -114,6 +114,34 @@ public class DownloaderTests : IDisposable
     }
 
     [Fact]
+    public async Task YouTubeSearchListsTheResultsAndChoosingOneDownloadsIt()
+    {
+        // yt-dlp answers the search ("ytsearch20:") from this script, and downloads for real.
+        var ytdlp = Path.Combine(_folder, "yt-dlp");
+        File.WriteAllText(ytdlp, $"#!/bin/sh\ncase \"$*\" in *ytsearch20:talk*) echo '{_server.Url}/media/episode.mp3|A talk|NA'; echo 'NA|no url|NA';; *) exec yt-dlp \"$@\";; esac\n");
+        File.SetUnixFileMode(ytdlp, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        AppGlobalSettings.YtDlpPath = ytdlp;
+        try
+        {
+            var vm = IOC.Container.GetInstance<YoutubePageViewModel>();
+            vm.QueryText = "talk";
+            await vm.SearchAsync();
+            var found = Assert.Single(vm.Messages);
+            Assert.Equal(("A talk", null), (found.DisplayName, found.ImageUrl));
+
+            vm.SelectedItem = found;
+            for (var i = 0; i < 300 && !found.Finished; i++) await Task.Delay(100);
+            Assert.Contains(found, IOC.Container.GetInstance<YtDlpPageViewModel>().Messages);
+            Assert.Equal(Audio, File.ReadAllBytes(found.FilePath));
+        }
+        finally
+        {
+            AppGlobalSettings.YtDlpPath = "yt-dlp";
+            IOC.Container.GetInstance<YtDlpPageViewModel>().Messages.Clear();
+        }
+    }
+
+    [Fact]
     public async Task StatusBarShowsTheYtDlpSpeedsInUnitsAndTheDownloadManagersMessages()
     {
         var vm = IOC.Container.GetInstance<DLStatusBarControlViewModel>();
