@@ -198,7 +198,7 @@ public class DownloadStationForSynologyPageViewModel : ViewModelBase
             DownloadUrl = string.Empty;
             await RefreshAsync();
         }
-        catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
+        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or Newtonsoft.Json.JsonException)
         {
             StatusMessage = e.Message;
         }
@@ -211,7 +211,7 @@ public class DownloadStationForSynologyPageViewModel : ViewModelBase
             await TaskApiAsync(method, new() { ["id"] = id });
             await RefreshAsync();
         }
-        catch (Exception e) when (e is HttpRequestException or TaskCanceledException)
+        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or Newtonsoft.Json.JsonException)
         {
             StatusMessage = e.Message;
         }
