@@ -167,6 +167,7 @@ public sealed partial class DLStatusBarControl : UserControl
         if (result != null)
         {
             GlobalApp.AddUpdateFutureAccessList("UseSaveLocation", result);
+            AppGlobalSettings.UseSaveLocation = true; // a folder picked is used (as the chat status bar does), else it would be removed again
             UpdateSaveLocation(AppGlobalSettings.UseSaveLocation);
         }
         else
