@@ -270,7 +270,7 @@ public class DownloaderTests : IDisposable
         AppGlobalSettings.LanguageIso6392 = "fre";
         var vm = IOC.Container.GetInstance<SubhubPageViewModel>();
         File.WriteAllText(Path.Combine(_folder, "The.Movie.2020.mkv"), "");
-        vm.SelectMediaFile(Path.Combine(_folder, "The.Movie.2020.mkv"));
+        vm.SelectedMediaFilePath = Path.Combine(_folder, "The.Movie.2020.mkv");   // pasted in (a drop or Browse selects it the same way)
         return vm;
     }
 

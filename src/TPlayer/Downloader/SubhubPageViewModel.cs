@@ -42,7 +42,12 @@ public class SubhubPageViewModel : ViewModelBase
     public string QueryText { get => _queryText; set => Set(ref _queryText, value); }
 
     string _selectedMediaFilePath;
-    public string SelectedMediaFilePath { get => _selectedMediaFilePath; set => Set(ref _selectedMediaFilePath, value); }
+    /// <summary>The media file, picked, dropped or pasted in (an existing file also gives the query).</summary>
+    public string SelectedMediaFilePath
+    {
+        get => _selectedMediaFilePath;
+        set { if (Set(ref _selectedMediaFilePath, value) && File.Exists(value)) SelectMediaFile(value); }
+    }
 
     public SimpleCommand DownloadNowCommand { get; }
     public SimpleCommand CloseCommand { get; }
