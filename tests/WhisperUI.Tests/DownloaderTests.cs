@@ -151,7 +151,7 @@ public class DownloaderTests : IDisposable
         var list = IOC.Container.GetInstance<YtDlpPageViewModel>();
         list.Messages.Add(new YtDlpItemViewModel(list) { BytesPerSeconds = 1024 });
         list.Messages.Add(new YtDlpItemViewModel(list) { BytesPerSeconds = 512 });
-        AppGlobalSettings.IsYtDlpApp = true;
+        AppGlobalSettings.IsAudioGrabberProApp = true;   // one of the yt-dlp flavours
         try
         {
             vm.StartListen();   // every second: the sum of the yt-dlp list's speeds
@@ -162,7 +162,7 @@ public class DownloaderTests : IDisposable
         finally
         {
             vm.StopListen();
-            AppGlobalSettings.IsYtDlpApp = false;
+            AppGlobalSettings.IsAudioGrabberProApp = false;
             list.Messages.Clear();
         }
         Assert.Equal(("512 B/s", "2 MB/s"), (512.0.PerSec(), (2.0 * 1024 * 1024).PerSec()));

@@ -18,7 +18,7 @@ public sealed partial class DLStatusBarControl : UserControl
         if (AppGlobalSettings.UseFloatWindow is false)
             floatBtn.Visibility = Visibility.Collapsed;
 
-        if (AppGlobalSettings.IsYtDlpApp || AppGlobalSettings.IsYtDlpMusicApp)
+        if (AppGlobalSettings.IsYtDlpApp || AppGlobalSettings.IsYtDlpMusicApp || AppGlobalSettings.IsAudioGrabberProApp)
         {
             uploadLabel.Visibility = Visibility.Collapsed;
             statusBtn.Visibility = Visibility.Collapsed;

@@ -89,7 +89,7 @@ public class DLStatusBarControlViewModel : ViewModelBase
         {
             _ConnectionState = $"D {DownloadManager.Speed.Item1.PerSec()}, U {DownloadManager.Speed.Item2.PerSec()}";
             _ConnectionUpload = DownloadManager.Speed.Item2.PerSec() ?? "";
-            if ((AppGlobalSettings.IsYtDlpApp || AppGlobalSettings.IsYtDlpMusicApp) && CurrentYtDlpPageViewModel != null)
+            if ((AppGlobalSettings.IsYtDlpApp || AppGlobalSettings.IsYtDlpMusicApp || AppGlobalSettings.IsAudioGrabberProApp) && CurrentYtDlpPageViewModel != null)
             {
                 var speed_bsp = CurrentYtDlpPageViewModel.Messages.Sum(c => c.BytesPerSeconds);
                 _ConnectionDownload = speed_bsp.PerSec() ?? "";
