@@ -114,20 +114,58 @@ public class DownloaderTests : IDisposable
     }
 
     [Fact]
-    public void SpeedsReadInUnitsAndNothingMovingReadsEmpty()
+    public async Task YouTubeSearchListsTheResultsAndChoosingOneDownloadsIt()
     {
-        Assert.Null(0.0.PerSec());
-        Assert.Equal("512 B/s", 512.0.PerSec());
-        Assert.Equal("1.5 KB/s", 1536.0.PerSec());
-        Assert.Equal("2 MB/s", (2.0 * 1024 * 1024).PerSec());
+        // yt-dlp answers the search ("ytsearch20:") from this script, and downloads for real.
+        var ytdlp = Path.Combine(_folder, "yt-dlp");
+        File.WriteAllText(ytdlp, $"#!/bin/sh\ncase \"$*\" in *ytsearch20:talk*) echo '{_server.Url}/media/episode.mp3|A talk|NA'; echo 'NA|no url|NA';; *) exec yt-dlp \"$@\";; esac\n");
+        File.SetUnixFileMode(ytdlp, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        AppGlobalSettings.YtDlpPath = ytdlp;
+        try
+        {
+            var vm = IOC.Container.GetInstance<YoutubePageViewModel>();
+            vm.QueryText = "talk";
+            await vm.SearchAsync();
+            var found = Assert.Single(vm.Messages);
+            Assert.Equal(("A talk", null), (found.DisplayName, found.ImageUrl));
+
+            vm.SelectedItem = found;
+            for (var i = 0; i < 300 && !found.Finished; i++) await Task.Delay(100);
+            Assert.Contains(found, IOC.Container.GetInstance<YtDlpPageViewModel>().Messages);
+            Assert.Equal(Audio, File.ReadAllBytes(found.FilePath));
+        }
+        finally
+        {
+            AppGlobalSettings.YtDlpPath = "yt-dlp";
+            IOC.Container.GetInstance<YtDlpPageViewModel>().Messages.Clear();
+        }
     }
 
     [Fact]
-    public void StatusBarShowsTheDownloadManagersMessages()
+    public async Task StatusBarShowsTheYtDlpSpeedsInUnitsAndTheDownloadManagersMessages()
     {
         var vm = IOC.Container.GetInstance<DLStatusBarControlViewModel>();
         ((DownloadManager)IOC.Container.GetInstance<IDownloadManager>()).Report("folder changed");
         Assert.Equal("folder changed", vm.Message);
+
+        var list = IOC.Container.GetInstance<YtDlpPageViewModel>();
+        list.Messages.Add(new YtDlpItemViewModel(list) { BytesPerSeconds = 1024 });
+        list.Messages.Add(new YtDlpItemViewModel(list) { BytesPerSeconds = 512 });
+        AppGlobalSettings.IsAudioGrabberProApp = true;   // one of the yt-dlp flavours
+        try
+        {
+            vm.StartListen();   // every second: the sum of the yt-dlp list's speeds
+            for (var i = 0; i < 50 && vm.ConnectionDownload == null; i++) await Task.Delay(100);
+            Assert.Equal("1.5 KB/s", vm.ConnectionDownload);
+            Assert.Equal("", vm.ConnectionUpload);   // nothing moving reads empty
+        }
+        finally
+        {
+            vm.StopListen();
+            AppGlobalSettings.IsAudioGrabberProApp = false;
+            list.Messages.Clear();
+        }
+        Assert.Equal(("512 B/s", "2 MB/s"), (512.0.PerSec(), (2.0 * 1024 * 1024).PerSec()));
     }
 
     [Fact]
@@ -232,7 +270,7 @@ public class DownloaderTests : IDisposable
         AppGlobalSettings.LanguageIso6392 = "fre";
         var vm = IOC.Container.GetInstance<SubhubPageViewModel>();
         File.WriteAllText(Path.Combine(_folder, "The.Movie.2020.mkv"), "");
-        vm.SelectMediaFile(Path.Combine(_folder, "The.Movie.2020.mkv"));
+        vm.SelectedMediaFilePath = Path.Combine(_folder, "The.Movie.2020.mkv");   // pasted in (a drop or Browse selects it the same way)
         return vm;
     }
 
@@ -421,6 +459,12 @@ public class DownloaderTests : IDisposable
         var later = await torrents.AddAsync(TorrentOf("later-a.bin", Audio[..1000]), start: false);
         Assert.Equal(("Downloading", 50.0, "10"), (partial.State, partial.Progress, partial.Bits));
         Assert.Equal(("Stopped", 0.0), (later.State, later.Progress));
+        var row = new TPlayer.Controls.DLItemControlViewModel { SelectedItem = partial };
+        var raised = new List<string>();
+        row.PropertyChanged += (s, e) => raised.Add(e.PropertyName);
+        await row.LoadAsync();   // each refresh re-reads the item itself too: its pieces bar and progress bar follow
+        Assert.Equal(("50 %", "19.5 KB", "1 files"), (row.Progress, row.Size, row.Count));
+        Assert.Contains(nameof(row.SelectedItem), raised);
 
         var list = IOC.Container.GetInstance<TPlayer.Views.DLItemsPageViewModel>();
         list.Number = 2;

@@ -18,7 +18,7 @@ public sealed partial class DLStatusBarControl : UserControl
         if (AppGlobalSettings.UseFloatWindow is false)
             floatBtn.Visibility = Visibility.Collapsed;
 
-        if (AppGlobalSettings.IsYtDlpApp || AppGlobalSettings.IsYtDlpMusicApp)
+        if (AppGlobalSettings.IsYtDlpApp || AppGlobalSettings.IsYtDlpMusicApp || AppGlobalSettings.IsAudioGrabberProApp)
         {
             uploadLabel.Visibility = Visibility.Collapsed;
             statusBtn.Visibility = Visibility.Collapsed;
@@ -167,6 +167,7 @@ public sealed partial class DLStatusBarControl : UserControl
         if (result != null)
         {
             GlobalApp.AddUpdateFutureAccessList("UseSaveLocation", result);
+            AppGlobalSettings.UseSaveLocation = true; // a folder picked is used (as the chat status bar does), else it would be removed again
             UpdateSaveLocation(AppGlobalSettings.UseSaveLocation);
         }
         else
