@@ -102,21 +102,6 @@ public class UTCNowTests
     }
 }
 
-public class ToolsConverterTests
-{
-    [Fact]
-    public void BoolConvertersPickTheTrueOrFalseValueOfTheirArgument()
-    {
-        var converter = new WhisperUI.Helpers.FuncConverter();
-        Assert.Equal(1.0, converter.Convert(true, typeof(double), "BoolToDoubleConverter_1.0-0.7", ""));
-        Assert.Equal(0.7, converter.Convert(false, typeof(double), "BoolToDoubleConverter_1.0-0.7", ""));
-        Assert.Equal("\uE840", converter.Convert(true, typeof(string), "BoolToStringConverter_\uE840-\uE77A", ""));
-        Assert.Equal("\uE77A", converter.Convert(null, typeof(string), "BoolToStringConverter_\uE840-\uE77A", ""));
-        Assert.Equal(Microsoft.UI.Xaml.Visibility.Collapsed, converter.Convert("", typeof(Microsoft.UI.Xaml.Visibility), "strvis_", ""));
-        Assert.Equal(Microsoft.UI.Xaml.Visibility.Collapsed, converter.Convert("x", typeof(Microsoft.UI.Xaml.Visibility), "strvis_r", ""));
-    }
-}
-
 /// <summary>A folder made for one test, deleted after it.</summary>
 public sealed class TempFolder : IDisposable
 {

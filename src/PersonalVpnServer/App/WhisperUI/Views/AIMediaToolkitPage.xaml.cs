@@ -107,15 +107,18 @@ namespace WhisperUI
 
         private void ExecuteButton_Click(object sender, RoutedEventArgs e)
         {
+            // Run the command of the message clicked, not only the latest one.
+            if ((sender as FrameworkElement)?.DataContext is MediaToolkitChatMessage message) VM.GeneratedCommand = message.Content;
             VM.ExecuteCommandCommand?.Execute(null);
         }
 
         private void CopyButton_Click(object sender, RoutedEventArgs e)
         {
-            if (!string.IsNullOrEmpty(VM.GeneratedCommand))
+            var command = ((sender as FrameworkElement)?.DataContext as MediaToolkitChatMessage)?.Content ?? VM.GeneratedCommand;
+            if (!string.IsNullOrEmpty(command))
             {
                 var package = new DataPackage();
-                package.SetText(VM.GeneratedCommand);
+                package.SetText(command);
                 Clipboard.SetContent(package);
             }
         }
