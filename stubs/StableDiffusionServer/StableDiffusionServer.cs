@@ -37,6 +37,8 @@ public sealed class StableDiffusionServer : IDisposable
     void Answer(HttpListenerContext context)
     {
         using var response = context.Response;
+        // One request a connection: HttpListener's keep-alive here at times drops a reused connection mid-request.
+        response.KeepAlive = false;
         try
         {
             var request = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
