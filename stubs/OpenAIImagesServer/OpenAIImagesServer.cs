@@ -39,6 +39,7 @@ public sealed class OpenAIImagesServer : IDisposable
     void Answer(HttpListenerContext context)
     {
         using var response = context.Response;
+        response.KeepAlive = false; // one request a connection, as in the Stable Diffusion stand-in
         try
         {
             using var body = new MemoryStream();
