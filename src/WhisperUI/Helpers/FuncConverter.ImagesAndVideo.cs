@@ -16,7 +16,12 @@ public partial class FuncConverter
         Add("FileImageSourceConverter", (v, a) => v is not string path || !File.Exists(path) ? null
             : new[] { ".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm" }.Contains(Path.GetExtension(path).ToLowerInvariant())
                 ? Windows.Media.Core.MediaSource.CreateFromUri(new Uri(path)) : new BitmapImage(new Uri(path))) +
-        Add("ImageSourceConverter", (v, a) => v is string path && File.Exists(path) ? new BitmapImage(new Uri(path)) : v as ImageSource);
+        Add("ImageSourceConverter", (v, a) => v is string path && File.Exists(path) ? new BitmapImage(new Uri(path)) : v as ImageSource) +
+        // MediaSessionControl: a value of the session record (a JObject), by the key the argument names.
+        Add("JObjectConverter", (v, a) => (v as Newtonsoft.Json.Linq.JObject)?[a]?.ToString()) +
+        Add("JObjectVConverter", (v, a) => Show(((v as Newtonsoft.Json.Linq.JObject)?[a]?.ToString()).IsNotEmptyItems(), null)) +
+        Add("JObjectDoubleConverter", (v, a) => double.TryParse(System.Convert.ToString(((v as Newtonsoft.Json.Linq.JObject)?[a] as Newtonsoft.Json.Linq.JValue)?.Value,
+            System.Globalization.CultureInfo.InvariantCulture), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var d) ? d : 0.0);
 }
 
 /// <summary>The App resource "BoolToVisibility": true shows.</summary>
