@@ -60,6 +60,7 @@ public sealed class LLMServiceStandIn : IDisposable
     async Task AnswerAsync(HttpListenerContext context)
     {
         var response = context.Response;
+        response.KeepAlive = false; // one request a connection: the listener at times drops a reused one
         response.ContentType = "application/json";
         if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath.EndsWith("/models"))
         {

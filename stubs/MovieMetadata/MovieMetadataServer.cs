@@ -42,6 +42,7 @@ public sealed class MovieMetadataServer : IDisposable
             try { context = await _listener.GetContextAsync(); }
             catch (Exception) { return; }
             var answer = Answer(context.Request.Url);
+            context.Response.KeepAlive = false; // one request a connection: the listener at times drops a reused one
             context.Response.StatusCode = answer == null ? 404 : 200;
             context.Response.ContentType = "application/json";
             var bytes = Encoding.UTF8.GetBytes(answer?.ToString() ?? "{}");
