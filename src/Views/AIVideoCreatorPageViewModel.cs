@@ -5,7 +5,6 @@ using Windows.ApplicationModel.DataTransfer;
 using Windows.Media.Core;
 using Windows.Media.Playback;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -99,19 +98,13 @@ public class AIVideoCreatorPageViewModel : ViewModelBase
 
     async Task BrowseInputImageAsync()
     {
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in new[] { ".png", ".jpg", ".jpeg", ".webp" }) picker.FileTypeFilter.Add(extension);
-        if (await picker.PickSingleFileAsync() is { } file) InputImagePath = file.Path;
+        if (await GlobalApp.PickFilePathAsync(".png", ".jpg", ".jpeg", ".webp") is { } path) InputImagePath = path;
     }
 
     async Task SaveVideoAsync()
     {
         if (!HasVideo) return;
-        var picker = new FileSavePicker { SuggestedFileName = "video" };
-        GlobalApp.Initialize(picker);
-        picker.FileTypeChoices.Add("MP4", [".mp4"]);
-        if (await picker.PickSaveFileAsync() is { } file) File.Copy(VideoPath, file.Path, true);
+        await GlobalApp.SaveCopyAsAsync(VideoPath, "video", "MP4", ".mp4");
     }
 
     async Task CopyVideoAsync()

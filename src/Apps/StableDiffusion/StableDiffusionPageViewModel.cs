@@ -331,9 +331,6 @@ public class StableDiffusionPageViewModel : ViewModelBase
     {
         var result = UpscaledVideoPath ?? Message?.ImagePath?.FirstOrDefault();
         if (result == null) return;
-        var picker = new FileSavePicker { SuggestedFileName = Path.GetFileNameWithoutExtension(result) };
-        GlobalApp.Initialize(picker);
-        picker.FileTypeChoices.Add(Path.GetExtension(result).TrimStart('.').ToUpperInvariant(), [Path.GetExtension(result)]);
-        if (await picker.PickSaveFileAsync() is { } file) File.Copy(result, file.Path, true);
+        await GlobalApp.SaveCopyAsAsync(result, Path.GetFileNameWithoutExtension(result), Path.GetExtension(result).TrimStart('.').ToUpperInvariant(), Path.GetExtension(result));
     }
 }

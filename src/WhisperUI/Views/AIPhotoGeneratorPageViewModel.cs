@@ -3,9 +3,6 @@ using System.Diagnostics;
 using dalnefen.Toolkit14;
 using Microsoft.UI.Xaml.Media.Imaging;
 using ParallaxGalleryControl;
-using Windows.ApplicationModel.DataTransfer;
-using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -216,27 +213,19 @@ public class AIPhotoGeneratorPageViewModel : ViewModelBase
 
     async Task BrowseInputImageAsync()
     {
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in new[] { ".png", ".jpg", ".jpeg", ".webp" }) picker.FileTypeFilter.Add(extension);
-        if (await picker.PickSingleFileAsync() is { } file) InputImagePath = file.Path;
+        if (await GlobalApp.PickFilePathAsync(".png", ".jpg", ".jpeg", ".webp") is { } path) InputImagePath = path;
     }
 
     async Task SaveImageAsync()
     {
         if (!HasGeneratedImage) return;
-        var picker = new FileSavePicker { SuggestedFileName = "image" };
-        GlobalApp.Initialize(picker);
-        picker.FileTypeChoices.Add("PNG", [".png"]);
-        if (await picker.PickSaveFileAsync() is { } file) File.Copy(GeneratedImagePath, file.Path, true);
+        await GlobalApp.SaveCopyAsAsync(GeneratedImagePath, "image", "PNG", ".png");
     }
 
     async Task CopyImageAsync()
     {
         if (!HasGeneratedImage) return;
-        var package = new DataPackage();
-        package.SetBitmap(Windows.Storage.Streams.RandomAccessStreamReference.CreateFromFile(await StorageFile.GetFileFromPathAsync(GeneratedImagePath)));
-        Clipboard.SetContent(package);
+        await GlobalApp.CopyImageToClipboardAsync(GeneratedImagePath);
         StatusText = "Copied".Translate();
     }
 }

@@ -3,7 +3,6 @@ using dalnefen.Toolkit14;
 using Microsoft.UI.Xaml.Media.Imaging;
 using ParallaxGalleryControl;
 using Windows.ApplicationModel.DataTransfer;
-using Windows.Storage;
 using Windows.Storage.Pickers;
 
 namespace WhisperUI;
@@ -139,10 +138,7 @@ public class AIPhotoOpsPageViewModel : ViewModelBase
     async Task SaveImageAsync()
     {
         if (!HasOutputImage) return;
-        var picker = new FileSavePicker { SuggestedFileName = "image" };
-        GlobalApp.Initialize(picker);
-        picker.FileTypeChoices.Add("PNG", [".png"]);
-        if (await picker.PickSaveFileAsync() is { } file) File.Copy(CurrentOutputPath, file.Path, true);
+        await GlobalApp.SaveCopyAsAsync(CurrentOutputPath, "image", "PNG", ".png");
     }
 
     async Task SaveAllImagesAsync()
@@ -159,9 +155,7 @@ public class AIPhotoOpsPageViewModel : ViewModelBase
     async Task CopyImageAsync()
     {
         if (!HasOutputImage) return;
-        var package = new DataPackage();
-        package.SetBitmap(Windows.Storage.Streams.RandomAccessStreamReference.CreateFromFile(await StorageFile.GetFileFromPathAsync(CurrentOutputPath)));
-        Clipboard.SetContent(package);
+        await GlobalApp.CopyImageToClipboardAsync(CurrentOutputPath);
         StatusText = "Copied".Translate();
     }
 }
