@@ -3,33 +3,25 @@
 // streamed as server-sent events), GET /v1/models, and ChatPage's chat service (a POST of the history as a JSON array). Its reply is computed from the request: the model's name,
 // the number of images sent, and the last user message.
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace WhisperUI.Stubs;
 
-public sealed class LLMServiceStandIn : IDisposable
+public sealed class LLMServiceStandIn : LocalHttpServer
 {
-    readonly HttpListener _listener = new();
-
     /// <summary>The base URL to give the chat client, e.g. http://localhost:PORT/v1.</summary>
     public string Url { get; }
 
     /// <summary>The JSON body of the last chat request.</summary>
     public JObject LastRequest { get; private set; }
 
-    public LLMServiceStandIn()
+    public LLMServiceStandIn() : this(FreeUrl()) { }
+
+    LLMServiceStandIn(string url) : base(url)
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        _listener.Prefixes.Add($"http://localhost:{port}/");
-        _listener.Start();
-        Url = $"http://localhost:{port}/v1";
-        _ = Task.Run(LoopAsync);
+        Url = url + "v1";
     }
 
     /// <summary>The reply to a chat request.</summary>
@@ -45,22 +37,9 @@ public sealed class LLMServiceStandIn : IDisposable
         return $"[{request["model"]}]{(images > 0 ? $" ({images} images)" : "")} {text}";
     }
 
-    async Task LoopAsync()
-    {
-        while (_listener.IsListening)
-        {
-            HttpListenerContext context;
-            try { context = await _listener.GetContextAsync(); }
-            catch (Exception) { return; }
-            try { await AnswerAsync(context); }
-            catch (Exception) { context.Response.Abort(); }
-        }
-    }
-
-    async Task AnswerAsync(HttpListenerContext context)
+    protected override async Task AnswerAsync(HttpListenerContext context)
     {
         var response = context.Response;
-        response.KeepAlive = false; // one request a connection: the listener at times drops a reused one
         response.ContentType = "application/json";
         if (context.Request.HttpMethod == "GET" && context.Request.Url.AbsolutePath.EndsWith("/models"))
         {
@@ -126,5 +105,4 @@ public sealed class LLMServiceStandIn : IDisposable
         await response.OutputStream.FlushAsync();
     }
 
-    public void Dispose() => _listener.Close();
 }

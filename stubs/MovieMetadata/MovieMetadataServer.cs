@@ -5,50 +5,36 @@
 // "Type" X), GET home (the spotlights, a playlist per genre of the titles' "Genre" lists, and the titles' collections). The app reaches it through the setting
 // IAppSettings.MovieMetadataUrl.
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json.Linq;
 
 namespace MovieMetadataStandIn;
 
-public sealed class MovieMetadataServer : IDisposable
+public sealed class MovieMetadataServer : WhisperUI.Stubs.LocalHttpServer
 {
-    readonly HttpListener _listener = new();
     readonly JArray _titles, _people, _spotlights;
 
-    public MovieMetadataServer(string dataJson)
+    public MovieMetadataServer(string dataJson) : this(dataJson, FreeUrl()) { }
+
+    MovieMetadataServer(string dataJson, string url) : base(url)
     {
+        Url = url;
         var data = JObject.Parse(dataJson);
         _titles = data["titles"] as JArray ?? new JArray();
         _people = data["people"] as JArray ?? new JArray();
         _spotlights = data["spotlights"] as JArray ?? new JArray();
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        Url = $"http://localhost:{port}/";
-        _listener.Prefixes.Add(Url);
-        _listener.Start();
-        _ = ServeAsync();
     }
 
     public string Url { get; }
 
-    async Task ServeAsync()
+    protected override async Task AnswerAsync(HttpListenerContext context)
     {
-        while (_listener.IsListening)
-        {
-            HttpListenerContext context;
-            try { context = await _listener.GetContextAsync(); }
-            catch (Exception) { return; }
-            var answer = Answer(context.Request.Url);
-            context.Response.KeepAlive = false; // one request a connection: the listener at times drops a reused one
-            context.Response.StatusCode = answer == null ? 404 : 200;
-            context.Response.ContentType = "application/json";
-            var bytes = Encoding.UTF8.GetBytes(answer?.ToString() ?? "{}");
-            await context.Response.OutputStream.WriteAsync(bytes);
-            context.Response.Close();
-        }
+        var answer = Answer(context.Request.Url);
+        context.Response.StatusCode = answer == null ? 404 : 200;
+        context.Response.ContentType = "application/json";
+        var bytes = Encoding.UTF8.GetBytes(answer?.ToString() ?? "{}");
+        await context.Response.OutputStream.WriteAsync(bytes);
+        context.Response.Close();
     }
 
     JToken Answer(Uri url)
@@ -83,5 +69,4 @@ public sealed class MovieMetadataServer : IDisposable
 
     static bool Holds(JToken field, string query) => ((string)field ?? "").Contains(query, StringComparison.OrdinalIgnoreCase);
 
-    public void Dispose() => _listener.Close();
 }

@@ -12,34 +12,19 @@ using Newtonsoft.Json.Linq;
 
 namespace OpenAIImagesStandIn;
 
-public sealed class OpenAIImagesServer : IDisposable
+public sealed class OpenAIImagesServer(string url) : WhisperUI.Stubs.LocalHttpServer(url)
 {
-    readonly HttpListener _listener = new();
     readonly Dictionary<string, byte[]> _videos = new();
 
-    /// <summary>Listens on the address, e.g. "http://127.0.0.1:8080/v1/".</summary>
-    public OpenAIImagesServer(string url)
+    protected override Task AnswerAsync(HttpListenerContext context)
     {
-        _listener.Prefixes.Add(url.TrimEnd('/') + "/");
-        _listener.Start();
-        _ = Task.Run(LoopAsync);
-    }
-
-    async Task LoopAsync()
-    {
-        while (_listener.IsListening)
-        {
-            HttpListenerContext context;
-            try { context = await _listener.GetContextAsync(); }
-            catch (Exception) { return; }
-            _ = Task.Run(() => Answer(context));
-        }
+        Answer(context);
+        return Task.CompletedTask;
     }
 
     void Answer(HttpListenerContext context)
     {
         using var response = context.Response;
-        response.KeepAlive = false; // one request a connection, as in the Stable Diffusion stand-in
         try
         {
             using var body = new MemoryStream();
@@ -159,5 +144,4 @@ public sealed class OpenAIImagesServer : IDisposable
         return parts;
     }
 
-    public void Dispose() => _listener.Close();
 }

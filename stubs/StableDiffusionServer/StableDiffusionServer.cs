@@ -11,34 +11,17 @@ using Newtonsoft.Json.Linq;
 
 namespace StableDiffusionStandIn;
 
-public sealed class StableDiffusionServer : IDisposable
+public sealed class StableDiffusionServer(string url) : WhisperUI.Stubs.LocalHttpServer(url)
 {
-    readonly HttpListener _listener = new();
-
-    /// <summary>Listens on the address, e.g. "http://127.0.0.1:7860/".</summary>
-    public StableDiffusionServer(string url)
+    protected override Task AnswerAsync(HttpListenerContext context)
     {
-        _listener.Prefixes.Add(url.TrimEnd('/') + "/");
-        _listener.Start();
-        _ = Task.Run(LoopAsync);
-    }
-
-    async Task LoopAsync()
-    {
-        while (_listener.IsListening)
-        {
-            HttpListenerContext context;
-            try { context = await _listener.GetContextAsync(); }
-            catch (Exception) { return; }
-            _ = Task.Run(() => Answer(context));
-        }
+        Answer(context);
+        return Task.CompletedTask;
     }
 
     void Answer(HttpListenerContext context)
     {
         using var response = context.Response;
-        // One request a connection: HttpListener's keep-alive here at times drops a reused connection mid-request.
-        response.KeepAlive = false;
         try
         {
             var request = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
@@ -109,5 +92,4 @@ public sealed class StableDiffusionServer : IDisposable
         return Png(image);
     }
 
-    public void Dispose() => _listener.Close();
 }
