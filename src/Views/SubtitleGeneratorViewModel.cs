@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using CLIWrap.Common.WhisperNet.Whisper.net;
 using dalnefen.Toolkit14;
-using Microsoft.UI.Windowing;
 using Windows.Storage.Pickers;
 
 namespace WhisperUI.Apps.WhisperUI;
@@ -75,8 +74,7 @@ public class SubtitleGeneratorViewModel : ViewModelBase
         get => _alwaysOnTop;
         set
         {
-            if (Set(ref _alwaysOnTop, value) && GlobalApp.Window?.AppWindow.Presenter is OverlappedPresenter presenter)
-                presenter.IsAlwaysOnTop = value;
+            if (Set(ref _alwaysOnTop, value)) GlobalApp.SetAlwaysOnTop(value);
         }
     }
 

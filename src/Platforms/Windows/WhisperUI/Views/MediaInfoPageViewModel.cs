@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using dalnefen.Toolkit14;
-using Microsoft.UI.Windowing;
 using Windows.Storage;
 using Windows.Storage.Pickers;
 
@@ -57,8 +56,7 @@ public class MediaInfoPageViewModel : ViewModelBase
         get => _alwaysOnTop;
         set
         {
-            if (Set(ref _alwaysOnTop, value) && GlobalApp.Window?.AppWindow.Presenter is OverlappedPresenter presenter)
-                presenter.IsAlwaysOnTop = value;
+            if (Set(ref _alwaysOnTop, value)) GlobalApp.SetAlwaysOnTop(value);
         }
     }
 
