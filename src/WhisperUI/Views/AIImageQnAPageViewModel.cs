@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using dalnefen.Toolkit14;
 using ParallaxGalleryControl;
-using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -35,10 +33,7 @@ public class AIImageQnAPageViewModel : ViewModelBase
         this.customEvent = customEvent;
         PickImageCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FileOpenPicker();
-            GlobalApp.Initialize(picker);
-            foreach (var type in Llama2ChatPageViewModel.PhotoExtensions) picker.FileTypeFilter.Add(type);
-            if (await picker.PickSingleFileAsync() is StorageFile file) SelectedImagePath = file.Path;
+            if (await GlobalApp.PickFilePathAsync(Llama2ChatPageViewModel.PhotoExtensions) is { } path) SelectedImagePath = path;
         });
         ClearImageCommand = new SimpleCommand(_ => SelectedImagePath = null);
         AskQuestionCommand = new SimpleCommand(async _ => await AskQuestionAsync());
