@@ -86,6 +86,7 @@ public class StreamWhisperHttpStartServerMini
     void Handle(HttpListenerContext context)
     {
         using var response = context.Response;
+        response.KeepAlive = false; // one request a connection: HttpListener off Windows at times drops a reused one
         var path = context.Request.Url.AbsolutePath;
         if (context.Request.HttpMethod != "POST" || path is not ("/stream" or "/reset"))
         {
