@@ -524,10 +524,7 @@ public class ChatTests : IDisposable
     /// <summary>Serves one fixed JSON body on this machine (the exchange-rate source of the currency test).</summary>
     static string ServeJson(string body)
     {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        var port = TestSetup.FreePort();
         var listener = new System.Net.HttpListener();
         listener.Prefixes.Add($"http://localhost:{port}/");
         listener.Start();
@@ -660,14 +657,7 @@ public class ChatTests : IDisposable
         Assert.Equal(0, process.ExitCode);
     }
 
-    static int FreePort()
-    {
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
+    static int FreePort() => TestSetup.FreePort();
 
     [Fact]
     public async Task SshAssistantRunsTheProposedCommandOnTheHost()

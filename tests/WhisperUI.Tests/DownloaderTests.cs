@@ -1,6 +1,5 @@
 using System.IO.Compression;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using Newtonsoft.Json.Linq;
 using WhisperUI.Apps.Downloader;
@@ -19,11 +18,7 @@ sealed class LocalServer : IDisposable
 
     public LocalServer()
     {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        var port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        Url = $"http://127.0.0.1:{port}";
+        Url = $"http://127.0.0.1:{TestSetup.FreePort()}";
         _listener.Prefixes.Add(Url + "/");
         _listener.Start();
         _ = Task.Run(async () =>

@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using ImageMagick;
 using OpenAIImagesStandIn;
 using StableDiffusionStandIn;
@@ -254,14 +252,7 @@ public class ImagesAndVideoTests : IDisposable
         File.Delete(vm.EnhancedVideoPath);
     }
 
-    static string FreeUrl()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var url = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
-        listener.Stop();
-        return url;
-    }
+    static string FreeUrl() => $"http://127.0.0.1:{TestSetup.FreePort()}";
 
     /// <summary>Runs the action with the image generation stand-in at the server setting's address.</summary>
     static async Task WithImagesServerAsync(Func<Task> action)

@@ -109,10 +109,7 @@ public class MoviesTests
     public async Task PersonPageIsSentToTheCastDeviceOnlyWhenCastingIsOn()
     {
         using var device = new System.Net.HttpListener();
-        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        port.Start();
-        var url = $"http://localhost:{((System.Net.IPEndPoint)port.LocalEndpoint).Port}/";
-        port.Stop();
+        var url = $"http://localhost:{TestSetup.FreePort()}/";
         device.Prefixes.Add(url);
         device.Start();
         var received = device.GetContextAsync();
@@ -404,10 +401,7 @@ public class MoviesTests
         File.WriteAllBytes(movie, new byte[200_000]);
         settings.Set("MovieDownloadFolder", Path.Combine(folder, "downloads"));
         using var device = new System.Net.HttpListener();
-        var port = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        port.Start();
-        var url = $"http://localhost:{((System.Net.IPEndPoint)port.LocalEndpoint).Port}/";
-        port.Stop();
+        var url = $"http://localhost:{TestSetup.FreePort()}/";
         device.Prefixes.Add(url);
         device.Start();
         try

@@ -381,10 +381,7 @@ public class SpeechTests : IDisposable
         Assert.Contains(models.Models, m => m.Item.Name == "ggml-small.bin" && m.IsNotAvailable);
 
         var bytes = System.Text.Encoding.ASCII.GetBytes("ggml model weights");
-        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        var url = $"http://127.0.0.1:{((System.Net.IPEndPoint)probe.LocalEndpoint).Port}/";
-        probe.Stop();
+        var url = $"http://127.0.0.1:{TestSetup.FreePort()}/";
         using var web = new System.Net.HttpListener();
         web.Prefixes.Add(url);
         web.Start();

@@ -22,4 +22,14 @@ static class TestSetup
         GC.SuppressFinalize(inert);
         module.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, inert);
     }
+
+    /// <summary>A port of this machine that is free now.</summary>
+    internal static int FreePort()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
 }

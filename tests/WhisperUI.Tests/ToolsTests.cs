@@ -301,11 +301,7 @@ public sealed class PostgresServer : IDisposable
 
     public PostgresServer()
     {
-        using (var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0))
-        {
-            probe.Start();
-            Port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        }
+        Port = TestSetup.FreePort();
         System.Diagnostics.Process.Start("chown", new[] { "postgres", _temp.Path })!.WaitForExit();
         var data = Path.Combine(_temp.Path, "data");
         Run($"{_bin}/initdb -A trust -U postgres -D {data}");
@@ -548,11 +544,7 @@ public sealed class DovecotServer : IDisposable
 
     public DovecotServer(params string[] messages)
     {
-        using (var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0))
-        {
-            probe.Start();
-            Port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        }
+        Port = TestSetup.FreePort();
         var t = _temp.Path;
         for (int i = 0; i < messages.Length; i++) _temp.File($"home/ann/Maildir/cur/{i + 1}.msg:2,S", 0);
         for (int i = 0; i < messages.Length; i++) File.WriteAllText(Path.Combine(t, $"home/ann/Maildir/cur/{i + 1}.msg:2,S"), messages[i].ReplaceLineEndings("\r\n"));
@@ -655,12 +647,7 @@ public class EmailExporterTests
         using var dovecot = new DovecotServer(Report, Lunch);
         using var output = new TempFolder();
         var vm = IOC.Container.GetInstance<EmailExporterPageViewModel>();
-        int closedPort;
-        using (var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0))
-        {
-            probe.Start();
-            closedPort = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
-        }
+        var closedPort = TestSetup.FreePort();
         (vm.Host, vm.Port, vm.UseSsl, vm.Username, vm.Password) = ("127.0.0.1", closedPort, false, "ann", "secret");
         Assert.False(await vm.ConnectAsync());
         Assert.Contains("refused", vm.StatusMessage, StringComparison.OrdinalIgnoreCase);
