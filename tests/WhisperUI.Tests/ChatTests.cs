@@ -521,36 +521,20 @@ public class ChatTests : IDisposable
         Assert.False(vm.IsAIThinking);
     }
 
-    /// <summary>Serves one fixed JSON body on this machine (the exchange-rate source of the currency test).</summary>
-    static string ServeJson(string body)
-    {
-        var port = TestSetup.FreePort();
-        var listener = new System.Net.HttpListener();
-        listener.Prefixes.Add($"http://localhost:{port}/");
-        listener.Start();
-        _ = Task.Run(async () =>
-        {
-            var context = await listener.GetContextAsync();
-            var bytes = System.Text.Encoding.UTF8.GetBytes(body);
-            await context.Response.OutputStream.WriteAsync(bytes);
-            context.Response.Close();
-            listener.Close();
-        });
-        return $"http://localhost:{port}/latest/USD";
-    }
-
     [Fact]
     public async Task CurrencyConverterConvertsTheTypedArithmeticAtTheSourcesRates()
     {
         var settings = IOC.Container.GetInstance<IAppSettings>();
-        settings.CurrencyRatesUrl = ServeJson("{\"base_code\":\"USD\",\"time_last_update_utc\":\"Thu, 10 Dec 2026\",\"rates\":{\"EUR\":0.5,\"GBP\":0.25,\"JPY\":100,\"CNY\":5,\"BTC\":0.00001}}");
+        using var server = new LocalServer();
+        server.Add("/latest/USD", "application/json", "{\"base_code\":\"USD\",\"time_last_update_utc\":\"Thu, 10 Dec 2026\",\"rates\":{\"EUR\":0.5,\"GBP\":0.25,\"JPY\":100,\"CNY\":5,\"BTC\":0.00001}}");
+        settings.CurrencyRatesUrl = server.Url + "/latest/USD";
         settings.CurrencyRatesCache = null;
         settings.DisplayedCurrencyCodes = ["EUR", "USD", "JPY", "BTC"];
         var vm = IOC.Container.GetInstance<AICurrencyPageViewModel>();
         await vm.LoadAsync();
         Assert.Equal(["EUR", "USD", "JPY", "BTC"], vm.DisplayedCurrencies.Select(c => c.Code));
         Assert.Equal("Thu, 10 Dec 2026", vm.LastUpdateText);
-        Assert.Equal("localhost", vm.DataSourceText);
+        Assert.Equal("127.0.0.1", vm.DataSourceText);
 
         var eur = vm.DisplayedCurrencies[0];
         eur.IsSelected = true;

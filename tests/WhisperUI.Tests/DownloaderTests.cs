@@ -7,48 +7,38 @@ using WhisperUI.Apps.Downloader;
 namespace WhisperUI.Tests;
 
 /// <summary>Serves fixed answers on 127.0.0.1 (the outside services' stand-in in these tests); records the queries.</summary>
-sealed class LocalServer : IDisposable
+sealed class LocalServer : WhisperUI.Stubs.LocalHttpServer
 {
-    readonly HttpListener _listener = new();
     public readonly Dictionary<string, (string Type, byte[] Body)> Files = new();
     public readonly List<string> Queries = new();
     public string Url { get; }
     /// <summary>Answers the paths that are not files (path, posted body).</summary>
     public Func<string, string, string> Handler;
 
-    public LocalServer()
+    public LocalServer() : this($"http://127.0.0.1:{TestSetup.FreePort()}") { }
+
+    LocalServer(string url) : base(url) => Url = url;
+
+    protected override async Task AnswerAsync(HttpListenerContext c)
     {
-        Url = $"http://127.0.0.1:{TestSetup.FreePort()}";
-        _listener.Prefixes.Add(Url + "/");
-        _listener.Start();
-        _ = Task.Run(async () =>
+        lock (Queries) Queries.Add(c.Request.Url.PathAndQuery);
+        if (Files.TryGetValue(c.Request.Url.AbsolutePath, out var f))
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext c;
-                try { c = await _listener.GetContextAsync(); } catch (Exception) { return; }
-                lock (Queries) Queries.Add(c.Request.Url.PathAndQuery);
-                if (Files.TryGetValue(c.Request.Url.AbsolutePath, out var f))
-                {
-                    c.Response.ContentType = f.Type;
-                    c.Response.ContentLength64 = f.Body.Length;
-                    if (c.Request.HttpMethod != "HEAD") await c.Response.OutputStream.WriteAsync(f.Body);
-                }
-                else if (Handler != null)
-                {
-                    var form = await new StreamReader(c.Request.InputStream).ReadToEndAsync();
-                    var body = Encoding.UTF8.GetBytes(Handler(c.Request.Url.AbsolutePath, form));
-                    await c.Response.OutputStream.WriteAsync(body);
-                }
-                else c.Response.StatusCode = 404;
-                c.Response.Close();
-            }
-        });
+            c.Response.ContentType = f.Type;
+            c.Response.ContentLength64 = f.Body.Length;
+            if (c.Request.HttpMethod != "HEAD") await c.Response.OutputStream.WriteAsync(f.Body);
+        }
+        else if (Handler != null)
+        {
+            var form = await new StreamReader(c.Request.InputStream).ReadToEndAsync();
+            var body = Encoding.UTF8.GetBytes(Handler(c.Request.Url.AbsolutePath, form));
+            await c.Response.OutputStream.WriteAsync(body);
+        }
+        else c.Response.StatusCode = 404;
+        c.Response.Close();
     }
 
     public void Add(string path, string type, string text) => Files[path] = (type, Encoding.UTF8.GetBytes(text));
-
-    public void Dispose() => _listener.Stop();
 }
 
 public class DownloaderTests : IDisposable

@@ -381,20 +381,9 @@ public class SpeechTests : IDisposable
         Assert.Contains(models.Models, m => m.Item.Name == "ggml-small.bin" && m.IsNotAvailable);
 
         var bytes = System.Text.Encoding.ASCII.GetBytes("ggml model weights");
-        var url = $"http://127.0.0.1:{TestSetup.FreePort()}/";
-        using var web = new System.Net.HttpListener();
-        web.Prefixes.Add(url);
-        web.Start();
-        _ = Task.Run(async () =>
-        {
-            while (web.IsListening)
-            {
-                var c = await web.GetContextAsync();
-                c.Response.ContentLength64 = bytes.Length;
-                c.Response.OutputStream.Write(bytes);
-                c.Response.Close();
-            }
-        });
+        using var web = new LocalServer();
+        web.Files["/x"] = ("application/octet-stream", bytes);
+        var url = web.Url + "/";
 
         var wrong = new WhisperModelViewModel(new WhisperModelItem { Name = "ggml-x.bin", Url = url + "x", MD5 = "00", Size = 18 }, null);
         Assert.False(await wrong.DownloadAsync());
