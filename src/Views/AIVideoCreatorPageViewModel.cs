@@ -1,6 +1,4 @@
 using dalnefen.Toolkit14;
-using Microsoft.UI.Xaml.Media.Imaging;
-using ParallaxGalleryControl;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Media.Core;
 using Windows.Media.Playback;
@@ -9,11 +7,10 @@ using Windows.Storage;
 namespace WhisperUI;
 
 /// <summary>A short video from a prompt (starting from the input image, when there is one) through the video service.</summary>
-public class AIVideoCreatorPageViewModel : ViewModelBase
+public class AIVideoCreatorPageViewModel : PromptViewModelBase
 {
     readonly VideoGenerationClient client;
     readonly ICustomEvent customEvent;
-    CancellationTokenSource _cts;
 
     public AIVideoCreatorPageViewModel(VideoGenerationClient client, ICustomEvent customEvent)
     {
@@ -24,48 +21,23 @@ public class AIVideoCreatorPageViewModel : ViewModelBase
             if (b.PropertyName is nameof(IsBusy) or nameof(PromptText)) RaisePropertyChanged(nameof(CanGenerate));
         };
         GenerateCommand = new SimpleCommand(async _ => await GenerateAsync());
-        CancelCommand = new SimpleCommand(_ => _cts?.Cancel());
-        BrowseInputImageCommand = new SimpleCommand(async _ => await BrowseInputImageAsync());
-        ClearInputImageCommand = new SimpleCommand(_ => InputImagePath = null);
         SaveVideoCommand = new SimpleCommand(async _ => await SaveVideoAsync());
         CopyVideoCommand = new SimpleCommand(async _ => await CopyVideoAsync());
         ResetCommand = new SimpleCommand(_ => { _cts?.Cancel(); InputImagePath = VideoPath = null; PromptText = ""; });
     }
 
-    public Func<XamlRoot> GetXamlRootCallback { get; set; }
-
-    public IRelativeProgressBar RelativeProgress { get; set; }
-
     /// <summary>Hands the player of the generated video to the page.</summary>
     public Action<MediaPlayer> SetMediaPlayerCallback { get; set; }
 
     public SimpleCommand GenerateCommand { get; }
-    public SimpleCommand CancelCommand { get; }
-    public SimpleCommand BrowseInputImageCommand { get; }
-    public SimpleCommand ClearInputImageCommand { get; }
     public SimpleCommand SaveVideoCommand { get; }
     public SimpleCommand CopyVideoCommand { get; }
     public SimpleCommand ResetCommand { get; }
 
-    string _promptText = "", _inputImagePath, _videoPath, _statusText;
-    public string PromptText { get => _promptText; set => Set(ref _promptText, value); }
-    public string StatusText { get => _statusText; set => Set(ref _statusText, value); }
-
-    public string InputImagePath
-    {
-        get => _inputImagePath;
-        set
-        {
-            Set(ref _inputImagePath, value);
-            foreach (var name in new[] { nameof(InputImageSource), nameof(HasInputImage), nameof(InputImageDisplayName) }) RaisePropertyChanged(name);
-        }
-    }
+    string _videoPath;
 
     public string VideoPath { get => _videoPath; set { Set(ref _videoPath, value); RaisePropertyChanged(nameof(HasVideo)); } }
 
-    public ImageSource InputImageSource => InputImagePath == null ? null : new BitmapImage(new Uri(InputImagePath));
-    public bool HasInputImage => InputImagePath != null;
-    public string InputImageDisplayName => Path.GetFileName(InputImagePath);
     public bool HasVideo => VideoPath != null;
     public bool CanGenerate => !IsBusy && PromptText.IsNotEmptyItems();
 
@@ -94,11 +66,6 @@ public class AIVideoCreatorPageViewModel : ViewModelBase
         {
             RelativeProgress?.Stop();
         }
-    }
-
-    async Task BrowseInputImageAsync()
-    {
-        if (await GlobalApp.PickFilePathAsync(".png", ".jpg", ".jpeg", ".webp") is { } path) InputImagePath = path;
     }
 
     async Task SaveVideoAsync()

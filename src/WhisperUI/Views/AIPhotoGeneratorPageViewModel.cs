@@ -1,19 +1,16 @@
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using dalnefen.Toolkit14;
-using Microsoft.UI.Xaml.Media.Imaging;
-using ParallaxGalleryControl;
 
 namespace WhisperUI;
 
 /// <summary>The AI photo generator: a prompt (which the LLM can enrich), a style, an aspect ratio and a quality make an
 /// image through the image generation service (an input image is edited instead); the session's images stay in a history.</summary>
-public class AIPhotoGeneratorPageViewModel : ViewModelBase
+public class AIPhotoGeneratorPageViewModel : ImagePromptViewModelBase
 {
     readonly ImageGenerationClient client;
     readonly ILLMChatClient chatClient;
     readonly ICustomEvent customEvent;
-    CancellationTokenSource _cts;
 
     public AIPhotoGeneratorPageViewModel(ImageGenerationClient client, ILLMChatClient chatClient, ICustomEvent customEvent)
     {
@@ -32,28 +29,16 @@ public class AIPhotoGeneratorPageViewModel : ViewModelBase
         };
         GenerateCommand = new SimpleCommand(async _ => await GenerateAsync());
         EnhancePromptCommand = new SimpleCommand(async _ => await EnhancePromptAsync());
-        CancelCommand = new SimpleCommand(_ => _cts?.Cancel());
-        BrowseInputImageCommand = new SimpleCommand(async _ => await BrowseInputImageAsync());
-        ClearInputImageCommand = new SimpleCommand(_ => InputImagePath = null);
-        SaveImageCommand = new SimpleCommand(async _ => await SaveImageAsync());
-        CopyImageCommand = new SimpleCommand(async _ => await CopyImageAsync());
         ResetCommand = new SimpleCommand(_ => Reset());
         SelectHistoryItemCommand = new XamlCommand<int>(i => { if (i >= 0 && i < ImageHistory.Count) GeneratedImagePath = ImageHistory[i].Path; });
     }
 
-    public Func<XamlRoot> GetXamlRootCallback { get; set; }
-    public IRelativeProgressBar RelativeProgress { get; set; }
     public Action OnImageGenerated { get; set; }
     public Action OnFABMenuToggled { get; set; }
     public Action OnBusyStateChanged { get; set; }
 
     public SimpleCommand GenerateCommand { get; }
     public SimpleCommand EnhancePromptCommand { get; }
-    public SimpleCommand CancelCommand { get; }
-    public SimpleCommand BrowseInputImageCommand { get; }
-    public SimpleCommand ClearInputImageCommand { get; }
-    public SimpleCommand SaveImageCommand { get; }
-    public SimpleCommand CopyImageCommand { get; }
     public SimpleCommand ResetCommand { get; }
     public XamlCommand<int> SelectHistoryItemCommand { get; }
 
@@ -65,37 +50,9 @@ public class AIPhotoGeneratorPageViewModel : ViewModelBase
 
     public ObservableCollection<ImageHistoryItem> ImageHistory { get; } = new();
 
-    string _promptText = "", _statusText, _inputImagePath, _generatedImagePath, _elapsedTimeText;
-    public string PromptText { get => _promptText; set => Set(ref _promptText, value); }
-    public string StatusText { get => _statusText; set => Set(ref _statusText, value); }
+    string _elapsedTimeText;
     public string ElapsedTimeText { get => _elapsedTimeText; set => Set(ref _elapsedTimeText, value); }
 
-    public string InputImagePath
-    {
-        get => _inputImagePath;
-        set
-        {
-            Set(ref _inputImagePath, value);
-            foreach (var name in new[] { nameof(InputImageSource), nameof(HasInputImage), nameof(InputImageDisplayName) }) RaisePropertyChanged(name);
-        }
-    }
-
-    public string GeneratedImagePath
-    {
-        get => _generatedImagePath;
-        set
-        {
-            Set(ref _generatedImagePath, value);
-            foreach (var name in new[] { nameof(GeneratedImageSource), nameof(HasGeneratedImage), nameof(ShowPlaceholder) }) RaisePropertyChanged(name);
-        }
-    }
-
-    public ImageSource InputImageSource => InputImagePath == null ? null : new BitmapImage(new Uri(InputImagePath));
-    public ImageSource GeneratedImageSource => GeneratedImagePath == null ? null : new BitmapImage(new Uri(GeneratedImagePath));
-    public bool HasInputImage => InputImagePath != null;
-    public string InputImageDisplayName => Path.GetFileName(InputImagePath);
-    public bool HasGeneratedImage => GeneratedImagePath != null;
-    public bool ShowPlaceholder => !HasGeneratedImage;
     public bool HasHistory => ImageHistory.Count > 0;
 
     bool _isEnhancing, _isFABMenuOpen, _is1x1 = true, _is16x9, _is9x16;
@@ -209,23 +166,5 @@ public class AIPhotoGeneratorPageViewModel : ViewModelBase
         PromptText = StatusText = ElapsedTimeText = "";
         InputImagePath = GeneratedImagePath = null;
         SelectStylePreset(null);
-    }
-
-    async Task BrowseInputImageAsync()
-    {
-        if (await GlobalApp.PickFilePathAsync(".png", ".jpg", ".jpeg", ".webp") is { } path) InputImagePath = path;
-    }
-
-    async Task SaveImageAsync()
-    {
-        if (!HasGeneratedImage) return;
-        await GlobalApp.SaveCopyAsAsync(GeneratedImagePath, "image", "PNG", ".png");
-    }
-
-    async Task CopyImageAsync()
-    {
-        if (!HasGeneratedImage) return;
-        await GlobalApp.CopyImageToClipboardAsync(GeneratedImagePath);
-        StatusText = "Copied".Translate();
     }
 }
