@@ -131,13 +131,10 @@ public class AIFaceBlendPageViewModel : ViewModelBase
 
     public async Task BrowseFileAsync(bool isSource)
     {
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in isSource ? ImageExtensions : ImageExtensions.Concat(VideoExtensions)) picker.FileTypeFilter.Add(extension);
-        var file = await picker.PickSingleFileAsync();
-        if (file == null) return;
-        if (isSource) SetSourceFile(file.Path);
-        else await SetTargetFileAsync(file.Path);
+        var path = await GlobalApp.PickFilePathAsync(isSource ? ImageExtensions : [.. ImageExtensions, .. VideoExtensions]);
+        if (path == null) return;
+        if (isSource) SetSourceFile(path);
+        else await SetTargetFileAsync(path);
     }
 
     /// <summary>One image through the chosen mode.</summary>

@@ -115,11 +115,7 @@ public class AIVideoFrameRateEnhancherPageViewModel : ViewModelBase
 
     async Task BrowseVideoAsync()
     {
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in new[] { ".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm" }) picker.FileTypeFilter.Add(extension);
-        var file = await picker.PickSingleFileAsync();
-        if (file != null) SetVideo(file.Path);
+        if (await GlobalApp.PickFilePathAsync(".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm") is { } path) SetVideo(path);
     }
 
     async Task SaveVideoAsync()

@@ -99,11 +99,7 @@ public class SubtitleGeneratorViewModel : ViewModelBase
 
     async Task PickFileAsync()
     {
-        var picker = new FileOpenPicker { SuggestedStartLocation = PickerLocationId.VideosLibrary };
-        picker.FileTypeFilter.Add("*");
-        GlobalApp.Initialize(picker);
-        var file = await picker.PickSingleFileAsync();
-        if (file != null) SelectedItem = new SubtitleSourceItem { Id = file.Path };
+        if (await GlobalApp.PickFilePathAsync(PickerLocationId.VideosLibrary, "*") is { } path) SelectedItem = new SubtitleSourceItem { Id = path };
     }
 
     /// <summary>Writes the subtitles of SelectedItem beside it; returns their path, or null when stopped or unreadable.</summary>

@@ -135,14 +135,7 @@ public abstract class DocumentQnAViewModel<TMessage, TFile> : ViewModelBase
 
     async Task PickAsync(StorageFile file)
     {
-        if (file == null)
-        {
-            var picker = new FileOpenPicker();
-            GlobalApp.Initialize(picker);
-            foreach (var type in Extensions) picker.FileTypeFilter.Add(type);
-            file = await picker.PickSingleFileAsync();
-        }
-        if (file != null) await OpenAsync(file.Path);
+        if ((file?.Path ?? await GlobalApp.PickFilePathAsync(Extensions)) is { } path) await OpenAsync(path);
     }
 
     static TMessage Message(string role, string content) => new() { Role = role, Content = content, Timestamp = DateTime.Now.ToString("t") };

@@ -4,7 +4,6 @@ using ParallaxGalleryControl;
 using Windows.Media.Core;
 using Windows.Media.Playback;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -318,13 +317,10 @@ public class StableDiffusionPageViewModel : ViewModelBase
 
     async Task PickAsync(bool photos)
     {
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in photos ? ImageExtensions : ImageExtensions.Concat(VideoExtensions)) picker.FileTypeFilter.Add(extension);
         if (photos)
-            foreach (var file in await picker.PickMultipleFilesAsync()) AddPhoto(file.Path);
-        else if (await picker.PickSingleFileAsync() is { } file)
-            await SetTargetAsync(file.Path);
+            foreach (var path in await GlobalApp.PickFilePathsAsync(ImageExtensions)) AddPhoto(path);
+        else if (await GlobalApp.PickFilePathAsync([.. ImageExtensions, .. VideoExtensions]) is { } path)
+            await SetTargetAsync(path);
     }
 
     async Task SaveAsync()

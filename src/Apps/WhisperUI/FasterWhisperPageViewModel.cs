@@ -65,10 +65,7 @@ public class FasterWhisperPageViewModel : ViewModelBase
 
     async Task PickFilesAsync()
     {
-        var picker = new FileOpenPicker { SuggestedStartLocation = PickerLocationId.VideosLibrary };
-        picker.FileTypeFilter.Add("*");
-        GlobalApp.Initialize(picker);
-        foreach (var file in await picker.PickMultipleFilesAsync()) InputFiles.Add(file.Path);
+        foreach (var path in await GlobalApp.PickFilePathsAsync(PickerLocationId.VideosLibrary, "*")) InputFiles.Add(path);
         RaisePropertyChanged(nameof(CanDrop));
         RaisePropertyChanged(nameof(ReferenceAudioPath));
     }

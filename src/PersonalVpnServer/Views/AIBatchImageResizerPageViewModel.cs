@@ -190,11 +190,7 @@ public class AIBatchImageResizerPageViewModel : ViewModelBase
 
     async Task PickImagesAsync()
     {
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in ImageExtensions) picker.FileTypeFilter.Add(extension);
-        var files = await picker.PickMultipleFilesAsync();
-        AddFiles(files.Select(f => f.Path));
+        AddFiles(await GlobalApp.PickFilePathsAsync(ImageExtensions));
     }
 
     async Task PickOutputFolderAsync()

@@ -94,11 +94,7 @@ public class DictationPageViewModel : ViewModelBase
 
     async Task PickFileAsync()
     {
-        var picker = new FileOpenPicker { SuggestedStartLocation = PickerLocationId.MusicLibrary };
-        picker.FileTypeFilter.Add("*");
-        GlobalApp.Initialize(picker);
-        var file = await picker.PickSingleFileAsync();
-        if (file != null) SelectedItem = new AudioDevice { Id = file.Path, Name = file.Name, IsFile = true };
+        if (await GlobalApp.PickFilePathAsync(PickerLocationId.MusicLibrary, "*") is { } path) SelectedItem = new AudioDevice { Id = path, Name = Path.GetFileName(path), IsFile = true };
     }
 
     void Add((List<string> Lines, string Live) heard)

@@ -2,7 +2,6 @@ using dalnefen.Toolkit14;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.DocumentLayoutAnalysis.TextExtractor;
 using UglyToad.PdfPig.Writer;
-using Windows.Storage.Pickers;
 using static dalnefen.Toolkit14.SetttingsGroup;
 
 namespace WhisperUI;
@@ -48,10 +47,7 @@ public class PDFHomePageViewModel : ViewModelBase
 
     async Task RunToolAsync(PDFToolItem tool)
     {
-        var open = new FileOpenPicker();
-        open.FileTypeFilter.Add(".pdf");
-        GlobalApp.Initialize(open);
-        var files = tool.CombineFiles ? (await open.PickMultipleFilesAsync()).Select(f => f.Path).ToList() : new[] { (await open.PickSingleFileAsync())?.Path }.Where(p => p != null).ToList();
+        var files = tool.CombineFiles ? await GlobalApp.PickFilePathsAsync(".pdf") : new[] { await GlobalApp.PickFilePathAsync(".pdf") }.Where(p => p != null).ToList();
         if (files.Count == 0) return;
         string message;
         using (MakeBusy())

@@ -18,10 +18,7 @@ public class EditorPageViewModel : ViewModelBase
         ConvertCommand = new(async _ => await ConvertAsync());
         PickFileCommand = new(async _ =>
         {
-            var picker = new FileOpenPicker { SuggestedStartLocation = PickerLocationId.DocumentsLibrary, FileTypeFilter = { ".json", ".srt", ".txt", ".vtt" } };
-            GlobalApp.Initialize(picker);
-            var file = await picker.PickSingleFileAsync();
-            if (file != null) OpenFile(file.Path);
+            if (await GlobalApp.PickFilePathAsync(PickerLocationId.DocumentsLibrary, ".json", ".srt", ".txt", ".vtt") is { } path) OpenFile(path);
         });
     }
 

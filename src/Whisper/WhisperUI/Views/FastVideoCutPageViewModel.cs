@@ -1,6 +1,5 @@
 using System.Globalization;
 using dalnefen.Toolkit14;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -175,10 +174,6 @@ public class FastVideoCutPageViewModel : ViewModelBase
 
     async Task PickFileAsync()
     {
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in new[] { ".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm", ".ts" }) picker.FileTypeFilter.Add(extension);
-        var file = await picker.PickSingleFileAsync();
-        if (file != null) await LoadFileAsync(file.Path);
+        if (await GlobalApp.PickFilePathAsync(".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm", ".ts") is { } path) await LoadFileAsync(path);
     }
 }

@@ -129,10 +129,7 @@ public class AIPhotoOpsPageViewModel : ViewModelBase
 
     async Task LoadImagesAsync()
     {
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in ImageExtensions) picker.FileTypeFilter.Add(extension);
-        AddImages((await picker.PickMultipleFilesAsync()).Select(f => f.Path));
+        AddImages(await GlobalApp.PickFilePathsAsync(ImageExtensions));
     }
 
     async Task SaveImageAsync()

@@ -65,13 +65,10 @@ public class TTSVoicePageViewModel : ViewModelBase
     /// <summary>Makes a voice of a whole audio file, named after it.</summary>
     async Task PickFileCloneAsync()
     {
-        var picker = new FileOpenPicker { SuggestedStartLocation = PickerLocationId.MusicLibrary };
-        picker.FileTypeFilter.Add("*");
-        GlobalApp.Initialize(picker);
-        var file = await picker.PickSingleFileAsync();
-        if (file == null) return;
+        var path = await GlobalApp.PickFilePathAsync(PickerLocationId.MusicLibrary, "*");
+        if (path == null) return;
         using (MakeBusy())
-            await CloneWholeFileAsync(file.Path);
+            await CloneWholeFileAsync(path);
         await LoadAsync();
     }
 

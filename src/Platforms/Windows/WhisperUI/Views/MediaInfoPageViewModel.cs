@@ -113,11 +113,7 @@ public class MediaInfoPageViewModel : ViewModelBase
 
     async Task PickFileAsync()
     {
-        var picker = new FileOpenPicker { SuggestedStartLocation = PickerLocationId.VideosLibrary };
-        picker.FileTypeFilter.Add("*");
-        GlobalApp.Initialize(picker);
-        var file = await picker.PickSingleFileAsync();
-        if (file != null) await OpenAsync(file.Path);
+        if (await GlobalApp.PickFilePathAsync(PickerLocationId.VideosLibrary, "*") is { } path) await OpenAsync(path);
     }
 
     /// <summary>Plays ReferenceAudioPath, reading its info first when it is not the one shown.</summary>

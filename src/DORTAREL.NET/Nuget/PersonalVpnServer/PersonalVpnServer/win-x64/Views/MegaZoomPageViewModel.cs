@@ -133,11 +133,6 @@ public class MegaZoomPageViewModel : ViewModelBase
             await PickOutputFolderAsync();
             if (OutputFolderPath.IsEmptyItems()) return;
         }
-        var picker = new FileOpenPicker();
-        GlobalApp.Initialize(picker);
-        foreach (var extension in AppGlobalSettings.RuntimeIsAIPhotoVideoUpscalerApp == true ? VideoExtensions : ImageExtensions)
-            picker.FileTypeFilter.Add(extension);
-        var files = await picker.PickMultipleFilesAsync();
-        await UpscaleAsync(files.Select(f => f.Path).ToList());
+        await UpscaleAsync(await GlobalApp.PickFilePathsAsync(AppGlobalSettings.RuntimeIsAIPhotoVideoUpscalerApp == true ? VideoExtensions : ImageExtensions));
     }
 }
