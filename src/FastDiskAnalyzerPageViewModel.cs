@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Text;
 using dalnefen.Toolkit14;
-using Windows.Storage;
 using Windows.Storage.Pickers;
 
 namespace WhisperUI;
@@ -55,11 +54,7 @@ public class FastDiskAnalyzerPageViewModel : ViewModelBase
         ExportReportCommand = new SimpleCommand(async _ =>
         {
             if (_root == null) return;
-            var picker = new FileSavePicker { SuggestedFileName = "disk-report" };
-            picker.FileTypeChoices.Add("Text", new List<string> { ".txt" });
-            GlobalApp.Initialize(picker);
-            var file = await picker.PickSaveFileAsync();
-            if (file != null) await FileIO.WriteTextAsync(file, BuildReport());
+            if (await GlobalApp.PickSavePathAsync("disk-report", "Text", ".txt") is { } path) await File.WriteAllTextAsync(path, BuildReport());
         });
     }
 

@@ -1,6 +1,5 @@
 using dalnefen.Toolkit14;
 using ImageMagick;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -218,10 +217,6 @@ public class AIFaceBlendPageViewModel : ViewModelBase
     async Task SaveOutputAsync()
     {
         if (!HasOutput) return;
-        var picker = new FileSavePicker { SuggestedFileName = Path.GetFileNameWithoutExtension(OutputFilePath) };
-        GlobalApp.Initialize(picker);
-        picker.FileTypeChoices.Add(Path.GetExtension(OutputFilePath).TrimStart('.').ToUpperInvariant(), [Path.GetExtension(OutputFilePath)]);
-        var file = await picker.PickSaveFileAsync();
-        if (file != null) File.Copy(OutputFilePath, file.Path, true);
+        await GlobalApp.SaveCopyAsAsync(OutputFilePath, Path.GetFileNameWithoutExtension(OutputFilePath), Path.GetExtension(OutputFilePath).TrimStart('.').ToUpperInvariant(), Path.GetExtension(OutputFilePath));
     }
 }

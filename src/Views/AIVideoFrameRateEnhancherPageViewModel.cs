@@ -4,7 +4,6 @@ using Windows.ApplicationModel.DataTransfer;
 using Windows.Media.Core;
 using Windows.Media.Playback;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -121,11 +120,7 @@ public class AIVideoFrameRateEnhancherPageViewModel : ViewModelBase
     async Task SaveVideoAsync()
     {
         if (!HasEnhancedVideo) return;
-        var picker = new FileSavePicker { SuggestedFileName = Path.GetFileNameWithoutExtension(VideoPath) + $"_{FramesPerSecond[SelectedFPSIndex]}fps" };
-        GlobalApp.Initialize(picker);
-        picker.FileTypeChoices.Add("MP4", [".mp4"]);
-        var file = await picker.PickSaveFileAsync();
-        if (file != null) File.Copy(EnhancedVideoPath, file.Path, true);
+        await GlobalApp.SaveCopyAsAsync(EnhancedVideoPath, Path.GetFileNameWithoutExtension(VideoPath) + $"_{FramesPerSecond[SelectedFPSIndex]}fps", "MP4", ".mp4");
     }
 
     async Task CopyVideoAsync()

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using dalnefen.Toolkit14;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -153,10 +152,6 @@ public class TimelineBlocksControlViewModel : ViewModelBase
     async Task ExportAsync()
     {
         using var _ = MakeBusy();
-        var picker = new FileSavePicker { SuggestedFileName = "TTS" };
-        picker.FileTypeChoices.Add("WAV", new List<string> { ".wav" });
-        GlobalApp.Initialize(picker);
-        var file = await picker.PickSaveFileAsync();
-        if (file != null) await MixAsync(file.Path);
+        if (await GlobalApp.PickSavePathAsync("TTS", "WAV", ".wav") is { } path) await MixAsync(path);
     }
 }

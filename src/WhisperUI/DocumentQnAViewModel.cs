@@ -3,7 +3,6 @@ using System.Text;
 using dalnefen.Toolkit14;
 using ParallaxGalleryControl;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -188,13 +187,10 @@ public abstract class DocumentQnAViewModel<TMessage, TFile> : ViewModelBase
     async Task ExportChatAsync()
     {
         if (!HasChatMessages) return;
-        var picker = new FileSavePicker { SuggestedFileName = Path.GetFileNameWithoutExtension(Files.FirstOrDefault()?.FileName ?? "chat") + " Q&A" };
-        picker.FileTypeChoices.Add("Text", [".txt"]);
-        GlobalApp.Initialize(picker);
-        if (await picker.PickSaveFileAsync() is StorageFile file)
+        if (await GlobalApp.PickSavePathAsync(Path.GetFileNameWithoutExtension(Files.FirstOrDefault()?.FileName ?? "chat") + " Q&A", "Text", ".txt") is { } path)
         {
-            await File.WriteAllTextAsync(file.Path, ExportText());
-            StatusMessage = string.Format(Extension.Translate("AITools_Exported"), file.Path);
+            await File.WriteAllTextAsync(path, ExportText());
+            StatusMessage = string.Format(Extension.Translate("AITools_Exported"), path);
         }
     }
 }

@@ -3,8 +3,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using dalnefen.Toolkit14;
 using Windows.ApplicationModel.DataTransfer;
-using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -43,13 +41,10 @@ public class ConvertCasePageViewModel : ViewModelBase
         });
         DownloadTextCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FileSavePicker { SuggestedFileName = "text" };
-            picker.FileTypeChoices.Add("Text", new List<string> { ".txt" });
-            GlobalApp.Initialize(picker);
-            var file = await picker.PickSaveFileAsync();
-            if (file == null) return;
+            var path = await GlobalApp.PickSavePathAsync("text", "Text", ".txt");
+            if (path == null) return;
             using (MakeBusy())
-                await FileIO.WriteTextAsync(file, InputText);
+                await File.WriteAllTextAsync(path, InputText);
         });
     }
 

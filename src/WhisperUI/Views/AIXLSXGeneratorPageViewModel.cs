@@ -53,13 +53,10 @@ public class AIXLSXGeneratorPageViewModel : ViewModelBase
         SaveAsCommand = new SimpleCommand(async _ =>
         {
             if (!HasGeneratedXlsx) return;
-            var picker = new FileSavePicker { SuggestedFileName = OutputFileName.IfEmptyUse("Generated") };
-            picker.FileTypeChoices.Add("Excel", [".xlsx"]);
-            GlobalApp.Initialize(picker);
-            if (await picker.PickSaveFileAsync() is StorageFile file)
+            if (await GlobalApp.PickSavePathAsync(OutputFileName.IfEmptyUse("Generated"), "Excel", ".xlsx") is { } path)
             {
-                File.Copy(GeneratedXlsxPath, file.Path, true);
-                StatusMessage = string.Format(Extension.Translate("AITools_Saved"), file.Path);
+                File.Copy(GeneratedXlsxPath, path, true);
+                StatusMessage = string.Format(Extension.Translate("AITools_Saved"), path);
             }
         });
     }

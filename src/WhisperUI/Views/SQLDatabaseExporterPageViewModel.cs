@@ -7,8 +7,6 @@ using Microsoft.UI;
 using MySqlConnector;
 using Npgsql;
 using Windows.ApplicationModel.DataTransfer;
-using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -61,16 +59,13 @@ public class SQLDatabaseExporterPageViewModel : ViewModelBase
         });
         ExportDataCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FileSavePicker { SuggestedFileName = (UseCustomQuery ? "query" : TableName).IfEmptyUse("export") };
-            if (ExportFormatIndex == 1) picker.FileTypeChoices.Add("JSON", new List<string> { ".json" });
-            else picker.FileTypeChoices.Add("CSV", new List<string> { ".csv" });
-            GlobalApp.Initialize(picker);
-            var file = await picker.PickSaveFileAsync();
-            if (file == null) return;
+            var json = ExportFormatIndex == 1;
+            var path = await GlobalApp.PickSavePathAsync((UseCustomQuery ? "query" : TableName).IfEmptyUse("export"), json ? "JSON" : "CSV", json ? ".json" : ".csv");
+            if (path == null) return;
             var text = await Run(() => ExportAsync(null));
             if (text == null) return;
-            await FileIO.WriteTextAsync(file, text);
-            ConnectionStatus = $"Exported to {file.Path}";
+            await File.WriteAllTextAsync(path, text);
+            ConnectionStatus = $"Exported to {path}";
         });
     }
 

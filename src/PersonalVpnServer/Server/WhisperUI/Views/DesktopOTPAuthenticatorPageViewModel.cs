@@ -1,7 +1,5 @@
 using System.Collections.ObjectModel;
 using dalnefen.Toolkit14;
-using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -21,21 +19,13 @@ public class DesktopOTPAuthenticatorPageViewModel : ViewModelBase
         AddAccountCommand = new SimpleCommand(_ => ShowAddDialogRequested?.Invoke());
         ImportCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FileOpenPicker();
-            picker.FileTypeFilter.Add(".txt");
-            picker.FileTypeFilter.Add("*");
-            GlobalApp.Initialize(picker);
-            var file = await picker.PickSingleFileAsync();
-            if (file != null) Import(await FileIO.ReadTextAsync(file));
+            if (await GlobalApp.PickFilePathAsync(".txt", "*") is { } path) Import(await File.ReadAllTextAsync(path));
         });
         ExportCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FileSavePicker { SuggestedFileName = "otp-accounts" };
-            picker.FileTypeChoices.Add("otpauth URIs", new List<string> { ".txt" });
-            GlobalApp.Initialize(picker);
-            var file = await picker.PickSaveFileAsync();
-            if (file == null) return;
-            await FileIO.WriteTextAsync(file, Export());
+            var path = await GlobalApp.PickSavePathAsync("otp-accounts", "otpauth URIs", ".txt");
+            if (path == null) return;
+            await File.WriteAllTextAsync(path, Export());
             StatusText = $"Exported {_all.Count} accounts";
         });
         _timer = new Timer(_ => IOC.RunAtUI(() => Refresh(DateTime.UtcNow)), null, TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));

@@ -140,10 +140,7 @@ public class MediaInfoPageViewModel : ViewModelBase
     async Task SaveAsync()
     {
         if (SelectedItem == null) return;
-        var picker = new FileSavePicker { SuggestedFileName = Path.GetFileNameWithoutExtension(SelectedItem.Path) + ".json" };
-        picker.FileTypeChoices.Add("JSON", new List<string> { ".json" });
-        GlobalApp.Initialize(picker);
-        var file = await picker.PickSaveFileAsync();
-        if (file != null) await File.WriteAllTextAsync(file.Path, SelectedItem.Info);
+        if (await GlobalApp.PickSavePathAsync(Path.GetFileNameWithoutExtension(SelectedItem.Path) + ".json", "JSON", ".json") is { } path)
+            await File.WriteAllTextAsync(path, SelectedItem.Info);
     }
 }

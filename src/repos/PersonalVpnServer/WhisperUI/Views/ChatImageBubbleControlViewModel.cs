@@ -1,5 +1,4 @@
 using dalnefen.Toolkit14;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -65,10 +64,6 @@ public class ChatImageBubbleControlViewModel : ViewModelBase
     async Task SaveAsync()
     {
         if (!HasImage) return;
-        var picker = new FileSavePicker { SuggestedFileName = Path.GetFileName(ImagePath) };
-        picker.FileTypeChoices.Add(Path.GetExtension(ImagePath).TrimStart('.').ToUpperInvariant(), [Path.GetExtension(ImagePath)]);
-        GlobalApp.Initialize(picker);
-        var file = await picker.PickSaveFileAsync();
-        if (file != null) File.Copy(ImagePath, file.Path, true);
+        await GlobalApp.SaveCopyAsAsync(ImagePath, Path.GetFileName(ImagePath), Path.GetExtension(ImagePath).TrimStart('.').ToUpperInvariant(), Path.GetExtension(ImagePath));
     }
 }
