@@ -4,8 +4,6 @@ using dalnefen.Toolkit14;
 using Microsoft.UI.Xaml.Media;
 using Newtonsoft.Json.Linq;
 using ParallaxGalleryControl;
-using Windows.Storage;
-using Windows.Storage.Pickers;
 using Windows.UI;
 
 namespace WhisperUI;
@@ -105,12 +103,9 @@ public class AIDesktopOrganizerPageViewModel : ViewModelBase
         this.customEvent = customEvent;
         SelectFolderCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FolderPicker();
-            picker.FileTypeFilter.Add("*");
-            GlobalApp.Initialize(picker);
-            if (await picker.PickSingleFolderAsync() is StorageFolder folder)
+            if (await GlobalApp.PickFolderPathAsync() is { } folder)
             {
-                SelectedFolderPath = folder.Path;
+                SelectedFolderPath = folder;
                 await ScanAsync();
             }
         });

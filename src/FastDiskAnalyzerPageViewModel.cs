@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Text;
 using dalnefen.Toolkit14;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -42,14 +41,11 @@ public class FastDiskAnalyzerPageViewModel : ViewModelBase
         });
         BrowseFolderCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FolderPicker();
-            picker.FileTypeFilter.Add("*");
-            GlobalApp.Initialize(picker);
-            var folder = await picker.PickSingleFolderAsync();
+            var folder = await GlobalApp.PickFolderPathAsync();
             if (folder == null) return;
-            if (!AvailableDrives.Contains(folder.Path)) AvailableDrives.Add(folder.Path);
-            SelectedDrive = folder.Path;
-            await ScanAsync(folder.Path);
+            if (!AvailableDrives.Contains(folder)) AvailableDrives.Add(folder);
+            SelectedDrive = folder;
+            await ScanAsync(folder);
         });
         ExportReportCommand = new SimpleCommand(async _ =>
         {

@@ -1,7 +1,6 @@
 using System.Net.NetworkInformation;
 using dalnefen.Toolkit14;
 using Microsoft.UI.Xaml.Controls.Primitives;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -55,13 +54,10 @@ public class NPStatusBarControlViewModel : ViewModelBase
         StatusCommand = new SimpleCommand(_ => Message = _notepad.DocumentPath == null ? "No workspace folder" : $"Saved in {_notepad.DocumentPath}");
         SettingsCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FolderPicker();
-            picker.FileTypeFilter.Add("*");
-            GlobalApp.Initialize(picker);
-            var folder = await picker.PickSingleFolderAsync();
+            var folder = await GlobalApp.PickFolderPathAsync();
             if (folder == null) return;
-            _settings.NotepadWorkspaceFolder = folder.Path;
-            await LoadWorkspace(new SingleFolder { Path = folder.Path, IsDefault = true });
+            _settings.NotepadWorkspaceFolder = folder;
+            await LoadWorkspace(new SingleFolder { Path = folder, IsDefault = true });
         });
         _timer = new Timer(_ => IOC.RunAtUI(UpdateConnection), null, TimeSpan.Zero, TimeSpan.FromSeconds(1));
     }

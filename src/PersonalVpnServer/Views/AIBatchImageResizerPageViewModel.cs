@@ -4,7 +4,6 @@ using ImageMagick;
 using ParallaxGalleryControl;
 using Windows.ApplicationModel.DataTransfer;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -195,10 +194,6 @@ public class AIBatchImageResizerPageViewModel : ViewModelBase
 
     async Task PickOutputFolderAsync()
     {
-        var picker = new FolderPicker();
-        GlobalApp.Initialize(picker);
-        picker.FileTypeFilter.Add("*");
-        var folder = await picker.PickSingleFolderAsync();
-        if (folder != null) OutputFolder = folder.Path;
+        if (await GlobalApp.PickFolderPathAsync() is { } folder) OutputFolder = folder;
     }
 }

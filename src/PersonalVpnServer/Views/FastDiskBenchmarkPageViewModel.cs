@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using dalnefen.Toolkit14;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -45,13 +44,10 @@ public class FastDiskBenchmarkPageViewModel : ViewModelBase
         StopCommand = new SimpleCommand(_ => _run?.Cancel());
         BrowseFolderCommand = new SimpleCommand(async _ =>
         {
-            var picker = new FolderPicker();
-            picker.FileTypeFilter.Add("*");
-            GlobalApp.Initialize(picker);
-            var folder = await picker.PickSingleFolderAsync();
+            var folder = await GlobalApp.PickFolderPathAsync();
             if (folder == null) return;
-            if (!AvailableDrives.Contains(folder.Path)) AvailableDrives.Add(folder.Path);
-            SelectedDrive = folder.Path;
+            if (!AvailableDrives.Contains(folder)) AvailableDrives.Add(folder);
+            SelectedDrive = folder;
         });
     }
 

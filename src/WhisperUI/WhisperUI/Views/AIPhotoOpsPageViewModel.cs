@@ -3,7 +3,6 @@ using dalnefen.Toolkit14;
 using Microsoft.UI.Xaml.Media.Imaging;
 using ParallaxGalleryControl;
 using Windows.ApplicationModel.DataTransfer;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -141,12 +140,9 @@ public class AIPhotoOpsPageViewModel : ViewModelBase
     async Task SaveAllImagesAsync()
     {
         if (!HasOutputImage) return;
-        var picker = new FolderPicker();
-        GlobalApp.Initialize(picker);
-        picker.FileTypeFilter.Add("*");
-        if (await picker.PickSingleFolderAsync() is not { } folder) return;
-        for (var i = 0; i < Outputs.Count; i++) File.Copy(Outputs[i], Path.Combine(folder.Path, $"image_{i + 1}.png"), true);
-        StatusText = folder.Path;
+        if (await GlobalApp.PickFolderPathAsync() is not { } folder) return;
+        for (var i = 0; i < Outputs.Count; i++) File.Copy(Outputs[i], Path.Combine(folder, $"image_{i + 1}.png"), true);
+        StatusText = folder;
     }
 
     async Task CopyImageAsync()

@@ -3,7 +3,6 @@ using dalnefen.Toolkit14;
 using ImageMagick;
 using ParallaxGalleryControl;
 using Windows.Storage;
-using Windows.Storage.Pickers;
 
 namespace WhisperUI;
 
@@ -119,11 +118,7 @@ public class MegaZoomPageViewModel : ViewModelBase
 
     async Task PickOutputFolderAsync()
     {
-        var picker = new FolderPicker();
-        GlobalApp.Initialize(picker);
-        picker.FileTypeFilter.Add("*");
-        var folder = await picker.PickSingleFolderAsync();
-        if (folder != null) OutputFolderPath = folder.Path;
+        if (await GlobalApp.PickFolderPathAsync() is { } folder) OutputFolderPath = folder;
     }
 
     async Task PickPhotosAsync()
