@@ -1,13 +1,12 @@
 // Stand-in for an OpenAI-compatible image and video generation service (images/generations, images/edits, videos),
 // which cannot be had here. It answers with media computed from the request: a generated image is a gradient of the
-// asked size whose colours come from the prompt (Magick.NET); an edit is the sent image tinted by the prompt; a video
-// is a clip of the asked size and length (ffmpeg), of the prompt's colour or of the sent image, done at once. Start it
-// on the address of the ImageGenerationServerUrl setting.
+// asked size whose colours come from the prompt; an edit is the sent image tinted by the prompt (both drawn as the
+// Stable Diffusion stand-in draws them); a video is a clip of the asked size and length (ffmpeg), of the prompt's
+// colour or of the sent image, done at once. Start it on the address of the ImageGenerationServerUrl setting.
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
-using ImageMagick;
+using StableDiffusionStandIn;
 using Newtonsoft.Json.Linq;
 
 namespace OpenAIImagesStandIn;
@@ -33,17 +32,14 @@ public sealed class OpenAIImagesServer(string url) : WhisperUI.Stubs.LocalHttpSe
             if (context.Request.Url.AbsolutePath.EndsWith("/images/generations"))
             {
                 var request = JObject.Parse(Encoding.UTF8.GetString(body.ToArray()));
-                var size = ((string)request["size"] ?? "1024x1024").Split('x').Select(uint.Parse).ToArray();
-                using var generated = new MagickImage($"gradient:{Colour((string)request["prompt"], 0)}-{Colour((string)request["prompt"], 3)}",
-                    new MagickReadSettings { Width = size[0], Height = size[1] });
-                image = Convert.ToBase64String(generated.ToByteArray(MagickFormat.Png));
+                var size = ((string)request["size"] ?? "1024x1024").Split('x').Select(int.Parse).ToArray();
+                image = StableDiffusionServer.Text2Image((string)request["prompt"], size[0], size[1]);
             }
             else if (context.Request.Url.AbsolutePath.EndsWith("/images/edits"))
             {
                 var parts = Multipart(body.ToArray(), context.Request.ContentType);
-                using var edited = new MagickImage(parts.First(p => p.Name.StartsWith("image")).Data);
-                edited.Colorize(new MagickColor(Colour(Encoding.UTF8.GetString(parts.First(p => p.Name == "prompt").Data), 0)), new Percentage(40));
-                image = Convert.ToBase64String(edited.ToByteArray(MagickFormat.Png));
+                image = StableDiffusionServer.Image2Image(Convert.ToBase64String(parts.First(p => p.Name.StartsWith("image")).Data),
+                    Encoding.UTF8.GetString(parts.First(p => p.Name == "prompt").Data), 0.4);
             }
             else if (context.Request.Url.AbsolutePath.Contains("/videos"))
             {
@@ -80,7 +76,7 @@ public sealed class OpenAIImagesServer(string url) : WhisperUI.Stubs.LocalHttpSe
             var output = Path.Combine(folder, "video.mp4");
             string[] input = parts.TryGetValue("input_reference", out var picture)
                 ? ["-loop", "1", "-i", Save(Path.Combine(folder, "input.png"), picture)]
-                : ["-f", "lavfi", "-i", $"color=c=0x{Colour(Text("prompt"), 0)[1..]}:s={size[0]}x{size[1]}"];
+                : ["-f", "lavfi", "-i", $"color=c=0x{StableDiffusionServer.Colour(Text("prompt"), 0)[1..]}:s={size[0]}x{size[1]}"];
             var info = new System.Diagnostics.ProcessStartInfo("ffmpeg") { RedirectStandardError = true };
             string[] arguments = ["-y", .. input, "-t", Text("seconds") ?? "4", "-r", "8", "-vf", $"scale={size[0]}:{size[1]}", "-pix_fmt", "yuv420p", output];
             foreach (var argument in arguments) info.ArgumentList.Add(argument);
@@ -117,8 +113,6 @@ public sealed class OpenAIImagesServer(string url) : WhisperUI.Stubs.LocalHttpSe
         response.ContentType = "application/json";
         response.OutputStream.Write(Encoding.UTF8.GetBytes(json.ToString()));
     }
-
-    static string Colour(string text, int from) => "#" + Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text ?? "")), from, 3);
 
     /// <summary>The parts of a multipart/form-data body: their names and bytes.</summary>
     static List<(string Name, byte[] Data)> Multipart(byte[] body, string contentType)

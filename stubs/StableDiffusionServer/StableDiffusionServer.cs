@@ -54,15 +54,18 @@ public sealed class StableDiffusionServer(string url) : WhisperUI.Stubs.LocalHtt
 
     static string Png(MagickImage image) => Convert.ToBase64String(image.ToByteArray(MagickFormat.Png));
 
-    static string Colour(string text, int from) => "#" + Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text ?? "")), from, 3);
+    /// <summary>A colour taken from the text (the prompt), at a place of its hash.</summary>
+    internal static string Colour(string text, int from) => "#" + Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text ?? "")), from, 3);
 
-    static string Text2Image(string prompt, int width, int height)
+    /// <summary>A PNG (base64) of the size: a gradient between two colours of the prompt.</summary>
+    internal static string Text2Image(string prompt, int width, int height)
     {
         using var image = new MagickImage($"gradient:{Colour(prompt, 0)}-{Colour(prompt, 3)}", new MagickReadSettings { Width = (uint)width, Height = (uint)height });
         return Png(image);
     }
 
-    static string Image2Image(string initImage, string prompt, double strength)
+    /// <summary>The image (base64) tinted by the prompt's colour, as strong as asked (0 to 1).</summary>
+    internal static string Image2Image(string initImage, string prompt, double strength)
     {
         using var image = new MagickImage(Convert.FromBase64String(initImage));
         image.Colorize(new MagickColor(Colour(prompt, 0)), new Percentage(strength * 100));
