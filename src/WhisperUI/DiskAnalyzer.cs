@@ -49,18 +49,7 @@ public class DiskFolderItem
     public string PercentDisplay => $"{Percentage:0.0}%";
 
     /// <summary>A byte count in the largest unit that keeps it at least 1 (B, KB, MB, GB, TB; 1024 each).</summary>
-    public static string FormatBytes(long bytes)
-    {
-        string[] units = { "B", "KB", "MB", "GB", "TB", "PB" };
-        double value = bytes;
-        var unit = 0;
-        while (Math.Abs(value) >= 1024 && unit < units.Length - 1)
-        {
-            value /= 1024;
-            unit++;
-        }
-        return unit == 0 ? $"{bytes} B" : $"{value:0.##} {units[unit]}";
-    }
+    public static string FormatBytes(long bytes) => ((double)bytes).ToFileSizeText("0.##");
 }
 
 /// <summary>A row of the largest files.</summary>

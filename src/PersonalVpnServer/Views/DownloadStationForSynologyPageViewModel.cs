@@ -179,13 +179,11 @@ public class DownloadStationForSynologyPageViewModel : ViewModelBase
             Title = (string)t["title"],
             Status = (string)t["status"],
             Progress = size > 0 ? done * 100 / size : 0,
-            SizeInfo = $"{Bytes(done)} / {Bytes(size)}",
+            SizeInfo = $"{TPlayer.Controls.DLItemSizes.Text(done)} / {TPlayer.Controls.DLItemSizes.Text(size)}",
             BytesPerSecond = speed,
             DownloadSpeed = speed.PerSec() ?? "",
         };
     }
-
-    static string Bytes(double b) => (b.PerSec() ?? "0 B/s")[..^2];
 
     public async Task AddAsync()
     {

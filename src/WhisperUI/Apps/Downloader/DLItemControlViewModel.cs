@@ -96,5 +96,5 @@ public class DLItemFileControlViewModel : ViewModelBase
 public static class DLItemSizes
 {
     /// <summary>Bytes as text ("1.5 MB").</summary>
-    public static string Text(double bytes) => bytes <= 0 ? "0 B" : bytes.PerSec()[..^2];
+    public static string Text(double bytes) => bytes <= 0 ? "0 B" : bytes.ToFileSizeText();
 }
