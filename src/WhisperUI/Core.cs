@@ -20,8 +20,10 @@ public static partial class AppGlobalSettings
     /// <summary>The launch argument "AIPhotoVideoUpscaler" starts the Photo/Video upscaler app.</summary>
     public static bool IsAIPhotoVideoUpscalerApp { get => IsAIPhotoVideoUpscalerAppForced; set => IsAIPhotoVideoUpscalerAppForced = value; }
 
-    /// <summary>The settings groups the app knows; the user's settings page lists them.</summary>
-    public static List<dalnefen.Toolkit14.SetttingsGroup> SettingsFiles { get; } = new();
+    /// <summary>The settings groups the app knows; the user's settings page lists them. The app's own groups
+    /// (outside programs, services, its servers) ship in Assets/SettingsGroups.json and load with the app.</summary>
+    public static List<dalnefen.Toolkit14.SetttingsGroup> SettingsFiles { get; } = Newtonsoft.Json.JsonConvert.DeserializeObject<List<dalnefen.Toolkit14.SetttingsGroup>>(
+        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Assets", "SettingsGroups.json")));
 
     /// <summary>Whether the movie detail page blurs its frame (read by the dialogs).</summary>
     public static bool SMF_MovieDetailPage_FrameBlur { get; set; }

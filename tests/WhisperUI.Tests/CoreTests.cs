@@ -190,18 +190,39 @@ public class CoreTests
     [Fact]
     public async Task UserSettingsPageOpensEverySettingsGroupTheAppKnows()
     {
+        App.RegisterServices();
         var group = new SetttingsGroup { Key = "CoreTests_Group", DisplayName = "Core tests" };
         AppGlobalSettings.SettingsFiles.Add(group);
+        var appSettings = IOC.Container.GetInstance<IAppSettings>();
+        var (ffmpeg, debugPort) = (AppGlobalSettings.FFmpegPath, appSettings.DebugServerPort);
         try
         {
             var page = await ApplicationShared.GetUserPageGroupAsync();
             var item = Assert.Single(page.Settings.SelectMany(s => s.Items), i => i.Key == "CoreTests_Group");
             Assert.Equal("PageGroup", item.Type);
             Assert.Same(group, item.Group);
+
+            // The app's own groups ship with it; their items are edited in a box under the settings keys the app reads.
+            var shipped = page.Settings.SelectMany(s => s.Items).Where(i => i.Key.StartsWith("Settings_")).SelectMany(i => i.Group.Items).ToList();
+            Assert.Contains("Services", page.Settings.SelectMany(s => s.Items).Select(i => i.ToString()));
+            Assert.All(shipped, i => Assert.True(ConstantValues.NativeHandlers.ContainsKey(i.Type)));
+            ParallaxGalleryControl.Initializer.CurrentOption = ParallaxGalleryControl.Initializer.CreateDefault();
+            var accessor = ParallaxGalleryControl.Initializer.CurrentOption.DefaultSettingsAccessor;
+            accessor.SetValue(shipped.Single(i => i.Key == "FFmpegPath").Key, "/opt/ffmpeg/bin/ffmpeg");
+            Assert.Equal("/opt/ffmpeg/bin/ffmpeg", AppGlobalSettings.FFmpegPath);
+            // A number-valued setting shows as text in its cell, and the text edited there is the number the app reads.
+            appSettings.DebugServerPort = 5000;
+            var port = shipped.Single(i => i.Key == "DebugServerPort");
+            Assert.Equal("5000", ParallaxGalleryControl.SettingsCells.Value(port));
+            accessor.SetValue(port.Key, "5001");
+            Assert.Equal(5001, appSettings.DebugServerPort);
+            accessor.SetValue(port.Key, "none");
+            Assert.Equal(0, appSettings.DebugServerPort);
         }
         finally
         {
             AppGlobalSettings.SettingsFiles.Remove(group);
+            (AppGlobalSettings.FFmpegPath, appSettings.DebugServerPort) = (ffmpeg, debugPort);
         }
     }
 
