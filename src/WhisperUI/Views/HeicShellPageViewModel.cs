@@ -109,6 +109,8 @@ public class HeicShellPageViewModel : ViewModelBase
         }
         Frame = Frames[MenuItems.First().Title];
         Navigation.AppFrame = Frame;
+        // The menu raises no SelectionChanged for its first, automatic selection: the first entry opens here.
+        Frame.Navigate(MenuItems[0].PageType, MenuItems[0].Parameter);
     }
 
     public void BackRequested(object sender, object args)
