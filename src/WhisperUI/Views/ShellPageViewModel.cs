@@ -77,7 +77,8 @@ public abstract class ShellViewModelBase : ViewModelBase
 
         var first = MenuItems.First();
         Frame = Frames[first.Title];
-        if (Frame.Content == null)
+        // ShellPSPage (the Transcription app) opens its first entry itself, once.
+        if (Frame.Content == null && !AppGlobalSettings.IsTranscriptionApp)
             Frame.Navigate(first.PageType, first.Parameter);
     }
 
