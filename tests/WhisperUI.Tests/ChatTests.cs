@@ -547,6 +547,13 @@ public class ChatTests : IDisposable
         Assert.Equal(["EUR", "USD", "JPY"], settings.DisplayedCurrencyCodes);
         Assert.Contains("\"EUR\":0.5", settings.CurrencyRatesCache);
 
+        var picker = new CurrencySelectionDialogViewModel();
+        vm.FillSelection(picker);
+        picker.Initialize();
+        picker.ToggleCurrency(picker.FiatCurrencies.Single(c => c.Code == "GBP"));
+        Assert.Equal(["USD", "EUR", "GBP", "JPY"], picker.GetSelectedCurrencyCodes());
+        Assert.Equal([eur], vm.DisplayedCurrencies.Where(c => c.IsSelected));
+
         vm.UserMessage = "Is the euro strong?";
         await vm.SendMessageAsync();
         Assert.Contains("1 USD = 0.5 EUR, 1 USD = 1 USD, 1 USD = 100 JPY", (string)SentMessages[0]["content"]);

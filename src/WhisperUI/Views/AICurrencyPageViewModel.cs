@@ -215,15 +215,21 @@ public class AICurrencyPageViewModel : ViewModelBase
             PrimaryButtonText = Extension.Translate("Currency_Done"),
             CloseButtonText = Extension.Translate("Currency_Cancel"),
         };
-        foreach (var currency in AllCurrencies) dialog.VM.AllCurrencies.Add(currency);
-        dialog.VM.DisplayedCurrencyCodes = DisplayedCurrencies.Select(c => c.Code).ToList();
-        dialog.VM.FrequentlyUsedCodes = ["USD", "EUR", "GBP", "JPY", "CNY"];
+        FillSelection(dialog.VM);
         if (await dialog.ShowAsync() == ContentDialogResult.Primary)
         {
             ShowCurrencies(dialog.VM.GetSelectedCurrencyCodes());
             await SaveDisplayedCurrenciesAsync();
             Convert();
         }
+    }
+
+    /// <summary>Gives the currency picker its own rows (its filter marks them selected) and the codes shown.</summary>
+    public void FillSelection(CurrencySelectionDialogViewModel selection)
+    {
+        selection.AllCurrencies = new(AllCurrencies.Select(c => new CurrencyRowItem { Code = c.Code, Name = c.Name, Country = c.Country, Symbol = c.Symbol, FlagPath = c.FlagPath, IsCrypto = c.IsCrypto }));
+        selection.DisplayedCurrencyCodes = DisplayedCurrencies.Select(c => c.Code).ToList();
+        selection.FrequentlyUsedCodes = ["USD", "EUR", "GBP", "JPY", "CNY"];
     }
 
     public Task SendMessageAsync()
