@@ -5,7 +5,7 @@ using Platform.Shared.Views;
 namespace WhisperUI;
 
 /// <summary>AssistantMaxChatPage's view model: the chat of Llama2ChatPageViewModel under the page's names; each
-/// message is shown once it is complete.</summary>
+/// message is shown once it is complete (a reply stopped before its first word, never).</summary>
 public class AssistantMaxPageViewModel : Llama2ChatPageViewModel
 {
     public ObservableCollection<AssistantMaxChatMessage> ChatMessages { get; } = new();
@@ -26,7 +26,7 @@ public class AssistantMaxPageViewModel : Llama2ChatPageViewModel
         OnMessageReceived += (s, e) =>
         {
             var shown = ChatMessages.Count;
-            foreach (var message in Messages.Skip(shown).TakeWhile(m => m.Message.IsNotEmptyItems() && (!IsResponding || !m.IsSystemMessage)))
+            foreach (var message in Messages.Where((m, i) => m.Message.IsNotEmptyItems() || i == Messages.Count - 1).Skip(shown).TakeWhile(m => m.Message.IsNotEmptyItems() && (!IsResponding || !m.IsSystemMessage)))
                 ChatMessages.Add(new AssistantMaxChatMessage(message.IsSystemMessage ? "assistant" : "user", message.Message.Trim()));
             ScrollToBottomCallback?.Invoke();
         };

@@ -233,6 +233,13 @@ public class ChatTests : IDisposable
         await vm.SendAsync();
         Assert.Equal([("user", "Hi"), ("assistant", "[test-model] Hi")], vm.ChatMessages.Select(m => (m.Role, m.Content)));
         Assert.Equal(2, scrolled);
+        vm.CurrentMessage = "Wait";
+        var stopped = vm.SendAsync();
+        vm.StopRespondingCommand.Execute(null);
+        await stopped;
+        vm.CurrentMessage = "Again";
+        await vm.SendAsync();
+        Assert.Equal(["Hi", "[test-model] Hi", "Wait", "Again", "[test-model] Again"], vm.ChatMessages.Select(m => m.Content));
         vm.ClearChatCommand.Execute(null);
         Assert.Empty(vm.ChatMessages);
     }
