@@ -36,6 +36,9 @@ public partial class MessageItem : INotifyPropertyChanged
     public bool HasMessageGenerator => MessageGenerator != null;
 
     void Raise([CallerMemberName] string name = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+
+    /// <summary>The message: what a list without an item template (the quick chat's) shows.</summary>
+    public override string ToString() => Message;
 }
 
 /// <summary>A document added to a chat, with its thumbnail.</summary>

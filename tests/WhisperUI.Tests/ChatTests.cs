@@ -59,6 +59,7 @@ public class ChatTests : IDisposable
         var reply = await SendAsync(vm, " Hello there ");
         Assert.Equal(["Hello there", "[test-model] Hello there"], vm.Messages.Select(m => m.Message.Trim()));
         Assert.True(reply.IsSystemMessage);
+        Assert.Equal("Hello there", vm.Messages[0].ToString());
         Assert.Equal("[test-model] Hello there", vm.TranslatedText);
         Assert.Equal("", vm.InputMessage);
         Assert.False(vm.IsResponding);
