@@ -66,7 +66,7 @@ public sealed partial class PlaylistPage : Page
 public class PlaylistPageViewModel : ViewModelBase
 {
     /// <summary>"Movies": every title; "Series", "Original": the titles of that type; "Source": the ids of CurrentPlaylist;
-    /// "SourceGroup": CurrentPlaylist, one of Playlists.</summary>
+    /// "SourceGroup": CurrentPlaylist, one of Playlists (one with no ids, as "All movies", is every title).</summary>
     public string PlaylistType { get; set; }
 
     IDGroup _currentPlaylist;
@@ -80,7 +80,7 @@ public class PlaylistPageViewModel : ViewModelBase
     public override async Task LoadAsync()
     {
         using var _ = MakeBusy();
-        if (PlaylistType == "Movies")
+        if (PlaylistType == "Movies" || PlaylistType == "SourceGroup" && string.IsNullOrEmpty(CurrentPlaylist?.Value))
             CurrentPlaylist = new IDGroup { Key = "PlaylistPage_AllMovies".Translate(), Value = string.Join(",", await IMDbService.TryScorpioSearchMultipleIdAsync("")) };
         else if (PlaylistType is "Series" or "Original")
             CurrentPlaylist = new IDGroup { Key = $"PlaylistPage_{PlaylistType}".Translate(), Value = string.Join(",", await IMDbService.TryScorpioSearchByTypeAsync(PlaylistType)) };

@@ -171,6 +171,8 @@ public class MoviesTests
         await group.SwitchToAsync(group.Playlists[1]);
         Assert.Equal("Crime", group.CurrentPlaylist.Key);
         Assert.Equal(["tt0071562"], group.Items.Select(i => i.IMDbId));
+        await group.SwitchToAsync(new IDGroup { Key = "All movies" });
+        Assert.Equal(["tt0111161", "tt0068646", "tt0071562"], group.Items.Select(i => i.IMDbId));
     }
 
     [Fact]
