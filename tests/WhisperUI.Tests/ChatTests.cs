@@ -59,6 +59,7 @@ public class ChatTests : IDisposable
         var reply = await SendAsync(vm, " Hello there ");
         Assert.Equal(["Hello there", "[test-model] Hello there"], vm.Messages.Select(m => m.Message.Trim()));
         Assert.True(reply.IsSystemMessage);
+        Assert.Equal("Hello there", vm.Messages[0].ToString());
         Assert.Equal("[test-model] Hello there", vm.TranslatedText);
         Assert.Equal("", vm.InputMessage);
         Assert.False(vm.IsResponding);
@@ -233,6 +234,13 @@ public class ChatTests : IDisposable
         await vm.SendAsync();
         Assert.Equal([("user", "Hi"), ("assistant", "[test-model] Hi")], vm.ChatMessages.Select(m => (m.Role, m.Content)));
         Assert.Equal(2, scrolled);
+        vm.CurrentMessage = "Wait";
+        var stopped = vm.SendAsync();
+        vm.StopRespondingCommand.Execute(null);
+        await stopped;
+        vm.CurrentMessage = "Again";
+        await vm.SendAsync();
+        Assert.Equal(["Hi", "[test-model] Hi", "Wait", "Again", "[test-model] Again"], vm.ChatMessages.Select(m => m.Content));
         vm.ClearChatCommand.Execute(null);
         Assert.Empty(vm.ChatMessages);
     }
@@ -546,6 +554,13 @@ public class ChatTests : IDisposable
         vm.RemoveCurrencyCommand.Execute(vm.DisplayedCurrencies[3]);
         Assert.Equal(["EUR", "USD", "JPY"], settings.DisplayedCurrencyCodes);
         Assert.Contains("\"EUR\":0.5", settings.CurrencyRatesCache);
+
+        var picker = new CurrencySelectionDialogViewModel();
+        vm.FillSelection(picker);
+        picker.Initialize();
+        picker.ToggleCurrency(picker.FiatCurrencies.Single(c => c.Code == "GBP"));
+        Assert.Equal(["USD", "EUR", "GBP", "JPY"], picker.GetSelectedCurrencyCodes());
+        Assert.Equal([eur], vm.DisplayedCurrencies.Where(c => c.IsSelected));
 
         vm.UserMessage = "Is the euro strong?";
         await vm.SendMessageAsync();
