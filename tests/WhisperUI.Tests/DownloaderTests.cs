@@ -55,6 +55,7 @@ public class DownloaderTests : IDisposable
 
     public void Dispose()
     {
+        AppGlobalSettings.IsPodcastDLApp = false;
         _server.Dispose();
         Directory.Delete(_folder, true);
     }
@@ -210,6 +211,10 @@ public class DownloaderTests : IDisposable
     public async Task PodcastSearchListsEpisodesAndChoosingOneDownloadsIt()
     {
         AddFeed();
+        AppGlobalSettings.SetFlavour("PodcastDL");   // audio only: yt-dlp reads the episode with ffprobe, found on PATH
+        var tone = Path.Combine(_folder, "tone.mp3");
+        CLIToolBox.RunFFmpegAsync(["-f", "lavfi", "-i", "sine=duration=1", tone], TimeSpan.Zero, null, default).Wait();
+        _server.Files["/media/episode.mp3"] = ("audio/mpeg", File.ReadAllBytes(tone));
         _server.Add("/search", "application/json", $$"""{"results":[{"collectionName":"Show","feedUrl":"{{_server.Url}}/feed.xml"}]}""");
         AppGlobalSettings.PodcastSearchUrl = _server.Url + "/search";
         var vm = IOC.Container.GetInstance<PodcastExplorePageViewModel>();

@@ -141,9 +141,13 @@ public class YtDlpItemViewModel : ViewModelBase
             "--print", "before_dl:[info] %(title)s|%(thumbnail)s",
             "--print", "after_move:[file] %(filepath)s",
             "--progress-template", "download:[progress] %(progress.downloaded_bytes)s|%(progress.total_bytes)s|%(progress.total_bytes_estimate)s|%(progress.speed)s",
-            "--ffmpeg-location", AppGlobalSettings.FFmpegPath,
             "-o", Path.Combine(folder, "%(title)s.%(ext)s") })
             start.ArgumentList.Add(arg);
+        if (!string.IsNullOrEmpty(Path.GetDirectoryName(AppGlobalSettings.FFmpegPath)))   // a bare name or none: yt-dlp finds ffmpeg on PATH
+        {
+            start.ArgumentList.Add("--ffmpeg-location");
+            start.ArgumentList.Add(AppGlobalSettings.FFmpegPath);
+        }
         if (audioOnly)
         {
             start.ArgumentList.Add("-x");
