@@ -85,9 +85,9 @@ public class LiveDictationPageViewModel : ViewModelBase
 
         using var op = customEvent.StartOp(nameof(LiveDictationPageViewModel) + "_" + nameof(LoadAsync));
 
-        if (mini == null && WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.Instance != null)
+        if (mini == null)
         {
-            mini = WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.Instance;
+            mini = WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.StartGlobal(IOC.Container.GetInstance<IAppSettings>().StreamWhisperPort);
 
             mini.LinesReceived += new(((a, b) =>
             {

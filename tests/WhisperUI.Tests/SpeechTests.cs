@@ -320,10 +320,11 @@ public class SpeechTests : IDisposable
     [Fact]
     public async Task LiveDictationShowsTheLinesAndLiveLineStreamedToTheLocalServer()
     {
-        var server = WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.StartGlobal(0);
-        Assert.StartsWith("http://127.0.0.1:", server.Url);
+        typeof(WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini).GetProperty("Instance").SetValue(null, null);   // as at the app's start (a test may have started one)
         var vm = IOC.Container.GetInstance<LiveDictationPageViewModel>();
-        await vm.LoadAsync();
+        await vm.LoadAsync();   // the page starts the server itself: FastTranscribe's menu has no DictationPage
+        var server = WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.Instance;
+        Assert.StartsWith("http://127.0.0.1:", server.Url);
         vm.Texts.Clear();
 
         var pcm = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
