@@ -293,6 +293,10 @@ public class SpeechTests : IDisposable
         vm.Messages = new() { one, two };
         await vm.LoadAsync();
         Assert.Equal(one.Duration, two.TranformedStartTime);
+        // a block is placed through the converters its XAML names: each is an app resource (Windows fails on a missing key)
+        var src = Path.Combine(AppContext.BaseDirectory, "../../../../../src/");
+        var keys = System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(src + "App.xaml"), "x:Key=\"(\\w+)\"").Select(m => m.Groups[1].Value).ToList();
+        Assert.All(System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(src + "Views/TimelineBlocksControl.xaml"), @"StaticResource (\w+)"), m => Assert.Contains(m.Groups[1].Value, keys));
 
         two.TranslateX = 150;
         Assert.Equal(TimeSpan.FromSeconds(3), two.TranformedStartTime);
