@@ -107,6 +107,7 @@ public class SpeechTests : IDisposable
         vm.PromptText = "Speech made from text.";
         var wav = await vm.GenerateAsync();
         Assert.Equal(wav, vm.OutputReferenceAudioPath);
+        Assert.Equal(true, new WhisperUI.Helpers.FuncConverter().Convert(wav, typeof(bool), "CountToBoolConverter_1", ""));   // the page's save button
         Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(wav), 0, 4));
         Assert.False(vm.IsResponding);
     }
@@ -409,10 +410,13 @@ public class SpeechTests : IDisposable
     {
         var vm = IOC.Container.GetInstance<AIVoiceTypingPageViewModel>();
         Assert.Equal("Ctrl+Shift+Space", vm.HotkeyDisplayText);
+        var enabled = () => new WhisperUI.Helpers.FuncConverter().Convert(vm.TranscribedText, typeof(bool), "CountToBoolConverter_1", "");   // the page's text buttons
+        Assert.Equal(false, enabled());
         var sound = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
         await vm.TranscribeAsync(sound);
         await vm.TranscribeAsync(sound);
         Assert.Equal(2, vm.TranscribedText.Split('\n').Length);
+        Assert.Equal(true, enabled());
         using var llm = new WhisperUI.Stubs.LLMServiceStandIn();
         var settings = IOC.Container.GetInstance<IAppSettings>();
         (settings.LLMEndpoint, settings.LLMModel) = (llm.Url, "corrector");

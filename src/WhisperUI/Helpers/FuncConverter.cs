@@ -63,6 +63,6 @@ public partial class FuncConverter : IValueConverter
         Add("StringVisibilityConverter", (v, a) => Show(!string.IsNullOrEmpty(v?.ToString()), a)) +
         Add("IsNullOrEmptyOrNAVisibilityConverter", (v, a) => Show(!string.IsNullOrEmpty(v?.ToString()) && v.ToString() != "N/A", a)) +
         Add("IntVisibilityConverter", (v, a) => Show(System.Convert.ToInt64(v ?? 0) != 0, a)) +
-        Add("CountToBoolConverter", (v, a) => System.Convert.ToInt64(v ?? 0) > (int.TryParse(a, out var min) ? min : 0)) +
+        Add("CountToBoolConverter", (v, a) => (v is string s ? s.Length : System.Convert.ToInt64(v ?? 0)) > (int.TryParse(a, out var min) ? min : 0)) +
         Add("ITranslateConverter", (v, a) => v?.ToString().Translate());
 }
