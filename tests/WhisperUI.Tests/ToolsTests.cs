@@ -710,6 +710,7 @@ public class PDFToolsTests
         Assert.Equal(new[] { "PDF_Combine", "PDF_Split", "PDF_ExtractText" }, vm.ToolsOf(null).Select(t => t.ID));
         Assert.Equal(new[] { "PDF_ExtractText" }, vm.ToolsOf("Convert").Select(t => t.ID));
         Assert.True(vm.Tools[0].CombineFiles);
+        Assert.IsAssignableFrom(typeof(HeaderTile).GetProperty(nameof(HeaderTile.ClickCommand)).PropertyType, vm.Tools[0].Command);   // the tile's x:Bind
         Assert.Equal("Combine PDFs", new WhisperUI.Helpers.FuncConverter().Convert(vm.Tools[0].DisplayName, typeof(string), "ITranslateConverter_", ""));
 
         using var temp = new TempFolder();

@@ -1,3 +1,5 @@
+using System.Windows.Input;
+
 namespace WhisperUI;
 
 
@@ -36,14 +38,14 @@ public sealed partial class HeaderTile : UserControl
 
     public static readonly DependencyProperty TitleProperty = Register(nameof(Title), typeof(string), (t, v) => t._title.Text = v as string ?? "");
     public static readonly DependencyProperty DescriptionProperty = Register(nameof(Description), typeof(string), (t, v) => t._description.Text = v as string ?? "");
-    public static readonly DependencyProperty ClickCommandProperty = Register(nameof(ClickCommand), typeof(SimpleCommand), (t, v) => t._button.Command = v as SimpleCommand);
+    public static readonly DependencyProperty ClickCommandProperty = Register(nameof(ClickCommand), typeof(ICommand), (t, v) => t._button.Command = v as ICommand);
     public static readonly DependencyProperty HideLinkProperty = Register(nameof(HideLink), typeof(object), (t, v) => t._button.Opacity = v is true ? 0.6 : 1);
     public static readonly DependencyProperty SourceProperty = Register(nameof(Source), typeof(object), (t, v) => t._source.Content = v);
     public static readonly DependencyProperty FooterProperty = Register(nameof(Footer), typeof(object), (t, v) => t._footer.Content = v);
 
     public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
     public string Description { get => (string)GetValue(DescriptionProperty); set => SetValue(DescriptionProperty, value); }
-    public SimpleCommand ClickCommand { get => (SimpleCommand)GetValue(ClickCommandProperty); set => SetValue(ClickCommandProperty, value); }
+    public ICommand ClickCommand { get => (ICommand)GetValue(ClickCommandProperty); set => SetValue(ClickCommandProperty, value); }
     /// <summary>Shown dimmed (e.g. a model not downloaded yet).</summary>
     public bool HideLink { get => GetValue(HideLinkProperty) is true; set => SetValue(HideLinkProperty, value); }
     public object Source { get => GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
