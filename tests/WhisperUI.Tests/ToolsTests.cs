@@ -648,7 +648,10 @@ public class EmailExporterTests
         using var output = new TempFolder();
         var vm = IOC.Container.GetInstance<EmailExporterPageViewModel>();
         var closedPort = TestSetup.FreePort();
-        (vm.Host, vm.Port, vm.UseSsl, vm.Username, vm.Password) = ("127.0.0.1", closedPort, false, "ann", "secret");
+        (vm.Host, vm.Port, vm.UseSsl, vm.Username, vm.Password) = ("", closedPort, false, "ann", "secret");
+        Assert.False(await vm.ConnectAsync());   // an empty host is refused in the status line too
+        Assert.Contains("host", vm.StatusMessage, StringComparison.OrdinalIgnoreCase);
+        vm.Host = "127.0.0.1";
         Assert.False(await vm.ConnectAsync());
         Assert.Contains("refused", vm.StatusMessage, StringComparison.OrdinalIgnoreCase);
         vm.Port = dovecot.Port;
