@@ -170,7 +170,7 @@ public class HTTPControlViewModel : ViewModelBase
     }
 
     /// <summary>The folders served at the top: the base folder's content, and each extra folder by its name.</summary>
-    Dictionary<string, string> Roots => IPersistSettings.Paths.Where(p => Directory.Exists(p.Value)).ToDictionary(p => p.Key, p => p.Value);
+    protected virtual Dictionary<string, string> Roots => IPersistSettings.Paths.Where(p => Directory.Exists(p.Value)).ToDictionary(p => p.Key, p => p.Value);
 
     MiniHttpResponse Handle(MiniHttpRequest request)
     {
@@ -211,4 +211,7 @@ public class TCPIPControlViewModel : HTTPControlViewModel
     protected override string SettingsPrefix => "TCPIPShare";
 
     protected override int DefaultPort => 8091;
+
+    /// <summary>The TCP/IP page has no "more paths" control: it serves its own folder only.</summary>
+    protected override Dictionary<string, string> Roots => new();
 }

@@ -814,12 +814,14 @@ public class LanShareTests
         var old = (BasePath: store.Get<string>("HTTPShareBasePath"), ListenIP: store.Get<string>("HTTPShareListenIP"), Port: store.Get("HTTPSharePort", 8090), Paths: IPersistSettings.Paths);
         var vm = IOC.Container.GetInstance<HTTPControlViewModel>();
         var bar = IOC.Container.GetInstance<MessageBarControlViewModel>();
+        var lan = IOC.Container.GetInstance<TCPIPControlViewModel>();
+        var lanOld = (lan.BasePath, lan.ListenIP, lan.Port);
         try
         {
             (vm.BasePath, vm.ListenIP, vm.Port) = (Path.Combine(temp.Path, "shared"), "127.0.0.1", 0);
             IPersistSettings.AddPath("extra", Path.Combine(temp.Path, "extra"));
             Assert.True(vm.HasBasePath);
-            Assert.NotEqual(vm.BasePath, IOC.Container.GetInstance<TCPIPControlViewModel>().BasePath);
+            Assert.NotEqual(vm.BasePath, lan.BasePath);
             vm.StartCommand.Execute(null);
             Assert.True(vm.IsRunnning);
             using var http = new HttpClient { BaseAddress = new Uri(vm.Url), Timeout = TimeSpan.FromSeconds(10) };
@@ -835,13 +837,21 @@ public class LanShareTests
             Assert.Equal(403, await PersonalWebServerTests.RawGetStatus(vm.Port, "/extra/../../outside"));
             Assert.Equal(403, await PersonalWebServerTests.RawGetStatus(vm.Port, "/../shared-secret/key.txt"));
 
+            (lan.BasePath, lan.ListenIP, lan.Port) = (vm.BasePath, "127.0.0.1", 0);   // the TCP/IP share serves its own folder only
+            lan.StartCommand.Execute(null);
+            using var tcp = new HttpClient { BaseAddress = new Uri(lan.Url), Timeout = TimeSpan.FromSeconds(10) };
+            Assert.DoesNotContain("extra", await tcp.GetStringAsync("/"));
+            Assert.Equal(System.Net.HttpStatusCode.NotFound, (await tcp.GetAsync("/extra/photos/a.jpg")).StatusCode);
+
             IPersistSettings.RemovePath(Path.Combine(temp.Path, "extra"));
             Assert.DoesNotContain("extra", await http.GetStringAsync("/"));
         }
         finally
         {
             vm.Stop();
+            lan.Stop();
             (vm.BasePath, vm.ListenIP, vm.Port) = (old.BasePath, old.ListenIP, old.Port);
+            (lan.BasePath, lan.ListenIP, lan.Port) = lanOld;
             store.Set("HTTPPaths", old.Paths);
         }
         Assert.False(vm.IsRunnning);
