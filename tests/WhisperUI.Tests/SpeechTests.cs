@@ -107,6 +107,7 @@ public class SpeechTests : IDisposable
         vm.PromptText = "Speech made from text.";
         var wav = await vm.GenerateAsync();
         Assert.Equal(wav, vm.OutputReferenceAudioPath);
+        Assert.Equal(true, new WhisperUI.Helpers.FuncConverter().Convert(wav, typeof(bool), "CountToBoolConverter_1", ""));   // the page's save button
         Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(wav), 0, 4));
         Assert.False(vm.IsResponding);
     }
@@ -293,6 +294,10 @@ public class SpeechTests : IDisposable
         vm.Messages = new() { one, two };
         await vm.LoadAsync();
         Assert.Equal(one.Duration, two.TranformedStartTime);
+        // a block is placed through the converters its XAML names: each is an app resource (Windows fails on a missing key)
+        var src = Path.Combine(AppContext.BaseDirectory, "../../../../../src/");
+        var keys = System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(src + "App.xaml"), "x:Key=\"(\\w+)\"").Select(m => m.Groups[1].Value).ToList();
+        Assert.All(System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(src + "Views/TimelineBlocksControl.xaml"), @"StaticResource (\w+)"), m => Assert.Contains(m.Groups[1].Value, keys));
 
         two.TranslateX = 150;
         Assert.Equal(TimeSpan.FromSeconds(3), two.TranformedStartTime);
@@ -320,10 +325,11 @@ public class SpeechTests : IDisposable
     [Fact]
     public async Task LiveDictationShowsTheLinesAndLiveLineStreamedToTheLocalServer()
     {
-        var server = WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.StartGlobal(0);
-        Assert.StartsWith("http://127.0.0.1:", server.Url);
+        typeof(WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini).GetProperty("Instance").SetValue(null, null);   // as at the app's start (a test may have started one)
         var vm = IOC.Container.GetInstance<LiveDictationPageViewModel>();
-        await vm.LoadAsync();
+        await vm.LoadAsync();   // the page starts the server itself: FastTranscribe's menu has no DictationPage
+        var server = WhisperUI.HttpStartServers.StreamWhisperHttpStartServerMini.Instance;
+        Assert.StartsWith("http://127.0.0.1:", server.Url);
         vm.Texts.Clear();
 
         var pcm = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
@@ -404,10 +410,13 @@ public class SpeechTests : IDisposable
     {
         var vm = IOC.Container.GetInstance<AIVoiceTypingPageViewModel>();
         Assert.Equal("Ctrl+Shift+Space", vm.HotkeyDisplayText);
+        var enabled = () => new WhisperUI.Helpers.FuncConverter().Convert(vm.TranscribedText, typeof(bool), "CountToBoolConverter_1", "");   // the page's text buttons
+        Assert.Equal(false, enabled());
         var sound = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
         await vm.TranscribeAsync(sound);
         await vm.TranscribeAsync(sound);
         Assert.Equal(2, vm.TranscribedText.Split('\n').Length);
+        Assert.Equal(true, enabled());
         using var llm = new WhisperUI.Stubs.LLMServiceStandIn();
         var settings = IOC.Container.GetInstance<IAppSettings>();
         (settings.LLMEndpoint, settings.LLMModel) = (llm.Url, "corrector");
