@@ -149,6 +149,7 @@ public class AIFaceBlendPageViewModel : ViewModelBase
                 using (var original = new MagickImage(target))
                 {
                     original.Resize(new MagickGeometry(blended.Width, blended.Height) { IgnoreAspectRatio = true });
+                    original.Alpha(AlphaAction.Set);
                     original.Evaluate(Channels.Alpha, EvaluateOperator.Multiply, 1 - BlendPercent / 100);
                     blended.Composite(original, CompositeOperator.Over);
                     return blended.ToByteArray(MagickFormat.Png);

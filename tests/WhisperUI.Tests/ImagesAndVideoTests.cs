@@ -293,6 +293,12 @@ public class ImagesAndVideoTests : IDisposable
         using var result = new MagickImage(vm.OutputFilePath);
         var pixels = result.GetPixels();
         Assert.Equal((MagickColors.Blue, MagickColors.OrangeRed), (pixels.GetPixel(32, 24).ToColor(), pixels.GetPixel(2, 2).ToColor()));
+
+        // A blend of 30%: the face shows through the opaque target by that much.
+        (vm.SelectedModeIndex, vm.BlendPercent) = (1, 30);
+        await vm.ProcessAsync();
+        using var blended = new MagickImage(vm.OutputFilePath);
+        Assert.InRange(blended.GetPixels().GetPixel(32, 24).ToColor().B / (double)Quantum.Max, 0.25, 0.35);
     });
 
     [Fact]
