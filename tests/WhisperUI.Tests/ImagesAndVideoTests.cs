@@ -562,6 +562,7 @@ public class ImagesAndVideoTests : IDisposable
         var vm = IOC.Container.GetInstance<AIPhotoGeneratorPageViewModel>();
         vm.PromptText = "a fox in the snow";
         vm.IsAspectRatio16x9 = true;
+        vm.StylePresets[2].IsSelected = true;
         vm.SelectStylePreset("anime");
         Assert.Equal((false, "a fox in the snow, in the style of anime"), (vm.IsAspectRatio1x1, vm.FullPrompt));
 
@@ -583,8 +584,13 @@ public class ImagesAndVideoTests : IDisposable
         await vm.EnhancePromptAsync();
         Assert.Equal($"[{IOC.Container.GetInstance<IAppSettings>().LLMModel}] a fox", vm.PromptText);
 
-        vm.SelectStylePreset("oil");
-        vm.SelectStylePreset("oil");
+        // A click: the style's toggle sets its IsSelected (TwoWay binding), then StylePreset_Click runs.
+        void Click(StylePresetItem style) { style.IsSelected = !style.IsSelected; vm.SelectStylePreset(style.Key); }
+        var (anime, oil) = (vm.StylePresets[2], vm.StylePresetsRow2[0]);
+        Click(anime);
+        Click(oil);
+        Assert.Equal((oil, false), (vm.SelectedStyle, anime.IsSelected));
+        Click(oil);
         Assert.Null(vm.SelectedStyle);
     });
 

@@ -97,10 +97,11 @@ public class AIPhotoGeneratorPageViewModel : ImagePromptViewModelBase
 
     public StylePresetItem SelectedStyle => StylePresets.Concat(StylePresetsRow2).FirstOrDefault(s => s.IsSelected);
 
-    /// <summary>Selects the style (or clears it when it is the selected one).</summary>
+    /// <summary>After a click, whose toggle has already set (or cleared) the style's IsSelected through its TwoWay binding:
+    /// clears the other styles.</summary>
     public void SelectStylePreset(string key)
     {
-        foreach (var style in StylePresets.Concat(StylePresetsRow2)) style.IsSelected = style.Key == key && !style.IsSelected;
+        foreach (var style in StylePresets.Concat(StylePresetsRow2)) style.IsSelected = style.Key == key && style.IsSelected;
     }
 
     /// <summary>The prompt sent: the text, in the chosen style.</summary>
