@@ -542,18 +542,47 @@ public class ImagesAndVideoTests : IDisposable
         Assert.InRange((await CLIToolBox.OpenMediaInfoFileAsync(Path.Combine(_folder, "short.mp4"))).GetDuration().TotalSeconds, 0.9, 1.1);
     });
 
-    [Fact]
-    public Task FaceFusionInTheEnhancerAppsRestoresTheFacesWithoutAFacePhoto() => WithServerAsync(async () =>
+    /// <summary>A file dropped on a page: an IStorageItem that has only its path.</summary>
+    public class DroppedFile : System.Reflection.DispatchProxy
     {
+        public string FilePath;
+
+        protected override object Invoke(System.Reflection.MethodInfo method, object[] args) =>
+            method.Name == "get_Path" ? FilePath : throw new NotSupportedException(method.Name);
+
+        public static Windows.Storage.IStorageItem Of(string path)
+        {
+            var item = Create<Windows.Storage.IStorageItem, DroppedFile>();
+            ((DroppedFile)(object)item).FilePath = path;
+            return item;
+        }
+    }
+
+    [Fact]
+    public Task FaceFusionInTheEnhancerAndColorizerAppsRestoresOrColoursTheDroppedPhoto() => WithServerAsync(async () =>
+    {
+        AppGlobalSettings.IsAIPhotoVideoEnhancerApp = true;
         var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
-        vm.RestoresFaces = true;
-        await vm.SetTargetAsync(MakeImage("old.png", MagickFormat.Png));
+        AppGlobalSettings.IsAIPhotoVideoEnhancerApp = false;
+        await vm.TryAddStorageItem(DroppedFile.Of(MakeImage("old.png", MagickFormat.Png)));
 
         await vm.SendAsync();
 
         using var restored = new MagickImage(vm.UpscaledVideoPath);
         Assert.Equal((64u, 48u), (restored.Width, restored.Height));
         Assert.Contains("restoring faces", vm.Logs[0]);
+
+        AppGlobalSettings.IsPhotoVideoColorizerApp = true;
+        vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+        AppGlobalSettings.IsPhotoVideoColorizerApp = false;
+        var grey = Path.Combine(_folder, "grey.png");
+        using (var image = new MagickImage(MagickColors.Gray, 64, 48)) image.Write(grey);
+        await vm.TryAddStorageItem(DroppedFile.Of(grey));
+        await vm.SendAsync();
+
+        using var coloured = new MagickImage(vm.UpscaledVideoPath);
+        var pixel = coloured.GetPixels().GetPixel(32, 24).ToColor();
+        Assert.False(pixel.R == pixel.G && pixel.G == pixel.B, pixel.ToString());
     });
 
     [Fact]

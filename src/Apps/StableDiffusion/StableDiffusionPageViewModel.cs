@@ -8,9 +8,9 @@ using Windows.Storage;
 namespace WhisperUI;
 
 /// <summary>The Stable Diffusion pages' view model. Send does what the page's inputs call for: with a target video or
-/// photo, the face of the first photo put on it (FaceClone, FaceFusion, BatchPhotoFace; the colorizer and enhancer apps
-/// restore the faces instead); with photos and no prompt, the photos upscaled (ImageUpscaler); with a prompt, images
-/// generated from it, from the first photo if any (StableDiffusion, ImagineIt, PhotoMaker).</summary>
+/// photo, the face of the first photo put on it (FaceClone, FaceFusion, BatchPhotoFace; the colorizer app colours it and
+/// the enhancer app restores its faces instead); with photos and no prompt, the photos upscaled (ImageUpscaler); with a
+/// prompt, images generated from it, from the first photo if any (StableDiffusion, ImagineIt, PhotoMaker).</summary>
 public class StableDiffusionPageViewModel : ViewModelBase
 {
     static readonly string[] VideoExtensions = [".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm"];
@@ -115,6 +115,9 @@ public class StableDiffusionPageViewModel : ViewModelBase
     /// <summary>The colorizer and enhancer apps restore faces; the others swap them.</summary>
     public bool RestoresFaces { get; set; } = AppGlobalSettings.IsPhotoVideoColorizerApp || AppGlobalSettings.IsAIPhotoVideoEnhancerApp;
 
+    /// <summary>The colorizer app colours the photo or video (the server's img2img) instead of restoring faces.</summary>
+    public bool Colorizes { get; set; } = AppGlobalSettings.IsPhotoVideoColorizerApp;
+
     void RaiseInputs()
     {
         RaisePropertyChanged(nameof(CanDrop));
@@ -134,8 +137,10 @@ public class StableDiffusionPageViewModel : ViewModelBase
         displayTransport?.Invoke();
     }
 
-    /// <summary>The Batch Photo Face Changer app takes a dropped photo as the target; the other pages as an input photo.</summary>
-    public bool PhotoIsTarget { get; set; } = AppGlobalSettings.IsBatchPhotoFaceChangerApp;
+    /// <summary>The Batch Photo Face Changer, colorizer and enhancer apps take a dropped photo as the target; the other
+    /// pages as an input photo.</summary>
+    public bool PhotoIsTarget { get; set; } = AppGlobalSettings.IsBatchPhotoFaceChangerApp || AppGlobalSettings.IsPhotoVideoColorizerApp
+        || AppGlobalSettings.IsAIPhotoVideoEnhancerApp;
 
     /// <summary>The page's main drop: a video (or, see PhotoIsTarget, a photo) to work on, else an input photo.</summary>
     public async Task TryAddStorageItem(IStorageItem item)
@@ -232,7 +237,8 @@ public class StableDiffusionPageViewModel : ViewModelBase
     }
 
     async Task<byte[]> FaceAsync(byte[] face, byte[] image, CancellationToken token) =>
-        face == null ? await client.ExtrasAsync(image, 1, true, token) : await client.SwapFaceAsync(face, image, token);
+        Colorizes ? (await client.Image2ImageAsync(image, "a colour photo, natural colours", null, token))[0]
+        : face == null ? await client.ExtrasAsync(image, 1, true, token) : await client.SwapFaceAsync(face, image, token);
 
     /// <summary>The face of the first photo (or restored faces) on the target photo, or on each frame of the target video.</summary>
     async Task ProcessTargetAsync(CancellationToken token)
@@ -245,7 +251,7 @@ public class StableDiffusionPageViewModel : ViewModelBase
         var face = RestoresFaces ? null : await File.ReadAllBytesAsync(Photos[0], token);
         var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "StableDiffusion")).FullName;
         var name = Path.Combine(folder, $"{Path.GetFileNameWithoutExtension(VideoPath)}_{DateTime.Now:HHmmss}");
-        Logs.Add($"{Path.GetFileName(VideoPath)}: {(RestoresFaces ? "restoring faces" : $"face of {Path.GetFileName(Photos[0])}")}");
+        Logs.Add($"{Path.GetFileName(VideoPath)}: {(Colorizes ? "colorizing" : RestoresFaces ? "restoring faces" : $"face of {Path.GetFileName(Photos[0])}")}");
         if (IsVideo(VideoPath))
         {
             var output = name + ".mp4";
