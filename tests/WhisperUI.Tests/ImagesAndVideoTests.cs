@@ -335,6 +335,9 @@ public class ImagesAndVideoTests : IDisposable
 
         var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.UpscaledVideoPath)).Json["streams"][0];
         Assert.Equal((160, "10"), ((int)video["width"], (string)video["nb_frames"]));
+        // The page's Image shows no video (its MediaPlayerElement plays it).
+        Assert.Null(new WhisperUI.Helpers.FuncConverter().Convert(vm.UpscaledVideoPath, typeof(Microsoft.UI.Xaml.Media.ImageSource),
+            "FileImageSourceConverter_", ""));
         var frame = await CLIToolBox.ExtractVideoFrameAsync(vm.UpscaledVideoPath, "png".GetTmpFileWithExtension(), TimeSpan.FromSeconds(0.5));
         using var image = new MagickImage(frame);
         Assert.True(image.GetPixels().GetPixel(80, 60).ToColor().R > 200);
