@@ -188,21 +188,38 @@ public class ImagesAndVideoTests : IDisposable
         var vm = IOC.Container.GetInstance<AIBatchImageResizerPageViewModel>();
         var output = Path.Combine(_folder, "out");
         MakeImage("wide.png", MagickFormat.Png);
+        // A portrait photo stored sideways: its EXIF orientation turns it upright.
+        using (var portrait = new MagickImage(MagickColors.Blue, 64, 48))
+        {
+            var exif = new ExifProfile();
+            exif.SetValue(ExifTag.Orientation, (ushort)6);
+            portrait.SetProfile(exif);
+            portrait.Orientation = Orientation.RightTop;
+            portrait.Write(Path.Combine(_folder, "tall.jpg"));
+        }
         File.WriteAllText(Path.Combine(_folder, "readme.txt"), "not an image");
         vm.AddFiles([_folder]);
-        Assert.Equal("64 × 48", Assert.Single(vm.ImageItems).DimensionsText);
+        Assert.Equal(["48 × 64", "64 × 48"], vm.ImageItems.OrderBy(i => i.FileName).Select(i => i.DimensionsText));
 
         vm.IsPercentageMode = false;
         vm.IsMaxDimensionMode = true;
         vm.MaxDimension = 32;
         vm.SelectedFormatIndex = 1;
         vm.OutputFolder = output;
-        Assert.Equal("32 × 24", vm.ImageItems[0].NewDimensionsText);
+        Assert.Equal("32 × 24", vm.ImageItems.Single(i => i.FileName == "wide.png").NewDimensionsText);
         await vm.ResizeAllAsync();
 
         using var image = new MagickImage(Path.Combine(output, "wide.jpg"));
         Assert.Equal((MagickFormat.Jpeg, 32u, 24u), (image.Format, image.Width, image.Height));
-        Assert.Equal("1 of 1 resized", vm.StatusText);
+        using (var tall = new MagickImage(Path.Combine(output, "tall.jpg"))) Assert.Equal((24u, 32u), (tall.Width, tall.Height));
+        Assert.Equal("2 of 2 resized", vm.StatusText);
+
+        // Into the images' own folder, as their format: a resized copy beside the original, which stays.
+        (vm.SelectedFormatIndex, vm.OutputFolder) = (0, _folder);
+        await vm.ResizeAllAsync();
+        using var original = new MagickImage(Path.Combine(_folder, "wide.png"));
+        using var copy = new MagickImage(Path.Combine(_folder, "wide_32x24.png"));
+        Assert.Equal((64u, 32u), (original.Width, copy.Width));
     }
 
     [Fact]

@@ -116,8 +116,11 @@ public class AIBatchImageResizerPageViewModel : ViewModelBase
             if (!ImageExtensions.Contains(Path.GetExtension(path).ToLowerInvariant()) || ImageItems.Any(i => i.FilePath == path)) continue;
             try
             {
-                var info = new MagickImageInfo(path);
-                var item = new BatchImageItem(path, info.Width, info.Height);
+                // The size as shown: a photo the camera turned (EXIF orientation) has its sides swapped.
+                using var info = new MagickImage();
+                info.Ping(path);
+                var item = info.Orientation >= ImageMagick.Orientation.LeftTop
+                    ? new BatchImageItem(path, info.Height, info.Width) : new BatchImageItem(path, info.Width, info.Height);
                 item.NewDimensionsText = FormatSize(NewSize(item.Width, item.Height));
                 ImageItems.Add(item);
             }
@@ -158,6 +161,8 @@ public class AIBatchImageResizerPageViewModel : ViewModelBase
                 };
                 var folder = OutputFolder ?? Path.Combine(Path.GetDirectoryName(item.FilePath), "resized");
                 var target = Path.Combine(folder, Path.GetFileNameWithoutExtension(item.FilePath) + extension);
+                if (string.Equals(Path.GetFullPath(target), Path.GetFullPath(item.FilePath), StringComparison.OrdinalIgnoreCase))
+                    target = Path.Combine(folder, $"{Path.GetFileNameWithoutExtension(item.FilePath)}_{width}x{height}{extension}");
                 var quality = (uint)JpegQuality;
                 try
                 {
