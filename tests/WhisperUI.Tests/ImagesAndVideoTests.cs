@@ -649,13 +649,14 @@ public class ImagesAndVideoTests : IDisposable
         var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
         var clip = MakeVideo("clip.mp4");
         await vm.SetTargetAsync(clip);
-        vm.SetTime(TimeSpan.FromSeconds(1));
+        vm.SetTime(TimeSpan.FromSeconds(0.8));
         vm.SetTime(TimeSpan.FromSeconds(2.2));
-        Assert.Equal((1.0, 2.2), (vm.StartTimeTS.TotalSeconds, vm.EndTimeTS.TotalSeconds));
+        Assert.Equal((0.8, 2.2), (vm.StartTimeTS.TotalSeconds, vm.EndTimeTS.TotalSeconds));
 
+        // The range starts between keyframes (one a second): the cut is the range, not from the keyframe before.
         await vm.CutTimeAsync();
         Assert.NotEqual(clip, vm.VideoPath);
-        Assert.InRange(vm.EndTimeTS.TotalSeconds, 1.1, 2.0);
+        Assert.InRange(vm.EndTimeTS.TotalSeconds, 1.3, 1.5);
 
         await vm.RestoreTimeAsync();
         Assert.Equal((clip, 3.0), (vm.VideoPath, vm.EndTimeTS.TotalSeconds));

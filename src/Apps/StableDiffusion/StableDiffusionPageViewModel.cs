@@ -158,7 +158,8 @@ public class StableDiffusionPageViewModel : ViewModelBase
         else EndTimeTS = position;
     }
 
-    /// <summary>The range of the video, cut losslessly, becomes the video to work on; RestoreTime brings the whole back.</summary>
+    /// <summary>The range of the video, cut to the frame (re-encoded), becomes the video to work on; RestoreTime brings the
+    /// whole back.</summary>
     public async Task CutTimeAsync()
     {
         if (IsBusy || VideoPath == null || !IsVideo(VideoPath) || EndTimeTS <= StartTimeTS) return;
@@ -168,8 +169,8 @@ public class StableDiffusionPageViewModel : ViewModelBase
         try
         {
             await CLIToolBox.RunFFmpegAsync(["-ss", StartTimeTS.TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                "-to", EndTimeTS.TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture), "-i", VideoPath, "-map", "0", "-c", "copy",
-                "-avoid_negative_ts", "make_zero", cut], EndTimeTS - StartTimeTS, p => ProgressValue = p, default);
+                "-to", EndTimeTS.TotalSeconds.ToString(System.Globalization.CultureInfo.InvariantCulture), "-i", VideoPath, cut],
+                EndTimeTS - StartTimeTS, p => ProgressValue = p, default);
             await SetTargetAsync(cut);
             _originalVideoPath = original;
             CutVideo = true;
