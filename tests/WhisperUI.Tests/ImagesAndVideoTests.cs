@@ -188,21 +188,38 @@ public class ImagesAndVideoTests : IDisposable
         var vm = IOC.Container.GetInstance<AIBatchImageResizerPageViewModel>();
         var output = Path.Combine(_folder, "out");
         MakeImage("wide.png", MagickFormat.Png);
+        // A portrait photo stored sideways: its EXIF orientation turns it upright.
+        using (var portrait = new MagickImage(MagickColors.Blue, 64, 48))
+        {
+            var exif = new ExifProfile();
+            exif.SetValue(ExifTag.Orientation, (ushort)6);
+            portrait.SetProfile(exif);
+            portrait.Orientation = Orientation.RightTop;
+            portrait.Write(Path.Combine(_folder, "tall.jpg"));
+        }
         File.WriteAllText(Path.Combine(_folder, "readme.txt"), "not an image");
         vm.AddFiles([_folder]);
-        Assert.Equal("64 × 48", Assert.Single(vm.ImageItems).DimensionsText);
+        Assert.Equal(["48 × 64", "64 × 48"], vm.ImageItems.OrderBy(i => i.FileName).Select(i => i.DimensionsText));
 
         vm.IsPercentageMode = false;
         vm.IsMaxDimensionMode = true;
         vm.MaxDimension = 32;
         vm.SelectedFormatIndex = 1;
         vm.OutputFolder = output;
-        Assert.Equal("32 × 24", vm.ImageItems[0].NewDimensionsText);
+        Assert.Equal("32 × 24", vm.ImageItems.Single(i => i.FileName == "wide.png").NewDimensionsText);
         await vm.ResizeAllAsync();
 
         using var image = new MagickImage(Path.Combine(output, "wide.jpg"));
         Assert.Equal((MagickFormat.Jpeg, 32u, 24u), (image.Format, image.Width, image.Height));
-        Assert.Equal("1 of 1 resized", vm.StatusText);
+        using (var tall = new MagickImage(Path.Combine(output, "tall.jpg"))) Assert.Equal((24u, 32u), (tall.Width, tall.Height));
+        Assert.Equal("2 of 2 resized", vm.StatusText);
+
+        // Into the images' own folder, as their format: a resized copy beside the original, which stays.
+        (vm.SelectedFormatIndex, vm.OutputFolder) = (0, _folder);
+        await vm.ResizeAllAsync();
+        using var original = new MagickImage(Path.Combine(_folder, "wide.png"));
+        using var copy = new MagickImage(Path.Combine(_folder, "wide_32x24.png"));
+        Assert.Equal((64u, 32u), (original.Width, copy.Width));
     }
 
     [Fact]
@@ -293,6 +310,12 @@ public class ImagesAndVideoTests : IDisposable
         using var result = new MagickImage(vm.OutputFilePath);
         var pixels = result.GetPixels();
         Assert.Equal((MagickColors.Blue, MagickColors.OrangeRed), (pixels.GetPixel(32, 24).ToColor(), pixels.GetPixel(2, 2).ToColor()));
+
+        // A blend of 30%: the face shows through the opaque target by that much.
+        (vm.SelectedModeIndex, vm.BlendPercent) = (1, 30);
+        await vm.ProcessAsync();
+        using var blended = new MagickImage(vm.OutputFilePath);
+        Assert.InRange(blended.GetPixels().GetPixel(32, 24).ToColor().B / (double)Quantum.Max, 0.25, 0.35);
     });
 
     [Fact]
@@ -329,6 +352,9 @@ public class ImagesAndVideoTests : IDisposable
 
         var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.UpscaledVideoPath)).Json["streams"][0];
         Assert.Equal((160, "10"), ((int)video["width"], (string)video["nb_frames"]));
+        // The page's Image shows no video (its MediaPlayerElement plays it).
+        Assert.Null(new WhisperUI.Helpers.FuncConverter().Convert(vm.UpscaledVideoPath, typeof(Microsoft.UI.Xaml.Media.ImageSource),
+            "FileImageSourceConverter_", ""));
         var frame = await CLIToolBox.ExtractVideoFrameAsync(vm.UpscaledVideoPath, "png".GetTmpFileWithExtension(), TimeSpan.FromSeconds(0.5));
         using var image = new MagickImage(frame);
         Assert.True(image.GetPixels().GetPixel(80, 60).ToColor().R > 200);
@@ -536,18 +562,47 @@ public class ImagesAndVideoTests : IDisposable
         Assert.InRange((await CLIToolBox.OpenMediaInfoFileAsync(Path.Combine(_folder, "short.mp4"))).GetDuration().TotalSeconds, 0.9, 1.1);
     });
 
-    [Fact]
-    public Task FaceFusionInTheEnhancerAppsRestoresTheFacesWithoutAFacePhoto() => WithServerAsync(async () =>
+    /// <summary>A file dropped on a page: an IStorageItem that has only its path.</summary>
+    public class DroppedFile : System.Reflection.DispatchProxy
     {
+        public string FilePath;
+
+        protected override object Invoke(System.Reflection.MethodInfo method, object[] args) =>
+            method.Name == "get_Path" ? FilePath : throw new NotSupportedException(method.Name);
+
+        public static Windows.Storage.IStorageItem Of(string path)
+        {
+            var item = Create<Windows.Storage.IStorageItem, DroppedFile>();
+            ((DroppedFile)(object)item).FilePath = path;
+            return item;
+        }
+    }
+
+    [Fact]
+    public Task FaceFusionInTheEnhancerAndColorizerAppsRestoresOrColoursTheDroppedPhoto() => WithServerAsync(async () =>
+    {
+        AppGlobalSettings.IsAIPhotoVideoEnhancerApp = true;
         var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
-        vm.RestoresFaces = true;
-        await vm.SetTargetAsync(MakeImage("old.png", MagickFormat.Png));
+        AppGlobalSettings.IsAIPhotoVideoEnhancerApp = false;
+        await vm.TryAddStorageItem(DroppedFile.Of(MakeImage("old.png", MagickFormat.Png)));
 
         await vm.SendAsync();
 
         using var restored = new MagickImage(vm.UpscaledVideoPath);
         Assert.Equal((64u, 48u), (restored.Width, restored.Height));
         Assert.Contains("restoring faces", vm.Logs[0]);
+
+        AppGlobalSettings.IsPhotoVideoColorizerApp = true;
+        vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
+        AppGlobalSettings.IsPhotoVideoColorizerApp = false;
+        var grey = Path.Combine(_folder, "grey.png");
+        using (var image = new MagickImage(MagickColors.Gray, 64, 48)) image.Write(grey);
+        await vm.TryAddStorageItem(DroppedFile.Of(grey));
+        await vm.SendAsync();
+
+        using var coloured = new MagickImage(vm.UpscaledVideoPath);
+        var pixel = coloured.GetPixels().GetPixel(32, 24).ToColor();
+        Assert.False(pixel.R == pixel.G && pixel.G == pixel.B, pixel.ToString());
     });
 
     [Fact]
@@ -556,6 +611,7 @@ public class ImagesAndVideoTests : IDisposable
         var vm = IOC.Container.GetInstance<AIPhotoGeneratorPageViewModel>();
         vm.PromptText = "a fox in the snow";
         vm.IsAspectRatio16x9 = true;
+        vm.StylePresets[2].IsSelected = true;
         vm.SelectStylePreset("anime");
         Assert.Equal((false, "a fox in the snow, in the style of anime"), (vm.IsAspectRatio1x1, vm.FullPrompt));
 
@@ -577,8 +633,13 @@ public class ImagesAndVideoTests : IDisposable
         await vm.EnhancePromptAsync();
         Assert.Equal($"[{IOC.Container.GetInstance<IAppSettings>().LLMModel}] a fox", vm.PromptText);
 
-        vm.SelectStylePreset("oil");
-        vm.SelectStylePreset("oil");
+        // A click: the style's toggle sets its IsSelected (TwoWay binding), then StylePreset_Click runs.
+        void Click(StylePresetItem style) { style.IsSelected = !style.IsSelected; vm.SelectStylePreset(style.Key); }
+        var (anime, oil) = (vm.StylePresets[2], vm.StylePresetsRow2[0]);
+        Click(anime);
+        Click(oil);
+        Assert.Equal((oil, false), (vm.SelectedStyle, anime.IsSelected));
+        Click(oil);
         Assert.Null(vm.SelectedStyle);
     });
 
@@ -588,13 +649,14 @@ public class ImagesAndVideoTests : IDisposable
         var vm = IOC.Container.GetInstance<StableDiffusionPageViewModel>();
         var clip = MakeVideo("clip.mp4");
         await vm.SetTargetAsync(clip);
-        vm.SetTime(TimeSpan.FromSeconds(1));
+        vm.SetTime(TimeSpan.FromSeconds(0.8));
         vm.SetTime(TimeSpan.FromSeconds(2.2));
-        Assert.Equal((1.0, 2.2), (vm.StartTimeTS.TotalSeconds, vm.EndTimeTS.TotalSeconds));
+        Assert.Equal((0.8, 2.2), (vm.StartTimeTS.TotalSeconds, vm.EndTimeTS.TotalSeconds));
 
+        // The range starts between keyframes (one a second): the cut is the range, not from the keyframe before.
         await vm.CutTimeAsync();
         Assert.NotEqual(clip, vm.VideoPath);
-        Assert.InRange(vm.EndTimeTS.TotalSeconds, 1.1, 2.0);
+        Assert.InRange(vm.EndTimeTS.TotalSeconds, 1.3, 1.5);
 
         await vm.RestoreTimeAsync();
         Assert.Equal((clip, 3.0), (vm.VideoPath, vm.EndTimeTS.TotalSeconds));
