@@ -12,17 +12,21 @@ namespace WhisperUI
         /// "RightTappedItem"): ParallaxGalleryControl.Initializer's NativeHandlerExecutor runs them.</summary>
         public static Dictionary<string, Func<dalnefen.Toolkit14.SetttingsGroupEventArgs, Task<object>>> NativeHandlers { get; } = new() { ["Text"] = EditTextAsync };
 
-        /// <summary>A "Text" settings item is edited in a box; a changed value is stored where the app reads it.</summary>
-        static async Task<object> EditTextAsync(dalnefen.Toolkit14.SetttingsGroupEventArgs e)
+        /// <summary>A "Text" settings item is edited in a box beside its cell (a flyout, so also in the settings dialog);
+        /// a changed value is stored where the app reads it.</summary>
+        static Task<object> EditTextAsync(dalnefen.Toolkit14.SetttingsGroupEventArgs e)
         {
-            var value = ParallaxGalleryControl.SettingsCells.Value(e.SelectedItem);
-            var box = new TextBox { Text = value ?? "" };
-            await WinUI3Helper.DisplayDialogAsync((e.UISource as UIElement)?.XamlRoot, e.SelectedItem.ToString(), box,
-                new WinUI3Helper.DialogButtonAction("Save".Translate(), async () =>
-                {
-                    if (box.Text != (value ?? "")) ParallaxGalleryControl.Initializer.CurrentOption.DefaultSettingsAccessor.SetValue(e.SelectedItem.Key, box.Text);
-                }));
-            return box.Text;
+            var value = ParallaxGalleryControl.SettingsCells.Value(e.SelectedItem) ?? "";
+            var box = new TextBox { Header = e.SelectedItem.ToString(), Text = value, MinWidth = 320 };
+            var save = new Button { Content = "Save".Translate() };
+            var flyout = new Flyout { Content = new StackPanel { Spacing = 8, Children = { box, save } } };
+            save.Click += (s, a) =>
+            {
+                if (box.Text != value) ParallaxGalleryControl.Initializer.CurrentOption.DefaultSettingsAccessor.SetValue(e.SelectedItem.Key, box.Text);
+                flyout.Hide();
+            };
+            flyout.ShowAt(e.UISource as FrameworkElement);
+            return Task.FromResult<object>(null);
         }
     }
 }
