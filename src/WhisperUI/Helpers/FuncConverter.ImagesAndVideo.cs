@@ -13,9 +13,8 @@ public partial class FuncConverter
         Add("MediaFileItemVisibility", (v, a) => Show(v is MediaInfoFile, a)) +
         Add("TSfffConverter", (v, a) => v is TimeSpan t ? t.ToString(t.TotalHours >= 1 ? @"h\:mm\:ss\.fff" : @"mm\:ss\.fff") : null) +
         Add("FileNameConverter", (v, a) => Path.GetFileName(v as string)) +
-        Add("FileImageSourceConverter", (v, a) => v is not string path || !File.Exists(path)
-            || new[] { ".mp4", ".mov", ".mkv", ".m4v", ".avi", ".webm" }.Contains(Path.GetExtension(path).ToLowerInvariant()) ? null
-                : new BitmapImage(new Uri(path))) +
+        Add("FileImageSourceConverter", (v, a) => v is not string path || !File.Exists(path) || AIFaceBlendPageViewModel.IsVideoFile(path) ? null
+            : new BitmapImage(new Uri(path))) +
         Add("ImageSourceConverter", (v, a) => v is string path && File.Exists(path) ? new BitmapImage(new Uri(path)) : v as ImageSource) +
         // MediaSessionControl: a value of the session record (a JObject), by the key the argument names.
         Add("JObjectConverter", (v, a) => (v as Newtonsoft.Json.Linq.JObject)?[a]?.ToString()) +
