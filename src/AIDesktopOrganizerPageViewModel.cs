@@ -254,7 +254,17 @@ public class AIDesktopOrganizerPageViewModel : ViewModelBase
         foreach (var operation in _lastRun.AsEnumerable().Reverse())
         {
             if (!File.Exists(operation.MovedTo) || File.Exists(operation.SourcePath)) continue;
-            File.Move(operation.MovedTo, operation.SourcePath);
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(operation.SourcePath));
+                File.Move(operation.MovedTo, operation.SourcePath);
+            }
+            catch (Exception e)
+            {
+                operation.Status = "failed";
+                operation.Reason = e.Message;
+                continue;
+            }
             operation.Status = "planned";
             undone++;
         }
