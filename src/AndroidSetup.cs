@@ -74,10 +74,8 @@ public sealed partial class ProfileEditPage : Page, System.ComponentModel.INotif
             {
                 if (base.Frame.CanGoBack)
                 {
-                    this.fadeoutsb.Completed += delegate
-                    {
-                        base.Frame.GoBack(new EntranceNavigationTransitionInfo());
-                    };
+                    this.fadeoutsb.Completed -= this.FadeoutCompleted;
+                    this.fadeoutsb.Completed += this.FadeoutCompleted;
                     this.fadeoutsb.Begin();
                 }
             }
@@ -88,6 +86,12 @@ public sealed partial class ProfileEditPage : Page, System.ComponentModel.INotif
             }
         });
         InitializeComponent();
+    }
+
+    private void FadeoutCompleted(object sender, object e)
+    {
+        this.fadeoutsb.Completed -= this.FadeoutCompleted;
+        base.Frame.GoBack(new EntranceNavigationTransitionInfo());
     }
 
     public event System.ComponentModel.PropertyChangedEventHandler? PropertyChanged;
