@@ -57,11 +57,18 @@ public sealed partial class ChatPage : Page
                 ClearMessageInput();
                 Messages.Add(new MessageItem() { Message = message });
 
-                string url = IOC.Container.GetInstance<IAppSettings>().ChatServiceUrl;
-                var httpClient = new HttpClient();
-                var response = await httpClient.PostAsync(url, new StringContent(JsonConvert.SerializeObject(Messages.ToArray())));
-                var r = await response.Content.ReadAsStringAsync();
-                Messages.Add(new MessageItem() { Message = r, IsSystemMessage = true });
+                try
+                {
+                    string url = IOC.Container.GetInstance<IAppSettings>().ChatServiceUrl;
+                    var httpClient = new HttpClient();
+                    var response = await httpClient.PostAsync(url, new StringContent(JsonConvert.SerializeObject(Messages.ToArray())));
+                    var r = await response.Content.ReadAsStringAsync();
+                    Messages.Add(new MessageItem() { Message = r, IsSystemMessage = true });
+                }
+                catch (Exception ex)
+                {
+                    Messages.Add(new MessageItem() { Message = ex.Message, IsSystemMessage = true });
+                }
             }
         };
         SendCommand = sendCommand;
