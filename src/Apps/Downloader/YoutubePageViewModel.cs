@@ -39,7 +39,7 @@ public class YoutubePageViewModel(YtDlpPageViewModel downloads) : ViewModelBase
             {
                 var parts = line.Split('|');
                 if (parts.Length < 3 || !parts[0].StartsWith("http")) continue;
-                Messages.Add(new YtDlpItemViewModel(downloads) { Url = parts[0], DisplayName = parts[1], ImageUrl = parts[2].StartsWith("http") ? parts[2] : null });
+                Messages.Add(new YtDlpItemViewModel(downloads) { Url = parts[0], DisplayName = string.Join("|", parts[1..^1]), ImageUrl = parts[^1].StartsWith("http") ? parts[^1] : null });
             }
         }
         catch (System.ComponentModel.Win32Exception e)
