@@ -49,7 +49,7 @@ public sealed partial class SoftDeckPluginWebsiteControl : UserControl, ISoftDec
 
     public async Task ExecuteAsync()
     {
-        if (Uri.TryCreate(Link, UriKind.RelativeOrAbsolute, out var result))
+        if (Uri.TryCreate(Link, UriKind.Absolute, out var result))
             _ = await Launcher.LaunchUriAsync(result);
     }
 
