@@ -191,7 +191,7 @@ public class HTTPControlViewModel : ViewModelBase
         var prefix = path.EndsWith('/') ? path : path + "/";
         var html = new StringBuilder($"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{WebUtility.HtmlEncode(path)}</title></head><body><h1>{WebUtility.HtmlEncode(path)}</h1><ul>");
         void Link(string href, string text, string note = "") =>
-            html.Append($"<li><a href=\"{prefix}{href}\">{WebUtility.HtmlEncode(text)}</a>{note}</li>");
+            html.Append($"<li><a href=\"{WebUtility.HtmlEncode(prefix + href)}\">{WebUtility.HtmlEncode(text)}</a>{note}</li>");
         if (!top) Link("..", "..");
         if (top) foreach (var name in Roots.Keys.Order()) Link(Uri.EscapeDataString(name) + "/", name + "/");
         foreach (var dir in folder.EnumerateDirectories().Where(d => !d.Attributes.HasFlag(FileAttributes.Hidden)).OrderBy(d => d.Name))
