@@ -57,8 +57,9 @@ public class AICocktailsEssentialsPageViewModel : ViewModelBase
         get => _selectedCocktail;
         set
         {
-            if (_selectedCocktail != null) _selectedCocktail.IsSelected = false;
+            var previous = _selectedCocktail;
             if (!Set(ref _selectedCocktail, value)) return;
+            if (previous != null) previous.IsSelected = false;
             if (value != null) value.IsSelected = true;
             RaisePropertyChanged(nameof(SelectedCocktailIndex));
             RaisePropertyChanged(nameof(CocktailCountText));
