@@ -5,7 +5,7 @@ using Microsoft.UI.Xaml.Controls;
 
 namespace ParallaxGalleryControl
 {
-    public sealed partial class MultiValueEXTCellControl : Microsoft.UI.Xaml.Controls.UserControl, global::System.INotifyPropertyChangedSystem, global::System.ComponentModel.INotifyPropertyChanged, ICellUserControl
+    public sealed partial class MultiValueEXTCellControl : Microsoft.UI.Xaml.Controls.UserControl, global::System.ComponentModel.INotifyPropertyChanged, ICellUserControl
     {
         public CellViewModel VM;
 
