@@ -189,6 +189,7 @@ namespace ParallaxGalleryControl
 
                     var its = _group.Settings.SelectMany(c => c.Items).ToArray();
                     Items.Clear();
+                    ItemsQueue = new Queue<Item>(its.Skip(20));
                     foreach (var it in its.Take(20))
                     {
                         try
