@@ -116,9 +116,10 @@ public class FastDiskBenchmarkPageViewModel : ViewModelBase
         {
             StatusText = "Stopped";
         }
-        catch (Exception e) when (e is IOException or UnauthorizedAccessException)
+        catch (Exception e) when (e is IOException or UnauthorizedAccessException
+            || e is AggregateException a && a.Flatten().InnerExceptions.All(x => x is IOException or UnauthorizedAccessException))
         {
-            StatusText = e.Message;
+            StatusText = (e as AggregateException)?.Flatten().InnerExceptions[0].Message ?? e.Message;
         }
         finally
         {
