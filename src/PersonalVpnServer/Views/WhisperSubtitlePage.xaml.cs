@@ -195,6 +195,7 @@ namespace WhisperUI
         private void ShakeSB_Completed(object sender, object e)
         {
             shakeSB.Completed -= ShakeSB_Completed;
+            if (Item == null) return;
             XamarinExtension.IIMDbItemTappedStatic(Item.IMDbId, this, null, null, null, false, true);
         }
 
