@@ -159,7 +159,7 @@ public partial class SubhubPageItemViewModel : ViewModelBase
             }
             Status = saved.Count > 0 ? string.Join(", ", saved.Select(Path.GetFileName)) : "No subtitle file".Translate();
         }
-        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or InvalidDataException)
+        catch (Exception e) when (e is HttpRequestException or TaskCanceledException or InvalidDataException or IOException or UnauthorizedAccessException)
         {
             Status = e.Message;
         }
