@@ -52,6 +52,8 @@ namespace ParallaxGalleryControl
         public void Cancel()
         {
             _timer = null;
+            _timerLoop?.Dispose();
+            _timerLoop = null;
             return;
         }
 
