@@ -90,7 +90,7 @@ public class AIVideoFrameRateEnhancherPageViewModel : ViewModelBase
         {
             var info = await CLIToolBox.OpenMediaInfoFileAsync(VideoPath) ?? throw new InvalidDataException($"Cannot read {Path.GetFileName(VideoPath)}");
             await CLIToolBox.RunFFmpegAsync(["-i", VideoPath, "-vf", $"minterpolate=fps={fps}:{Modes[SelectedQualityIndex]}", "-c:v", "libx264", "-crf", "18",
-                "-pix_fmt", "yuv420p", "-c:a", "copy", target], info.GetDuration(), p => StatusText = $"{p:0}%", _cts.Token);
+                "-pix_fmt", "yuv420p", "-c:a", "aac", target], info.GetDuration(), p => StatusText = $"{p:0}%", _cts.Token);
             EnhancedVideoPath = target;
             StatusText = $"{fps} fps";
             Play(target, false);
