@@ -103,14 +103,17 @@ public sealed partial class TranslateGPTPage : Page
             });
         }
 
-        VM.PropertyChanged += async (s, b) =>
+        VM.PropertyChanged -= VM_PropertyChanged;
+        VM.PropertyChanged += VM_PropertyChanged;
+    }
+
+    private async void VM_PropertyChanged(object? s, PropertyChangedEventArgs b)
+    {
+        if (b.PropertyName == nameof(VM.TargetLanguage) || (b.PropertyName == nameof(VM.SourceLanguage) ||
+         (b.PropertyName == nameof(VM.ActiveLLM) ||
+             (b.PropertyName == nameof(VM.TargetLanguageOverride)))))
         {
-            if (b.PropertyName == nameof(VM.TargetLanguage) || (b.PropertyName == nameof(VM.SourceLanguage) ||
-             (b.PropertyName == nameof(VM.ActiveLLM) ||
-                 (b.PropertyName == nameof(VM.TargetLanguageOverride)))))
-            {
-                await VM.LoadAsync();
-            }
-        };
+            await VM.LoadAsync();
+        }
     }
 }
