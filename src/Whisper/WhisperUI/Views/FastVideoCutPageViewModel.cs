@@ -161,7 +161,7 @@ public class FastVideoCutPageViewModel : ViewModelBase
         }
         catch (Exception e)
         {
-            File.Delete(target);
+            if (File.Exists(target)) File.Delete(target);
             StatusText = e is OperationCanceledException ? "Cancelled" : e.Message.Trim().Split('\n').Last();
         }
         finally
