@@ -139,7 +139,7 @@ namespace WhisperUI
                 var button = new Button { Content = title(item), HorizontalAlignment = HorizontalAlignment.Stretch };
                 button.Click += (s, e) =>
                 {
-                    if (dismissOnSelect) presenter.DismissPresented();
+                    if (dismissOnSelect) presenter?.DismissPresented();
                     onSelected(item);
                 };
                 menu.Children.Add(button);
