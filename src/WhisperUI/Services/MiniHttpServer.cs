@@ -92,7 +92,7 @@ public sealed class MiniHttpServer : IDisposable
                 MiniHttpResponse response;
                 try { response = await _handler(request); }
                 catch (Exception e) { response = MiniHttpResponse.Text(WebUtility.HtmlEncode(e.Message), "text/plain; charset=utf-8", 500); }
-                await WriteAsync(stream, request, response, timeout.Token);
+                await WriteAsync(stream, request, response, _stop.Token);
             }
             catch (Exception e) when (e is IOException or SocketException or OperationCanceledException or ObjectDisposedException) { }
         }
