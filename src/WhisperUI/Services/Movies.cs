@@ -64,8 +64,10 @@ public class IMDbStore(MovieMetadataClient client) : IIMDbIItemStore<IMovieBasic
 
     public async Task<IMovieBasic> RequestItemAsync(string imdbId)
     {
-        var item = await _items.GetOrAdd(imdbId, FetchAsync);
+        var added = false;
+        var item = await _items.GetOrAdd(imdbId, id => { added = true; return FetchAsync(id); });
         if (item == null) _items.TryRemove(imdbId, out _);
+        else if (added) ItemUpdated?.Invoke(this, new TypedEventArgs<IMovieBasic> { Value = item });
         return item;
     }
 
@@ -74,7 +76,6 @@ public class IMDbStore(MovieMetadataClient client) : IIMDbIItemStore<IMovieBasic
         try
         {
             IMovieBasic item = await client.GetAsync<MovieBasic>($"title/{Uri.EscapeDataString(imdbId)}");
-            if (item != null) ItemUpdated?.Invoke(this, new TypedEventArgs<IMovieBasic> { Value = item });
             return item;
         }
         catch (Exception e)
