@@ -17,7 +17,7 @@ public class ThemeColorViewModel : ViewModelBase
         _UISettings = new UISettings();
         _UISettings.ColorValuesChanged += delegate (UISettings a, object b)
         {
-            ReloadThemeColor();
+            IOC.RunAtUI(ReloadThemeColor);
         };
     }
 
