@@ -105,7 +105,7 @@ public class ChatTTSPageViewModel : ViewModelBase
         UpdateRootList?.Invoke();
     }
 
-    public Task GenerateAllAsync() => GenerateAsync(Messages.ToList());
+    public Task GenerateAllAsync() => IsReady ? GenerateAsync(Messages.ToList()) : Task.CompletedTask;
 
     async Task GenerateAsync(IEnumerable<TTSMessageBlock> blocks)
     {
