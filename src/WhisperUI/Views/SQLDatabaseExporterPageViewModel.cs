@@ -291,10 +291,26 @@ public class SQLDatabaseExporterPageViewModel : ViewModelBase
         return string.Join("\r\n", lines) + "\r\n";
     }
 
-    string ToJson(List<string> columns, List<object[]> rows) =>
-        rows.Select(r => columns.Select((c, i) => (c, r[i])).ToDictionary(p => p.c, p => p.Item2))
+    string ToJson(List<string> columns, List<object[]> rows)
+    {
+        var names = UniqueNames(columns);
+        return rows.Select(r => names.Select((c, i) => (c, r[i])).ToDictionary(p => p.c, p => p.Item2))
             .ToList()
             .ToJSONString(PrettyPrintJSON, false);
+    }
+
+    /// <summary>The column names, a repeated one given a numeric suffix so each is distinct.</summary>
+    static List<string> UniqueNames(List<string> columns)
+    {
+        var seen = new HashSet<string>();
+        return columns.Select(c =>
+        {
+            var name = c;
+            var n = 2;
+            while (!seen.Add(name)) name = $"{c}_{n++}";
+            return name;
+        }).ToList();
+    }
 
     void SaveProfile()
     {
