@@ -44,6 +44,8 @@ namespace WhisperUI
             }
             catch(Exception ex)
             {
+                Error = ex.Message;
+                args.Cancel = true;
                 return;
             }
             finally
