@@ -100,7 +100,7 @@ public class WhisperModelViewModel : ViewModelBase
             File.Move(part, Path, true);
             return true;
         }
-        catch (HttpRequestException e)
+        catch (Exception e) when (e is HttpRequestException or IOException)
         {
             IOC.Container.GetInstance<ICustomEvent>().TrackError(e);
             return false;
