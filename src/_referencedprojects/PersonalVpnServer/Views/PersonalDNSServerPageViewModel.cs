@@ -169,7 +169,16 @@ public class PersonalDNSServerPageViewModel : ViewModelBase
     public async Task LookupAsync()
     {
         if (LookupName.IsEmptyItems()) return;
-        var question = new DnsQuestion(DomainName.Parse(LookupName.Trim()), RecordType.A, RecordClass.INet);
+        DnsQuestion question;
+        try
+        {
+            question = new DnsQuestion(DomainName.Parse(LookupName.Trim()), RecordType.A, RecordClass.INet);
+        }
+        catch (Exception e) when (e is ArgumentException or FormatException)
+        {
+            LookupResult = $"{LookupName}: {e.Message}";
+            return;
+        }
         var (answers, code, result) = await ResolveAsync(question);
         Count("lookup", question, result);
         LookupResult = answers.Count > 0 ? $"{result}: {string.Join(", ", answers.OfType<ARecord>().Select(a => a.Address))}" : $"{LookupName}: {code}";
