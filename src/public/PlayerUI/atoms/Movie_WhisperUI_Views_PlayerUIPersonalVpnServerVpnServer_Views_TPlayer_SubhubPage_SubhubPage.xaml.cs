@@ -691,14 +691,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			HorizontalAlignment = HorizontalAlignment.Center
 		};
 
-		if (crews.Length % 2 == 0)
-		{
-			cont.Items.AddRange(crews);
-		}
-		else
-		{
-			cont.Items.AddRange(crews.Take(crews.Length - 1));
-		}
+		cont.Items.AddRange(crews);
 		cont.InitLoadMore();
 		return cont;
 	}
