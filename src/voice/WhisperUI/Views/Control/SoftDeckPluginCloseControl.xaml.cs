@@ -178,7 +178,7 @@ namespace WhisperUI
                             }
                             else
                             {
-                                process.Kill();
+                                process.CloseMainWindow();
                             }
                             Console.WriteLine($"Process {process.ProcessName} with ID {process.Id} has been killed.");
                         }
