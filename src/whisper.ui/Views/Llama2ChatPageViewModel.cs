@@ -67,7 +67,7 @@ public class Llama2ChatPageViewModel : ViewModelBase
         PickFileCommand = new SimpleCommand(async _ => await PickFilesAsync());
         OpenSelectedCommand = new SimpleCommand(async _ =>
         {
-            foreach (var file in SelectedFiles) await GlobalApp.OpenFileAsync(file.File.Path);
+            foreach (var file in SelectedFiles) await GlobalApp.OpenFileAsync(file.File?.Path ?? file.Name);
         });
         RemoveSelectedCommand = new SimpleCommand(_ =>
         {
