@@ -84,7 +84,7 @@ public class HeicFileItem : ViewModelBase
                     ?? throw new InvalidDataException($"{Path}: not a media file");
                 string[] codec = conversion == StudioConversion.Aac
                     ? ["-vn", "-c:a", "aac", "-b:a", "192k"]
-                    : ["-c:v", "libx265", "-tag:v", "hvc1", "-c:a", "copy"];
+                    : ["-c:v", "libx265", "-tag:v", "hvc1", "-c:a", "aac"];
                 Log = await CLIToolBox.RunFFmpegAsync(["-i", Path, .. codec, target], info.GetDuration(), p => ProgressValue = p, token);
             }
             ProgressValue = 100;

@@ -87,7 +87,7 @@ public class MegaZoomPageViewModel : ViewModelBase
                         var info = await CLIToolBox.OpenMediaInfoFileAsync(photos[i]);
                         var done = i;
                         await CLIToolBox.RunFFmpegAsync(["-i", photos[i], "-vf", $"scale=iw*{times}:ih*{times}:flags=lanczos", "-c:v", "libx264", "-crf", "18",
-                            "-pix_fmt", "yuv420p", "-c:a", "copy", target], info?.GetDuration() ?? TimeSpan.Zero,
+                            "-pix_fmt", "yuv420p", "-c:a", "aac", target], info?.GetDuration() ?? TimeSpan.Zero,
                             p => ProgressValue = Math.Max(0.1, (done + p / 100) * 100 / photos.Count), default);
                     }
                     else await Task.Run(() =>
