@@ -94,7 +94,7 @@ public class HeicFileItem : ViewModelBase
         }
         catch (Exception e)
         {
-            File.Delete(target);
+            if (File.Exists(target)) File.Delete(target);
             ProgressValue = 0;
             Log = e.Message;
         }
