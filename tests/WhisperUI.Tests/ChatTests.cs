@@ -497,6 +497,16 @@ public class ChatTests : IDisposable
         Assert.Equal("c", File.ReadAllText(Path.Combine(desk, "cat.png")));
         Assert.Equal("older", File.ReadAllText(Path.Combine(desk, "Pictures", "cat.png")));
         Assert.False(vm.CanUndo);
+
+        // A file moved out of a sub-folder that is gone by the undo goes back into it, made again.
+        vm.IncludeSubfolders = true;
+        await vm.ScanAsync();
+        vm.UserInstruction = "{\"summary\":\"Old\",\"operations\":[{\"file\":\"Pictures/cat.png\",\"destination\":\"Old\"}]}";
+        await vm.GeneratePlanAsync();
+        vm.ExecutePlan();
+        Directory.Delete(Path.Combine(desk, "Pictures"));
+        vm.UndoLast();
+        Assert.Equal("older", File.ReadAllText(Path.Combine(desk, "Pictures", "cat.png")));
     }
 
     [Fact]

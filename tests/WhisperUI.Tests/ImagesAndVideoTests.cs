@@ -180,6 +180,12 @@ public class ImagesAndVideoTests : IDisposable
         await vm.CutAsync();
         Assert.Null(vm.OutputPath);
         Assert.Equal("The end must come after the start", vm.StatusText);
+
+        AppGlobalSettings.SaveLocationPath = Path.Combine(_folder, "gone");
+        vm.OutMs = 3000;
+        await vm.CutAsync();
+        Assert.Null(vm.OutputPath);
+        Assert.NotEqual("Cutting...", vm.StatusText);
     }
 
     [Fact]
@@ -266,6 +272,15 @@ public class ImagesAndVideoTests : IDisposable
 
         var video = (await CLIToolBox.OpenMediaInfoFileAsync(vm.EnhancedVideoPath)).Json["streams"][0];
         Assert.Equal(("30/1", "30 fps"), ((string)video["r_frame_rate"], vm.StatusText));
+        File.Delete(vm.EnhancedVideoPath);
+
+        // An AVI's PCM sound cannot be copied into the MP4: it is encoded to AAC.
+        var avi = Path.Combine(_folder, "clip.avi");
+        await CLIToolBox.RunFFmpegAsync(["-f", "lavfi", "-i", "testsrc=duration=1:size=160x120:rate=10", "-f", "lavfi", "-i", "sine=duration=1",
+            "-c:v", "mpeg4", "-c:a", "pcm_s16le", avi], TimeSpan.Zero, null, default);
+        vm.SetVideo(avi);
+        await vm.EnhanceAsync();
+        Assert.Equal("30 fps", vm.StatusText);
         File.Delete(vm.EnhancedVideoPath);
     }
 

@@ -354,6 +354,8 @@ public class SQLDatabaseExporterTests
         vm.PrettyPrintJSON = false;
         Assert.Equal("[{\"name\":\"Ann\",\"tens\":10},{\"name\":\"Cy\",\"tens\":30}]", await vm.ExportAsync(null));
         Assert.Equal("First 1 rows", (await vm.ExportAsync(1), vm.RowCountText).Item2);
+        vm.CustomQuery = "SELECT a.name, b.name FROM people a JOIN people b ON b.id = a.id + 1 ORDER BY a.id";
+        Assert.Equal("[{\"name\":\"Ann\",\"name_2\":\"Bob\"},{\"name\":\"Bob\",\"name_2\":\"Cy\"}]", await vm.ExportAsync(null));
 
         vm.UseCustomQuery = false;
         vm.TableName = "odd \"name\"";
@@ -503,6 +505,9 @@ public class PersonalDNSServerTests
         vm.LookupName = "printer.home";
         await vm.LookupAsync();
         Assert.Equal("Local: 192.0.2.7", vm.LookupResult);
+        vm.LookupName = new string('a', 64) + ".home";
+        await vm.LookupAsync();
+        Assert.StartsWith(vm.LookupName + ": ", vm.LookupResult);
 
         vm.Start();
         try
