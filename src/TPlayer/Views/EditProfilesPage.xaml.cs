@@ -85,10 +85,8 @@ public sealed partial class EditProfilesPage : Page, INotifyPropertyChanged, Nat
             {
                 if (Frame.CanGoBack)
                 {
-                    fadeoutsb.Completed += delegate (object a, object b)
-                    {
-                        Frame.GoBack(new Microsoft.UI.Xaml.Media.Animation.EntranceNavigationTransitionInfo());
-                    };
+                    fadeoutsb.Completed -= FadeoutCompleted;
+                    fadeoutsb.Completed += FadeoutCompleted;
                     fadeoutsb.Begin();
                 }
             }
@@ -101,6 +99,12 @@ public sealed partial class EditProfilesPage : Page, INotifyPropertyChanged, Nat
         this.InitializeComponent();
         scroller.ViewChanged += Scroller_ViewChanged;
         editprofiles.Text = "EditprofilesText".Translate();
+    }
+
+    private void FadeoutCompleted(object sender, object e)
+    {
+        fadeoutsb.Completed -= FadeoutCompleted;
+        Frame.GoBack(new Microsoft.UI.Xaml.Media.Animation.EntranceNavigationTransitionInfo());
     }
 
     private void Scroller_ViewChanged(object sender, ScrollViewerViewChangedEventArgs e)

@@ -65,10 +65,8 @@ public sealed partial class ExploreAvatarPage : global::Microsoft.UI.Xaml.Contro
             {
                 if (Frame.CanGoBack)
                 {
-                    fadeoutsb.Completed += (a, b) =>
-                    {
-                        Frame.GoBack(new EntranceNavigationTransitionInfo());
-                    };
+                    fadeoutsb.Completed -= FadeoutCompleted;
+                    fadeoutsb.Completed += FadeoutCompleted;
                     fadeoutsb.Begin();
                 }
             }
@@ -85,6 +83,12 @@ public sealed partial class ExploreAvatarPage : global::Microsoft.UI.Xaml.Contro
         this.InitializeComponent();
         this.Loaded += HomePage_Loaded;
         scroller.ViewChanged += Scroller_ViewChanged;
+    }
+
+    private void FadeoutCompleted(object sender, object e)
+    {
+        fadeoutsb.Completed -= FadeoutCompleted;
+        Frame.GoBack(new EntranceNavigationTransitionInfo());
     }
 
     private void ShowButtonGrid_Tapped(object sender, TappedRoutedEventArgs e)
