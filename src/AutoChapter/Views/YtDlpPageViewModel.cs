@@ -188,8 +188,8 @@ public class YtDlpItemViewModel : ViewModelBase
         if (line.StartsWith("[info] "))
         {
             var parts = line[7..].Split('|');
-            DisplayName = parts[0];
-            if (parts.Length > 1 && parts[1].StartsWith("http")) ImageUrl = parts[1];
+            DisplayName = string.Join("|", parts.Length > 1 ? parts[..^1] : parts);
+            if (parts.Length > 1 && parts[^1].StartsWith("http")) ImageUrl = parts[^1];
         }
         else if (line.StartsWith("[progress] "))
         {
