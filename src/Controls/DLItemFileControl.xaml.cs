@@ -7,7 +7,7 @@ using WhisperUI;
 
 namespace TPlayer.Controls;
 
-public sealed partial class DLItemFileControl : UserControl, INotifyPropertyChangedSystem, INotifyPropertyChanged
+public sealed partial class DLItemFileControl : UserControl, INotifyPropertyChanged
 {
     public DLItemFileControl()
     {

@@ -14,7 +14,7 @@ using Windows.Foundation.Collections;
 namespace ParallaxGalleryControl
 {
     [JSONView(UIHint = "MediaSessionControl")]
-    public sealed partial class MediaSessionControl : UserControl, INotifyPropertyChangedSystem, INotifyPropertyChanged, JSONViewUpdater
+    public sealed partial class MediaSessionControl : UserControl, INotifyPropertyChanged, JSONViewUpdater
     {
         public MediaSessionControl(string item) { 
             Update(item); 

@@ -3,9 +3,6 @@ using Newtonsoft.Json;
 
 namespace System;
 
-/// <summary>Marks a class that raises PropertyChanged for its own members.</summary>
-public interface INotifyPropertyChangedSystem { }
-
 /// <summary>Helpers the whole suite calls as extension methods.</summary>
 public static partial class CommonExtensions
 {

@@ -1,6 +1,6 @@
 namespace WhisperUI
 {
-    public sealed partial class MessageBarPage : global::Microsoft.UI.Xaml.Controls.Page, global::System.INotifyPropertyChangedSystem, global::System.ComponentModel.INotifyPropertyChanged
+    public sealed partial class MessageBarPage : global::Microsoft.UI.Xaml.Controls.Page, global::System.ComponentModel.INotifyPropertyChanged
     {
         public event global::System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 

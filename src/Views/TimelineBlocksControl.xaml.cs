@@ -9,7 +9,7 @@ using Microsoft.UI.Xaml.Media;
 
 namespace WhisperUI
 {
-    public sealed partial class TimelineBlocksControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.INotifyPropertyChangedSystem, global::System.ComponentModel.INotifyPropertyChanged
+    public sealed partial class TimelineBlocksControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.ComponentModel.INotifyPropertyChanged
     {
         private bool _pressed;
 

@@ -5,7 +5,7 @@ using WhisperUI.Apps.Downloader;
 
 namespace TPlayer.Views
 {
-    public sealed partial class DLAddNewPage : Page, INotifyPropertyChangedSystem, INotifyPropertyChanged
+    public sealed partial class DLAddNewPage : Page, INotifyPropertyChanged
     {
         public DLAddNewPageViewModel VM = IOC.Container.GetInstance<DLAddNewPageViewModel>();
 

@@ -9,7 +9,7 @@ using Microsoft.UI.Xaml.Media;
 
 namespace ParallaxGalleryControl
 {
-    public sealed partial class TabViewControl : UserControl, INotifyPropertyChangedSystem, INotifyPropertyChanged
+    public sealed partial class TabViewControl : UserControl, INotifyPropertyChanged
     {
         public ObservableCollection<TabViewItem> Items { get => _items; }
         ObservableCollection<TabViewItem> _items = new ObservableCollection<TabViewItem>();

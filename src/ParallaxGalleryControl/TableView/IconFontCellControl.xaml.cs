@@ -7,7 +7,7 @@ using Microsoft.UI.Xaml.Media;
 using WhisperUI.Helpers;
 
 namespace ParallaxGalleryControl {
-    public sealed partial class IconFontCellControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.INotifyPropertyChangedSystem, global::System.ComponentModel.INotifyPropertyChanged, ICellUserControl {
+    public sealed partial class IconFontCellControl : global::Microsoft.UI.Xaml.Controls.UserControl, global::System.ComponentModel.INotifyPropertyChanged, ICellUserControl {
         public global::ParallaxGalleryControl.CellViewModel VM;
         
         public dalnefen.Toolkit14.SetttingsGroup.Item CellItem

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace ParallaxGalleryControl
 {
-    public sealed partial class MultiValueCellControl : UserControl, System.INotifyPropertyChangedSystem, System.ComponentModel.INotifyPropertyChanged, ICellUserControl
+    public sealed partial class MultiValueCellControl : UserControl, System.ComponentModel.INotifyPropertyChanged, ICellUserControl
     {
         public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public CellViewModel VM;

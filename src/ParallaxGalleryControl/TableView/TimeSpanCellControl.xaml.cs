@@ -14,7 +14,7 @@ namespace ParallaxGalleryControl
     /// 项控件
     /// </summary>
 
-    public sealed partial class TimeSpanCellControl : UserControl, INotifyPropertyChangedSystem, System.ComponentModel.INotifyPropertyChanged, ICellUserControl
+    public sealed partial class TimeSpanCellControl : UserControl, System.ComponentModel.INotifyPropertyChanged, ICellUserControl
     {
         /// <summary>
         /// 当前控件的项

@@ -13,7 +13,7 @@ using Windows.ApplicationModel.DataTransfer;
 
 namespace TPlayer.Views;
 
-public sealed partial class SubhubPage : Page, INotifyPropertyChangedSystem, INotifyPropertyChanged
+public sealed partial class SubhubPage : Page, INotifyPropertyChanged
 {
     public SubhubPageViewModel VM = IOC.Container.GetInstance<SubhubPageViewModel>();
     public ThemeColorViewModel ThemeColorVM = IOC.Container.GetInstance<ThemeColorViewModel>();

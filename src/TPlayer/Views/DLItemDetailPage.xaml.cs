@@ -6,7 +6,7 @@ namespace TPlayer.Views
     /// <summary>
     /// DLItemDetailPage
     /// </summary>
-    public sealed partial class DLItemDetailPage : global::Microsoft.UI.Xaml.Controls.Page, global::System.INotifyPropertyChangedSystem, global::System.ComponentModel.INotifyPropertyChanged
+    public sealed partial class DLItemDetailPage : global::Microsoft.UI.Xaml.Controls.Page, global::System.ComponentModel.INotifyPropertyChanged
     {
         /// <summary>
         /// PropertyChanged

@@ -6,7 +6,7 @@ using WhisperUI;
 using WhisperUI.Apps.Downloader;
 
 namespace TPlayer.Views;
-public sealed partial class FRPUIPage : Page, INotifyPropertyChangedSystem, INotifyPropertyChanged
+public sealed partial class FRPUIPage : Page, INotifyPropertyChanged
 {
     public FRPUIPageViewModel VM = IOC.Container.GetInstance<FRPUIPageViewModel>();
 

@@ -17,7 +17,7 @@ namespace TPlayer.Views
     using WhisperUI;
     using WinRT;
     using static WhisperUI.AppGlobalSettings;
-    public sealed partial class YtDlpPage : global::Microsoft.UI.Xaml.Controls.Page , global::System.INotifyPropertyChangedSystem, global::System.ComponentModel.INotifyPropertyChanged
+    public sealed partial class YtDlpPage : global::Microsoft.UI.Xaml.Controls.Page , global::System.ComponentModel.INotifyPropertyChanged
     {
         public WhisperUI.YtDlpPageViewModel VM = WhisperUI.IOC.Container.GetInstance<WhisperUI.YtDlpPageViewModel>();
         public WhisperUI.ThemeColorViewModel ThemeColorVM = WhisperUI.IOC.Container.GetInstance<WhisperUI.ThemeColorViewModel>();

@@ -2,7 +2,7 @@ using System.ComponentModel;
 
 namespace WhisperUI;
 
-public sealed partial class MessageBarControl : Page, INotifyPropertyChangedSystem, INotifyPropertyChanged
+public sealed partial class MessageBarControl : Page, INotifyPropertyChanged
 {
     public MessageBarControlViewModel VM = IOC.Container.GetInstance<MessageBarControlViewModel>();
     public event PropertyChangedEventHandler? PropertyChanged;

@@ -17,7 +17,7 @@ namespace WhisperUI;
 
 #nullable enable
 
-public sealed partial class MediaPlayerFFControl : UserControl, INotifyPropertyChangedSystem, INotifyPropertyChanged, IDisposable
+public sealed partial class MediaPlayerFFControl : UserControl, INotifyPropertyChanged, IDisposable
 {
     public MediaPlayerFFControlViewModel VM = IOC.Container.GetInstance<MediaPlayerFFControlViewModel>();
 

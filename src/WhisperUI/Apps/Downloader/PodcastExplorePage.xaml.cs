@@ -8,7 +8,7 @@ namespace TPlayer.Views;
 /// <summary>
 /// The podcast explore page
 /// </summary>
-public sealed partial class PodcastExplorePage : Page, System.INotifyPropertyChangedSystem, INotifyPropertyChanged
+public sealed partial class PodcastExplorePage : Page, INotifyPropertyChanged
 {
     public WhisperUI.Apps.Downloader.PodcastExplorePageViewModel VM
         = WhisperUI.IOC.Container.GetInstance<WhisperUI.Apps.Downloader.PodcastExplorePageViewModel>();
