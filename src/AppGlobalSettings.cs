@@ -68,7 +68,7 @@ public static partial class AppGlobalSettings
 
     static List<(Func<bool> When, Type Page)> _rootPages;
 
-    /// <summary>Registers the root page (a shell) of the flavours for which the condition holds; each area adds
+    /// <summary>Registers the root page (a shell) of the flavours for which the condition holds; each feature adds
     /// its shells in a static field initialised with this.</summary>
     public static int AddRootPage(Func<bool> when, Type page)
     {

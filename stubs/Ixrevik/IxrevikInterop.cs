@@ -1,5 +1,5 @@
 // Stand-in for the native "ixrevik" library (the engine of the "ixrevik code" AI agent, reached through its sx_*
-// exports), which is not in the commit. It keeps the agent's sessions and settings in files under DataFolder:
+// exports), which cannot be had. It keeps the agent's sessions and settings in files under DataFolder:
 // sessions/<id>.jsonl (one JSON message a line: role, content, model, provider) and the Key=Value config files.
 using System.Runtime.InteropServices;
 using System.Text.Json;

@@ -3,7 +3,7 @@ using dalnefen.Toolkit14;
 
 namespace WhisperUI.Tests;
 
-/// <summary>The speech area's jobs. One class: its tests share FileSystemService.TTSRootFolder, pointed at a temp folder.</summary>
+/// <summary>The speech features' jobs. One class: its tests share FileSystemService.TTSRootFolder, pointed at a temp folder.</summary>
 public class SpeechTests : IDisposable
 {
     readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "speech-" + Guid.NewGuid().ToString("N"))).FullName;

@@ -5,7 +5,7 @@ namespace WhisperUI.Helpers;
 
 /// <summary>
 /// The App resource "FuncConverter": ConverterParameter "Name_arg" picks the converter registered as Name and
-/// passes it arg (for the Visibility converters "r" inverts). Each area registers its converters in a part of
+/// passes it arg (for the Visibility converters "r" inverts). Each feature registers its converters in a part of
 /// this class: a static field initialised with Add(...).
 /// </summary>
 public partial class FuncConverter : IValueConverter

@@ -92,7 +92,7 @@ public sealed partial class WrapHListControl : UserControl, IHasMoreItems
     }
 }
 
-/// <summary>The loading ring the profile pages show: the core area's control (its members are written there).</summary>
+/// <summary>The loading ring the profile pages show: its members are in ProgressRingControl.xaml.cs.</summary>
 public sealed partial class ProgressRingControl : UserControl
 {
 }
