@@ -82,7 +82,7 @@ namespace WhisperUI
                 return this.XamlRoot;
             };
             
-            this.Loaded += HomePage_Loaded;
+            this.Loaded += AIPPTXQnAPage_Loaded;
             this.Unloaded += Page_Unloaded;
             VM.AskProgressBar = askProgressBar;
             VM.AskProgressBar.MinDuration = TimeSpan.FromSeconds(20);
@@ -103,7 +103,7 @@ namespace WhisperUI
             }
         }
 
-        private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+        private async void AIPPTXQnAPage_Loaded(object sender, RoutedEventArgs e)
         {
             await ThemeColorVM.LoadAsync();
             await VM.LoadAsync();

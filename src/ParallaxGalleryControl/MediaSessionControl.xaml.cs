@@ -20,7 +20,7 @@ namespace ParallaxGalleryControl
             Update(item); 
             this.Debug = false;
             this.InitializeComponent(); 
-            Loaded += MediaIndexConfigControl_Loaded;
+            Loaded += MediaSessionControl_Loaded;
         }
 
         public MediaSessionControl()
@@ -35,9 +35,9 @@ namespace ParallaxGalleryControl
         public event PropertyChangedEventHandler? PropertyChanged;
         public bool UseBlocks = UseBlocksStatic;
 
-        private void MediaIndexConfigControl_Loaded(object sender, RoutedEventArgs e)
+        private void MediaSessionControl_Loaded(object sender, RoutedEventArgs e)
         {
-            Loaded -= MediaIndexConfigControl_Loaded;
+            Loaded -= MediaSessionControl_Loaded;
             var element = Initializer.CurrentOption.UIElementGettr?.Invoke(new dalnefen.Toolkit14.SetttingsGroup.Item() { Key = "MediaSessionControl", RuntimeObj = _item, Type = "UIElement" }) as UIElement;
             if (Debugger.IsAttached && element == null) element = new TextBlock() { Text = "Place Holder" };
             if (element != null) placeholder.Children.Add(element);

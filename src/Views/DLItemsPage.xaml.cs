@@ -19,10 +19,10 @@ public sealed partial class DLItemsPage : Page
 
 
         VM.DispatcherQueue = this.DispatcherQueue;
-        Loaded += HomePage_Loaded;
+        Loaded += DLItemsPage_Loaded;
     }
 
-    private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+    private async void DLItemsPage_Loaded(object sender, RoutedEventArgs e)
     {
         
         

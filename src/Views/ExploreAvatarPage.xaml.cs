@@ -81,7 +81,7 @@ public sealed partial class ExploreAvatarPage : global::Microsoft.UI.Xaml.Contro
             
         });
         this.InitializeComponent();
-        this.Loaded += HomePage_Loaded;
+        this.Loaded += ExploreAvatarPage_Loaded;
         scroller.ViewChanged += Scroller_ViewChanged;
     }
 
@@ -135,9 +135,9 @@ public sealed partial class ExploreAvatarPage : global::Microsoft.UI.Xaml.Contro
         }
     }
 
-    private void HomePage_Loaded(object sender, RoutedEventArgs e)
+    private void ExploreAvatarPage_Loaded(object sender, RoutedEventArgs e)
     {
-        this.Loaded -= HomePage_Loaded;
+        this.Loaded -= ExploreAvatarPage_Loaded;
         this.showButtonGrid.Tapped += ShowButtonGrid_Tapped;
         this.showButtonGrid2.Tapped += ShowButtonGrid_Tapped;
         this.header.Background = App.Current.Resources["SystemControlChromeMediumAcrylicElementMediumBrush"] as Brush;

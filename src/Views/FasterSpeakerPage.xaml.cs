@@ -20,7 +20,7 @@ public sealed partial class FasterSpeakerPage : Page
     public FasterSpeakerPage()
     {
         InitializeComponent();
-        Loaded += ChatLLMPage_Loaded;
+        Loaded += FasterSpeakerPage_Loaded;
         VM.GetXamlRootCallback = () => this.XamlRoot;
         VM.SelectedItemChangedCallback = () =>
         {
@@ -55,7 +55,7 @@ public sealed partial class FasterSpeakerPage : Page
         VM.MediaPlayerInstance.Pause();
     }
 
-    private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    private async void FasterSpeakerPage_Loaded(object sender, RoutedEventArgs e)
     {
         await VM.LoadAsync();
         gv.ItemsSource = VM.Items;

@@ -20,9 +20,9 @@ public sealed partial class HTTPPage : Microsoft.UI.Xaml.Controls.Page
 		HomePage_ListenAt.Content = "Code_HomePage_ListenAt".Translate();
 		HomePage_Port.Content = "Code_HomePage_Port".Translate();
 		HomePage_STOP.Text = "Code_HomePage_STOP".Translate();
-		Loaded += MainPage_Loaded;
+		Loaded += HTTPPage_Loaded;
 	}
-	private async void MainPage_Loaded(object sender, RoutedEventArgs e)
+	private async void HTTPPage_Loaded(object sender, RoutedEventArgs e)
 	{
 		await VM.LoadAsync();
 	}

@@ -16,7 +16,7 @@ public sealed partial class ImagineItPage : Page
   public ImagineItPage()
   {
     this.InitializeComponent();
-    this.Loaded += ChatLLMPage_Loaded;
+    this.Loaded += ImagineItPage_Loaded;
     VM!.GetXamlRootCallback = () => this.XamlRoot;
     VM!.RelativeProgress = rbar;
     if (AppGlobalSettings.IsUno5App)
@@ -29,7 +29,7 @@ public sealed partial class ImagineItPage : Page
     }
   }
 
-  private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+  private async void ImagineItPage_Loaded(object sender, RoutedEventArgs e)
   {
     await Task.Delay(500);
     IOC.RunAtUI(async () => { await VM!.LoadAsync(); });

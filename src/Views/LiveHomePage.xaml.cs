@@ -31,14 +31,14 @@ public sealed partial class LiveHomePage : Page
             logotop.Visibility = Visibility.Collapsed;
         }
 
-        this.Loaded += DictationPage_Loaded;
+        this.Loaded += LiveHomePage_Loaded;
         VM.GetXamlRootCallback = () => { return this.XamlRoot; };
     }
 
-    private void DictationPage_Loaded(object sender, RoutedEventArgs e)
+    private void LiveHomePage_Loaded(object sender, RoutedEventArgs e)
     {
 
-        this.Loaded -= DictationPage_Loaded;
+        this.Loaded -= LiveHomePage_Loaded;
         Task.Run(async () =>
         {
             /*

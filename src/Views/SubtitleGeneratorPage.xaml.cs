@@ -15,7 +15,7 @@ public sealed partial class SubtitleGeneratorPage : Page
     {
         InitializeComponent();
 
-        Loaded += DictationPage_Loaded;
+        Loaded += SubtitleGeneratorPage_Loaded;
         VM.GetXamlRootCallback = () => XamlRoot;
 
         if (AppGlobalSettings.IsUno5App)
@@ -44,7 +44,7 @@ public sealed partial class SubtitleGeneratorPage : Page
         }
     }
 
-    private async void DictationPage_Loaded(object sender, RoutedEventArgs e)
+    private async void SubtitleGeneratorPage_Loaded(object sender, RoutedEventArgs e)
     {
         await Task.Delay(TimeSpan.FromMilliseconds(500));
         IOC.RunAtUI(async () =>

@@ -13,11 +13,11 @@ public sealed partial class GPTModelsPage : Page
     {
         this.InitializeComponent();
 
-        this.Loaded += DictationPage_Loaded;
+        this.Loaded += GPTModelsPage_Loaded;
         VM.GetXamlRootCallback = () => { return this.XamlRoot; };
     }
 
-    private async void DictationPage_Loaded(object sender, RoutedEventArgs e)
+    private async void GPTModelsPage_Loaded(object sender, RoutedEventArgs e)
     {
         await VM.LoadModelsAsync();
     }

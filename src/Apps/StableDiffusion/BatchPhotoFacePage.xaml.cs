@@ -16,7 +16,7 @@ namespace WhisperUI
         {
             InitializeComponent();
 
-            Loaded += ChatLLMPage_Loaded;
+            Loaded += BatchPhotoFacePage_Loaded;
 
             if (!AppGlobalSettings.IsIOSApp)
             {
@@ -38,7 +38,7 @@ namespace WhisperUI
 
         }
 
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        private async void BatchPhotoFacePage_Loaded(object sender, RoutedEventArgs e)
         {
             await Task.Delay(500);
 

@@ -12,7 +12,7 @@ namespace WhisperUI {
         public FaceClonePage()
         {
             this.InitializeComponent();
-            this.Loaded += ChatLLMPage_Loaded;
+            this.Loaded += FaceClonePage_Loaded;
 
             VM.VideoPlayer = new Windows.Media.Playback.MediaPlayer();
             VM.VideoPlayer.IsLoopingEnabled = true;
@@ -97,7 +97,7 @@ namespace WhisperUI {
             }
         }
 
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        private async void FaceClonePage_Loaded(object sender, RoutedEventArgs e)
         {
             await Task.Delay(500);
             IOC.RunAtUI(async () =>

@@ -25,7 +25,7 @@ namespace WhisperUI
         public FaceFusionPage()
         {
             this.InitializeComponent();
-            this.Loaded += ChatLLMPage_Loaded;
+            this.Loaded += FaceFusionPage_Loaded;
             VM.VideoPlayer = new Windows.Media.Playback.MediaPlayer();
             VM.VideoPlayer.IsLoopingEnabled = true;
             VM.VideoPlayer.IsMuted = true;
@@ -94,7 +94,7 @@ namespace WhisperUI
                 }
             }
         }
-        async private void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        async private void FaceFusionPage_Loaded(object sender, RoutedEventArgs e)
         {
             await Task.Delay(500);
             IOC.RunAtUI(async () => { await VM.LoadAsync(); });

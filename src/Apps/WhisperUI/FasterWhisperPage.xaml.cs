@@ -18,7 +18,7 @@ namespace WhisperUI
             this.InitializeComponent();
             maintxt.Text = ApplicationShared.UpdateAppName();
             VM.WindowAccessor.ColorChanged += WindowAccessor_ColorChanged;
-            this.Loaded += ChatLLMPage_Loaded;
+            this.Loaded += FasterWhisperPage_Loaded;
             VM.GetXamlRootCallback = () => this.XamlRoot;
         }
 
@@ -65,7 +65,7 @@ namespace WhisperUI
             }
         }
 
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e) => await LoadViewModelDelayedAsync();
+        private async void FasterWhisperPage_Loaded(object sender, RoutedEventArgs e) => await LoadViewModelDelayedAsync();
 
         private async Task LoadViewModelDelayedAsync()
         {

@@ -9,14 +9,14 @@ namespace WhisperUI
         public NssmControl()
         {
             this.InitializeComponent();
-            this.Loaded += this.BuyProControl_Loaded;
+            this.Loaded += this.NssmControl_Loaded;
 
             VM.GetXamlRootCallback = () => this.XamlRoot;
         }
  
         public NssmControlViewModel VM = IOC.Container.GetInstance<NssmControlViewModel>();
  
-        private async void BuyProControl_Loaded(object sender, RoutedEventArgs e)
+        private async void NssmControl_Loaded(object sender, RoutedEventArgs e)
         {
             await VM.LoadAsync();
 

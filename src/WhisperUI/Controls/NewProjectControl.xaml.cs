@@ -24,10 +24,10 @@ public sealed partial class NewProjectControl
     public NewProjectControl()
     {
         InitializeComponent();
-        this.Loaded += TTSBlockControl_Loaded;
+        this.Loaded += NewProjectControl_Loaded;
     }
 
-    private async void TTSBlockControl_Loaded(object sender, RoutedEventArgs e)
+    private async void NewProjectControl_Loaded(object sender, RoutedEventArgs e)
     {
         await VM.LoadAsync();
     }

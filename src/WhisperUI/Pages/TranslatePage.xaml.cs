@@ -18,7 +18,7 @@ public sealed partial class TranslatePage : Page
         InitializeComponent();
 
         VM.GetXamlRootCallback = () => { return this.XamlRoot; };
-        this.Loaded += EditorPage_Loaded;
+        this.Loaded += TranslatePage_Loaded;
 
         VM.ResetMessageCallback = (c) =>
         {
@@ -70,7 +70,7 @@ public sealed partial class TranslatePage : Page
         }
     }
 
-    private async void EditorPage_Loaded(object sender, RoutedEventArgs e)
+    private async void TranslatePage_Loaded(object sender, RoutedEventArgs e)
     {
         await VM.LoadAsync();
     }

@@ -27,7 +27,7 @@ namespace WhisperUI
             ThemeColorVM = IOC.Container.GetInstance<WhisperUI.ThemeColorViewModel>();
             this.InitializeComponent();
             VM.GetXamlRootCallback = () => this.XamlRoot;
-            this.Loaded += HomePage_Loaded;
+            this.Loaded += AIAskTubePage_Loaded;
             this.Unloaded += Page_Unloaded;
             
             // Connect the relative progress bar to the ViewModel
@@ -47,7 +47,7 @@ namespace WhisperUI
             }
         }
 
-        private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+        private async void AIAskTubePage_Loaded(object sender, RoutedEventArgs e)
         {
             await ThemeColorVM.LoadAsync();
             await VM.LoadAsync();

@@ -20,7 +20,7 @@ namespace WhisperUI
         {
             this.InitializeComponent();
             VM.GetXamlRootCallback = () => this.XamlRoot;
-            this.Loaded += HomePage_Loaded;
+            this.Loaded += AIMediaToolkitPage_Loaded;
 
             if (AppGlobalSettings.IsUno5App)
             {
@@ -32,7 +32,7 @@ namespace WhisperUI
             }
         }
 
-        async void HomePage_Loaded(object sender, RoutedEventArgs e)
+        async void AIMediaToolkitPage_Loaded(object sender, RoutedEventArgs e)
         {
             await ThemeColorVM.LoadAsync();
             await VM.LoadAsync();

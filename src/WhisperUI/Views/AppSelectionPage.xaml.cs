@@ -19,7 +19,7 @@ namespace WhisperUI
 		{
 			this.InitializeComponent();
             
-            this.Loaded += ChatLLMPage_Loaded;
+            this.Loaded += AppSelectionPage_Loaded;
 
             PhotoPageCommand = new SimpleCommand(async (nothing) =>
             {
@@ -65,7 +65,7 @@ namespace WhisperUI
             }
 		}
 
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        private async void AppSelectionPage_Loaded(object sender, RoutedEventArgs e)
         {
         }
     }

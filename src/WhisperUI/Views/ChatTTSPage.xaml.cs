@@ -14,7 +14,7 @@ namespace WhisperUI
         public ChatTTSPage()
         {
             this.InitializeComponent();
-            Loaded += ChatLLMPage_Loaded;
+            Loaded += ChatTTSPage_Loaded;
             VM.UpdateRootList = () => IOC.RunAtUI(() =>
             {
                 var msgs = VM.Messages.Select(c => new TTSBlockControl
@@ -77,7 +77,7 @@ namespace WhisperUI
             }
         }
 
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        private async void ChatTTSPage_Loaded(object sender, RoutedEventArgs e)
         {
             await VM.LoadAsync();
 

@@ -37,7 +37,7 @@ public sealed partial class DLStatusBarControl : UserControl
         {
             speakerLabel.Visibility = Visibility.Visible;
         }
-        this.Loaded += BSPage_Loaded;
+        this.Loaded += DLStatusBarControl_Loaded;
         this.Unloaded += DLStatusBarControl_Unloaded;
 
         RevealExplorerCommand = new SimpleCommand(async c =>
@@ -70,7 +70,7 @@ public sealed partial class DLStatusBarControl : UserControl
         VM.StopListen();
     }
 
-    private async void BSPage_Loaded(object sender, RoutedEventArgs e)
+    private async void DLStatusBarControl_Loaded(object sender, RoutedEventArgs e)
     {
         //for media probe, don't need to init
         if (AppGlobalSettings.IsMediaInfoProbeApp)

@@ -54,10 +54,10 @@ namespace WhisperUI
             });
             this.InitializeComponent();
             this.Loaded += Page_Loaded;
-            this.Unloaded += BlurSheetControl_Unloaded;
+            this.Unloaded += DialogControl_Unloaded;
         }
 
-        private void BlurSheetControl_Unloaded(object sender, RoutedEventArgs e)
+        private void DialogControl_Unloaded(object sender, RoutedEventArgs e)
         {
             var _ = AppGlobalSettings.SMF_MovieDetailPage_FrameBlur;
         }

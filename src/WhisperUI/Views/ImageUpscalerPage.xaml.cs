@@ -17,7 +17,7 @@ namespace WhisperUI
         {
             this.InitializeComponent();
 
-            this.Loaded += ChatLLMPage_Loaded;
+            this.Loaded += ImageUpscalerPage_Loaded;
             VM.GetXamlRootCallback = () => this.XamlRoot;
             VM.RelativeProgress = rbar;
 
@@ -66,7 +66,7 @@ namespace WhisperUI
             }
         }
 
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        private async void ImageUpscalerPage_Loaded(object sender, RoutedEventArgs e)
         {
             await Task.Delay(500);
             IOC.RunAtUI(async () => await VM.LoadAsync());

@@ -26,7 +26,7 @@ namespace WhisperUI
         public Llama2ChatPage()
         {
             this.InitializeComponent();
-            this.Loaded += ChatLLMPage_Loaded;
+            this.Loaded += Llama2ChatPage_Loaded;
             VM.WindowAccessor.ColorChanged += WindowAccessor_ColorChanged;
             VM.GetXamlRootCallback = () => this.XamlRoot;
             VM.RelativeProgress = rbar; this.VM.ResetMessageCallback = (c) =>
@@ -172,7 +172,7 @@ namespace WhisperUI
             }
         }
 
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        private async void Llama2ChatPage_Loaded(object sender, RoutedEventArgs e)
         {
             await LoadViewModelDelayedAsync();
         }

@@ -34,13 +34,13 @@ public sealed partial class NetworkPage : MoviesFinder.NativeNavigable, IDismiss
     public NetworkPage()
     {
         InitializeComponent();
-        this.Loaded += MainPage_Loaded;
+        this.Loaded += NetworkPage_Loaded;
     }
 
 
     public Action HideSelf { get; set; }
 
-    private void MainPage_Loaded(object sender, RoutedEventArgs e)
+    private void NetworkPage_Loaded(object sender, RoutedEventArgs e)
     {
     }
 

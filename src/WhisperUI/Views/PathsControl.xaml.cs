@@ -26,7 +26,7 @@ namespace WhisperUI
             DataContext = VM;
             InitializeComponent();
             PickFolder.Text = "Code_PathsControl_PickFolder".Translate();
-            Loaded += HTTPControl_Loaded;
+            Loaded += PathsControl_Loaded;
 
         }
         private void Btn_Click(object sender, RoutedEventArgs e)
@@ -42,7 +42,7 @@ namespace WhisperUI
             }
         }
 
-        private async void HTTPControl_Loaded(object sender, RoutedEventArgs e)
+        private async void PathsControl_Loaded(object sender, RoutedEventArgs e)
         {
             await VM.LoadAsync();
         }

@@ -7,10 +7,10 @@ public sealed partial class RootPage : Page
     {
         Instance = this;
         InitializeComponent();
-        Loaded += MainPage_Loaded;
+        Loaded += RootPage_Loaded;
     }
     public Action HideSelf { get; set; }
-    private void MainPage_Loaded(object sender, RoutedEventArgs e)
+    private void RootPage_Loaded(object sender, RoutedEventArgs e)
     {
     }
 

@@ -15,14 +15,14 @@ namespace WhisperUI
         {
             
             this.InitializeComponent();
-            Loaded += TTSBlockControl_Loaded;
+            Loaded += TTSCreateVoiceControl_Loaded;
             VM.GetXamlRootCallback = () =>
             {
                 return this.XamlRoot;
             };
         }
 
-        private async void TTSBlockControl_Loaded(object sender, RoutedEventArgs e)
+        private async void TTSCreateVoiceControl_Loaded(object sender, RoutedEventArgs e)
         {
             await this.VM.LoadAsync();
         }

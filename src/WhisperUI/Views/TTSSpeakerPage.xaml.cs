@@ -10,7 +10,7 @@ public sealed partial class TTSSpeakerPage : Page
     public TTSSpeakerPage()
     {
         this.InitializeComponent();
-        this.Loaded += ChatLLMPage_Loaded;
+        this.Loaded += TTSSpeakerPage_Loaded;
 
         VM.GetXamlRootCallback = () => this.XamlRoot;
 
@@ -33,7 +33,7 @@ public sealed partial class TTSSpeakerPage : Page
         VM.MediaPlayerInstance.Pause();
     }
 
-    private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    private async void TTSSpeakerPage_Loaded(object sender, RoutedEventArgs e)
     {
         try
         {

@@ -13,10 +13,10 @@ namespace WhisperUI
         public TTSVoicePage()
         {
             this.InitializeComponent();
-            this.Loaded += ChatLLMPage_Loaded;
+            this.Loaded += TTSVoicePage_Loaded;
             this.VM.GetXamlRootCallback = () => this.XamlRoot;
         }
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        private async void TTSVoicePage_Loaded(object sender, RoutedEventArgs e)
         {
             await VM.LoadAsync();
 

@@ -17,7 +17,7 @@ public sealed partial class NotepadPage : Page
     {
         this.InitializeComponent();
 
-        this.Loaded += Aria2NgPage_Loaded;
+        this.Loaded += NotepadPage_Loaded;
     }
 
     /// <summary>
@@ -73,7 +73,7 @@ public sealed partial class NotepadPage : Page
         }
     }
 
-    private async void Aria2NgPage_Loaded(object sender, RoutedEventArgs e)
+    private async void NotepadPage_Loaded(object sender, RoutedEventArgs e)
     {
         await VM.LoadAsync();
 
