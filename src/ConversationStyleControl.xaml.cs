@@ -25,12 +25,12 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
 
         InitializeComponent();
 
-        Loaded += BSPage_Loaded;
+        Loaded += ConversationStyleControl_Loaded;
 
     }
 
 
-    private async void BSPage_Loaded(object sender, RoutedEventArgs e)
+    private async void ConversationStyleControl_Loaded(object sender, RoutedEventArgs e)
     {
         VM.MenuItemSelected += (s, item) => ChangeColorProfile(item.ColorProfile);
         await VM.LoadAsync();
@@ -42,7 +42,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
             var profile = (ProfileColor)await LoadUserThemeSettingsAsync();
             var Mode = profile.AppColorMode;
             await Task.Delay(1);
-            var nm = Mode switch
+            var themeDictionary = Mode switch
             {
                 AppColorMode.Default =>
                 (
@@ -72,7 +72,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
                     ThemeDictionaries["AiDLight"] as ResourceDictionary,
                 _ => null ,
             };
-            LLMChatAppColorModePackage package = nm.ToLLMChatAppColorModePackage();
+            LLMChatAppColorModePackage package = themeDictionary.ToLLMChatAppColorModePackage();
             windowAccessor.SetSystemAccentColorOverride(package.RestSystemAccentColor);
             App.UserThemePackageHandler = package;
 
@@ -88,7 +88,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
             var uiSettings = new UISettings();
             var profile = (ProfileColor)await LoadUserThemeSettingsAsync();
             var Mode = profile.AppColorMode;
-            var nm = (ResourceDictionary)(Mode switch
+            var themeDictionary = (ResourceDictionary)(Mode switch
             {
                 AppColorMode.Default =>
                 (
@@ -120,7 +120,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
                     .MergedDictionaries[1].
                     ThemeDictionaries["Default"],
             });
-            LLMChatAppColorModePackage package = nm.ToLLMChatAppColorModePackage();
+            LLMChatAppColorModePackage package = themeDictionary.ToLLMChatAppColorModePackage();
             windowAccessor.SetSystemAccentColorOverride(package.RestSystemAccentColor);
             App.UserThemePackageHandler = package;
 
@@ -142,17 +142,17 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
 
     }
 
-    public static void ChangeColorProfile(int x)
+    public static void ChangeColorProfile(int colorProfile)
     {
-        UISettings uiSettings1 = new UISettings();
-        uiSettings1.GetColorValue(UIColorType.AccentDark1);
+        UISettings uiSettings = new UISettings();
+        uiSettings.GetColorValue(UIColorType.AccentDark1);
         var wm = IOC.Container.GetInstance<IWindowAccessor>();
         if (AppGlobalSettings.IsLLAMA2App == true || AppGlobalSettings.IsLLAMA3App == true ||
             AppGlobalSettings.IsPhi3MiniApp == true || AppGlobalSettings.IsVoiceAssistantApp ||
             AppGlobalSettings.IsIntelliAIChatApp == true || AppGlobalSettings.IsLLaVAApp == true || AppGlobalSettings.IsCodeLlamaApp == true
             || AppGlobalSettings.IsAzureOpenAIChatApp == true)
         {
-            switch (x)
+            switch (colorProfile)
             {
 
                 case 0:
@@ -195,7 +195,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
                     }
                 default:
                     {
-                        var clr = uiSettings1.GetColorValue(UIColorType.Accent);
+                        var clr = uiSettings.GetColorValue(UIColorType.Accent);
                         wm.SetSystemAccentColor(clr);
 
 
@@ -205,7 +205,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
         }
         else if (AppGlobalSettings.IsMistral7BApp == true)
         {
-            switch (x)
+            switch (colorProfile)
             {
 
                 case 0:
@@ -247,7 +247,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
                     }
                 default:
                     {
-                        var clr = uiSettings1.GetColorValue(UIColorType.Accent);
+                        var clr = uiSettings.GetColorValue(UIColorType.Accent);
                         wm.SetSystemAccentColor(clr);
                         break;
                     }
@@ -263,7 +263,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
         }
         else
         {
-            switch (x)
+            switch (colorProfile)
             {
 
                 case 0:
@@ -305,7 +305,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
                     }
                 default:
                     {
-                        var clr = uiSettings1.GetColorValue(UIColorType.Accent);
+                        var clr = uiSettings.GetColorValue(UIColorType.Accent);
                         wm.SetSystemAccentColor(clr);
 
 
@@ -314,7 +314,7 @@ public sealed partial class ConversationStyleControl : UserControl, IComponentCo
             }
         }
     }
-    private void ToggleThemeTeachingTip3_Loaded(object sender, RoutedEventArgs e)
+    private void TeachingTip_Loaded(object sender, RoutedEventArgs e)
     {
         var parent = (sender as TeachingTip).Parent as Grid;
         if (parent != null)

@@ -34,14 +34,13 @@ namespace ParallaxGalleryControl
         var brush = Initializer.CurrentOption?.BrushRequester?.Invoke("NavigationCapsuleBackground");
         if (brush != null)
         {
-            border1.Background = brush;
+            backgroundBorder.Background = brush;
         }
         Initializer.CurrentOption.BrushChanged += (key, newBrush) =>
         {
             if (key == "NavigationCapsuleBackground" && newBrush != null)
             {
-                var background = newBrush as global::Microsoft.UI.Xaml.Media.Brush;
-                border1.Background = background;
+                backgroundBorder.Background = newBrush as global::Microsoft.UI.Xaml.Media.Brush;
             }
         };
         this.sb2.Completed += Sb2_Completed;
@@ -50,8 +49,8 @@ namespace ParallaxGalleryControl
     {
         if (e.NewSize.Width > 0)
         {
-            border1.Width = e.NewSize.Width * 1.11;
-            border1.Height = e.NewSize.Height * .8;
+            backgroundBorder.Width = e.NewSize.Width * 1.11;
+            backgroundBorder.Height = e.NewSize.Height * .8;
             InitSelection();
         }
     }
@@ -127,7 +126,7 @@ namespace ParallaxGalleryControl
         var container = list.ContainerFromIndex(index);
         if (container != null)
         {
-            var button = (container as global::Microsoft.UI.Xaml.DependencyObject)?.FindVisualChild<Microsoft.UI.Xaml.Controls.Button>();
+            var button = container.FindVisualChild<Microsoft.UI.Xaml.Controls.Button>();
             if (button != null)
             {
 

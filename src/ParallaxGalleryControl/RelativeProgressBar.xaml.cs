@@ -104,9 +104,9 @@ namespace ParallaxGalleryControl
 
         void UpdateColorAreas(TimeSpan duration)
         {
-            var grid2 = new Grid();
-            grid2.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Auto) });
-            grid2.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
+            var grid = new Grid();
+            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Auto) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1.0, GridUnitType.Star) });
 
 
             var border = new Grid()
@@ -117,11 +117,11 @@ namespace ParallaxGalleryControl
             var border2 = new Grid();
             Grid.SetColumn(border2, 1);
 
-            grid2.Children.Add(border);
-            grid2.Children.Add(border2);
+            grid.Children.Add(border);
+            grid.Children.Add(border2);
 
             root.Children.Clear();
-            root.Children.Add(grid2);
+            root.Children.Add(grid);
 
             Storyboard myStoryboard = new Storyboard();
             var x = ActualWidth;

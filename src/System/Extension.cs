@@ -10,23 +10,21 @@ namespace System
         public static T FromJSONObjectEX<T>(this string jsonStr)
         {
             var jsonPropertyOptions = new JsonSerializerOptions { PropertyNameCaseInsensitive = false };
-            var result = JsonSerializer.Deserialize<T>(jsonStr, jsonPropertyOptions);
-            return result;
+            return JsonSerializer.Deserialize<T>(jsonStr, jsonPropertyOptions);
         }
 
         public static string ToJSONStringEX<T>(this T obj)
         {
-            var result = JsonSerializer.Serialize(obj);
-            return result;
+            return JsonSerializer.Serialize(obj);
         }
 
         public static Brush ToBrush(this string p)
         {
             string text = p.Trim('#');
-            byte a = byte.Parse(new string(text.Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
-            byte b = byte.Parse(new string(text.Skip(2).Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
-            byte c = byte.Parse(new string(text.Skip(4).Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
-            return new SolidColorBrush(new global::Windows.UI.Color() { R = a, B = c, G = b, A = 200 });
+            byte r = byte.Parse(new string(text.Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
+            byte g = byte.Parse(new string(text.Skip(2).Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
+            byte b = byte.Parse(new string(text.Skip(4).Take(2).ToArray()), Globalization.NumberStyles.HexNumber);
+            return new SolidColorBrush(new global::Windows.UI.Color() { R = r, B = b, G = g, A = 200 });
         }
     }
 }

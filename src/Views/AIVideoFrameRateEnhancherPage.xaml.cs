@@ -31,8 +31,8 @@ public sealed partial class AIVideoFrameRateEnhancherPage : Page
         if (AppGlobalSettings.IsUno5App)
         {
             ThemeColorVM.GetXamlRootCallback = () => base.XamlRoot;
-            ThemeColorVM.DarkThemeColor = ((byte)41, (byte)43, (byte)48);
-            ThemeColorVM.LightThemeColor = ((byte)219, (byte)219, (byte)219);
+            ThemeColorVM.DarkThemeColor = (41, 43, 48);
+            ThemeColorVM.LightThemeColor = (219, 219, 219);
             ThemeColorVM.BrushCallback = delegate(Microsoft.UI.Xaml.Media.Brush c)
             {
                 base.Background = c;

@@ -17,13 +17,13 @@ public sealed partial class MediaInfoSrtPage : Page
         this.InitializeComponent();
 
         VM.GetXamlRootCallback = () => this.XamlRoot;
-        Loaded += HomePage_Loaded;
+        Loaded += MediaInfoSrtPage_Loaded;
 
         if (AppGlobalSettings.IsChatVideoApp)
         {
             logo.Visibility = Visibility.Collapsed;
-            btn1.Visibility = Visibility.Collapsed;
-            btn3.Visibility = Visibility.Collapsed;
+            browseBtn.Visibility = Visibility.Collapsed;
+            closeBtn.Visibility = Visibility.Collapsed;
 
             VM.SelectedSubtitle = () =>
             {
@@ -39,10 +39,10 @@ public sealed partial class MediaInfoSrtPage : Page
             };
             VM.SelectedMediaInfoTrack = () =>
             {
-                var selectedItem = list2.SelectedItem as MediaInfoInternalTrack;
+                var selectedItem = tracksList.SelectedItem as MediaInfoInternalTrack;
                 if (selectedItem == null)
                 {
-                    if (list2.ItemsSource is ObservableCollection<MediaInfoInternalTrack> items && items?.Count == 1)
+                    if (tracksList.ItemsSource is ObservableCollection<MediaInfoInternalTrack> items && items?.Count == 1)
                     {
                         return items.First();
                     }
@@ -53,17 +53,17 @@ public sealed partial class MediaInfoSrtPage : Page
             {
                 if (e.PropertyName == nameof(VM.Subtitles))
                 {
-                    rootGrid2.Visibility = VM.Subtitles.IsEmptyItems() ? Visibility.Collapsed : Visibility.Visible;
+                    subtitlesBar.Visibility = VM.Subtitles.IsEmptyItems() ? Visibility.Collapsed : Visibility.Visible;
                 }
 
                 if (e.PropertyName == nameof(VM.MediaInfoTracks))
                 {
-                    rootGrid3.Visibility = VM.MediaInfoTracks.IsEmptyItems() ? Visibility.Collapsed : Visibility.Visible;
+                    tracksBar.Visibility = VM.MediaInfoTracks.IsEmptyItems() ? Visibility.Collapsed : Visibility.Visible;
                 }
 
                 if (e.PropertyName == nameof(VM.MediaStreams))
                 {
-                    rootGrid5.Visibility = VM.MediaStreams.IsEmptyItems() ? Visibility.Collapsed : Visibility.Visible;
+                    streamsBar.Visibility = VM.MediaStreams.IsEmptyItems() ? Visibility.Collapsed : Visibility.Visible;
                 }
             };
         }
@@ -72,9 +72,9 @@ public sealed partial class MediaInfoSrtPage : Page
         rootGrid.DragOver += Grid_DragOver;
         rootGrid.Drop += Grid_Drop;
 
-        rootGrid2.AllowDrop = true;
-        rootGrid2.DragOver += Grid_DragOver;
-        rootGrid2.Drop += Grid_Drop;
+        subtitlesBar.AllowDrop = true;
+        subtitlesBar.DragOver += Grid_DragOver;
+        subtitlesBar.Drop += Grid_Drop;
 
         if (AppGlobalSettings.IsUno5App)
         {
@@ -94,7 +94,7 @@ public sealed partial class MediaInfoSrtPage : Page
         }
     }
 
-    private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+    private async void MediaInfoSrtPage_Loaded(object sender, RoutedEventArgs e)
     {
         await ThemeColorVM.LoadAsync();
         await VM.LoadAsync();

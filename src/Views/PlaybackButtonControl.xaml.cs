@@ -31,18 +31,18 @@ using Microsoft.UI.Xaml.Media;
 [WinRT.WinRTRuntimeClassName("Microsoft.UI.Xaml.IUIElementOverrides")]
 public sealed partial class PlaybackButtonControl : UserControl
 {
-    private global::WhisperUI.PlaybackButtonControlViewModel VM2 = IOC.Container.GetInstance<PlaybackButtonControlViewModel>();
+    private global::WhisperUI.PlaybackButtonControlViewModel VM = IOC.Container.GetInstance<PlaybackButtonControlViewModel>();
     public PlaybackButtonControl(dalnefen.Toolkit14.TheFile item)
     {
         InitializeComponent();
 
-        this.VM2.Item = item;
+        this.VM.Item = item;
         this.copyText.Text = "Copy".Translate();
         this.downloadText.Text = "TT_Download".Translate();
         this.Loaded += this.PlaybackButtonControl_Loaded;
         
     }
-    public bool IsCasting =>  this.VM2.GoogleTV.IsCasting || (AppGlobalSettings.CastToDevice && AppGlobalSettings.CurrentDevice.IsNotEmptyItems());
+    public bool IsCasting =>  this.VM.GoogleTV.IsCasting || (AppGlobalSettings.CastToDevice && AppGlobalSettings.CurrentDevice.IsNotEmptyItems());
     
     private void ChangeCastToDevice()
     {
@@ -66,16 +66,16 @@ public sealed partial class PlaybackButtonControl : UserControl
     {
 
 
-        if (this.VM2.CastManager != null)
+        if (this.VM.CastManager != null)
         {
             this.ChangeCastToDevice();
-            this.VM2.CastManager.IsCastingChanged += CastManager_IsCastingChanged;
+            this.VM.CastManager.IsCastingChanged += CastManager_IsCastingChanged;
         }
-        this.VM2.PropertyChanged += delegate (object? a, PropertyChangedEventArgs b)
+        this.VM.PropertyChanged += delegate (object? a, PropertyChangedEventArgs b)
         {
             if (b.PropertyName == "Copied")
             {
-                if (this.VM2.Copied)
+                if (this.VM.Copied)
                 {
 
                     this.copyText.Text = "Copied".Translate();
@@ -84,6 +84,6 @@ public sealed partial class PlaybackButtonControl : UserControl
                 }
             }
         };
-        await this.VM2.LoadAsync();
+        await this.VM.LoadAsync();
     }
 }

@@ -21,7 +21,7 @@ public sealed partial class ProfileEditPage : Page, System.ComponentModel.INotif
     public ProfileEditPage()
     {
 
-        this.SaveCommand = new SimpleCommand(async delegate (object? @where)
+        this.SaveCommand = new SimpleCommand(async delegate (object? parameter)
         {
             try
             {
@@ -68,7 +68,7 @@ public sealed partial class ProfileEditPage : Page, System.ComponentModel.INotif
                 XamarinExtension.WriteMessage(ex.StackTrace);
             }
         });
-        this.GoBackCommand = new SimpleCommand(delegate (object? @where)
+        this.GoBackCommand = new SimpleCommand(delegate (object? parameter)
         {
             try
             {
@@ -79,10 +79,10 @@ public sealed partial class ProfileEditPage : Page, System.ComponentModel.INotif
                     this.fadeoutsb.Begin();
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                XamarinExtension.WriteMessage(ex2.Message);
-                XamarinExtension.WriteMessage(ex2.StackTrace);
+                XamarinExtension.WriteMessage(ex.Message);
+                XamarinExtension.WriteMessage(ex.StackTrace);
             }
         });
         InitializeComponent();

@@ -41,7 +41,7 @@ namespace WhisperUI
 
         public object  Source {
             get {
-                return (object)GetValue(SourceProperty);
+                return GetValue(SourceProperty);
             }
             set {
                 SetValue(SourceProperty, value);
@@ -64,7 +64,7 @@ namespace WhisperUI
             this.InitializeComponent();
             PickFileCommand = new SimpleCommand(async delegate (object storageFile)
             {
-                async Task<StorageFile> Do()
+                async Task<StorageFile> PickFileAsync()
                 {
                     var picker = new Windows.Storage.Pickers.FileOpenPicker
                     {
@@ -76,7 +76,7 @@ namespace WhisperUI
                     return await picker.PickSingleFileAsync();
                 }
                 var file = storageFile as StorageFile;
-                if (file == null) file = await Do();
+                if (file == null) file = await PickFileAsync();
                 if (file != null && GlobalApp.IsAvailable(file))
                 {
                     supressChanges = true;

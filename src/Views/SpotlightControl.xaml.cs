@@ -53,17 +53,17 @@ namespace WhisperUI
             }
         }
 
-        dalnefen.Toolkit14.PlaylistSpotlight[] _ccccccccbackitem;
+        dalnefen.Toolkit14.PlaylistSpotlight[] _allSpotlights;
         public dalnefen.Toolkit14.PlaylistSpotlight[] AllSpotlights
         {
             get
             {
-                return _ccccccccbackitem;
+                return _allSpotlights;
             }
 
             set
             {
-                Set(nameof(AllSpotlights), ref _ccccccccbackitem, value);
+                Set(nameof(AllSpotlights), ref _allSpotlights, value);
             }
         }
 
@@ -84,17 +84,16 @@ namespace WhisperUI
         SimpleCommand SeeAllCommand;
 
         ICustomEvent CustomEvent = IOC.Container.GetInstance<ICustomEvent>();
-        IIMDbItem[] myVar;
+        IIMDbItem[] _items;
         public IIMDbItem[] Items
         {
             get
             {
-                var a = Spotlight?.Items?.Split(',').Select(c => new IMDbItem { IMDbId = c }).ToArray();
-                return a;
+                return Spotlight?.Items?.Split(',').Select(c => new IMDbItem { IMDbId = c }).ToArray();
             }
             set
             {
-                myVar = value;
+                _items = value;
             }
         }
 
@@ -155,12 +154,12 @@ namespace WhisperUI
             {
                 if (SourceImageBorder is Border border)
                 {
-                    var myVar = new CompositeTransform();
+                    var transform = new CompositeTransform();
                     try
                     {
-                        Storyboard.SetTarget(shakeSBX, myVar);
-                        Storyboard.SetTarget(shakeSBY, myVar);
-                        border.RenderTransform = myVar;
+                        Storyboard.SetTarget(shakeSBX, transform);
+                        Storyboard.SetTarget(shakeSBY, transform);
+                        border.RenderTransform = transform;
                     }
                     catch (Exception)
                     {

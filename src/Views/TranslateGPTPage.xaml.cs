@@ -16,7 +16,7 @@ public sealed partial class TranslateGPTPage : Page
     public TranslateGPTPage()
     {
         this.InitializeComponent();
-        this.Loaded += this.ChatLLMPage_Loaded;
+        this.Loaded += this.TranslateGPTPage_Loaded;
         this.VM.WindowAccessor.ColorChanged += WindowAccessor_ColorChanged;
         this.VM.GetXamlRootCallback = () => this.XamlRoot;
         this.VM.RelativeProgress = rbar;
@@ -40,16 +40,16 @@ public sealed partial class TranslateGPTPage : Page
 
     private void WindowAccessor_ColorChanged(object? sender, EventArgs e)
     {
-        if (Application.Current.Resources["ToggleButtonBackgroundChecked"] is Microsoft.UI.Xaml.Media.Brush brush1)
+        if (Application.Current.Resources["ToggleButtonBackgroundChecked"] is Microsoft.UI.Xaml.Media.Brush brush)
         {
-            this.resetBtn.Background = brush1;
-            this.sendBtn.Foreground = brush1;
-            this.stopBtn.Foreground = brush1;
-            this.stopBtn.BorderBrush = brush1;
-            var bt= this.Resources["BoolToBrushConverter"] as BoolToBrushConverter;
-            if (bt != null)
+            this.resetBtn.Background = brush;
+            this.sendBtn.Foreground = brush;
+            this.stopBtn.Foreground = brush;
+            this.stopBtn.BorderBrush = brush;
+            var converter= this.Resources["BoolToBrushConverter"] as BoolToBrushConverter;
+            if (converter != null)
                 { 
-                bt.FalseBrush = brush1;
+                converter.FalseBrush = brush;
                 }
         }
     }
@@ -58,7 +58,7 @@ public sealed partial class TranslateGPTPage : Page
 
     public ThemeColorViewModel ThemeColorVM = IOC.Container.GetInstance<ThemeColorViewModel>();
 
-    private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    private async void TranslateGPTPage_Loaded(object sender, RoutedEventArgs e)
     {
         if (AppGlobalSettings.IsUno5App)
         {

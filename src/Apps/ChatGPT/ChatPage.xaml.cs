@@ -13,12 +13,12 @@ public sealed partial class ChatPage : Page
 {
     #region Declarations
 
-    string myVar;
+    string _inputMessage;
     public ICommand SendCommand { get; set; }
     public ICommand ResetCommand { get; set; }
     public string InputMessage
     {
-        get { return myVar; }
+        get { return _inputMessage; }
         set
         {
             if (value.EndsWith('\r') || value.EndsWith("\r\n") || value.EndsWith(Environment.NewLine))
@@ -30,7 +30,7 @@ public sealed partial class ChatPage : Page
             }
             else
             {
-                myVar = value;
+                _inputMessage = value;
             }
         }
     }

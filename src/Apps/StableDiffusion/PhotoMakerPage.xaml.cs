@@ -10,7 +10,7 @@ public sealed partial class PhotoMakerPage : Page
     {
         this.InitializeComponent();
         this.maintxt.Text = ApplicationShared.UpdateAppName();
-        this.Loaded += ChatLLMPage_Loaded;
+        this.Loaded += PhotoMakerPage_Loaded;
         VM.GetXamlRootCallback = () => this.XamlRoot;
         VM.RelativeProgress = rbar;
     }
@@ -43,11 +43,11 @@ public sealed partial class PhotoMakerPage : Page
 
 
 
-    private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    private async void PhotoMakerPage_Loaded(object sender, RoutedEventArgs e)
     {
 
 
-        await grw();
+        await DelayedLoadAsync();
 
 
 
@@ -63,7 +63,7 @@ public sealed partial class PhotoMakerPage : Page
 
 
 
-    private async Task grw()
+    private async Task DelayedLoadAsync()
     {
 
 

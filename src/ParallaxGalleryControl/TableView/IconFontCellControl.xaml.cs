@@ -61,7 +61,7 @@ namespace ParallaxGalleryControl {
 
 
 
-            Initializer.CurrentOption.UIElementPassthrough?.Invoke("UserControlCell", (UIElement)this, new SetttingsGroupEventArgs()
+            Initializer.CurrentOption.UIElementPassthrough?.Invoke("UserControlCell", this, new SetttingsGroupEventArgs()
             {
                 UISource = this,
                 SelectedItem = item

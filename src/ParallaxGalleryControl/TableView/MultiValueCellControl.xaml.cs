@@ -26,37 +26,37 @@ namespace ParallaxGalleryControl
         void Control_Loaded(object sender, RoutedEventArgs e)
         {
             Loaded -= Control_Loaded;
-            int a = GetIndex(VM._item);
-            if (a != -1)
+            int index = GetIndex(VM._item);
+            if (index != -1)
             {
-                combo.SelectedIndex = a;
+                combo.SelectedIndex = index;
             }
             combo.SelectionChanged += ComboBox_SelectionChanged;
         }
         
-        int GetIndex(dalnefen.Toolkit14.SetttingsGroup.Item b)
+        int GetIndex(dalnefen.Toolkit14.SetttingsGroup.Item item)
         {
-            if (b.Type == "MultiValue")
+            if (item.Type == "MultiValue")
             {
                 var accessor = Initializer.CurrentOption.DefaultSettingsAccessor;
                 if (accessor != null)
                 {
                     if (SettingsViewController.EditGroup?.RuntimeSettings is null)
                     {
-                        var dd = accessor.GetValue<string>(b.Key, b.DefaultValue);
-                        return b.Values.Select(c => c.Key).ToList().IndexOf(dd);
+                        var storedKey = accessor.GetValue<string>(item.Key, item.DefaultValue);
+                        return item.Values.Select(c => c.Key).ToList().IndexOf(storedKey);
                     }
                 }
 
-                int iii = b.Values.Select(c => c.Key).ToList().IndexOf(b.DefaultValue);
+                int defaultIndex = item.Values.Select(c => c.Key).ToList().IndexOf(item.DefaultValue);
                 if (SettingsViewController.EditGroup?.RuntimeSettings is not null)
                 {
-                    if (iii != -1)
+                    if (defaultIndex != -1)
                     {
-                        SettingsViewController.EditGroup.RuntimeSettings[b.Key] = b.Values[iii].Key.ToString();
+                        SettingsViewController.EditGroup.RuntimeSettings[item.Key] = item.Values[defaultIndex].Key.ToString();
                     }
                 }
-                return iii;
+                return defaultIndex;
             }
             return -1;
         }
@@ -69,9 +69,9 @@ namespace ParallaxGalleryControl
                 {
                     SettingsViewController.EditGroup.RuntimeSettings[VM._item.Key] = item.Key.ToString();
                 }
-                else if (Initializer.CurrentOption.DefaultSettingsAccessor is var ddd && ddd is not null)
+                else if (Initializer.CurrentOption.DefaultSettingsAccessor is var accessor && accessor is not null)
                 {
-                    ddd.SetValue(VM._item.Key, item.Key);
+                    accessor.SetValue(VM._item.Key, item.Key);
                 }
             }
         }

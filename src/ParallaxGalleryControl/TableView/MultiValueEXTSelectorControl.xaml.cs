@@ -76,12 +76,12 @@ namespace ParallaxGalleryControl
                 {
                     var v = accessor.GetValue(Item.Key, Item.DefaultValue);
                     combo.SelectedItems.Clear();
-                    foreach (string item in v.Split(','))
+                    foreach (string key in v.Split(','))
                     {
-                        Item key = (combo.ItemsSource as List<SetttingsGroup.Item>)?.FirstOrDefault(c => c.Key == item);
+                        Item match = (combo.ItemsSource as List<SetttingsGroup.Item>)?.FirstOrDefault(c => c.Key == key);
                         //如果列表中不存在，说明引用删除的录制捷径，之后无法再写入，因此没有意义
-                        if (key != null)
-                            combo.SelectedItems.Add(key);
+                        if (match != null)
+                            combo.SelectedItems.Add(match);
 
                     }
                 }

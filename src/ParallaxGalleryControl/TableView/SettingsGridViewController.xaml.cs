@@ -97,10 +97,10 @@ namespace ParallaxGalleryControl
                     Version = nav.Version;
                     _group = g;
 
-                    var htp = _group.Extension?.iOS?.HeaderType;
-                    if (htp is not null && htp.IsNotEmptyItems())
+                    var headerType = _group.Extension?.iOS?.HeaderType;
+                    if (headerType is not null && headerType.IsNotEmptyItems())
                     {
-                        var ui = Initializer.CurrentOption.UIElementGettr(new Item() { Type = "UIElement", DefaultValue = htp });
+                        var ui = Initializer.CurrentOption.UIElementGettr(new Item() { Type = "UIElement", DefaultValue = headerType });
                         if (ui != null)
                         {
                             list.Header = ui;
@@ -133,12 +133,12 @@ namespace ParallaxGalleryControl
 
             for (int i = 0; i < PageSize; i++)
             {
-                var tke = ItemsQueue.DequeueOrDefaultEX();
-                if (tke != null)
+                var item = ItemsQueue.DequeueOrDefaultEX();
+                if (item != null)
                 {
                     lock (_locker)
                     {
-                        Items.Add(tke);
+                        Items.Add(item);
                     }
                 }
             }
@@ -189,8 +189,8 @@ namespace ParallaxGalleryControl
 
                     var its = _group.Settings.SelectMany(c => c.Items).ToArray();
                     Items.Clear();
-                    ItemsQueue = new Queue<Item>(its.Skip(20));
-                    foreach (var it in its.Take(20))
+                    ItemsQueue = new Queue<Item>(its.Skip(PageSize));
+                    foreach (var it in its.Take(PageSize))
                     {
                         try
                         {
@@ -213,16 +213,16 @@ namespace ParallaxGalleryControl
 
         private void ContentControl_RightTapped(object sender, RightTappedRoutedEventArgs e)
         {
-            var bnd = sender as ContentControl;
-            if (bnd is not null)
+            var control = sender as ContentControl;
+            if (control is not null)
             {
-                var dh = bnd.DataContext;
-                if (dh != null)
+                var dataContext = control.DataContext;
+                if (dataContext != null)
                 {
-                    var setting = dh as SetttingsGroup.Item;
+                    var setting = dataContext as SetttingsGroup.Item;
                     if (setting != null)
                     {
-                        Initializer.CurrentOption.NativeHandlerExecutor?.Invoke("RightTappedItem", new SetttingsGroupEventArgs { UISource = bnd, Group = Group, SelectedItem = setting });
+                        Initializer.CurrentOption.NativeHandlerExecutor?.Invoke("RightTappedItem", new SetttingsGroupEventArgs { UISource = control, Group = Group, SelectedItem = setting });
                     }
                 }
             }

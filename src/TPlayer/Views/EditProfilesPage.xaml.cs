@@ -109,9 +109,9 @@ public sealed partial class EditProfilesPage : Page, INotifyPropertyChanged, Nat
 
     private void Scroller_ViewChanged(object sender, ScrollViewerViewChangedEventArgs e)
     {
-        if (!((sender as ScrollViewer) is { } _s)) return;
-        if (_s.ScrollableHeight <= 0) return;
-        if (_s.VerticalOffset > _s.ScrollableHeight * 0.7)
+        if (!((sender as ScrollViewer) is { } scrollViewer)) return;
+        if (scrollViewer.ScrollableHeight <= 0) return;
+        if (scrollViewer.VerticalOffset > scrollViewer.ScrollableHeight * 0.7)
         {
             (rootStack.Children.OfType<IHasMoreItems>().FirstOrDefault())?.LoadMore();
         }

@@ -40,10 +40,10 @@ public class NewProjectControlViewModel : ViewModelBase
                 folderPicker.SuggestedStartLocation = Windows.Storage.Pickers.PickerLocationId.Desktop;
                 folderPicker.FileTypeFilter.Add("*");
                 GlobalApp.Initialize(folderPicker);
-                var r = await folderPicker.PickSingleFolderAsync();
-                if (r is not null)
+                var folder = await folderPicker.PickSingleFolderAsync();
+                if (folder is not null)
                 {
-                    SelectedItem = r.Path;
+                    SelectedItem = folder.Path;
                 }
             }
             finally
@@ -64,11 +64,11 @@ public class NewProjectControlViewModel : ViewModelBase
 
 
     private string myVar;
-    private string _item2;
+    private string _projectName;
     public string ProjectName
     {
-        get { return _item2; }
-        set { Set(ref _item2, value); }
+        get { return _projectName; }
+        set { Set(ref _projectName, value); }
     }
     private bool _isResponding;
 

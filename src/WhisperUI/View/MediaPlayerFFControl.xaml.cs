@@ -78,7 +78,7 @@ public sealed partial class MediaPlayerFFControl : UserControl, INotifyPropertyC
     {
         get
         {
-            return VM.VideoPosition.TryPeek(out var dd) ? TimeSpan.FromMilliseconds(dd) : TimeSpan.Zero;
+            return VM.VideoPosition.TryPeek(out var positionMs) ? TimeSpan.FromMilliseconds(positionMs) : TimeSpan.Zero;
 
         }
     }
@@ -165,9 +165,9 @@ public class MediaPlayerFFControlViewModel : ViewModelBase, IDisposable
             {
                 if (VideoPath.IsNotEmptyItems())
                 {
-                    var vd = await CLIToolBox.OpenMediaInfoFileAsync(VideoPath);
+                    var mediaInfo = await CLIToolBox.OpenMediaInfoFileAsync(VideoPath);
 
-                    VideoDuration = vd.GetDuration().TotalMilliseconds;
+                    VideoDuration = mediaInfo.GetDuration().TotalMilliseconds;
 
                     VideoPosition.Clear();
 
@@ -192,15 +192,15 @@ public class MediaPlayerFFControlViewModel : ViewModelBase, IDisposable
     {
         if (VideoPath.IsNotEmptyItems())
         {
-            var ff = "png".GetTmpFileWithExtension();
+            var framePath = "png".GetTmpFileWithExtension();
 
-            if (VideoPosition.TryPeek(out var dd))
+            if (VideoPosition.TryPeek(out var positionMs))
             {
                 // Extract video frame example
                 var frameResult = await CLIToolBox.ExtractVideoFrameAsync(
                     VideoPath,
-                    ff,
-                    TimeSpan.FromMilliseconds(dd)
+                    framePath,
+                    TimeSpan.FromMilliseconds(positionMs)
                 );
                 if (frameResult is not null)
                 {

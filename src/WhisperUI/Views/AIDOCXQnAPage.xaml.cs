@@ -41,8 +41,8 @@ namespace WhisperUI
             if (AppGlobalSettings.IsUno5App)
             {
                 ThemeColorVM.GetXamlRootCallback = () => this.XamlRoot;
-                ThemeColorVM.DarkThemeColor = ((byte)41, (byte)43, (byte)48);
-                ThemeColorVM.LightThemeColor = ((byte)219, (byte)219, (byte)219);
+                ThemeColorVM.DarkThemeColor = (41, 43, 48);
+                ThemeColorVM.LightThemeColor = (219, 219, 219);
                 ThemeColorVM.BrushCallback = c => this.Background = c;
                 ThemeColorVM.ReloadThemeColor();
             }

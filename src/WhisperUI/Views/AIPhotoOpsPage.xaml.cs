@@ -47,7 +47,7 @@ public sealed partial class AIPhotoOpsPage : Page
 
     async void AIPhotoOpsPage_Loaded(object sender, RoutedEventArgs e)
     {
-        await Test();
+        await LoadViewModelDelayedAsync();
     }
 
     void AIPhotoOpsPage_Unloaded(object sender, RoutedEventArgs e)
@@ -59,7 +59,7 @@ public sealed partial class AIPhotoOpsPage : Page
         VM.GetXamlRootCallback = null;
     }
 
-    async Task Test()
+    async Task LoadViewModelDelayedAsync()
     {
         await Task.Delay(500);
         IOC.RunAtUI(async () => {

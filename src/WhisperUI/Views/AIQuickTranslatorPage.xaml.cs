@@ -22,7 +22,7 @@ public sealed partial class AIQuickTranslatorPage : global::Microsoft.UI.Xaml.Co
             System.IO.File.WriteAllText(System.IO.Path.Combine(cacheDir, "engine-init.log"), $"[{DateTime.Now}] Page constructor start\r\n");
             SxEngineViewModel.EngineLog("[PAGE] Write to LocalCache OK, path=" + cacheDir);
         }
-        catch (Exception ex2) { writeErr = ex2.ToString(); }
+        catch (Exception ex) { writeErr = ex.ToString(); }
         SxEngineViewModel.EngineLog("[PAGE] AIQuickTranslatorPage constructor start. WriteError=" + (writeErr.Length > 0 ? writeErr : "none"));
         SxEngineViewModel.EngineLog("[PAGE] VM is " + (VM != null ? "OK" : "NULL"));
 

@@ -43,17 +43,17 @@ namespace WhisperUI
         {
             TranslateCommand = new XamlCommand<string>(async (_) =>
             {
-                using var ___ = customEvent.StartOp("AddWordPageViewModel_TranslateCommand");
+                using var op = customEvent.StartOp("AddWordPageViewModel_TranslateCommand");
             });
 
             ConvertCommand = new XamlCommand<string>(async (_) =>
             {
-                using var ___ = customEvent.StartOp("AddWordPageViewModel_ConvertCommand");
+                using var op = customEvent.StartOp("AddWordPageViewModel_ConvertCommand");
             });
 
             PickFileCommand = new XamlCommand<string>(async (_) =>
             {
-                using var __ = customEvent.StartOp("AddWordPageViewModel_PickFileCommand");
+                using var op = customEvent.StartOp("AddWordPageViewModel_PickFileCommand");
                 var text = GetTextCallback!().Trim();
                 bool create = false;
                 var df = Word.Load(text);
@@ -66,7 +66,7 @@ namespace WhisperUI
 
                 df.Save();
 
-                __.AddUpdate("newword", text);
+                op.AddUpdate("newword", text);
                 SetTextCallback!(string.Empty);
                 await WinUI3Helper.DisplayDialogAsync(GetXamlRootCallback!(), df.Name, create.ToString());
             });

@@ -106,21 +106,21 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
     {
         if (RateLimitor.CanEnter(nameof(CoverCastControl), TimeSpan.FromSeconds(1)))
         {
-            var sender1 = this;
-            if (sender1.Item is ICastItem item)
+            var control = this;
+            if (control.Item is ICastItem item)
             {
                 if (SuppressSelection)
                 {
                     Selected?.Invoke(item, new UIViewLazyerEventArgs());
                     return;
                 }
-                if (sender1.Item.IdOrName.StartsWith("nm") || int.TryParse(sender1.Item.IdOrName, out int _))
+                if (control.Item.IdOrName.StartsWith("nm") || int.TryParse(control.Item.IdOrName, out int _))
                 {
-                    ConstantValues.CurrentCast = (sender1.Item.IdOrName, sender1.Item.Name);
+                    ConstantValues.CurrentCast = (control.Item.IdOrName, control.Item.Name);
                     if (Debugger.IsAttached || extensionfeatureflag.HasFeatureFlag("UsePlaylistForPerson"))
                     {
                         var viewModel = IOC.Container.GetInstance<PersonPageViewModel>()!;
-                        viewModel.IMDbId = sender1.Item.IdOrName;
+                        viewModel.IMDbId = control.Item.IdOrName;
                         viewModel.ForIOS = true;
                         await viewModel.LoadAsync();
 
@@ -130,15 +130,15 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
                             playlist.PlaylistType = "Source";
                             playlist.CurrentPlaylist = new IDGroup()
                             {
-                                Key = sender1.Item.Name,
+                                Key = control.Item.Name,
                                 Value = string.Join(",", viewModel.Items)
                             };
-                            _ = XamarinExtension.GotoPage(sender1, playlist, null, null);
+                            _ = XamarinExtension.GotoPage(control, playlist, null, null);
                         }
                     }
                     else
                     {
-                        _ = XamarinExtension.IIMDbItemTappedStatic(null, sender1, null, typeof(PersonPage), sender1.Item.IdOrName, true, true);
+                        _ = XamarinExtension.IIMDbItemTappedStatic(null, control, null, typeof(PersonPage), control.Item.IdOrName, true, true);
                     }
                 }
                 else
@@ -147,7 +147,7 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
                     {
                         try
                         {
-                            string query = sender1.Item.IdOrName;
+                            string query = control.Item.IdOrName;
                             CustomEvent.TrackEvent(CustomEventNames.CoverCastControl_Tapped, new Dictionary<string, string>() { ["Query"] = query });
                             var results = await IMDbService.TryScorpioSearchMultipleIdAsync(query);
                             if (results.IsEmptyItems())
@@ -167,7 +167,7 @@ public sealed partial class CoverCastControl : UserControl, INotifyPropertyChang
                                     Key = query,
                                     Value = string.Join(",", results)
                                 };
-                                _ = XamarinExtension.GotoPage(sender1, playlist, null, null);
+                                _ = XamarinExtension.GotoPage(control, playlist, null, null);
                             }
                         }
                         catch (Exception ex)

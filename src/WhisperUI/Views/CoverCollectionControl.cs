@@ -111,9 +111,9 @@ namespace WhisperUI
 
         public void UpdateItem(object item)
         {
-            if (item is dalnefen.Toolkit14.CollectionItem vd)
+            if (item is dalnefen.Toolkit14.CollectionItem collectionItem)
             {
-                this.Item = vd;
+                this.Item = collectionItem;
             }
         }
 

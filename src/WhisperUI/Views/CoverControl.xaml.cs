@@ -92,7 +92,7 @@ namespace WhisperUI
             this.InitializeComponent();
             if (cwidth != 126)
             {
-                CWidtch = ((double)XamarinExtension.GetWindowWidth() * 0.9) / maxItem;
+                CWidtch = (XamarinExtension.GetWindowWidth() * 0.9) / maxItem;
                 if( CWidtch > 186.3 && (!XamarinExtension.IsiPad) )
                 {
                     CWidtch = 186.3;
@@ -237,14 +237,14 @@ namespace WhisperUI
         {
             if (XamarinExtension.IsDROID || XamarinExtension.IsUWP || XamarinExtension.IsiPad)
             {
-               if (SourceImageBorder is UIElement _Grid)
+               if (SourceImageBorder is UIElement imageBorder)
                 {
                     var translateTransform = new CompositeTransform();
                     try
                     {
                         Storyboard.SetTarget(shakeSBX, translateTransform);
                         Storyboard.SetTarget(shakeSBY, translateTransform);
-                        _Grid.RenderTransform = translateTransform;
+                        imageBorder.RenderTransform = translateTransform;
                     }catch(Exception ex)
                     {
                         

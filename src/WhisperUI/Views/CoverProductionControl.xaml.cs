@@ -11,7 +11,7 @@ namespace WhisperUI
 
         public static double Sec = 1.0;
         bool isBusy;
-        CollectionPlaylist headerText;
+        CollectionPlaylist _item;
 
         public bool IsBusy { get => isBusy; private set => Set("IsBusy", ref isBusy, value); }
 
@@ -53,8 +53,8 @@ namespace WhisperUI
 
         public CollectionPlaylist Item
         {
-            get => headerText;
-            set => this.Set("Item", ref headerText, value);
+            get => _item;
+            set => this.Set("Item", ref _item, value);
         }
 
         private double _cHeight = 175;
@@ -83,7 +83,7 @@ namespace WhisperUI
                 CWidtch = cwidth;
                 CHeight = cheight;
             }
-            this.headerText = item;
+            this._item = item;
         }
 
         public Microsoft.UI.Xaml.Controls.UIElementCollection TheParent => RootPage.Instance?.TheParent;

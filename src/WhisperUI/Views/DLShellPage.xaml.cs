@@ -99,12 +99,12 @@ namespace WhisperUI
             var ctrl = ViewManagementService.FindVisualChild<Button>(this.navUI2);
             if (ctrl != null)
             {
-                var element = ctrl.TransformToVisual(this) as Microsoft.UI.Xaml.Media.MatrixTransform;
+                var transform = ctrl.TransformToVisual(this) as Microsoft.UI.Xaml.Media.MatrixTransform;
 
-                if (element != null)
+                if (transform != null)
                 {
-                    this.gobackbtnrender.TranslateX = element.Matrix.OffsetX - 110;
-                    this.gobackbtnrender.TranslateY = element.Matrix.OffsetY;
+                    this.gobackbtnrender.TranslateX = transform.Matrix.OffsetX - 110;
+                    this.gobackbtnrender.TranslateY = transform.Matrix.OffsetY;
                 }
             }
         }

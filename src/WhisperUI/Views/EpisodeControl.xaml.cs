@@ -27,11 +27,11 @@ public sealed partial class EpisodeControl : UserControl, INotifyPropertyChanged
       PropertyChanged?.Invoke(this, new(propertyName));
     }
   }
-  EpisodeItem headerText;
+  EpisodeItem _item;
   public EpisodeItem Item
   {
-    get => headerText;
-    set => Set(nameof(Item), ref headerText, value);
+    get => _item;
+    set => Set(nameof(Item), ref _item, value);
   }
   readonly IIMDbIItemStore<IMovieBasic> _source = IOC.Container.GetInstance<IIMDbIItemStore<IMovieBasic>>();
   public EpisodeControl()
@@ -55,13 +55,13 @@ public sealed partial class EpisodeControl : UserControl, INotifyPropertyChanged
 
   public void UpdateIMDbID(string imdbId)
   {
-    var item5 = imdbId.FromJSONObject<EpisodeItem>();
-    if (item5.Description.IsNotEmptyItems())
+    var item = imdbId.FromJSONObject<EpisodeItem>();
+    if (item.Description.IsNotEmptyItems())
     {
-      item5.Description = item5.Description.TakeStringEX(200) ;
+      item.Description = item.Description.TakeStringEX(200) ;
     }
 
-    Item = item5;
+    Item = item;
   }
 
   public void UpdateSize(int width, int height)

@@ -39,14 +39,14 @@ namespace WhisperUI
         public event global::System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
         public event global::System.EventHandler<dalnefen.ScorpioPlayer.Core.NewPlayback.TypedEventArgs<object>> ViewClicked;
 
-        private dalnefen.Toolkit14.IdValue _backitem;
+        private dalnefen.Toolkit14.IdValue _spotlight;
 
         public dalnefen.Toolkit14.IdValue Spotlight
         {
-            get => _backitem;
+            get => _spotlight;
             set
             {
-                Set(nameof(Spotlight), ref _backitem, value);
+                Set(nameof(Spotlight), ref _spotlight, value);
             }
         }
         private dalnefen.Toolkit14.IdValue[] _AllGenres;
@@ -55,18 +55,17 @@ namespace WhisperUI
         private bool _showSeeAll;
 
         public bool ShowSeeAll { get => _showSeeAll; set => Set(nameof(ShowSeeAll), ref _showSeeAll, value); }
-        MoviesFinder.IIMDbItem[] myVar;
+        MoviesFinder.IIMDbItem[] _items;
         public MoviesFinder.IIMDbItem[] Items
         {
             get
             {
-                var thevalue = this.Spotlight?.Value?.Split(',')?.Select(c => new MoviesFinder.IMDbItem() { IMDbId = c })
+                return this.Spotlight?.Value?.Split(',')?.Select(c => new MoviesFinder.IMDbItem() { IMDbId = c })
           .ToArray();
-                return thevalue;
             }
             set
             {
-                myVar = value;
+                _items = value;
             }
         }
 

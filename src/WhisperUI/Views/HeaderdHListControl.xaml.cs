@@ -78,7 +78,7 @@ public sealed partial class HeaderdHListControl : UserControl, INotifyPropertyCh
     // Keep all data for slow loading in such slow-load-controls
     public ConcurrentQueue<IItem> WaitingList { get; set; } = new ConcurrentQueue<IItem>();
 
-    private ObservableCollection<IItem> myVar = new ObservableCollection<IItem>();
+    private ObservableCollection<IItem> _items = new ObservableCollection<IItem>();
 
     private DateTime? _last;
 
@@ -138,9 +138,9 @@ public sealed partial class HeaderdHListControl : UserControl, INotifyPropertyCh
             size--;
             list.Add(o);
         }
-        foreach (IItem keyValuePair in list)
+        foreach (IItem item in list)
         {
-            AddNewUIElement(keyValuePair);
+            AddNewUIElement(item);
         }
     }
 
@@ -148,20 +148,20 @@ public sealed partial class HeaderdHListControl : UserControl, INotifyPropertyCh
 
     private void AddNewUIElement(IItem item)
     {
-        if (item is IContinueItem outer)
+        if (item is IContinueItem continueItem)
         {
 
-            stack.Children.Add(new ContinueControl(outer));
+            stack.Children.Add(new ContinueControl(continueItem));
             return;
         }
-        if (item is ProfileItem outerX)
+        if (item is ProfileItem profileItem)
         {
-            stack.Children.Add(new ProfileControl(outerX));
+            stack.Children.Add(new ProfileControl(profileItem));
             return;
         }
-        if (item is ICastItem outerY)
+        if (item is ICastItem castItem)
         {
-            var cast = new CoverCastControl(outerY);
+            var cast = new CoverCastControl(castItem);
             if (ItemSize.HasValue)
                 cast.Width = ItemSize.Value.Width;
             stack.Children.Add(cast);
@@ -196,7 +196,7 @@ public sealed partial class HeaderdHListControl : UserControl, INotifyPropertyCh
         {
             if (this.PageSizeOverride2.HasValue)
                 return PageSizeOverride2.Value;
-            if ((bool)XamarinExtension.IsiPad)
+            if (XamarinExtension.IsiPad)
                 return 12;//宽屏幕就多加载一点
             else
                 return 6;
@@ -208,15 +208,15 @@ public sealed partial class HeaderdHListControl : UserControl, INotifyPropertyCh
     private void Items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
         if (e.NewItems is { } newItems)
-            if (newItems.Cast<IItem>() is { } outer)
-                foreach (IItem newItem in outer) { WaitingList.Enqueue(newItem); if (Items.Count > PageSize && (_inited == false)) { _inited = true; LoadMore(); } }
+            if (newItems.Cast<IItem>() is { } addedItems)
+                foreach (IItem newItem in addedItems) { WaitingList.Enqueue(newItem); if (Items.Count > PageSize && (_inited == false)) { _inited = true; LoadMore(); } }
     }
     public ObservableCollection<IItem> Items
     {
-        get { return this.myVar; }
+        get { return this._items; }
         set
         {
-            this.myVar = value;
+            this._items = value;
             if (this.LoadAll)
                 if (value.IsNotEmptyItems())
                 {

@@ -32,10 +32,10 @@ namespace WhisperUI
                   
                 };
             Loaded += Page_Loaded;
-            VM.AddNewCallback = (U) =>
+            VM.AddNewCallback = (element) =>
              {
                  root.Children.Add(
-                     U
+                     element
                      );
              };
             VM.AddNewGrid = root;
@@ -72,10 +72,10 @@ namespace WhisperUI
         }
         private void ReAlignGoBackButtonScreenPosition()
         {
-            var UI = ViewManagementService.FindVisualChild<Button>(this.navUI2);
-            if(UI != null)
+            var button = ViewManagementService.FindVisualChild<Button>(this.navUI2);
+            if(button != null)
             {
-                var pos = UI.TransformToVisual(this) as MatrixTransform;
+                var pos = button.TransformToVisual(this) as MatrixTransform;
                 if(pos != null)
                 {
                     gobackbtnrender.TranslateX = pos.Matrix.OffsetX - 110;

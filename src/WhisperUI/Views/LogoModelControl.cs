@@ -18,10 +18,10 @@ public sealed partial class LogoModelControl : UserControl
         InitializeComponent();
         VM.GetXamlRootCallback = () => this.XamlRoot;
         VM.UISource = () => this;
-        this.Loaded += Llama2LogoControl_Loaded;
+        this.Loaded += LogoModelControl_Loaded;
     }
 
-    private async void Llama2LogoControl_Loaded(object sender, RoutedEventArgs e)
+    private async void LogoModelControl_Loaded(object sender, RoutedEventArgs e)
     {
         await UpdateModelPathAsync();
     }
@@ -61,17 +61,17 @@ public class LogoModelControlViewModel : dalnefen.Toolkit14.ViewModelBase
     {
         ClickCommand = new XamlCommand<String>(async (String c) =>
         {
-            var pageGroups =
+            var navController =
             new ParallaxGalleryControl.SettingsUINavigationController(await ApplicationShared.GetUserPageGroupAsync());
-            pageGroups.Version = 2;
-            pageGroups.GotFocusableControl += (a, b) =>
+            navController.Version = 2;
+            navController.GotFocusableControl += (a, b) =>
             {
                 if (a is Control d)
                 {
                     d.Focus(FocusState.Programmatic);
                 }
             };
-            await WinUI3Helper.DisplayDialogAsync(GetXamlRootCallback(), new LogoControl(), pageGroups);
+            await WinUI3Helper.DisplayDialogAsync(GetXamlRootCallback(), new LogoControl(), navController);
         });
     }
 }

@@ -27,23 +27,23 @@ public sealed partial class MediaInfoPagePage : Page
 
         VM.GetXamlRootCallback = () => this.XamlRoot;
 
-        Loaded += HomePage_Loaded;
+        Loaded += MediaInfoPage_Loaded;
 
 
         if (AppGlobalSettings.IsChatVideoApp)
         {
             this.logo.Visibility = Visibility.Collapsed;
-            this.btn1.Visibility = Visibility.Collapsed;
-            this.btn3.Visibility = Visibility.Collapsed;
+            this.openFileBtn.Visibility = Visibility.Collapsed;
+            this.closeBtn.Visibility = Visibility.Collapsed;
         }
 
         rootGrid.AllowDrop = true;
         rootGrid.DragOver += Grid_DragOver;
         rootGrid.Drop += Grid_Drop;
 
-        rootGrid2.AllowDrop = true;
-        rootGrid2.DragOver += Grid_DragOver;
-        rootGrid2.Drop += Grid_Drop;
+        fileInfoGrid.AllowDrop = true;
+        fileInfoGrid.DragOver += Grid_DragOver;
+        fileInfoGrid.Drop += Grid_Drop;
 
         if (AppGlobalSettings.IsUno5App)
         {
@@ -62,7 +62,7 @@ public sealed partial class MediaInfoPagePage : Page
         }
     }
 
-    private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+    private async void MediaInfoPage_Loaded(object sender, RoutedEventArgs e)
     {
         await this.ThemeColorVM.LoadAsync();
 

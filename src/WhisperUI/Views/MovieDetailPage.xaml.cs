@@ -471,11 +471,11 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			var logobase64 = VM2?.ItemDetail?.LogoBase64;
 			if (logobase64 != null && logobase64.IsNotEmptyItems())
 			{
-				var url = Convert.FromBase64String(logobase64);
+				var logoBytes = Convert.FromBase64String(logobase64);
 				await currentMovieDetailPage.GenericDispatherActionAsync(async () =>
 				{
 					var logo = new Image();
-					SetImageSource(logo, url);
+					SetImageSource(logo, logoBytes);
 					titleLogoGrid.Children.Add(logo);
 					titleLogo.Visibility = Visibility.Visible;
 					titleText.Visibility = Visibility.Collapsed;
@@ -700,10 +700,10 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 	{
 		if (sender != null)
 		{
-			var a = VM2.CurrentSeason.Episodes.FirstOrDefault(c => c.EpisodeIndex == sender.EpisodeIndex);
-			if (a != null)
+			var episode = VM2.CurrentSeason.Episodes.FirstOrDefault(c => c.EpisodeIndex == sender.EpisodeIndex);
+			if (episode != null)
 			{
-				VM2.EpisodeItemSelected(a, source);
+				VM2.EpisodeItemSelected(episode, source);
 			}
 		}
 	}

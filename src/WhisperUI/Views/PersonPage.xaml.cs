@@ -129,17 +129,17 @@ namespace WhisperUI
             set => Set(ref _id, value);
         }
 
-        IPeopleDetail _item2;
+        IPeopleDetail _itemDetail;
         public IPeopleDetail ItemDetail
         {
-            get => _item2;
-            set => Set(ref _item2, value);
+            get => _itemDetail;
+            set => Set(ref _itemDetail, value);
         }
-        Microsoft.UI.Xaml.Controls.Control _ic;
+        Microsoft.UI.Xaml.Controls.Control _itemsControl;
         public Microsoft.UI.Xaml.Controls.Control ItemsControl
         {
-            get => _ic;
-            set => Set(ref _ic, value);
+            get => _itemsControl;
+            set => Set(ref _itemsControl, value);
         }
         public ICustomEvent CustomEvent { get; }
 

@@ -39,7 +39,7 @@ public sealed partial class PersonalWebServerPage : Page
 
 	private async void OpenSettingsDialog_Click(object sender, RoutedEventArgs e)
 	{
-		var nset = new ContentDialog
+		var dialog = new ContentDialog
 		{
 			Title = Extension.Translate("PersonalWebServer_Settings"),
 			PrimaryButtonText = Extension.Translate("PersonalWebServer_Save"),
@@ -67,7 +67,7 @@ public sealed partial class PersonalWebServerPage : Page
 		};
 		panel.Children.Add(hint);
 
-		nset.Content = new ScrollViewer
+		dialog.Content = new ScrollViewer
 		{
 			Content = panel,
 			VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
@@ -75,8 +75,8 @@ public sealed partial class PersonalWebServerPage : Page
 			MaxHeight = 480
 		};
 
-		var ns = await nset.ShowAsync();
-		if (ns == ContentDialogResult.Primary)
+		var result = await dialog.ShowAsync();
+		if (result == ContentDialogResult.Primary)
 		{
 			VM.ListenPort = string.IsNullOrWhiteSpace(portBox.Text) ? "8080" : portBox.Text.Trim();
 		}

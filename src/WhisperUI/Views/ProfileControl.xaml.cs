@@ -45,11 +45,11 @@ namespace WhisperUI
                 this.PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             }
         }
-        ProfileItem headerText;
+        ProfileItem item;
         public ProfileItem Item
         {
-            get => this.headerText;
-            set => this.Set(nameof(Item), ref this.headerText, value);
+            get => this.item;
+            set => this.Set(nameof(Item), ref this.item, value);
         }
 
         public double CHeight { get; set; }
@@ -63,7 +63,7 @@ namespace WhisperUI
         {
             this.CWidtch = cwidth;
             this.CHeight = cheight;
-            this.headerText = item;
+            this.item = item;
              
             this.InitializeComponent();
 

@@ -30,14 +30,14 @@ public sealed partial class ProfileDetailControl : UserControl, INotifyPropertyC
         return false;
     }
 
-    private ProfileItem headerText;
+    private ProfileItem item;
 
     public ProfileItem Item
     {
-        get => headerText;
+        get => item;
         set
         {
-            Set(nameof(Item), ref headerText, value);
+            Set(nameof(Item), ref item, value);
         }
     }
 
@@ -61,11 +61,11 @@ public sealed partial class ProfileDetailControl : UserControl, INotifyPropertyC
                 var r = await GlobalApp.Finder.SetValueAsync($"{GlobalApp.Finder.UserProfileKey}_{p.ID}", p.ToJSONString());
                 if(r && AppGlobalSettings.ProfileID == p.ID)
                 {
-                    var listN = UserPage.Instance?.UserProfiles?.FirstOrDefault(c => !c.Deleted && !c.IsEmpty);
-                    if (listN != null)
+                    var otherProfile = UserPage.Instance?.UserProfiles?.FirstOrDefault(c => !c.Deleted && !c.IsEmpty);
+                    if (otherProfile != null)
                     {
-                        AppGlobalSettings.ProfileID = listN?.ID ?? 0;
-                        AppGlobalSettings.ProfileIcon = listN.Poster;
+                        AppGlobalSettings.ProfileID = otherProfile?.ID ?? 0;
+                        AppGlobalSettings.ProfileIcon = otherProfile.Poster;
                     }
                 }
 
@@ -75,16 +75,16 @@ public sealed partial class ProfileDetailControl : UserControl, INotifyPropertyC
 
         if (cwidth != 126)
         {
-            var os = cwidth / cheight;
+            var aspectRatio = cwidth / cheight;
             CWidtch = XamarinExtension.GetWindowWidth() * 0.9 / maxItem;
-            CHeight = CWidtch / os;
+            CHeight = CWidtch / aspectRatio;
         }
         else
         {
             CWidtch = cwidth;
             CHeight = cheight;
         }
-        this.headerText = item;
+        this.item = item;
         this.InitializeComponent();
         
         titleName.TextChanged += TitleName_TextChanged;

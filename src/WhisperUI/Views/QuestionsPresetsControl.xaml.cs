@@ -4,7 +4,7 @@ namespace WhisperUI;
 
 public sealed partial class QuestionsPresetsControl : UserControl
 {
-    private SimpleCommand RevealExplorerCommand;
+    private SimpleCommand PresetClickCommand;
     private ParallaxGalleryControl.ParallaxGallery ParallaxGalleryInstance;
     /// <summary>Given the prompt of the preset the user clicks.</summary>
     public Action<string> PresetSelected { get; set; }
@@ -13,7 +13,7 @@ public sealed partial class QuestionsPresetsControl : UserControl
 
     public QuestionsPresetsControl()
     {
-        RevealExplorerCommand = new SimpleCommand(async c =>
+        PresetClickCommand = new SimpleCommand(async c =>
         {
             if (c is ChatGPTPreset chatGPTPreset && (await GPTCommon.GetCurrentModelGPTPathAsync()).IsNotEmptyItems())
             {
@@ -35,9 +35,9 @@ public sealed partial class QuestionsPresetsControl : UserControl
             Margin = new Thickness(4),
             Spacing = 8
         };
-        foreach (var border in presets.Select(CreateTile))
+        foreach (var tile in presets.Select(CreateTile))
         {
-            stackPanel.Children.Add(border);
+            stackPanel.Children.Add(tile);
         }
         root.Children.Add(stackPanel);
     }
@@ -49,7 +49,7 @@ public sealed partial class QuestionsPresetsControl : UserControl
             Description = c.desciption.Translate(),
             DataContext = c,
             Title = c.title.Translate(),
-            ClickCommand = RevealExplorerCommand,
+            ClickCommand = PresetClickCommand,
             Source = new FuncConverter().Convert(c.icon, null, "IconFileToImageConverter_", null)
         };
     }

@@ -77,10 +77,10 @@ public sealed partial class ShellPSPage : Page
 
     private async void NavView_SelectionChanged(NavigationView sender, NavigationViewSelectionChangedEventArgs args)
     {
-        var e = args.SelectedItem as NavigationViewItem;
-        if (e != null)
+        var item = args.SelectedItem as NavigationViewItem;
+        if (item != null)
         {
-            switch (e.Tag.ToString())
+            switch (item.Tag.ToString())
             {
                 case "PickFile":
                     statusBar.Visibility = Visibility.Visible;

@@ -99,12 +99,12 @@ namespace WhisperUI
 
 
 
-                var transform2 = nextbtn.TransformToVisual(this) as Microsoft.UI.Xaml.Media.MatrixTransform;
+                var transform = nextbtn.TransformToVisual(this) as Microsoft.UI.Xaml.Media.MatrixTransform;
 
-                if (transform2 != null)
+                if (transform != null)
                 {
-                    gobackbtnrender.TranslateX = transform2.Matrix.OffsetX - 110;
-                    gobackbtnrender.TranslateY = transform2.Matrix.OffsetY;
+                    gobackbtnrender.TranslateX = transform.Matrix.OffsetX - 110;
+                    gobackbtnrender.TranslateY = transform.Matrix.OffsetY;
 
                 }
 

@@ -107,7 +107,7 @@ namespace WhisperUI
         {
             get
             {
-                return (object)this.GetValue(SourceProperty);
+                return this.GetValue(SourceProperty);
             }
 
             set

@@ -38,7 +38,7 @@ public sealed partial class SoftDeckButtonControl : UserControl
     {
         this.InitializeComponent();
 
-        this.ClickedButtonCommand = new SimpleCommand(async storageFile =>
+        this.ClickedButtonCommand = new SimpleCommand(async parameter =>
         {
             PropertyChanged?.Invoke(this, new(Clicked));
         });

@@ -305,11 +305,11 @@ public sealed partial class SoftDeckPage : Page
                         var img = json?.GetStringValue("IconPath");
                         if (img.IsNotEmptyItems())
                         {
-                            Image __image = new Image();
+                            Image image = new Image();
                             var bitmap = new BitmapImage();
                             bitmap.UriSource = new Uri(img);
-                            __image.Source = bitmap;
-                            button.Source = __image;
+                            image.Source = bitmap;
+                            button.Source = image;
                         }
                         await SetupPluginItemAsync(plugin, p, json);
                     }

@@ -36,8 +36,7 @@ namespace WhisperUI
                     openPicker.SuggestedStartLocation = Windows.Storage.Pickers.PickerLocationId.DocumentsLibrary;
                     openPicker.FileTypeFilter.Add("*");
                     GlobalApp.Initialize(openPicker);
-                    var selectedFile = await openPicker.PickSingleFileAsync();
-                    file = selectedFile;
+                    file = await openPicker.PickSingleFileAsync();
                 }
 
                 if (file != null && GlobalApp.IsAvailable(file))

@@ -37,7 +37,7 @@ namespace WhisperUI
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(object), typeof(SoftDeckPluginPowershellControl), new PropertyMetadata(null));
         public object Source
         {
-            get => (object)GetValue(SourceProperty);
+            get => GetValue(SourceProperty);
             set
             {
                 SetValue(SourceProperty, value);

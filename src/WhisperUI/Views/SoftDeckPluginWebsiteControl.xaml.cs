@@ -42,7 +42,7 @@ public sealed partial class SoftDeckPluginWebsiteControl : UserControl, ISoftDec
     public string Id { get; set; } = null!;
 
     public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
-    public object Source { get => (object)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
+    public object Source { get => GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
     public string Link { get => (string)GetValue(LinkProperty); set => SetValue(LinkProperty, value); }
 
     public event PropertyChangedEventHandler? PropertyChanged;

@@ -108,7 +108,7 @@ namespace WhisperUI
 
         public override async Task LoadAsync()
         {
-            using var bb = MakeBusy();
+            using var busy = MakeBusy();
             using var _ = this.customEvent.StartOp(nameof(TTSCreateVoiceControlViewModel) + "_" + nameof(LoadAsync));
         }
 

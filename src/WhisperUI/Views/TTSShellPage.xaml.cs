@@ -84,7 +84,7 @@ namespace WhisperUI
         public object MainGrid { get => root; }
         private async void Page_Loaded(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
         {
-            await xut();
+            await LoadViewModelDelayedAsync();
         }
         private async Task NavigateToMenuItem(dalnefen.Toolkit14.MenuItem menu)
         {
@@ -106,7 +106,7 @@ namespace WhisperUI
         }
         public Microsoft.UI.Xaml.Controls.UIElementCollection Root => this.root.Children;
 
-        private async Task xut()
+        private async Task LoadViewModelDelayedAsync()
         {
             await Task.Delay(500);
             IOC.RunAtUI(async () =>

@@ -23,7 +23,7 @@ public sealed partial class TranslateProPage : Page
     public TranslateProPage()
     {
         InitializeComponent();
-        Loaded += ChatLLMPage_Loaded;
+        Loaded += TranslateProPage_Loaded;
         VM.WindowAccessor.ColorChanged += WindowAccessor_ColorChanged;
 
         VM.GetXamlRootCallback = () => { return XamlRoot; };
@@ -63,23 +63,23 @@ public sealed partial class TranslateProPage : Page
     void WindowAccessor_ColorChanged(object sender, EventArgs e)
     {
         var res = Application.Current.Resources;
-        var ForegroundColor = res["ToggleButtonBackgroundChecked"] as Brush;
-        if (ForegroundColor != null)
+        var brush = res["ToggleButtonBackgroundChecked"] as Brush;
+        if (brush != null)
         {
-            resetBtn.Background = ForegroundColor;
-            sendBtn.Foreground = ForegroundColor;
-            stopBtn.Foreground = ForegroundColor;
-            stopBtn.BorderBrush = ForegroundColor;
+            resetBtn.Background = brush;
+            sendBtn.Foreground = brush;
+            stopBtn.Foreground = brush;
+            stopBtn.BorderBrush = brush;
             // 获取转换器
             var converter = Resources["BoolToBrushConverter"] as BoolToBrushConverter;
             if (converter != null)
             {
-                converter.FalseBrush = ForegroundColor;
+                converter.FalseBrush = brush;
             }
         }
     }
 
-    async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    async void TranslateProPage_Loaded(object sender, RoutedEventArgs e)
     {
         await LoadAfterDelayAsync();
         VM.PropertyChanged += VM_PropertyChanged;

@@ -34,9 +34,7 @@ public sealed partial class FloatWindow : Window
         wm.WindowMessageReceived += Wm_WindowMessageReceived;
         wm.WindowStateChanged += Wm_WindowStateChanged;
 
-        var b = new DesktopAcrylicBackdrop();
-
-        SystemBackdrop = b;
+        SystemBackdrop = new DesktopAcrylicBackdrop();
         var tb = _apw.TitleBar;
         tb.BackgroundColor = Microsoft.UI.Colors.Transparent;
         tb.ForegroundColor = Microsoft.UI.Colors.Transparent;
