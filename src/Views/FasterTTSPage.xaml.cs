@@ -18,7 +18,7 @@ public sealed partial class FasterTTSPage : Page
     {
         this.InitializeComponent();
 
-        this.Loaded += ChatLLMPage_Loaded;
+        this.Loaded += FasterTTSPage_Loaded;
 
         VM.GetXamlRootCallback = () => this.XamlRoot;
         VM.RelativeProgress = rbar;
@@ -51,7 +51,7 @@ public sealed partial class FasterTTSPage : Page
         }
     }
 
-    async private void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    async private void FasterTTSPage_Loaded(object sender, RoutedEventArgs e)
     {
     }
 }

@@ -18,7 +18,7 @@ public sealed partial class HeicConversionPage : Page
 
         VM.GetXamlRootCallback = () => this.XamlRoot;
 
-        this.Loaded += HomePage_Loaded;
+        this.Loaded += HeicConversionPage_Loaded;
 
         if (AppGlobalSettings.IsAacStudioApp)
         {
@@ -55,7 +55,7 @@ public sealed partial class HeicConversionPage : Page
         this.rootGrid.Drop += Grid_Drop;
     }
 
-    private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+    private async void HeicConversionPage_Loaded(object sender, RoutedEventArgs e)
     {
         await VM.LoadAsync();
     }

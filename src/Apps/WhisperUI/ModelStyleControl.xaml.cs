@@ -28,10 +28,10 @@ public sealed partial class ModelStyleControl : UserControl
     {
         InitializeComponent();
 
-        Loaded += BSPage_Loaded;
+        Loaded += ModelStyleControl_Loaded;
     }
 
-    private async void BSPage_Loaded(object sender, RoutedEventArgs e)
+    private async void ModelStyleControl_Loaded(object sender, RoutedEventArgs e)
     {
         VM.MenuItemSelected += ColorsItemsBoard_Click;
         await VM.LoadAsync();

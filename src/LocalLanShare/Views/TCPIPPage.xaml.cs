@@ -23,10 +23,10 @@ public sealed partial class TCPIPPage : Page
         HomePage_ListenAt.Content = "Code_HomePage_ListenAt".Translate();
         HomePage_Port.Content = "Code_HomePage_Port".Translate();
         HomePage_STOP.Text = "Code_HomePage_STOP".Translate();
-        Loaded += MainPage_Loaded;
+        Loaded += TCPIPPage_Loaded;
     }
 
-    private async void MainPage_Loaded(object sender, RoutedEventArgs e)
+    private async void TCPIPPage_Loaded(object sender, RoutedEventArgs e)
     {
         await VM.LoadAsync();
     }

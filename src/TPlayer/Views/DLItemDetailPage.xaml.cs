@@ -18,7 +18,7 @@ namespace TPlayer.Views
         {
             this.InitializeComponent();
 
-            this.Loaded += HomePage_Loaded;
+            this.Loaded += DLItemDetailPage_Loaded;
             this.Loaded += DLItemControl_Loaded;
             this.Unloaded += DLItemControl_Unloaded;
             VM.GotoFilesCallback = new Action(() =>
@@ -37,7 +37,7 @@ namespace TPlayer.Views
             VM.StartListen();
         }
 
-        private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+        private async void DLItemDetailPage_Loaded(object sender, RoutedEventArgs e)
         { 
 
         }    

@@ -31,7 +31,7 @@ namespace WhisperUI
             };
             VM.GetXamlRootCallback = () => this.XamlRoot;
 
-            this.Loaded += HomePage_Loaded;
+            this.Loaded += AIDOCXQnAPage_Loaded;
             this.Unloaded += Page_Unloaded;
 
             VM.AskProgressBar = askProgressBar;
@@ -48,7 +48,7 @@ namespace WhisperUI
             }
         }
 
-        private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+        private async void AIDOCXQnAPage_Loaded(object sender, RoutedEventArgs e)
         {
             await ThemeColorVM.LoadAsync();
             await VM.LoadAsync();

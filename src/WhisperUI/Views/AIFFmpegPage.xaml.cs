@@ -22,7 +22,7 @@ namespace WhisperUI
            
             InitializeComponent();  // Initialize the component
             VM.GetXamlRootCallback = ()=>this.XamlRoot;
-            this.Loaded += HomePage_Loaded;
+            this.Loaded += AIFFmpegPage_Loaded;
             if (AppGlobalSettings.IsUno5App)
             {
                 ThemeColorVM.GetXamlRootCallback = () => this.XamlRoot;
@@ -38,7 +38,7 @@ namespace WhisperUI
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+        private async void AIFFmpegPage_Loaded(object sender, RoutedEventArgs e)
         {
             await ThemeColorVM.LoadAsync();
             await VM.LoadAsync();

@@ -31,7 +31,7 @@ public sealed partial class AIXLSXQnAPage : Page
         };
 
         VM.GetXamlRootCallback = () => XamlRoot;
-        this.Loaded += HomePage_Loaded;
+        this.Loaded += AIXLSXQnAPage_Loaded;
         this.Unloaded += Page_Unloaded;
         VM.AskProgressBar = askProgressBar;
         VM.AskProgressBar.MinDuration = TimeSpan.FromSeconds(20);
@@ -52,7 +52,7 @@ public sealed partial class AIXLSXQnAPage : Page
         }
     }
 
-    private async void HomePage_Loaded(object sender, RoutedEventArgs e)
+    private async void AIXLSXQnAPage_Loaded(object sender, RoutedEventArgs e)
     {
         await ThemeColorVM.LoadAsync();
         await VM.LoadAsync();

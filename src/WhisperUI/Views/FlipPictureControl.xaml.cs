@@ -78,9 +78,9 @@ namespace WhisperUI
         {
             InitializeComponent();
             _source.ItemUpdated += Service_ItemUpdated;
-            this.Loaded += CoverControl_Loaded;
+            this.Loaded += FlipPictureControl_Loaded;
         }
-        private async void CoverControl_Loaded(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
+        private async void FlipPictureControl_Loaded(object sender, Microsoft.UI.Xaml.RoutedEventArgs e)
         {
             if (Item?.IMDbId != null)
             {

@@ -52,7 +52,7 @@ namespace WhisperUI
                 RemoveSaveLocation();
             });
             this.InitializeComponent();
-            this.Loaded += BSPage_Loaded;
+            this.Loaded += GPTStatusBarControl_Loaded;
             this.UpdateThemeColor();
             this.VM.WindowAccessor.ColorChanged += WindowAccessor_ColorChanged;
         }
@@ -70,7 +70,7 @@ namespace WhisperUI
             }
         }
 
-        private async void BSPage_Loaded(object sender, RoutedEventArgs e)
+        private async void GPTStatusBarControl_Loaded(object sender, RoutedEventArgs e)
         {
             await this.VM.LoadAsync();
             this.UpdateCurrentModelFolder();

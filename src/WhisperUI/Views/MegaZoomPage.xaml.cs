@@ -15,7 +15,7 @@ namespace WhisperUI
         public MegaZoomPage()
         {
             this.InitializeComponent();
-            this.Loaded += this.ChatLLMPage_Loaded;
+            this.Loaded += this.MegaZoomPage_Loaded;
             // Init VM
 
             VM.GetXamlRootCallback = () =>
@@ -85,7 +85,7 @@ namespace WhisperUI
             #endregion
 
         }
-        private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+        private async void MegaZoomPage_Loaded(object sender, RoutedEventArgs e)
         {
             await Task.Delay(500);
             IOC.RunAtUI(async () =>

@@ -23,14 +23,14 @@ public sealed partial class ModelsPage : Page
     {
         this.InitializeComponent();
 
-        this.Loaded += DictationPage_Loaded;
+        this.Loaded += ModelsPage_Loaded;
         VM.GetXamlRootCallback = () =>
         {
             return this.XamlRoot;
         };
     }
 
-    private async void DictationPage_Loaded(object sender, RoutedEventArgs e)
+    private async void ModelsPage_Loaded(object sender, RoutedEventArgs e)
     {
         await VM.LoadAsync();
 

@@ -19,11 +19,11 @@ public sealed partial class MultiplePickerControl
     public MultiplePickerControl()
     {
         InitializeComponent();
-        Loaded += BuyProControl_Loaded;
+        Loaded += MultiplePickerControl_Loaded;
         VM.GetXamlRootCallback = () => XamlRoot;
     }
 
-    private async void BuyProControl_Loaded(object sender, RoutedEventArgs e)
+    private async void MultiplePickerControl_Loaded(object sender, RoutedEventArgs e)
     {
     }
 }

@@ -21,10 +21,10 @@ public sealed partial class QuestionsPresetsControl : UserControl
             }
         });
         this.InitializeComponent();
-        Loaded += BSPage_Loaded;
+        Loaded += QuestionsPresetsControl_Loaded;
     }
 
-    private async void BSPage_Loaded(object sender, RoutedEventArgs e)
+    private async void QuestionsPresetsControl_Loaded(object sender, RoutedEventArgs e)
     {
         root.Children.Clear();
         var presets = await VM.GetPresetsAsync();

@@ -36,7 +36,7 @@ public sealed partial class SoftDeckPage : Page
         cvs.Source = CreateItems();
 
         ReloadPopulateGridWithButtons();
-        this.Loaded += ChatLLMPage_Loaded;
+        this.Loaded += SoftDeckPage_Loaded;
         VM.GetXamlRootCallback = () => this.XamlRoot;
 
         VM.PropertyChanged += (a, b) =>
@@ -318,7 +318,7 @@ public sealed partial class SoftDeckPage : Page
         }
     }
 
-    private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    private async void SoftDeckPage_Loaded(object sender, RoutedEventArgs e)
     {
         await LoadViewModelDelayedAsync();
     }

@@ -17,7 +17,7 @@ public sealed partial class StableDiffusionPage : Page
     {
        
         InitializeComponent();
-        Loaded += ChatLLMPage_Loaded;
+        Loaded += StableDiffusionPage_Loaded;
 
         VM.GetXamlRootCallback = () => this.XamlRoot;
         VM.RelativeProgress = rbar;
@@ -81,7 +81,7 @@ public sealed partial class StableDiffusionPage : Page
         }
     }
 
-    private async void ChatLLMPage_Loaded(object sender, RoutedEventArgs e)
+    private async void StableDiffusionPage_Loaded(object sender, RoutedEventArgs e)
     {
         await Task.Delay(500);
         IOC.RunAtUI(async () =>
