@@ -117,14 +117,14 @@ public sealed partial class GemmaAIChatPage : Page
 
     private string GetInputText()
     {
-        return inpuinputBox.Text;
+        return inputBox.Text;
     }
 
     private void SetInputText(string text)
     {
         IOC.RunAtUI(() =>
         {
-            inpuinputBox.Text = text;
+            inputBox.Text = text;
         });
     }
 

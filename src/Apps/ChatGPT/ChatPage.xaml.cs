@@ -78,7 +78,7 @@ public sealed partial class ChatPage : Page
     private void ClearMessageInput()
     {
         InputMessage = string.Empty;
-        inpuinputBox.Text = string.Empty;
+        inputBox.Text = string.Empty;
     }
     #endregion Constructor
 
