@@ -44,8 +44,8 @@ public sealed partial class ShellIWPage : Microsoft.UI.Xaml.Controls.Page
         VM.AddNewGrid = root;
 
         logvb.Visibility = Visibility.Visible;
-        navUI2.Visibility = Visibility.Visible;
-        navUI2.SelectionChanged += async (a, b) => { await NavigateToMenuItem(b); };
+        navUI.Visibility = Visibility.Visible;
+        navUI.SelectionChanged += async (a, b) => { await NavigateToMenuItem(b); };
 
         VM.PropertyChanged += (a, b) =>
         {
@@ -68,7 +68,7 @@ public sealed partial class ShellIWPage : Microsoft.UI.Xaml.Controls.Page
 
     private void ReAlignGoBackButtonScreenPosition()
     {
-        var targetButton = ViewManagementService.FindVisualChild<Button>(navUI2);
+        var targetButton = ViewManagementService.FindVisualChild<Button>(navUI);
         if (targetButton != null)
         {
             var transform = (targetButton.TransformToVisual(this) as MatrixTransform);

@@ -32,8 +32,8 @@ public sealed partial class ShellMainPage : Page
         };
         VM.AddNewGrid = root;
         logvb.Visibility = Microsoft.UI.Xaml.Visibility.Visible;
-        navUI2.Visibility = Microsoft.UI.Xaml.Visibility.Visible;
-        navUI2.SelectionChanged += async (a, b) =>
+        navUI.Visibility = Microsoft.UI.Xaml.Visibility.Visible;
+        navUI.SelectionChanged += async (a, b) =>
         {
             await NavigateToMenuItem(b);
         };
@@ -57,7 +57,7 @@ public sealed partial class ShellMainPage : Page
     private void ReAlignGoBackButtonScreenPosition()
     {
         var button
-            = ViewManagementService.FindVisualChild<Button>(navUI2);
+            = ViewManagementService.FindVisualChild<Button>(navUI);
         // this is the finall position on the UI matters
         if (button != null)
         {

@@ -42,8 +42,8 @@ namespace WhisperUI
 
             this.logvb.Visibility = Visibility.Visible;
 
-            this.navUI2.Visibility = Visibility.Visible;
-            this.navUI2.SelectionChanged += async (NavigationCapsule a, global::dalnefen.Toolkit14.MenuItem b) => { await NavigateToMenuItem(b); };
+            this.navUI.Visibility = Visibility.Visible;
+            this.navUI.SelectionChanged += async (NavigationCapsule a, global::dalnefen.Toolkit14.MenuItem b) => { await NavigateToMenuItem(b); };
 
 
             this.VM.PropertyChanged += (a, b) =>
@@ -64,7 +64,7 @@ namespace WhisperUI
 
         private void ReAlignGoBackButtonScreenPosition()
         {
-            var item = global::WhisperUI.ViewManagementService.FindVisualChild<global::Microsoft.UI.Xaml.Controls.Button>(this.navUI2);
+            var item = global::WhisperUI.ViewManagementService.FindVisualChild<global::Microsoft.UI.Xaml.Controls.Button>(this.navUI);
 
             if (item != null)
             {

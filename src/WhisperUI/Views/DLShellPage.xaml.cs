@@ -47,8 +47,8 @@ namespace WhisperUI
 
             logvb.Visibility = Visibility.Visible;
 
-            navUI2.Visibility = Visibility.Visible;
-            navUI2.SelectionChanged += async (a, b) =>
+            navUI.Visibility = Visibility.Visible;
+            navUI.SelectionChanged += async (a, b) =>
             {
                 await this.NavigateToMenuItem(b);
             };
@@ -96,7 +96,7 @@ namespace WhisperUI
 
         private void ReAlignGoBackButtonScreenPosition()
         {
-            var ctrl = ViewManagementService.FindVisualChild<Button>(this.navUI2);
+            var ctrl = ViewManagementService.FindVisualChild<Button>(this.navUI);
             if (ctrl != null)
             {
                 var transform = ctrl.TransformToVisual(this) as Microsoft.UI.Xaml.Media.MatrixTransform;

@@ -40,8 +40,8 @@ namespace WhisperUI
              };
             VM.AddNewGrid = root;
             logvb.Visibility = Visibility.Visible;
-            navUI2.Visibility = Visibility.Visible;
-            navUI2.SelectionChanged += async (a,b)=>
+            navUI.Visibility = Visibility.Visible;
+            navUI.SelectionChanged += async (a,b)=>
             {
                 await NavigateToMenuItem(b);
             };
@@ -72,7 +72,7 @@ namespace WhisperUI
         }
         private void ReAlignGoBackButtonScreenPosition()
         {
-            var button = ViewManagementService.FindVisualChild<Button>(this.navUI2);
+            var button = ViewManagementService.FindVisualChild<Button>(this.navUI);
             if(button != null)
             {
                 var pos = button.TransformToVisual(this) as MatrixTransform;

@@ -25,7 +25,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 {
 	public static double Sec = 1d;
 
-	MoviePageViewModel VM2 = IOC.Container.GetInstance<MoviePageViewModel>();
+	MoviePageViewModel VM = IOC.Container.GetInstance<MoviePageViewModel>();
 
 	SimpleCommand? MoreCommand;
 
@@ -153,17 +153,17 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 					 {
 						 if (a == "TT_Download".Translate())
 						 {
-							 VM2.PlaybackCommand?.Execute("download");
+							 VM.PlaybackCommand?.Execute("download");
 						 }
 						 else if (a == "TT_Tagaswatched".Translate())
 						 {
-							 var key = VM2.Item == null ? null : GlobalApp.Finder.WatchedKeyFull(IMDbID, 0, 0);
+							 var key = VM.Item == null ? null : GlobalApp.Finder.WatchedKeyFull(IMDbID, 0, 0);
 							 await GlobalApp.Finder.SetValueAsync(key, DateTime.Now.ToBinary().ToString());
 							 await GlobalApp.Finder.GetValuesAsync(GlobalApp.Finder.WatchedKey, false, null);
 						 }
 						 else if (a == "TT_Tagasunwatched".Translate())
 						 {
-							 var key = VM2.Item == null ? null : GlobalApp.Finder.WatchedKeyDeleteFull(IMDbID, 0, 0);
+							 var key = VM.Item == null ? null : GlobalApp.Finder.WatchedKeyDeleteFull(IMDbID, 0, 0);
 							 await GlobalApp.Finder.DeleteAsync(key);
 							 await GlobalApp.Finder.GetValuesAsync(GlobalApp.Finder.WatchedKey, false, null);
 						 }
@@ -173,7 +173,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 						 }
 					 },
 					 item => item ?? "", moreButton,
-					 this, $"{VM2.MovieBasic?.Title} - {(VM2.MovieBasic?.Year)}", "", false,
+					 this, $"{VM.MovieBasic?.Title} - {(VM.MovieBasic?.Year)}", "", false,
 					 TheModalParent, null, true, true, null, null, null, null, null);
 			}
 			catch (Exception exc)
@@ -185,7 +185,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 
 		ChangeSeasonCommand = new SimpleCommand(_ =>
 		{
-			VM2.ChangeSeasonCommand?.Execute(null);
+			VM.ChangeSeasonCommand?.Execute(null);
 		});
 
 		AddWatchlistCommand = new SimpleCommand(async c =>
@@ -193,8 +193,8 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			try
 			{
 				AppGlobalSettings.TryVibration();
-				await VM2.ToggleLiledAsync();
-				UpdateWatchListFontIcon(VM2.IsLiked);
+				await VM.ToggleLiledAsync();
+				UpdateWatchListFontIcon(VM.IsLiked);
 			}
 			catch (Exception exc)
 			{
@@ -210,7 +210,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			TheModalParent = DroidRootPage.Instance?.TheParent ?? root.Children;
 		}
 
-		this.VM2.MoreCallback = new Action(() =>
+		this.VM.MoreCallback = new Action(() =>
 		{
 			MoreCommand?.Execute(null);
 		});
@@ -284,9 +284,9 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			}
 		}
 
-		this.VM2.PageAccessor.CurrentMovieDetailPage.PlayButton = playButton;
-		this.VM2.PageAccessor.CurrentMovieDetailPage.SeasonButton = changeSeasonButton;
-		this.VM2.PageAccessor.CurrentMovieDetailPage.ThePage = this;
+		this.VM.PageAccessor.CurrentMovieDetailPage.PlayButton = playButton;
+		this.VM.PageAccessor.CurrentMovieDetailPage.SeasonButton = changeSeasonButton;
+		this.VM.PageAccessor.CurrentMovieDetailPage.ThePage = this;
 
 		TRAILERText.Text = "TT_TRAILERText".Translate();
 
@@ -309,10 +309,10 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			}
 		}
 
-		VM2.PropertyChanged += VM2_PropertyChanged;
-		if (VM2.CastManager != null)
+		VM.PropertyChanged += VM_PropertyChanged;
+		if (VM.CastManager != null)
 		{
-			VM2.CastManager.IsCastingChanged += CastManager_IsCastingChanged;
+			VM.CastManager.IsCastingChanged += CastManager_IsCastingChanged;
 		}
 	}
 
@@ -323,7 +323,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			return;
 		}
 
-		VM2.EpisodeItemSelected(item, null);
+		VM.EpisodeItemSelected(item, null);
 	}
 
 	private void CastManager_IsCastingChanged(object? sender, EventArgs e)
@@ -340,17 +340,17 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 		return null;
 	}
 
-	private async void VM2_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+	private async void VM_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
 	{
 		var currentMovieDetailPage = this;
 
-		if (e.PropertyName == "Poster" && VM2.CurrentSeason != null)
+		if (e.PropertyName == "Poster" && VM.CurrentSeason != null)
 		{
-			VM2.ThePoster = VM2.Poster;
+			VM.ThePoster = VM.Poster;
 		}
 		else if (e.PropertyName == "IsLiked")
 		{
-			UpdateWatchListFontIcon(VM2.IsLiked);
+			UpdateWatchListFontIcon(VM.IsLiked);
 		}
 		else if (e.PropertyName == "CurrentSeason")
 		{
@@ -358,7 +358,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 		}
 		else if (e.PropertyName == "Completed")
 		{
-			if (VM2.CurrentSeason != null)
+			if (VM.CurrentSeason != null)
 			{
 				if (!tab.Items.Any(c => c.Key == "EPISODES"))
 				{
@@ -366,7 +366,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 				}
 			}
 
-			if (VM2.BelongsToCollection?.Payload is ICollectionItem item)
+			if (VM.BelongsToCollection?.Payload is ICollectionItem item)
 			{
 				if (item.IMDbs.IsNotEmptyItems())
 				{
@@ -395,7 +395,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 				}
 			}
 
-			var suggestions = VM2?.ItemDetail?.RelatedIMDbIds?.Select(c => new MoviesFinder.IMDbItem() { IMDbId = c }).ToArray();
+			var suggestions = VM?.ItemDetail?.RelatedIMDbIds?.Select(c => new MoviesFinder.IMDbItem() { IMDbId = c }).ToArray();
 
 			if (suggestions.IsNotEmptyItems())
 			{
@@ -422,7 +422,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 				}
 			}
 
-			var peoples = VM2.PeoplesItems?.ToArray();
+			var peoples = VM.PeoplesItems?.ToArray();
 
 			if (peoples.IsNotEmptyItems())
 			{
@@ -461,14 +461,14 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 		}
 		else if (e.PropertyName == "ItemDetail")
 		{
-			var vm = VM2?.ItemDetail;
+			var vm = VM?.ItemDetail;
 
 			if (vm != null && vm.OriginalTitle.IsNotEmptyItems() && vm.Title.IsNotEmptyItems() && vm.OriginalTitle == vm.Title)
 			{
 				vm.OriginalTitle = string.Empty;
 			}
 
-			var logobase64 = VM2?.ItemDetail?.LogoBase64;
+			var logobase64 = VM?.ItemDetail?.LogoBase64;
 			if (logobase64 != null && logobase64.IsNotEmptyItems())
 			{
 				var logoBytes = Convert.FromBase64String(logobase64);
@@ -502,7 +502,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 	{
 		get
 		{
-			return VM2.GoogleTV.IsCasting || (AppGlobalSettings.CastToDevice && AppGlobalSettings.CurrentDevice.IsNotEmptyItems());
+			return VM.GoogleTV.IsCasting || (AppGlobalSettings.CastToDevice && AppGlobalSettings.CurrentDevice.IsNotEmptyItems());
 		}
 	}
 
@@ -558,13 +558,13 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 	{
 		string? thumbnail = null;
 
-		if (poster && VM2.CurrentSeason != null && !String.IsNullOrEmpty(VM2.CurrentSeason.PosterUrl))
+		if (poster && VM.CurrentSeason != null && !String.IsNullOrEmpty(VM.CurrentSeason.PosterUrl))
 		{
-			thumbnail = VM2.CurrentSeason.PosterUrl;
+			thumbnail = VM.CurrentSeason.PosterUrl;
 		}
 
 		string httpPosterUrl = null;
-		if (this.IMDbID != null && VM2.MovieBasic is IMovie imdb)
+		if (this.IMDbID != null && VM.MovieBasic is IMovie imdb)
 		{
 			var posterUrl = poster ? imdb.PosterUrl : imdb.PictureUrl;
 			if (!string.IsNullOrEmpty(thumbnail))
@@ -578,7 +578,7 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			}
 		}
 
-		VM2.ThePoster = httpPosterUrl;
+		VM.ThePoster = httpPosterUrl;
 	}
 
 	public void RaiseOnNavigatedTo(object e)
@@ -614,18 +614,18 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 			return;
 		}
 		_inited = true;
-		VM2.PropertyChanged += (s, a) =>
+		VM.PropertyChanged += (s, a) =>
 		{
-			if (a.PropertyName == nameof(VM2.DownloadProgress))
+			if (a.PropertyName == nameof(VM.DownloadProgress))
 			{
-				DownloadProgress = VM2.DownloadProgress;
+				DownloadProgress = VM.DownloadProgress;
 				PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(DownloadProgress)));
 			}
 		};
-		await VM2.LoadAsync(IMDbID);
-		BestFile = VM2.BestFile;
+		await VM.LoadAsync(IMDbID);
+		BestFile = VM.BestFile;
 		PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(BestFile)));
-		UpdateWatchListFontIcon(VM2.IsLiked);
+		UpdateWatchListFontIcon(VM.IsLiked);
 		ChangeCastToDevice();
 	}
 
@@ -700,10 +700,10 @@ public sealed partial class MovieDetailPage : Page, INotifyPropertyChanged, IHas
 	{
 		if (sender != null)
 		{
-			var episode = VM2.CurrentSeason.Episodes.FirstOrDefault(c => c.EpisodeIndex == sender.EpisodeIndex);
+			var episode = VM.CurrentSeason.Episodes.FirstOrDefault(c => c.EpisodeIndex == sender.EpisodeIndex);
 			if (episode != null)
 			{
-				VM2.EpisodeItemSelected(episode, source);
+				VM.EpisodeItemSelected(episode, source);
 			}
 		}
 	}

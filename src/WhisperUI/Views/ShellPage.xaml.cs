@@ -45,8 +45,8 @@ namespace WhisperUI
             VM.AddNewGrid = root;
             logvb.Visibility = Visibility.Visible;
 
-            navUI2.Visibility = Visibility.Visible;
-            navUI2.SelectionChanged += async (a, b) =>
+            navUI.Visibility = Visibility.Visible;
+            navUI.SelectionChanged += async (a, b) =>
             {
                 await NavigateToMenuItem(b);
             };
@@ -93,7 +93,7 @@ namespace WhisperUI
 
         void ReAlignGoBackButtonScreenPosition()
         {
-            var nextbtn = ViewManagementService.FindVisualChild<Button>(navUI2);
+            var nextbtn = ViewManagementService.FindVisualChild<Button>(navUI);
             if (nextbtn != null)
             {
 

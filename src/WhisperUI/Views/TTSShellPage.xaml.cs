@@ -34,8 +34,8 @@ namespace WhisperUI
             VM.AddNewGrid = this.root;
             this.logvb.Visibility = Microsoft.UI.Xaml.Visibility.Visible;
 
-            this.navUI2.Visibility = Microsoft.UI.Xaml.Visibility.Visible;
-            this.navUI2.SelectionChanged += (async (a, b) =>
+            this.navUI.Visibility = Microsoft.UI.Xaml.Visibility.Visible;
+            this.navUI.SelectionChanged += (async (a, b) =>
             {
                 await NavigateToMenuItem(b);
             });
@@ -69,7 +69,7 @@ namespace WhisperUI
         }
         private void ReAlignGoBackButtonScreenPosition()
         {
-            var goBtn = ViewManagementService.FindVisualChild<Button>(this.navUI2);
+            var goBtn = ViewManagementService.FindVisualChild<Button>(this.navUI);
             if (goBtn != null)
             {
                 var gt = goBtn.TransformToVisual(this) as MatrixTransform;
