@@ -12,14 +12,8 @@ public sealed partial class ChatImageBubbleControl : UserControl
   public ChatImageBubbleControl()
   {
     InitializeComponent();
-  }
-
-  public MessageItem Message
-  {
-    get => (MessageItem)GetValue(MessageProperty);
-    set
+    RegisterPropertyChangedCallback(MessageProperty, (a, b) =>
     {
-      SetValue(MessageProperty, value);
       VM.Item = this.Message;
       if (VM.Item != null)
       {
@@ -30,6 +24,12 @@ public sealed partial class ChatImageBubbleControl : UserControl
       {
         await VM.LoadAsync();
       });
-    }
+    });
+  }
+
+  public MessageItem Message
+  {
+    get => (MessageItem)GetValue(MessageProperty);
+    set => SetValue(MessageProperty, value);
   }
 }
