@@ -492,6 +492,9 @@ public class DownloaderTests : IDisposable
         add.FilePath = notTorrent;
         Assert.False(await add.AddAsync(start: false));
         Assert.NotNull(add.Status);
+        File.Delete(notTorrent);   // the chosen file is gone when a download button is pressed
+        Assert.False(await add.AddAsync(start: false));
+        Assert.Contains("notes.txt", add.Status);
         add.FilePath = null;
         add.QueryText = "magnet:?dn=no-hash";
         Assert.False(await add.AddAsync(start: false));

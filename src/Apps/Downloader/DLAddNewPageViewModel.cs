@@ -84,10 +84,10 @@ public class DLAddNewPageViewModel : ViewModelBase
     /// <summary>Adds the source; returns whether it was taken, and goes back when it was.</summary>
     public async Task<bool> AddAsync(bool start)
     {
-        var source = Source();
-        if (source == null) return false;
         try
         {
+            var source = Source();
+            if (source == null) return false;
             if (source.StartsWith("http", StringComparison.OrdinalIgnoreCase) && _aria2 is DownloadManager aria2)
             {
                 await aria2.StartAsync();
