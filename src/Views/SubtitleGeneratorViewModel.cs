@@ -123,7 +123,7 @@ public class SubtitleGeneratorViewModel : ViewModelBase
                 _cancel.Token.ThrowIfCancellationRequested();
                 var offset = TimeSpan.FromSeconds((double)at / WhisperEngine.SampleRate);
                 var part = samples.AsMemory(at, Math.Min(chunk, samples.Length - at));
-                var found = await Task.Run(() => WhisperEngine.Transcribe(part.Span, SelectedSourceLanguage, WhisperTaskTranslate));
+                var found = await Task.Run(() => WhisperEngine.Transcribe(part.Span, SelectedSourceLanguage, WhisperTaskTranslate, SelectedOption, SelectedRuntime));
                 segments.AddRange(found.Select(s => new WhisperSegment { Start = s.Start + offset, End = s.End + offset, Text = s.Text }));
                 var done = Math.Min(at + chunk, samples.Length);
                 Percentage = 100.0 * done / samples.Length;

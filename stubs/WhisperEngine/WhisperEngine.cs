@@ -1,8 +1,8 @@
 // Stand-in for the Whisper speech-to-text engine (whisper.cpp through Whisper.net, or the faster-whisper CLI) with
 // its model: neither the model weights nor the faster-whisper program can be had here. It does not recognise words:
 // it finds the spoken stretches of the audio (frames louder than the quiet around them, short pauses bridged) and
-// returns one segment per stretch, its text saying how long the speech is. Language, task and runtime are accepted
-// and echoed in the text, as the engine's options.
+// returns one segment per stretch, its text saying how long the speech is. Language, task, model and runtime are
+// accepted and echoed in the text, as the engine's options.
 namespace CLIWrap.Common.WhisperNet.Whisper.net;
 
 /// <summary>One recognised stretch of speech, times from the start of the audio.</summary>
@@ -21,7 +21,7 @@ public static class WhisperEngine
     static readonly TimeSpan Shortest = TimeSpan.FromMilliseconds(100);
 
     /// <summary>The speech segments of 16 kHz mono 16-bit samples.</summary>
-    public static List<WhisperSegment> Transcribe(ReadOnlySpan<short> samples, string language, bool translate)
+    public static List<WhisperSegment> Transcribe(ReadOnlySpan<short> samples, string language, bool translate, string model = null, string runtime = null)
     {
         var frames = samples.Length / Frame;
         var rms = new double[frames];
@@ -42,7 +42,7 @@ public static class WhisperEngine
             if (spans.Count > 0 && start - spans[^1].End <= Bridge) spans[^1] = (spans[^1].Start, end);
             else spans.Add((start, end));
         }
-        var tag = $"{(string.IsNullOrEmpty(language) ? "auto" : language)}{(translate ? "→en" : "")}";
+        var tag = string.Join(" ", new[] { $"{(string.IsNullOrEmpty(language) ? "auto" : language)}{(translate ? "→en" : "")}", model, runtime }.Where(o => !string.IsNullOrEmpty(o)));
         return spans.Where(s => s.End - s.Start >= Shortest)
             .Select((s, i) => new WhisperSegment { Start = s.Start, End = s.End, Text = $"[{tag}] speech {i + 1}, {(s.End - s.Start).TotalSeconds:0.0} s" })
             .ToList();

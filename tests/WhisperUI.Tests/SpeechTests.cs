@@ -174,10 +174,12 @@ public class SpeechTests : IDisposable
         var vm = IOC.Container.GetInstance<WhisperUI.Apps.WhisperUI.SubtitleGeneratorViewModel>();
         await vm.LoadAsync();
         vm.SelectedItem = new() { Id = TwoPhrases() };
+        (vm.SelectedOption, vm.SelectedRuntime) = ("tiny", "GPU");
         var srt = await vm.GenerateAsync();
         Assert.Equal(Path.Combine(folder, "two.srt"), srt);
         var cues = File.ReadAllText(srt).Split("\n\n", StringSplitOptions.RemoveEmptyEntries);
         Assert.Equal(2, cues.Length);
+        Assert.All(cues, c => Assert.Contains("tiny GPU", c));   // the chosen model and runtime do the transcribing
         Assert.StartsWith("1\n00:00:00,", cues[0]);
         Assert.StartsWith("2\n00:00:0", cues[1]);
         Assert.Equal(100, vm.Percentage);
@@ -212,6 +214,7 @@ public class SpeechTests : IDisposable
         var written = await vm.GenerateAsync();
         Assert.Equal(new[] { Path.Combine(folder, "two.vtt") }, written);
         Assert.StartsWith("WEBVTT", File.ReadAllText(written[0]));
+        Assert.Contains("→en small]", File.ReadAllText(written[0]));   // the model in the command is the one that runs
         Assert.Contains("--task translate", vm.Commands[1]);
         Assert.StartsWith("bad.mp4: ", vm.Messages[0]);
         Assert.Equal("0", FasterWhisperPageViewModel.Option("--max_line_width", "max_line_width", "0"));
@@ -472,6 +475,7 @@ public class SpeechTests : IDisposable
         var vm = IOC.Container.GetInstance<LiveHomePageViewModel>();
         await vm.LoadAsync();
         vm.SelectedSourceLanguage = "en";
+        vm.SelectedRuntime = "GPU";
         var samples = await CLIToolBox.ReadSamplesAsync(TwoPhrases());
         for (int at = 0; at < samples.Length; at += 1600)
             vm.Heard(samples[at..Math.Min(at + 1600, samples.Length)]);
@@ -485,6 +489,7 @@ public class SpeechTests : IDisposable
             var json = Newtonsoft.Json.Linq.JObject.Parse(result.JSON);
             Assert.Equal("en", json["result"]["language"].ToString());
             Assert.Equal(2, json["transcription"].Count());
+            Assert.Contains($"{vm.SelectedOption} GPU", json["transcription"][0]["text"].ToString());
             Assert.Null(await vm.FinishRecordingAsync());
         }
         finally

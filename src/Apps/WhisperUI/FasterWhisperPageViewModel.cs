@@ -93,7 +93,7 @@ public class FasterWhisperPageViewModel : ViewModelBase
         {
             if (_cancel.IsCancellationRequested) { Messages.Add("FasterWhisper_Cancelled".Translate()); break; }
             Commands.Add($"faster-whisper \"{file}\" --model {model} --language {SelectedSourceLanguage} --task {(TranslateTask ? "translate" : "transcribe")} {FasterWhisperAdditionalArgs}".TrimEnd());
-            var segments = await CLIToolBox.TranscribeAsync(file, SelectedSourceLanguage, TranslateTask);
+            var segments = await CLIToolBox.TranscribeAsync(file, SelectedSourceLanguage, TranslateTask, model);
             if (segments == null)
             {
                 Messages.Add($"{Path.GetFileName(file)}: {"Subtitle_CannotRead".Translate()}");

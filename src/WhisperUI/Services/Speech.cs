@@ -101,9 +101,9 @@ public static partial class CLIToolBox
 
     /// <summary>Transcribes a media file (a picked file, or a path) with the Whisper engine; returns whisper.cpp's JSON
     /// report ({"result":{"language"},"transcription":[{"timestamps","offsets","text"}]}), or null when ffmpeg cannot read it.</summary>
-    public static async Task<string> TranscribeTheFileAsync(StorageFile file = null, string usethispath = null, string language = "auto", bool translate = false)
+    public static async Task<string> TranscribeTheFileAsync(StorageFile file = null, string usethispath = null, string language = "auto", bool translate = false, string model = null, string runtime = null)
     {
-        var segments = await TranscribeAsync(file?.Path ?? usethispath, language, translate);
+        var segments = await TranscribeAsync(file?.Path ?? usethispath, language, translate, model, runtime);
         if (segments == null) return null;
         static string Stamp(TimeSpan t) => t.ToString(@"hh\:mm\:ss\,fff");
         return new Newtonsoft.Json.Linq.JObject
@@ -119,10 +119,10 @@ public static partial class CLIToolBox
     }
 
     /// <summary>The speech segments of a media file; null when ffmpeg cannot read it.</summary>
-    public static async Task<List<WhisperSegment>> TranscribeAsync(string path, string language, bool translate)
+    public static async Task<List<WhisperSegment>> TranscribeAsync(string path, string language, bool translate, string model = null, string runtime = null)
     {
         var samples = await ReadSamplesAsync(path);
-        return samples == null ? null : WhisperEngine.Transcribe(samples, language, translate);
+        return samples == null ? null : WhisperEngine.Transcribe(samples, language, translate, model, runtime);
     }
 
     /// <summary>A media file's sound as 16 kHz mono 16-bit samples (ffmpeg converts it); null when ffmpeg cannot read it.</summary>
